@@ -1,0 +1,5 @@
+namespace Pritarix.AtomDownloader.WPF {
+
+    public enum Skin { Green, Blue }
+
+}

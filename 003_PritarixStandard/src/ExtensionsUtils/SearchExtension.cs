@@ -1,0 +1,34 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Pritarix.Standard.ExtensionsUtils
+{
+  public static  class SearchExtension
+    {
+        public static T Find<T>(this IEnumerable<T> enumerable, Func<T, bool> predicate)
+        {
+            foreach (T obj in enumerable)
+            {
+                if (obj != null && predicate(obj))
+                {
+                    return obj;
+                }
+            }
+            return default(T);
+        }
+
+
+        public static bool IsObjectExit<T>(IEnumerable<T> list, T item)
+        {
+            return GetObject(list, item) != null;
+        }
+
+        public static T GetObject<T>(IEnumerable<T> list, T item)
+        {
+            T result = list.FirstOrDefault(x => x != null && x.Equals(item));
+
+            return result;
+        }
+    }
+}

@@ -1,0 +1,614 @@
+using Pritarix.Standard.Models.DatesTimes;
+using Pritarix.Standard.Models.Diagnostics;
+using Pritarix.Standard.MVVM;
+using System;
+using System.Timers;
+
+namespace Pritarix.Standard.Atoms.ViewModels
+{
+    /// <summary>
+    /// Common Times Management
+    /// </summary>
+    public partial class AtomsCommonTimesViewModel : BaseViewModel
+    {
+        /// <summary>
+        /// This Function produces the Combined Buttons Sets for the Ticks 
+        /// Depending on how big the Time Bar it sets appropriate Subintervals 
+        /// for the Ticks.
+        /// </summary>
+        public void ComputeTimeLineTicks()
+        {
+            int    MondayAdjustOffsetForWeekday = 1;
+
+            TimeSpan   dSpan;
+            double     diff;       // in Days
+            DateTime   minsitepblDate;
+            DateTime   incrsitepblDate;
+            DateTime   nextsitepblDate;
+
+            MajorTimeLineTicksCollection.Markers.Clear();
+            MinorTimeLineTicksCollection.Markers.Clear();
+
+            if (MaxDate < MinDate)
+            {
+                BaseDate = "";
+                MinorDate = "";
+                ScrollLeftNormalDate = "";
+                ScrollRightNormalDate = "";
+                ScrollLeftSlowDate = "";
+                ScrollRightSlowDate = "";
+                ScrollLeftFastDate = "";
+                ScrollRightFastDate = "";
+                return;
+            }
+
+            dSpan = MaxDate - MinDate;
+            diff = dSpan.TotalDays;
+            if (diff > (5 * 365) * MondayAdjustOffsetForWeekday)
+            {
+                int    yrs = (int)(dSpan.TotalDays + 0.5) / 365;    //**NOTE** Added .5 to round instead of Truncate.
+                int    incYr = 3;                     // Default to atleast have 3 Months per Tick
+                int    incres = 1 + yrs / 60;         // Restricted Wizzy-WigWam per Year Ticks
+                if (yrs > 60)
+                {
+                    incYr = incres * 12;             // Years
+                }
+                else
+                if (yrs > 30)
+                {
+                    incYr = 6;                       // Months
+                }
+
+                SelectedTimeScale = TimeScale.Years;
+                BaseDate = Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksYears;
+                MinorDate = Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksMonths;
+                ScrollLeftNormalDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollLeftToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneYear);
+                ScrollRightNormalDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollRightToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneYear);
+                ScrollLeftSlowDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollLeftToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneMonth);
+                ScrollRightSlowDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollRightToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneMonth);
+
+                string diffsSpec = ((double)dSpan.TotalDays / 365).ToString("N1") + " " + Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksYears;
+                ScrollLeftFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageLeftToolTips, diffsSpec);
+                ScrollRightFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageRightToolTips, diffsSpec);
+
+                minsitepblDate = new DateTime(MinDate.Year, 1, 1, 0, 0, 0);
+                incrsitepblDate = minsitepblDate;
+                try
+                {
+                    while (incrsitepblDate <= MaxDate)
+                    {
+                        nextsitepblDate = incrsitepblDate.AddYears(incres);
+                        if (MajorTimeLineTicksCollection != null)
+                            MajorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("yyyy")));
+                        incrsitepblDate = nextsitepblDate;
+                    }
+                    nextsitepblDate = incrsitepblDate.AddYears(incres);
+                    if (MajorTimeLineTicksCollection != null)
+                        MajorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("yyyy")));
+                }
+                catch(ArgumentOutOfRangeException aoroex)
+                {
+                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warn);
+                }
+
+                minsitepblDate = new DateTime(MinDate.Year, 1, 1, 0, 0, 0);
+                incrsitepblDate = minsitepblDate;
+                try
+                {
+                    while (incrsitepblDate <= MaxDate)
+                    {
+                        nextsitepblDate = incrsitepblDate.AddMonths(incYr);
+                        if (MinorTimeLineTicksCollection != null)
+                            MinorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("MMM")));
+                        incrsitepblDate = nextsitepblDate;
+                    }
+                    nextsitepblDate = incrsitepblDate.AddMonths(incYr);
+                    if (MinorTimeLineTicksCollection != null)
+                        MinorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("MMM")));
+                }
+                catch(ArgumentOutOfRangeException aoroex)
+                {
+                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warn);
+                }
+            }
+            else if (diff > 365 * MondayAdjustOffsetForWeekday)
+            {
+                SelectedTimeScale = TimeScale.Years;
+                BaseDate = Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksYears;
+                MinorDate = Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksMonths;
+                ScrollLeftNormalDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollLeftToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneYear);
+                ScrollRightNormalDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollRightToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneYear);
+                ScrollLeftSlowDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollLeftToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneMonth);
+                ScrollRightSlowDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollRightToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneMonth);
+
+                string diffsSpec = ((double)dSpan.TotalDays / 365).ToString("N1") + " " + Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksYears;
+                ScrollLeftFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageLeftToolTips, diffsSpec);
+                ScrollRightFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageRightToolTips, diffsSpec);
+
+                minsitepblDate = new DateTime(MinDate.Year, 1, 1, 0, 0, 0);
+                incrsitepblDate = minsitepblDate;
+                try
+                {
+                    while (incrsitepblDate <= MaxDate)
+                    {
+                        nextsitepblDate = incrsitepblDate.AddYears(1);
+                        if (MajorTimeLineTicksCollection != null)
+                            MajorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("yyyy")));
+                        incrsitepblDate = nextsitepblDate;
+                    }
+                    nextsitepblDate = incrsitepblDate.AddYears(1);
+                    if (MajorTimeLineTicksCollection != null)
+                        MajorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("yyyy")));
+                }
+                catch(ArgumentOutOfRangeException aoroex)
+                {
+                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warn);
+                }
+
+                minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, 1, 0, 0, 0);
+                incrsitepblDate = minsitepblDate;
+                try
+                {
+                    while (incrsitepblDate <= MaxDate)
+                    {
+                        nextsitepblDate = incrsitepblDate.AddMonths(1);
+                        if (MinorTimeLineTicksCollection != null)
+                            MinorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("MMM")));
+                        incrsitepblDate = nextsitepblDate;
+                    }
+                    nextsitepblDate = incrsitepblDate.AddMonths(1);
+                    if (MinorTimeLineTicksCollection != null)
+                        MinorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("MMM")));
+                }
+                catch(ArgumentOutOfRangeException aoroex)
+                {
+                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warn);
+                }
+            }
+            else if (diff > (31*5) * MondayAdjustOffsetForWeekday)
+            {
+                BaseDate = Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksMonths;
+                MinorDate = Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksDays;
+                ScrollLeftNormalDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollLeftToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneMonth);
+                ScrollRightNormalDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollRightToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneMonth);
+                ScrollLeftSlowDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollLeftToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneDay);
+                ScrollRightSlowDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollRightToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneDay);
+
+                string diffsSpec = ((double)dSpan.TotalDays).ToString("N1") + " " + Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksDays;
+                ScrollLeftFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageLeftToolTips, diffsSpec);
+                ScrollRightFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageRightToolTips, diffsSpec);
+
+                SelectedTimeScale = TimeScale.Months;
+
+                minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, 1, 0, 0, 0);
+                incrsitepblDate = minsitepblDate;
+                try
+                {
+                    while (incrsitepblDate <= MaxDate)
+                    {
+                        nextsitepblDate = incrsitepblDate.AddMonths(1);
+                        if (MajorTimeLineTicksCollection != null)
+                            MajorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("MMM")));
+                        incrsitepblDate = nextsitepblDate;
+                    }
+                    nextsitepblDate = incrsitepblDate.AddMonths(1);
+                    if (MajorTimeLineTicksCollection != null)
+                        MajorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("MMM")));
+                }
+                catch(ArgumentOutOfRangeException aoroex)
+                {
+                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warn);
+                }
+
+                minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, 1, 0, 0, 0);
+                incrsitepblDate = minsitepblDate;
+                try
+                {
+                    while (incrsitepblDate <= MaxDate)
+                    {
+                        nextsitepblDate = incrsitepblDate.AddDays(7);
+                        if (MinorTimeLineTicksCollection != null)
+                            MinorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("dd")));
+                        incrsitepblDate = nextsitepblDate;
+                    }
+                    nextsitepblDate = incrsitepblDate.AddDays(7);
+                    if (MinorTimeLineTicksCollection != null)
+                        MinorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("dd")));
+                }
+                catch(ArgumentOutOfRangeException aoroex)
+                {
+                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warn);
+                }
+            }
+            else if (diff > 31 * MondayAdjustOffsetForWeekday)
+            {
+                BaseDate = Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksMonths;
+                MinorDate = Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksDays;
+                ScrollLeftNormalDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollLeftToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneMonth);
+                ScrollRightNormalDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollRightToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneMonth);
+                ScrollLeftSlowDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollLeftToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneDay);
+                ScrollRightSlowDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollRightToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneDay);
+
+                string diffsSpec = ((double)dSpan.TotalDays).ToString("N1") + " " + Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksDays;
+                ScrollLeftFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageLeftToolTips, diffsSpec);
+                ScrollRightFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageRightToolTips, diffsSpec);
+
+                SelectedTimeScale = TimeScale.Months;
+                minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, 1, 0, 0, 0);
+                incrsitepblDate = minsitepblDate;
+                try
+                {
+                    while (incrsitepblDate <= MaxDate)
+                    {
+                        nextsitepblDate = incrsitepblDate.AddMonths(1);
+                        if (MajorTimeLineTicksCollection != null)
+                            MajorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("MMM")));
+                        incrsitepblDate = nextsitepblDate;
+                    }
+                    nextsitepblDate = incrsitepblDate.AddMonths(1);
+                    if (MajorTimeLineTicksCollection != null)
+                        MajorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("MMM")));
+                }
+                catch(ArgumentOutOfRangeException aoroex)
+                {
+                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warn);
+                }
+
+                minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, 0, 0, 0);
+                incrsitepblDate = minsitepblDate;
+                try
+                {
+                    while (incrsitepblDate <= MaxDate)
+                    {
+                        nextsitepblDate = incrsitepblDate.AddDays(1);
+                        if (MinorTimeLineTicksCollection != null)
+                            MinorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("dd")));
+                        incrsitepblDate = nextsitepblDate;
+                    }
+                    nextsitepblDate = incrsitepblDate.AddDays(1);
+                    if (MinorTimeLineTicksCollection != null)
+                        MinorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("dd")));
+                }
+                catch(ArgumentOutOfRangeException aoroex)
+                {
+                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warn);
+                }
+            }
+            else if (diff > 7 * MondayAdjustOffsetForWeekday)    // DaysOfMonths
+            {
+                BaseDate = Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksDays;
+                MinorDate = Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksHours;
+                ScrollLeftNormalDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollLeftToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneDay);
+                ScrollRightNormalDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollRightToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneDay);
+                ScrollLeftSlowDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollLeftToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneHour);
+                ScrollRightSlowDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollRightToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneHour);
+
+                string diffsSpec = ((double)dSpan.TotalDays).ToString("N1") + " " + Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksDays;
+                ScrollLeftFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageLeftToolTips, diffsSpec);
+                ScrollRightFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageRightToolTips, diffsSpec);
+
+                SelectedTimeScale = TimeScale.DaysOfMonths;
+                minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, 0, 0, 0);
+                incrsitepblDate = minsitepblDate;
+                try
+                {
+                    while (incrsitepblDate <= MaxDate)
+                    {
+                        nextsitepblDate = incrsitepblDate.AddDays(1);
+                        if (MajorTimeLineTicksCollection != null)
+                            MajorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("dd")));
+                        incrsitepblDate = nextsitepblDate;
+                    }
+                    nextsitepblDate = incrsitepblDate.AddDays(1);
+                    if (MajorTimeLineTicksCollection != null)
+                        MajorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("dd")));
+                }
+                catch(ArgumentOutOfRangeException aoroex)
+                {
+                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warn);
+                }
+
+                minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, 0, 0, 0);
+                incrsitepblDate = minsitepblDate;
+                try
+                {
+                    while (incrsitepblDate <= MaxDate)
+                    {
+                        nextsitepblDate = incrsitepblDate.AddHours(4);
+                        if (MinorTimeLineTicksCollection != null)
+                            MinorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("HH")));
+                        incrsitepblDate = nextsitepblDate;
+                    }
+                    nextsitepblDate = incrsitepblDate.AddHours(4);
+                    if (MinorTimeLineTicksCollection != null)
+                        MinorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("HH")));
+                }
+                catch(ArgumentOutOfRangeException aoroex)
+                {
+                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warn);
+                }
+            }
+            else if (diff > MondayAdjustOffsetForWeekday)        // DaysOfWeeks
+            {
+                BaseDate = Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksDays;
+                MinorDate = Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksHours;
+                ScrollLeftNormalDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollLeftToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneDay);
+                ScrollRightNormalDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollRightToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneDay);
+                ScrollLeftSlowDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollLeftToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneHour);
+                ScrollRightSlowDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollRightToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneHour);
+
+                string diffsSpec = ((double)dSpan.TotalDays).ToString("N1") + " " + Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksDays;
+                ScrollLeftFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageLeftToolTips, diffsSpec);
+                ScrollRightFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageRightToolTips, diffsSpec);
+
+                SelectedTimeScale = TimeScale.DaysOfMonths;
+                minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, 0, 0, 0);
+                incrsitepblDate = minsitepblDate;
+                try
+                {
+                    while (incrsitepblDate <= MaxDate)
+                    {
+                        nextsitepblDate = incrsitepblDate.AddDays(1);
+                        if (MajorTimeLineTicksCollection != null)
+                            MajorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("dd")));
+                        incrsitepblDate = nextsitepblDate;
+                    }
+                    nextsitepblDate = incrsitepblDate.AddDays(1);
+                    if (MajorTimeLineTicksCollection != null)
+                        MajorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("dd")));
+                }
+                catch(ArgumentOutOfRangeException aoroex)
+                {
+                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warn);
+                }
+
+                minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, MinDate.Hour, 0, 0);
+                incrsitepblDate = minsitepblDate;
+                try
+                {
+                    while (incrsitepblDate <= MaxDate)
+                    {
+                        nextsitepblDate = incrsitepblDate.AddHours(1);
+                        if (MinorTimeLineTicksCollection != null)
+                            MinorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("HH")));
+                        incrsitepblDate = nextsitepblDate;
+                    }
+                    nextsitepblDate = incrsitepblDate.AddHours(1);
+                    if (MinorTimeLineTicksCollection != null)
+                        MinorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("HH")));
+                }
+                catch(ArgumentOutOfRangeException aoroex)
+                {
+                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warn);
+                }
+            }
+            else if (dSpan.TotalHours > 8 * MondayAdjustOffsetForWeekday)  // Show full 24-hours
+            {
+                BaseDate = Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksHours;
+                MinorDate = Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksMinutes;
+                ScrollLeftNormalDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollLeftToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneHour);
+                ScrollRightNormalDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollRightToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneHour);
+                ScrollLeftSlowDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollLeftToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneMinute);
+                ScrollRightSlowDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollRightToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneMinute);
+
+                string diffsSpec = ((double)dSpan.TotalHours).ToString("N1") + " " + Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksHours;
+                ScrollLeftFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageLeftToolTips, diffsSpec);
+                ScrollRightFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageRightToolTips, diffsSpec);
+
+                SelectedTimeScale = TimeScale.Hours;
+                minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, MinDate.Hour, 0, 0);
+                incrsitepblDate = minsitepblDate;
+                try
+                {
+                    while (incrsitepblDate <= MaxDate)
+                    {
+                        nextsitepblDate = incrsitepblDate.AddHours(1);
+                        if (MajorTimeLineTicksCollection != null)
+                            MajorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("HH")));
+                        incrsitepblDate = nextsitepblDate;
+                    }
+                    nextsitepblDate = incrsitepblDate.AddHours(1);
+                    if (MajorTimeLineTicksCollection != null)
+                        MajorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("HH")));
+                }
+                catch(ArgumentOutOfRangeException aoroex)
+                {
+                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warn);
+                }
+
+                minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, MinDate.Hour, 0, 0);
+                incrsitepblDate = minsitepblDate;
+                try
+                {
+                    while (incrsitepblDate <= MaxDate)
+                    {
+                        nextsitepblDate = incrsitepblDate.AddMinutes(15);
+                        if (MinorTimeLineTicksCollection != null)
+                            MinorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("mm")));
+                        incrsitepblDate = nextsitepblDate;
+                    }
+                    nextsitepblDate = incrsitepblDate.AddMinutes(15);
+                    if (MinorTimeLineTicksCollection != null)
+                        MinorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("mm")));
+                }
+                catch(ArgumentOutOfRangeException aoroex)
+                {
+                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warn);
+                }
+            }
+            else if (dSpan.TotalHours > MondayAdjustOffsetForWeekday)
+            {
+                BaseDate = Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksHours;
+                MinorDate = Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksMinutes;
+                ScrollLeftNormalDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollLeftToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneHour);
+                ScrollRightNormalDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollRightToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneHour);
+                ScrollLeftSlowDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollLeftToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneMinute);
+                ScrollRightSlowDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollRightToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneMinute);
+
+                string diffsSpec = ((double)dSpan.TotalHours).ToString("N1") + " " + Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksHours;
+                ScrollLeftFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageLeftToolTips, diffsSpec);
+                ScrollRightFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageRightToolTips, diffsSpec);
+
+                SelectedTimeScale = TimeScale.Hours;
+                minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, MinDate.Hour, 0, 0);
+                incrsitepblDate = minsitepblDate;
+                try
+                {
+                    while (incrsitepblDate <= MaxDate)
+                    {
+                        nextsitepblDate = incrsitepblDate.AddHours(1);
+                        if (MajorTimeLineTicksCollection != null)
+                            MajorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("HH")));
+                        incrsitepblDate = nextsitepblDate;
+                    }
+                    nextsitepblDate = incrsitepblDate.AddHours(1);
+                    if (MajorTimeLineTicksCollection != null)
+                        MajorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("HH")));
+                }
+                catch(ArgumentOutOfRangeException aoroex)
+                {
+                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warn);
+                }
+
+                minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, MinDate.Hour, MinDate.Minute, 0);
+                incrsitepblDate = minsitepblDate;
+                try
+                {
+                    while (incrsitepblDate <= MaxDate)
+                    {
+                        nextsitepblDate = incrsitepblDate.AddMinutes(1);
+                        if (MinorTimeLineTicksCollection != null)
+                            MinorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("mm")));
+                        incrsitepblDate = nextsitepblDate;
+                    }
+                    nextsitepblDate = incrsitepblDate.AddMinutes(1);
+                    if (MinorTimeLineTicksCollection != null)
+                        MinorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("mm")));
+                }
+                catch(ArgumentOutOfRangeException aoroex)
+                {
+                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warn);
+                }
+            }
+            else if (dSpan.TotalMinutes > 5 * MondayAdjustOffsetForWeekday)
+            {
+                BaseDate = Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksMinutes;
+                MinorDate = Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksSeconds;
+                ScrollLeftNormalDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollLeftToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneMinute);
+                ScrollRightNormalDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollRightToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneMinute);
+                ScrollLeftSlowDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollLeftToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneSecond);
+                ScrollRightSlowDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollRightToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneSecond);
+
+                string diffsSpec = ((double)dSpan.TotalMinutes).ToString("N1") + " " + Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksMinutes;
+                ScrollLeftFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageLeftToolTips, diffsSpec);
+                ScrollRightFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageRightToolTips, diffsSpec);
+
+                SelectedTimeScale = TimeScale.Minutes;
+
+                minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, MinDate.Hour, MinDate.Minute, 0);
+                incrsitepblDate = minsitepblDate;
+                try
+                {
+                    while (incrsitepblDate <= MaxDate)
+                    {
+                        nextsitepblDate = incrsitepblDate.AddMinutes(1);
+                        if (MajorTimeLineTicksCollection != null)
+                            MajorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("mm")));
+                        incrsitepblDate = nextsitepblDate;
+                    }
+                    nextsitepblDate = incrsitepblDate.AddMinutes(1);
+                    if (MajorTimeLineTicksCollection != null)
+                        MajorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("mm")));
+                }
+                catch(ArgumentOutOfRangeException aoroex)
+                {
+                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warn);
+                }
+
+                minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, MinDate.Hour, MinDate.Minute, 0);
+                incrsitepblDate = minsitepblDate;
+                try
+                {
+                    while (incrsitepblDate <= MaxDate)
+                    {
+                        nextsitepblDate = incrsitepblDate.AddSeconds(15);
+                        if (MinorTimeLineTicksCollection != null)
+                            MinorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("ss")));
+                        incrsitepblDate = nextsitepblDate;
+                    }
+                    nextsitepblDate = incrsitepblDate.AddSeconds(15);
+                    if (MinorTimeLineTicksCollection != null)
+                        MinorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("ss")));
+                }
+                catch(ArgumentOutOfRangeException aoroex)
+                {
+                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warn);
+                }
+            }
+            else        // Seconds
+            {
+                BaseDate = Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksMinutes;
+                MinorDate = Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksSeconds;
+                ScrollLeftNormalDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollLeftToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneMinute);
+                ScrollRightNormalDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollRightToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneMinute);
+                ScrollLeftSlowDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollLeftToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneSecond);
+                ScrollRightSlowDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollRightToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneSecond);
+
+                string diffsSpec;
+                if (dSpan.TotalMilliseconds < 100)
+                    diffsSpec = "1 " + Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksHour;
+                else
+                if (dSpan.TotalSeconds < 60)
+                    diffsSpec = ((double)dSpan.TotalSeconds).ToString("N1") + " " + Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksSeconds;
+                else
+                    diffsSpec = ((double)dSpan.TotalMinutes).ToString("N1") + " " + Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksMinutes;
+
+                ScrollLeftFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageLeftToolTips, diffsSpec);
+                ScrollRightFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageRightToolTips, diffsSpec);
+
+                SelectedTimeScale = TimeScale.Minutes;
+
+                minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, MinDate.Hour, MinDate.Minute, 0);
+                incrsitepblDate = minsitepblDate;
+                try
+                {
+                    while (incrsitepblDate <= MaxDate)
+                    {
+                        nextsitepblDate = incrsitepblDate.AddMinutes(1);
+                        if (MajorTimeLineTicksCollection != null)
+                            MajorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("mm")));
+                        incrsitepblDate = nextsitepblDate;
+                    }
+                    nextsitepblDate = incrsitepblDate.AddMinutes(1);
+                    if (MajorTimeLineTicksCollection != null)
+                        MajorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("mm")));
+                }
+                catch(ArgumentOutOfRangeException aoroex)
+                {
+                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warn);
+                }
+
+                minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, MinDate.Hour, MinDate.Minute, 0);
+                incrsitepblDate = minsitepblDate;
+                try
+                {
+                    while (incrsitepblDate <= MaxDate)
+                    {
+                        nextsitepblDate = incrsitepblDate.AddSeconds(1);
+                        if (MinorTimeLineTicksCollection != null)
+                            MinorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("ss")));
+                        incrsitepblDate = nextsitepblDate;
+                    }
+                    nextsitepblDate = incrsitepblDate.AddSeconds(1);
+                    if (MinorTimeLineTicksCollection != null)
+                        MinorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("ss")));
+                }
+                catch(ArgumentOutOfRangeException aoroex)
+                {
+                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warn);
+                }
+            }
+        }
+
+    }
+}

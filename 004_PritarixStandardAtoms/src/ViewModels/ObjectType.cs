@@ -1,0 +1,6 @@
+namespace Pritarix.Standard.Atoms.ViewModels {
+    public enum ObjectType {
+        File,
+        Directory,
+    }
+}

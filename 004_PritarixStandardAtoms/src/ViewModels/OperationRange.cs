@@ -1,0 +1,7 @@
+namespace Pritarix.Standard.Atoms.ViewModels {
+    public enum OperationRange {
+        FullRange,
+        DisplayedRange,
+        MarkersRange,
+    }
+}

@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace Pritarix.Standard.Azure.Services
+{
+    public interface IAuthenticationBaseService
+    {
+        Task<string> GetAccessToken();
+    }
+}

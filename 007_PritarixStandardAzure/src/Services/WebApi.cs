@@ -1,0 +1,225 @@
+using System;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Pritarix.Standard.Assemblies;
+using Newtonsoft.Json;
+using System.Text;
+using System.Net.Http.Headers;
+using System.Threading;
+using System.IO;
+
+namespace Pritarix.Standard.Azure.Services
+{
+    public class WebApi : IWebApi
+    {
+        public WebApi(IAuthenticationBaseService authenticationService = null)
+        {
+            AuthenticationService = authenticationService;
+        }
+
+        private IAuthenticationBaseService _authenticationService = null;
+        public IAuthenticationBaseService AuthenticationService { get => _authenticationService; set => _authenticationService = value; }
+
+        public async Task<string> CallStringApi(string url)
+        {
+            var s = await GetHttpStringContent(url);
+            return s;
+        }
+
+        public async Task<string> GetHttpStringContent(string url)
+        {
+            try
+            {
+                var httpClient = new HttpClient();
+                var request = new HttpRequestMessage(HttpMethod.Get, url);
+                if (AuthenticationService != null)
+                {
+                    var authToken = await AuthenticationService.GetAccessToken();
+                    if (authToken != null)
+                        request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", authToken);
+                }
+                var response = await httpClient.SendAsync(request);
+                var responseString = await response.Content.ReadAsStringAsync();
+                return responseString;
+            }
+            catch (Exception exc)
+            {
+                throw;
+            }
+        }
+
+
+        public async Task<R> GetHttpStringContent<R>(string url, CancellationToken cancellationToken)
+        {
+            try
+            {
+                var httpClient = new HttpClient();
+                if (AuthenticationService != null)
+                {
+                    var authToken = await AuthenticationService.GetAccessToken();
+                    if (authToken != null)
+                        httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", authToken);
+                }
+                var httpResult = await httpClient.GetAsync(url, cancellationToken);
+                httpResult.EnsureSuccessStatusCode();
+                string responseString = await httpResult.Content.ReadAsStringAsync();
+                var returned = JsonConvert.DeserializeObject<R>(responseString);
+                return returned;
+            }
+            catch (Exception exc)
+            {
+                throw;
+            }
+        }
+
+
+        public async Task<R> GetHttpStringContent<R>(string url)
+        {
+            var result = await GetHttpStringContent<R>(url, CancellationToken.None);
+            return result;
+        }
+
+        public async Task<byte[]> GetHttpByteArrayContent(string url)
+        {
+            try
+            {
+                var httpClient = new HttpClient();
+                var request = new HttpRequestMessage(HttpMethod.Get, url);
+                if (AuthenticationService != null)
+                {
+                    var authToken = await AuthenticationService.GetAccessToken();
+                    if (authToken != null)
+                        request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", authToken);
+                }
+                var response = await httpClient.SendAsync(request);
+                var content = await response.Content.ReadAsByteArrayAsync();
+                return content;
+            }
+            catch (Exception exc)
+            {
+                throw;
+            }
+        }
+
+        public async Task<Stream> GetHttpStreamContent(string url)
+        {
+            try
+            {
+                var httpClient = new HttpClient();
+                var request = new HttpRequestMessage(HttpMethod.Get, url);
+                if (AuthenticationService != null)
+                {
+                    var authToken = await AuthenticationService.GetAccessToken();
+                    if (authToken != null)
+                        request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", authToken);
+                }
+                var response = await httpClient.SendAsync(request);
+                var stream = await response.Content.ReadAsStreamAsync();
+                return stream;
+            }
+            catch (Exception exc)
+            {
+                throw;
+            }
+        }
+
+
+        public async Task<R> PostHttpStringContent<T, R>(string url, T instance)
+        {
+            try
+            {
+                var httpClient = new HttpClient();
+
+                if (AuthenticationService != null)
+                {
+                    var authToken = await AuthenticationService.GetAccessToken();
+                    if (authToken != null)
+                        httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", authToken);
+                }
+                HttpResponseMessage httpresult = null;
+                if (instance == null)
+                {
+                    var httpContent = new StringContent("");
+                    httpresult = await httpClient.PostAsync(url, httpContent);
+                }
+                else
+                {
+                    var convertedContent = JsonConvert.SerializeObject(instance);
+                    var httpContent = new StringContent(convertedContent, Encoding.UTF8, "application/json");
+                    httpresult = await httpClient.PostAsync(url, httpContent);
+                }
+                if (httpresult.IsSuccessStatusCode)
+                {
+                    string responseString = await httpresult.Content.ReadAsStringAsync();
+                    var returned = JsonConvert.DeserializeObject<R>(responseString);
+                    return returned;
+                }
+                else
+                    return default(R);
+            }
+            catch (Exception exc)
+            {
+                throw;
+            }
+        }
+
+
+        public async Task<R> PutHttpStringContent<T, R>(string url, T instance)
+        {
+            try
+            {
+                var httpClient = new HttpClient();
+                if (AuthenticationService != null)
+                {
+                    var authToken = await AuthenticationService.GetAccessToken();
+                    if (authToken != null)
+                        httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", authToken);
+                }
+                var convertedContent = JsonConvert.SerializeObject(instance);
+                var httpContent = new StringContent(convertedContent, Encoding.UTF8, "application/json");
+                var httpresult = await httpClient.PutAsync(url, httpContent);
+                if (httpresult.IsSuccessStatusCode)
+                {
+                    string responseString = await httpresult.Content.ReadAsStringAsync();
+                    var returned = JsonConvert.DeserializeObject<R>(responseString);
+                    return returned;
+                }
+                else
+                    return default(R);
+            }
+            catch (Exception exc)
+            {
+                throw;
+            }
+        }
+
+
+        public async Task<R> DeleteHttpStringContent<T, R>(string url)
+        {
+            try
+            {
+                var httpClient = new HttpClient();
+                if (AuthenticationService != null)
+                {
+                    var authToken = await AuthenticationService.GetAccessToken();
+                    if (authToken != null)
+                        httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", authToken);
+                }
+                var httpresult = await httpClient.DeleteAsync(url);
+                if (httpresult.IsSuccessStatusCode)
+                {
+                    string responseString = await httpresult.Content.ReadAsStringAsync();
+                    var returned = JsonConvert.DeserializeObject<R>(responseString);
+                    return returned;
+                }
+                else
+                    return default(R);
+            }
+            catch (Exception exc)
+            {
+                throw;
+            }
+        }
+
+    }
+}
