@@ -7,14 +7,14 @@ namespace Pritarix.Standard.Azure.Location
 {
     public static class GeoPosition
     {
-        public static double CalculateDistance(BasicPosition position1, BasicPosition position2, Pritarix.Standard.Location.GeoPosition.DistanceUnit distanceUnit = Pritarix.Standard.Location.GeoPosition.DistanceUnit.Meters)
+        public static double CalculateDistance(BasicPosition position1, BasicPosition position2, Pritarix.Standard.Location.GeoPosition.DistanceUnit distanceUnit = Pritarix.Standard.Location.GeoPosition.DistanceUnit.METER)
         {
             if (position1 == null || position2 == null) return (0.0);
             return Pritarix.Standard.Location.GeoPosition.CalculateDistance(
                    position1.Latitude, position1.Longitude, position2.Latitude, position2.Longitude, distanceUnit);
         }
 
-        public static double CalculateDistance(TimedPosition position1, TimedPosition position2, Pritarix.Standard.Location.GeoPosition.DistanceUnit distanceUnit = Pritarix.Standard.Location.GeoPosition.DistanceUnit.Meters)
+        public static double CalculateDistance(TimedPosition position1, TimedPosition position2, Pritarix.Standard.Location.GeoPosition.DistanceUnit distanceUnit = Pritarix.Standard.Location.GeoPosition.DistanceUnit.METER)
         {
             if (position1 == null || position2 == null) return (0.0);
             return Pritarix.Standard.Location.GeoPosition.CalculateDistance(
@@ -22,25 +22,25 @@ namespace Pritarix.Standard.Azure.Location
         }
 
 
-        public static double CalculateSpeed(TimedPosition position1, TimedPosition position2, Pritarix.Standard.Location.GeoPosition.SpeedUnit speedUnit = Pritarix.Standard.Location.GeoPosition.SpeedUnit.Kmh)
+        public static double CalculateSpeed(TimedPosition position1, TimedPosition position2, Pritarix.Standard.Location.GeoPosition.SpeedUnit speedUnit = Pritarix.Standard.Location.GeoPosition.SpeedUnit.KILOMETERS_PER_HOUR)
         {
             if (position1 == null || position2 == null)
                 return (0.0);
 
-            Pritarix.Standard.Location.GeoPosition.DistanceUnit distanceUnit = Pritarix.Standard.Location.GeoPosition.DistanceUnit.Kilometers;
+            Pritarix.Standard.Location.GeoPosition.DistanceUnit distanceUnit = Pritarix.Standard.Location.GeoPosition.DistanceUnit.KILOMETER;
             switch (speedUnit)
             {
                 // Kmh, à priori le cas par défaut
-                case Pritarix.Standard.Location.GeoPosition.SpeedUnit.Kmh:
-                    distanceUnit = Pritarix.Standard.Location.GeoPosition.DistanceUnit.Kilometers;
+                case Pritarix.Standard.Location.GeoPosition.SpeedUnit.KILOMETERS_PER_HOUR:
+                    distanceUnit = Pritarix.Standard.Location.GeoPosition.DistanceUnit.KILOMETER;
                     break;
                 // Knot
-                case Pritarix.Standard.Location.GeoPosition.SpeedUnit.Knot:
-                    distanceUnit = Pritarix.Standard.Location.GeoPosition.DistanceUnit.NauticMiles;
+                case Pritarix.Standard.Location.GeoPosition.SpeedUnit.KNOT:
+                    distanceUnit = Pritarix.Standard.Location.GeoPosition.DistanceUnit.NAUTIC_MILE;
                     break;
                 // Mph
-                case Pritarix.Standard.Location.GeoPosition.SpeedUnit.Mph:
-                    distanceUnit = Pritarix.Standard.Location.GeoPosition.DistanceUnit.Miles;
+                case Pritarix.Standard.Location.GeoPosition.SpeedUnit.MILES_PER_HOUR:
+                    distanceUnit = Pritarix.Standard.Location.GeoPosition.DistanceUnit.MILE;
                     break;
             }
 

@@ -76,15 +76,15 @@ namespace Pritarix.AtomDownloader.WPF.UserControls
             if ((vm.DisplayedLogMessageType & filterableObject.LogMessageType) != LogMessageType.NoLabel)
                 return false;
 
-            if ((vm.DisplayedLogMessageAttributes & (LogMessageAttributes.Message | LogMessageAttributes.AdditionalInfo))==0) 
+            if ((vm.DisplayedLogMessageAttributes & (LogMessageAttributes.BasicMessage | LogMessageAttributes.AdditionnalMessageInfo))==0) 
                 return true;
 
-            if ((vm.DisplayedLogMessageAttributes & LogMessageAttributes.Message) == LogMessageAttributes.Message)
+            if ((vm.DisplayedLogMessageAttributes & LogMessageAttributes.BasicMessage) == LogMessageAttributes.BasicMessage)
             {
                 if (filterableObject.BasicMessage?.Length > 0) return false;
             }
 
-            if ((vm.DisplayedLogMessageAttributes & LogMessageAttributes.AdditionalInfo) == LogMessageAttributes.AdditionalInfo)
+            if ((vm.DisplayedLogMessageAttributes & LogMessageAttributes.AdditionnalMessageInfo) == LogMessageAttributes.AdditionnalMessageInfo)
             {
                 if (filterableObject.AdditionnalMessageInfo?.Length > 0)
                     return false;
@@ -99,21 +99,21 @@ namespace Pritarix.AtomDownloader.WPF.UserControls
             bool callingPath=true;
             bool callingMThod=true;
 
-            if ((vm.DisplayedLogMessageAttributes & LogMessageAttributes.Message) == LogMessageAttributes.Message)
+            if ((vm.DisplayedLogMessageAttributes & LogMessageAttributes.BasicMessage) == LogMessageAttributes.BasicMessage)
             {
                 if(!(filterableObject.BasicMessage?.Length > 0)) message=false;
             }
 
-            if((vm.DisplayedLogMessageAttributes & LogMessageAttributes.Message)==0) message=false;
+            if((vm.DisplayedLogMessageAttributes & LogMessageAttributes.BasicMessage)==0) message=false;
 
 
-            if ((vm.DisplayedLogMessageAttributes & LogMessageAttributes.AdditionalInfo) == LogMessageAttributes.AdditionalInfo)
+            if ((vm.DisplayedLogMessageAttributes & LogMessageAttributes.AdditionnalMessageInfo) == LogMessageAttributes.AdditionnalMessageInfo)
             {
                 if (!(filterableObject.AdditionnalMessageInfo?.Length > 0))
                     addInfo=false;
             }
 
-            if((vm.DisplayedLogMessageAttributes & LogMessageAttributes.AdditionalInfo)==0) addInfo=false;
+            if((vm.DisplayedLogMessageAttributes & LogMessageAttributes.AdditionnalMessageInfo)==0) addInfo=false;
 
             if ((vm.DisplayedLogMessageAttributes & LogMessageAttributes.CallingFilePath) == LogMessageAttributes.CallingFilePath)
             {
@@ -262,13 +262,13 @@ namespace Pritarix.AtomDownloader.WPF.UserControls
             var lcaseFilter = filter.ToLower();
 
             // Filter by Message
-            if ((vm.DisplayedLogMessageAttributes & LogMessageAttributes.Message) == LogMessageAttributes.Message)
+            if ((vm.DisplayedLogMessageAttributes & LogMessageAttributes.BasicMessage) == LogMessageAttributes.BasicMessage)
             {
                 if (filterableObject.BasicMessage!=null && filterableObject.BasicMessage.ToLower().Contains(lcaseFilter))
                     return false;
             }
 
-            if ((vm.DisplayedLogMessageAttributes & LogMessageAttributes.AdditionalInfo) == LogMessageAttributes.AdditionalInfo)
+            if ((vm.DisplayedLogMessageAttributes & LogMessageAttributes.AdditionnalMessageInfo) == LogMessageAttributes.AdditionnalMessageInfo)
             {
                 if (filterableObject.AdditionnalMessageInfo!=null && filterableObject.AdditionnalMessageInfo.ToLower().Contains(lcaseFilter))
                     return false;
@@ -280,7 +280,7 @@ namespace Pritarix.AtomDownloader.WPF.UserControls
                     return false;
             }
 
-            if ((vm.DisplayedLogMessageAttributes & LogMessageAttributes.Time) == LogMessageAttributes.Time)
+            if ((vm.DisplayedLogMessageAttributes & LogMessageAttributes.MessageTime) == LogMessageAttributes.MessageTime)
             {
                 if (filterableObject.MessageTime!=null && filterableObject.MessageTime.ToLower().Contains(lcaseFilter))
                     return false;
@@ -292,13 +292,13 @@ namespace Pritarix.AtomDownloader.WPF.UserControls
                     return false;
             }
 
-            if ((vm.DisplayedLogMessageAttributes & LogMessageAttributes.CallingLine) == LogMessageAttributes.CallingLine)
+            if ((vm.DisplayedLogMessageAttributes & LogMessageAttributes.CallingFileLineNumber) == LogMessageAttributes.CallingFileLineNumber)
             {
                 if (filterableObject.CallingFileLineNumber.ToString().Contains(lcaseFilter))
                     return false;
             }
             
-            if ((vm.DisplayedLogMessageAttributes & LogMessageAttributes.Id) == LogMessageAttributes.Id)
+            if ((vm.DisplayedLogMessageAttributes & LogMessageAttributes.MessageId) == LogMessageAttributes.MessageId)
             {
                 if (filterableObject.MessageId.ToString().Contains(lcaseFilter))
                     return false;
@@ -340,7 +340,7 @@ namespace Pritarix.AtomDownloader.WPF.UserControls
 
                     if ((vm.DisplayedLogMessageType & filterableObject.LogMessageType) == LogMessageType.None) return false;
 
-                    if ((vm.DisplayedLogMessageAttributes & (LogMessageAttributes.Message | LogMessageAttributes.AdditionalInfo | LogMessageAttributes.CallingFilePath | LogMessageAttributes.CallingMethod)) == 0) return false;
+                    if ((vm.DisplayedLogMessageAttributes & (LogMessageAttributes.BasicMessage | LogMessageAttributes.AdditionnalMessageInfo | LogMessageAttributes.CallingFilePath | LogMessageAttributes.CallingMethod)) == 0) return false;
 
                     if (CheckIfItemsRequiredForDisplayShouldBeFiltered(vm, filterableObject))
                         return false;

@@ -326,8 +326,8 @@ namespace Pritarix.AtomDownloader.WPF.ViewModels
                     AverageSpeedAngularGaugeBindings.ToValue = gaugeSize;
                 }
 
-                RealTimeSpeedAngularGaugeBindings.Value = Math.Min(150, UnitFormat.ConvertBytesToUnit(RealTimeNetworkSpeedInBytesPerSecond, ByteUnit.Mb));
-                AverageSpeedAngularGaugeBindings.Value = Math.Min(150, UnitFormat.ConvertBytesToUnit(AverageNetworkSpeedInBytesPerSecond, ByteUnit.Mb));
+                RealTimeSpeedAngularGaugeBindings.Value = Math.Min(150, UnitFormat.ConvertBytesToUnit(RealTimeNetworkSpeedInBytesPerSecond, ByteUnit.MBytes));
+                AverageSpeedAngularGaugeBindings.Value = Math.Min(150, UnitFormat.ConvertBytesToUnit(AverageNetworkSpeedInBytesPerSecond, ByteUnit.MBytes));
             }
             catch (Exception ex)
             {

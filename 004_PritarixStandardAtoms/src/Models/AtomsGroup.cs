@@ -231,7 +231,7 @@ namespace Pritarix.Standard.Atoms.Models
                 catch (Exception ex)
                 {
                     string msg = "Exception when closing TCP client socket for Atom " + atom?.SerialNumber + " on adapter " +atom?.AtomsGroup?.NetworkInterface?.AdapterIP + ": " + ex.Message;
-                    WriteAll(msg, ex.StackTrace, LogMessageType.GeomException);
+                    WriteAll(msg, ex.StackTrace, LogMessageType.Error);
                 }
 
                 if (waitClientTcpReceiverTaskToExitIfNeeded)
@@ -244,7 +244,7 @@ namespace Pritarix.Standard.Atoms.Models
                     catch (Exception ex)
                     {
                         string msg = "Exception when waiting for client TCP receiver task to exit on adapter " + NetworkInterface?.AdapterIP + " for Atom " + atom?.SerialNumber + " with IP " + atom?.IP + ": " + ex.Message;
-                        WriteAll(msg, ex.StackTrace, LogMessageType.GeomException);
+                        WriteAll(msg, ex.StackTrace, LogMessageType.Error);
                     }
                 }
 
@@ -263,7 +263,7 @@ namespace Pritarix.Standard.Atoms.Models
                 catch (Exception ex)
                 {
                     string msg = "CloseSocketException when closing TCP client sockets on Atom " + item?.SerialNumber + " for adapter " + item?.AtomsGroup?.NetworkInterface?.AdapterIP + ": " + ex.Message;
-                    WriteAll(msg, ex.StackTrace, LogMessageType.GeomException);
+                    WriteAll(msg, ex.StackTrace, LogMessageType.Error);
                 }
             }
         }
@@ -281,7 +281,7 @@ namespace Pritarix.Standard.Atoms.Models
                 catch (Exception ex)
                 {
                     string msg = "Exception when waiting for all TCP client threads to exit on Atom " + item?.SerialNumber + " for adapter " + item?.AtomsGroup?.NetworkInterface?.AdapterIP + ": " + ex.Message;
-                    WriteAll(msg, ex.StackTrace, LogMessageType.GeomException);
+                    WriteAll(msg, ex.StackTrace, LogMessageType.Error);
                 }
             }
         }

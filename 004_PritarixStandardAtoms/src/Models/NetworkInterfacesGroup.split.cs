@@ -45,7 +45,7 @@ namespace Pritarix.Standard.Atoms.Models
 			}
 			catch { }
 
-			LogManager.WriteAll($"Searching for valid network cards from user IP selection {ips}", "", LogMessageType.Info);
+			LogManager.WriteAll($"Searching for valid network cards from user IP selection {ips}", "", LogMessageType.Information);
 			foreach (var adapter in adapters)
 				if (adapter != null)
 				{
@@ -81,19 +81,19 @@ namespace Pritarix.Standard.Atoms.Models
 
 			if (!adapter.Supports(NetworkInterfaceComponent.IPv4))
 			{
-				LogManager.WriteAll($"Adapter '{adapter.Name}' described as '{adapter.Description}' does not support IP4. This Adapter will not be used.", "", LogMessageType.Info);
+				LogManager.WriteAll($"Adapter '{adapter.Name}' described as '{adapter.Description}' does not support IP4. This Adapter will not be used.", "", LogMessageType.Information);
 				return null;
 			}
 
 			if(!OSVersions.isLinux() && adapter.NetworkInterfaceType != NetworkInterfaceType.Wireless80211 && adapter.NetworkInterfaceType != NetworkInterfaceType.Ethernet)
 			{
-				LogManager.WriteAll($"Adapter '{adapter.Name}' described as '{adapter.Description}' is not a Wireless 80211 or Ethernet adapter. This Adapter will not be used.", "", LogMessageType.Info);
+				LogManager.WriteAll($"Adapter '{adapter.Name}' described as '{adapter.Description}' is not a Wireless 80211 or Ethernet adapter. This Adapter will not be used.", "", LogMessageType.Information);
 				return null;
 			}
 
 			if (adapter.OperationalStatus != OperationalStatus.Up)
 			{
-				LogManager.WriteAll($"Adapter '{adapter.Name}' described as '{adapter.Description}' is not up and cannot transmit data packets. This Adapter will not be used.", "", LogMessageType.Info);
+				LogManager.WriteAll($"Adapter '{adapter.Name}' described as '{adapter.Description}' is not up and cannot transmit data packets. This Adapter will not be used.", "", LogMessageType.Information);
 				Trace.WriteLine($"Adapter '{adapter.Name}' described as '{adapter.Description}' is not up and cannot transmit data packets. This Adapter will not be used.");
 				return null;
 			}
@@ -109,7 +109,7 @@ namespace Pritarix.Standard.Atoms.Models
 
 			if (adapterIp == null || adapterIp == "")
 			{
-				LogManager.WriteAll($"Adapter '{adapter.Name}' described as '{adapter.Description}' does not have a valid IP 4. This Adapter will not be used.", "", LogMessageType.Info);
+				LogManager.WriteAll($"Adapter '{adapter.Name}' described as '{adapter.Description}' does not have a valid IP 4. This Adapter will not be used.", "", LogMessageType.Information);
 				Trace.WriteLine($"Adapter '{adapter.Name}' described as '{adapter.Description}' does not have a valid IP 4. This Adapter will not be used.");
 				return null;
 			}
@@ -149,12 +149,12 @@ namespace Pritarix.Standard.Atoms.Models
 						ips = string.Join(", ", ipsList);
 
 						var str = $"IP {adapterIp} for Adapter '{adapter.Name}' described as '{adapter.Description}' was not selected by user. Only adapters with IP {ips} have been selected. This Adapter will not be used.";
-						LogManager.WriteAll(str, "", LogMessageType.Info);
+						LogManager.WriteAll(str, "", LogMessageType.Information);
 						Trace.WriteLine(str);
 					}
 					catch
 					{
-						LogManager.WriteAll($"IP {adapterIp} for Adapter '{adapter.Name}' described as '{adapter.Description}' was not selected by user. This Adapter will not be used.", "", LogMessageType.Info); 
+						LogManager.WriteAll($"IP {adapterIp} for Adapter '{adapter.Name}' described as '{adapter.Description}' was not selected by user. This Adapter will not be used.", "", LogMessageType.Information); 
 					}
 					return null;
 				}
@@ -165,7 +165,7 @@ namespace Pritarix.Standard.Atoms.Models
 				foreach (var x in NetworkInterfacesCollection.GetList())
 					if (x != null && IpAddresses.IsAddressOnSubnet(adapterIp, x.AdapterIP) && !OSVersions.isOSX())
 					{
-						LogManager.WriteAll($"IP {adapterIp} for Adapter '{adapter.Name}' described as '{adapter.Description}' is on the same subnet as adapter with IP {x.AdapterIP} already used by application. Only one Adapter from same subnet can be used. This Adapter will not be used.", "", LogMessageType.Info);
+						LogManager.WriteAll($"IP {adapterIp} for Adapter '{adapter.Name}' described as '{adapter.Description}' is on the same subnet as adapter with IP {x.AdapterIP} already used by application. Only one Adapter from same subnet can be used. This Adapter will not be used.", "", LogMessageType.Information);
 						Trace.WriteLine($"IP {adapterIp} for Adapter '{adapter.Name}' described as '{adapter.Description}' is on the same subnet as adapter with IP {x.AdapterIP} already used by application. Only one Adapter from same subnet can be used. This Adapter will not be used.");
 						return null;
 					}
@@ -222,7 +222,7 @@ namespace Pritarix.Standard.Atoms.Models
 			NetworkInterfacesCollection.Add(networkInterface);
 
 			var wifi = networkInterface.IsWireless ? "WiFi " : "";
-			LogManager.WriteAll($"{wifi}Adapter '{networkInterface?.AdapterName}' described as '{networkInterface?.Description}' with IP {networkInterface?.AdapterIP} and MacAddress {networkInterface?.MacAddress} is selected to discover Atom", "", LogMessageType.Info);
+			LogManager.WriteAll($"{wifi}Adapter '{networkInterface?.AdapterName}' described as '{networkInterface?.Description}' with IP {networkInterface?.AdapterIP} and MacAddress {networkInterface?.MacAddress} is selected to discover Atom", "", LogMessageType.Information);
 			Trace.WriteLine($"{wifi}Adapter '{networkInterface?.AdapterName}' described as '{networkInterface?.Description}' with IP {networkInterface?.AdapterIP} and MacAddress {networkInterface?.MacAddress} is selected to discover Atom");
 
 			networkInterface?.DiscoverByEthernet();
@@ -374,11 +374,11 @@ namespace Pritarix.Standard.Atoms.Models
 						var ipsList = SelectedNetworkAdaptersIP.Cast<string>().ToList();
 						ips = string.Join(", ", ipsList);
 
-						LogManager.WriteAll($"IP {ipStr} was not selected by user. Only adapters with IP {ips} have been selected. This Adapter will not be used.", "", LogMessageType.Info); 
+						LogManager.WriteAll($"IP {ipStr} was not selected by user. Only adapters with IP {ips} have been selected. This Adapter will not be used.", "", LogMessageType.Information); 
 					}
 					catch
 					{ 
-						LogManager.WriteAll($"IP {ipStr} was not selected by user. This Adapter will not be used.", "", LogMessageType.Info);
+						LogManager.WriteAll($"IP {ipStr} was not selected by user. This Adapter will not be used.", "", LogMessageType.Information);
 					}
 					return false;
 				}
@@ -390,7 +390,7 @@ namespace Pritarix.Standard.Atoms.Models
 					foreach (var x in NetworkInterfacesCollection.GetList())
 							if (x != null && IpAddresses.IsAddressOnSubnet(ipStr, x.AdapterIP))
 							{
-								LogManager.WriteAll($"IP {ipStr} is on the same subnet as adapter with IP {x.AdapterIP} already used by application. Only one Adapter from same subnet can be used. This Adapter will not be used.", "", LogMessageType.Info); 
+								LogManager.WriteAll($"IP {ipStr} is on the same subnet as adapter with IP {x.AdapterIP} already used by application. Only one Adapter from same subnet can be used. This Adapter will not be used.", "", LogMessageType.Information); 
 								return false;
 							}
 			}
@@ -650,7 +650,7 @@ namespace Pritarix.Standard.Atoms.Models
 
 		public void RemoveAllNetworkInterfaces()
 		{
-			LogManager.WriteAll("Removing All NetworkInterfaces", "", LogMessageType.Info);
+			LogManager.WriteAll("Removing All NetworkInterfaces", "", LogMessageType.Information);
 
 			Pritarix.Standard.Helpers.Invoker.Invoke(() => {
 				//Remove all atoms from all adapters
@@ -663,7 +663,7 @@ namespace Pritarix.Standard.Atoms.Models
 				else
 					NetworkInterfacesCollection.Clear();
 
-				LogManager.WriteAll("All NetworkInterfaces Removed", "", LogMessageType.Info); 
+				LogManager.WriteAll("All NetworkInterfaces Removed", "", LogMessageType.Information); 
 			});
 		}
 
@@ -694,7 +694,7 @@ namespace Pritarix.Standard.Atoms.Models
 
 		public async Task ShutdownAllSockets()
 		{
-			LogManager.WriteAll($"-------------ShutdownAllSockets on all adapters--------------", "", LogMessageType.Info);
+			LogManager.WriteAll($"-------------ShutdownAllSockets on all adapters--------------", "", LogMessageType.Information);
 			int totalTasks = 0;
 			var tasks = new Task[NetworkInterfacesCollection.Count];
 			try
@@ -713,7 +713,7 @@ namespace Pritarix.Standard.Atoms.Models
 			if (NetworkInterfacesCollection.Count == totalTasks)
 				await Task.WhenAll(tasks);
 
-			LogManager.WriteAll($"-------------ShutdownAllSockets on all adapters finished--------------", "", LogMessageType.Info);
+			LogManager.WriteAll($"-------------ShutdownAllSockets on all adapters finished--------------", "", LogMessageType.Information);
 		}
 
 		#region Events
@@ -780,14 +780,14 @@ namespace Pritarix.Standard.Atoms.Models
 					if (!adapter.Supports(NetworkInterfaceComponent.IPv4))
 					{
 						var msg2 = $"Adapter {adapter.Name} with mac address {mac} does mot support IP4";
-						LogManager.WriteAll(msg2, "", LogMessageType.Info);
+						LogManager.WriteAll(msg2, "", LogMessageType.Information);
 						continue;
 					}
 
 					if (adapter.NetworkInterfaceType != NetworkInterfaceType.Wireless80211 && adapter.NetworkInterfaceType != NetworkInterfaceType.Ethernet)
 					{
 						var msg2 = $"Adapter {adapter.Name} with mac address {mac} is not Wireless80211 or Ethernet";
-						LogManager.WriteAll(msg2, "", LogMessageType.Info);
+						LogManager.WriteAll(msg2, "", LogMessageType.Information);
 						continue;
 					}
 
@@ -795,7 +795,7 @@ namespace Pritarix.Standard.Atoms.Models
 					{
 						var msg2 = $"Adapter {adapter.Name} with mac address {mac} is not up";
 						Trace.WriteLine(msg2);
-						LogManager.WriteAll(msg2, "", LogMessageType.Info);
+						LogManager.WriteAll(msg2, "", LogMessageType.Information);
 						continue;
 					}
 
@@ -805,14 +805,14 @@ namespace Pritarix.Standard.Atoms.Models
 					{
 						var msg2 = $"Adapter {adapter.Name} with same mac address {mac} did not exist before so CreateNetworkInterface";
 						Trace.WriteLine(msg2);
-						LogManager.WriteAll(msg2, "", LogMessageType.Info);
+						LogManager.WriteAll(msg2, "", LogMessageType.Information);
 						CreateNetworkInterface(adapter);
 						continue;
 					}
 
 					var msg = $"Adapter {adapter.Name} with mac address {mac} existed before";
 					Trace.WriteLine(msg);
-					LogManager.WriteAll(msg, "", LogMessageType.Info);
+					LogManager.WriteAll(msg, "", LogMessageType.Information);
 
 					var ipProp = adapter.GetIPProperties();
 					string adapterIp = null;
@@ -828,7 +828,7 @@ namespace Pritarix.Standard.Atoms.Models
 					{
 						msg = $"Adapter {adapter.Name} with mac address {mac} existed before with same IP {adapterIp}";
 						Trace.WriteLine(msg);
-						LogManager.WriteAll(msg, "", LogMessageType.Info);
+						LogManager.WriteAll(msg, "", LogMessageType.Information);
 
 						if (OSVersions.isLinux() || OSVersions.isOSX())
 						{
@@ -836,14 +836,14 @@ namespace Pritarix.Standard.Atoms.Models
 							{
 								msg = $"ShutdownAllSockets on Adapter {adapter.Name} with mac address {mac} and same IP {adapterIp}";
 								Trace.WriteLine(msg);
-								LogManager.WriteAll(msg, "", LogMessageType.Info);
+								LogManager.WriteAll(msg, "", LogMessageType.Information);
 								await netInterface.AtomsDiscoveryService.ShutdownAllSockets();
 
 								if (IsValidIP(adapterIp))
 								{
 									msg = $"DiscoverByEthernet on Adapter {adapter.Name} with mac address {mac} and same IP {adapterIp}";
 									Trace.WriteLine(msg);
-									LogManager.WriteAll(msg, "", LogMessageType.Info);
+									LogManager.WriteAll(msg, "", LogMessageType.Information);
 									await netInterface.DiscoverByEthernet();
 								}
 							}
@@ -853,7 +853,7 @@ namespace Pritarix.Standard.Atoms.Models
 					{
 						msg = $"Adapter {adapter.Name} with mac address {mac} existed before with different IP {netInterface.AdapterIP} and now with IP {adapterIp}";
 						Trace.WriteLine(msg);
-						LogManager.WriteAll(msg, "", LogMessageType.Info);
+						LogManager.WriteAll(msg, "", LogMessageType.Information);
 
 						if (OSVersions.isLinux() || OSVersions.isOSX())
 						{
@@ -861,7 +861,7 @@ namespace Pritarix.Standard.Atoms.Models
 							{
 								msg = $"AdapterAddressChanged: ShutdownAllSockets on Adapter {adapter.Name} with mac address {mac} and IP {netInterface.AdapterIP}";
 								Trace.WriteLine(msg);
-								LogManager.WriteAll(msg, "", LogMessageType.Info);
+								LogManager.WriteAll(msg, "", LogMessageType.Information);
 								await netInterface.AtomsDiscoveryService.ShutdownAllSockets();
 
 								netInterface.AdapterIP = adapterIp;
@@ -870,14 +870,14 @@ namespace Pritarix.Standard.Atoms.Models
 								{
 									msg = $"AdapterAddressChanged: DiscoverByEthernet on Adapter {adapter.Name} with mac address {mac} and IP {netInterface.AdapterIP}";
 									Trace.WriteLine(msg);
-									LogManager.WriteAll(msg, "", LogMessageType.Info);
+									LogManager.WriteAll(msg, "", LogMessageType.Information);
 									await netInterface.DiscoverByEthernet();
 								}
 								else
 								{
 									msg = $"Adapter {adapter.Name} with mac address {mac} and IP {adapterIp} does not have a valid IP for Atom communication";
 									Trace.WriteLine(msg);
-									LogManager.WriteAll(msg, "", LogMessageType.Info);
+									LogManager.WriteAll(msg, "", LogMessageType.Information);
 								}
 							}
 						}
@@ -886,7 +886,7 @@ namespace Pritarix.Standard.Atoms.Models
 				catch (Exception ex)
 				{
 					var msg = $"Exception when PC network adapter address changed {ex.Message}";
-					LogManager.WriteAll(msg, ex.StackTrace, LogMessageType.Fatal);
+					LogManager.WriteAll(msg, ex.StackTrace, LogMessageType.Critical);
 				}
 
 			}
@@ -923,7 +923,7 @@ namespace Pritarix.Standard.Atoms.Models
 					{
 						var msg2 = $"Adapter '{netInterface.AdapterName}' described as '{netInterface.Description}' with IP {netInterface.AdapterIP} was disconnected or disable in PC";
 						Trace.WriteLine(msg2);
-						LogManager.WriteAll(msg2, "", LogMessageType.Info);
+						LogManager.WriteAll(msg2, "", LogMessageType.Information);
 
 						await netInterface.AtomsDiscoveryService.ShutdownAllSockets();
 						RemoveNetworkInterface(netInterface);
@@ -939,11 +939,11 @@ namespace Pritarix.Standard.Atoms.Models
 			{
 				if (e.IsAvailable)
 				{
-					LogManager.WriteAll("AvailabilityChanged: Network Is Available", "", LogMessageType.Info);
+					LogManager.WriteAll("AvailabilityChanged: Network Is Available", "", LogMessageType.Information);
 				}
 				else
 				{
-					LogManager.WriteAll("AvailabilityChanged: Network Is Not Available", "", LogMessageType.Info);
+					LogManager.WriteAll("AvailabilityChanged: Network Is Not Available", "", LogMessageType.Information);
 				}
 			}
 		}

@@ -304,7 +304,7 @@ namespace Pritarix.Standard.Atoms.Services
             {
                 string message = "Exception when copying file name from Atom " +
                      atomDirectory?.Atom?.SerialNumber + ": " + ex.Message;
-                LogManager.WriteAll(message, ex.StackTrace, LogMessageType.ERROR);
+                LogManager.WriteAll(message, ex.StackTrace, LogMessageType.Error);
                 return null;
             }
 
@@ -329,7 +329,7 @@ namespace Pritarix.Standard.Atoms.Services
             {
                 string message = "Exception when parsing file alternate minute in File List Packet response in Atom " +
                   atomDirectory?.Atom?.SerialNumber + " Directory " + atomDirectory?.DisplayName + ": " + ex.Message;
-                LogManager.WriteAll(message, ex.StackTrace, LogMessageType.ERROR);
+                LogManager.WriteAll(message, ex.StackTrace, LogMessageType.Error);
             }
 
             if (atomDirectory.IsDateTimeValid)
@@ -350,19 +350,19 @@ namespace Pritarix.Standard.Atoms.Services
             {
                 string message = "ArgumentOutOfRangeException when parsing file Date and Time in File List Packet response in Atom " +
                     atomDirectory?.Atom?.SerialNumber + " Directory " + atomDirectory?.DisplayName + ": " + ex.Message;
-                LogManager.WriteAll(message, ex.StackTrace, LogMessageType.ERROR);
+                LogManager.WriteAll(message, ex.StackTrace, LogMessageType.Error);
             }
             catch (ArgumentException ex)
             {
                 string message = "ArgumentException when parsing file Date and Time in File List Packet response in Atom " +
                    atomDirectory?.Atom?.SerialNumber + " Directory " + atomDirectory?.DisplayName + ": " + ex.Message;
-                LogManager.WriteAll(message, ex.StackTrace, LogMessageType.ERROR);
+                LogManager.WriteAll(message, ex.StackTrace, LogMessageType.Error);
             }
             catch (Exception ex)
             {
                 string message = "Exception when parsing file Date and Time in File List Packet response in Atom " +
                    atomDirectory?.Atom?.SerialNumber + " Directory " + atomDirectory?.DisplayName + ": " + ex.Message;
-                LogManager.WriteAll(message, ex.StackTrace, LogMessageType.ERROR);
+                LogManager.WriteAll(message, ex.StackTrace, LogMessageType.Error);
             }
 
 
@@ -379,25 +379,25 @@ namespace Pritarix.Standard.Atoms.Services
             {
                 string message = "ArgumentNullException when parsing file size in File List Packet response in Atom " +
                     atomDirectory?.Atom?.SerialNumber + " Directory " + atomDirectory?.DisplayName + ": " + ex.Message;
-                LogManager.WriteAll(message, ex.StackTrace, LogMessageType.ERROR);
+                LogManager.WriteAll(message, ex.StackTrace, LogMessageType.Error);
             }
             catch (ArgumentOutOfRangeException ex)
             {
                 string message = "ArgumentOutOfRangeException when parsing file size in File List Packet response in Atom " +
                     atomDirectory?.Atom?.SerialNumber + " Directory " + atomDirectory?.DisplayName + ": " + ex.Message;
-                LogManager.WriteAll(message, ex.StackTrace, LogMessageType.ERROR);
+                LogManager.WriteAll(message, ex.StackTrace, LogMessageType.Error);
             }
             catch (ArgumentException ex)
             {
                 string message = "ArgumentException when parsing file size in File List Packet response in Atom " +
                     atomDirectory?.Atom?.SerialNumber + " Directory " + atomDirectory?.DisplayName + ": " + ex.Message;
-                LogManager.WriteAll(message, ex.StackTrace, LogMessageType.ERROR);
+                LogManager.WriteAll(message, ex.StackTrace, LogMessageType.Error);
             }
             catch (Exception ex)
             {
                 string message = "Exception when parsing file size in File List Packet response in Atom " +
                     atomDirectory?.Atom?.SerialNumber + " Directory " + atomDirectory?.DisplayName + ": " + ex.Message;
-                LogManager.WriteAll(message, ex.StackTrace, LogMessageType.ERROR);
+                LogManager.WriteAll(message, ex.StackTrace, LogMessageType.Error);
             }
 
             AtomFile file = new AtomFile(atomDirectory, fileFinalName, "atm",

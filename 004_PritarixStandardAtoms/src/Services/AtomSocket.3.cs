@@ -271,14 +271,14 @@ namespace Pritarix.Standard.Atoms.Services
                 if (Atom == null || Atom?.AtomsGroup?.NetworkInterface?.IsActive != true)
                 {
                     string issue = "Application is exiting or Network card removed. So application stop waiting for response to last command sent to Atom " + Atom?.SerialNumber + " with IP " + Atom?.IP;
-                    LogManager.WriteAll(issue, "Command sent: " + LastSingleTCPCommandSent.ToString(), LogMessageType.Trace);
+                    LogManager.WriteAll(issue, "Command sent: " + LastSingleTCPCommandSent.ToString(), LogMessageType.Verbose);
                     return new CommandResult(false, true, false, ErrorType.PCError, 7, issue);
                 }
 
                 if (ClientTCPSocket == null)
                 {
                     string issue = "ClientTCPSocket is null or application is exiting. So application stop waiting for response to last command sent to Atom " + Atom?.SerialNumber + " with IP " + Atom?.IP;
-                    LogManager.WriteAll(issue, "Command sent: " + LastSingleTCPCommandSent.ToString(), LogMessageType.Trace);
+                    LogManager.WriteAll(issue, "Command sent: " + LastSingleTCPCommandSent.ToString(), LogMessageType.Verbose);
                     return new CommandResult(false, false, false, ErrorType.PCError, 8, issue);
                 }
 
@@ -373,7 +373,7 @@ namespace Pritarix.Standard.Atoms.Services
 
                     if (LogPacket == true)
                     {
-                        LogManager.WriteAll($"Received full response. Expected {CommandResponseExpectedSize} bytes and received {CommandResponseReceivedSize} bytes for last command sent to Atom {Atom?.SerialNumber} with IP {Atom?.IP}", "Command sent: " + (this.LastSingleTCPCommandSent).ToString(), LogMessageType.Trace);
+                        LogManager.WriteAll($"Received full response. Expected {CommandResponseExpectedSize} bytes and received {CommandResponseReceivedSize} bytes for last command sent to Atom {Atom?.SerialNumber} with IP {Atom?.IP}", "Command sent: " + (this.LastSingleTCPCommandSent).ToString(), LogMessageType.Verbose);
                     }
                     return new CommandResult(true, false);
                 }

@@ -39,7 +39,7 @@ namespace Pritarix.Standard.Atoms.Services
                         "Folders List Response contains " + folderNumberInPacket +
                         " folders in packet for Atom " + Atom?.SerialNumber + " ";
 
-                    LogManager.WriteAll(message, "", LogMessageType.Diagnostic);
+                    LogManager.WriteAll(message, "", LogMessageType.Verbose);
                 }
 
                 if (folderNumberInPacket <= 0)
@@ -64,7 +64,7 @@ namespace Pritarix.Standard.Atoms.Services
                 {
                     var message = "Folders List Response contains Atom Serial Number " + atomSerialNumber;
 
-                    LogManager.WriteAll(message, "", LogMessageType.Diagnostic);
+                    LogManager.WriteAll(message, "", LogMessageType.Verbose);
                 }
 
                 if (atomSerialNumber.Length <= 0)
@@ -101,7 +101,7 @@ namespace Pritarix.Standard.Atoms.Services
                             "Folders List Response indicates that Atom " + Atom?.SerialNumber + " has a total of " +
                             atomTotalFoldersCount + " folders ";
 
-                        LogManager.WriteAll(message, "", LogMessageType.Diagnostic);
+                        LogManager.WriteAll(message, "", LogMessageType.Verbose);
                     }
 
                     if (atomTotalFoldersCount <= 0)
@@ -122,7 +122,7 @@ namespace Pritarix.Standard.Atoms.Services
                     {
                         var message = $"Folders List Response indicates that {TotalExpectedPackets} packets are expected";
 
-                        LogManager.WriteAll(message, "", LogMessageType.Diagnostic);
+                        LogManager.WriteAll(message, "", LogMessageType.Verbose);
                     }
                 }
 
@@ -242,7 +242,7 @@ namespace Pritarix.Standard.Atoms.Services
                 {
                     var message = "File List Response contains Atom Serial Number " + atomSerialNumber;
 
-                    LogManager.WriteAll(message, "", LogMessageType.Diagnostic);
+                    LogManager.WriteAll(message, "", LogMessageType.Verbose);
                 }
 
                 if (atomSerialNumber.Length <= 0)
@@ -276,7 +276,7 @@ namespace Pritarix.Standard.Atoms.Services
                         "File List Response contains " + filesInPacketCount +
                         " files in packet for Atom " + Atom?.SerialNumber + " ";
 
-                    LogManager.WriteAll(message, "", LogMessageType.Diagnostic);
+                    LogManager.WriteAll(message, "", LogMessageType.Verbose);
                 }
 
                 if (filesInPacketCount < 0)

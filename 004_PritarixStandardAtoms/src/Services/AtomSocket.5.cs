@@ -232,7 +232,7 @@ namespace Pritarix.Standard.Atoms.Services
                 catch (Exception e)
                 {
                     var stringToLog = $"Exception while sorting directories in Atom {Atom?.SerialNumber} with IP {Atom?.IP}: {e.Message}" ;
-                    LogManager.WriteAll(stringToLog, e.StackTrace, LogMessageType.Exception);
+                    LogManager.WriteAll(stringToLog, e.StackTrace, LogMessageType.Error);
                 }
             }
 

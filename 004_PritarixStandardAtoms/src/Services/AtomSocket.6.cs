@@ -205,7 +205,7 @@ namespace Pritarix.Standard.Atoms.Services
                         error = "Exception while writing Atom data file to Disk from Atom " + Atom?.SerialNumber + " Directory " + LastAtomFileSent?.AtomDirectory?.DisplayName + " File " + LastAtomFileSent?.DisplayName;
                     }
 
-                    LogManager.WriteAll(error, "", type: LogMessageType.Exception);
+                    LogManager.WriteAll(error, "", type: LogMessageType.Error);
                     CommandErrorDescription = error;
                     return new CommandResult(false, true, false, ErrorType.PCError, errorCode, error);
                 }
@@ -213,7 +213,7 @@ namespace Pritarix.Standard.Atoms.Services
             catch (Exception exception)
             {
                 var error = "Exception while writing Atom data file to Disk from Atom " + Atom?.SerialNumber + " Directory " + LastAtomFileSent?.AtomDirectory?.DisplayName + " File " + LastAtomFileSent?.DisplayName + ": " + exception.Message;
-                LogManager.WriteAll(error, exception.StackTrace, type: LogMessageType.Exception);
+                LogManager.WriteAll(error, exception.StackTrace, type: LogMessageType.Error);
                 CommandErrorDescription = error;
                 return new CommandResult(false, true, false, ErrorType.PCError, 1, error);
             }
@@ -285,7 +285,7 @@ namespace Pritarix.Standard.Atoms.Services
                 if (LogPacket)
                 {
                     string log = "TCP File Data Command sent to Atom " + Atom?.SerialNumber + " with IP " + Atom?.IP + " Succeed";
-                    LogManager.WriteAll(log, "Command sent: " + commandToSend, type: LogMessageType.Debug);
+                    LogManager.WriteAll(log, "Command sent: " + commandToSend, type: LogMessageType.Verbose);
                 }
             }
             else
@@ -330,7 +330,7 @@ namespace Pritarix.Standard.Atoms.Services
                     if (LogPacket)
                     {
                         string log = "TCP File Data Command sent to Atom " + Atom?.SerialNumber + " with IP " + Atom?.IP + " received a response successfully";
-                        LogManager.WriteAll(log, "Command sent: " + commandToSend, type: LogMessageType.Debug);
+                        LogManager.WriteAll(log, "Command sent: " + commandToSend, type: LogMessageType.Verbose);
                     }
 
                     atomFile.DownloadedSucceed = true;

@@ -231,7 +231,7 @@ namespace Pritarix.Standard.Atoms.Services
                 catch (Exception e)
                 {
                     msgError = $"ConnectAsync Exception when creating simulator connection: {e.Message}";
-                    LogManager.WriteAll(msgError, e.StackTrace, LogMessageType.Exception);
+                    LogManager.WriteAll(msgError, e.StackTrace, LogMessageType.Error);
                 }
 
                 using (NetworkStream stream = client.GetStream())
@@ -250,7 +250,7 @@ namespace Pritarix.Standard.Atoms.Services
                             catch (Exception e)
                             {
                                 msgError = $"WriteLineAsync Exception for atom simulator: {e.Message}";
-                                LogManager.WriteAll(msgError, e.StackTrace, LogMessageType.Exception);
+                                LogManager.WriteAll(msgError, e.StackTrace, LogMessageType.Error);
                             }
                         } while (connected);
                     }
@@ -422,7 +422,7 @@ namespace Pritarix.Standard.Atoms.Services
             catch (Exception e)
             {
                 msgError = "Exception when waiting for existing client TCP receiver task to exit : " + e.Message;
-                LogManager.WriteAll(msgError, e.StackTrace, LogMessageType.Exception);
+                LogManager.WriteAll(msgError, e.StackTrace, LogMessageType.Error);
             }
             _receiverThread?.Abort();
             _receiverThread = null;

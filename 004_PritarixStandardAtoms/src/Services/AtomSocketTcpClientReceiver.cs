@@ -172,7 +172,7 @@ namespace Pritarix.Standard.Atoms.Services
                             string logStringBytes = receiveBuffer.BytesToHexString(0, Math.Min(BufferSizes.MaxHexStringPacketLength, (int)dataLength));
 
                             logString = $"PC received TCP Packet {dataReceived++} with {dataLength} bytes from Atom {Atom?.SerialNumber} with IP {Atom?.IP}";
-                            LogManager.WriteAll(logString, logStringBytes ?? "", LogMessageType.Info, LogMessageEncoding.Hex);
+                            LogManager.WriteAll(logString, logStringBytes ?? "", LogMessageType.Information, LogMessageEncoding.BytesToHexString);
                         }
 
                         if (Atom.RealTimeMonitorEnable)
@@ -210,7 +210,7 @@ namespace Pritarix.Standard.Atoms.Services
                                     string logStringBytes = receiveBuffer.BytesToHexString(0, Math.Min(BufferSizes.MaxHexStringPacketLength, (int)dataLength));
 
                                     logString = $"PC received unexpected TCP Packet {dataReceived++} with {dataLength} bytes from Atom {Atom?.SerialNumber} with IP {Atom?.IP}";
-                                    LogManager.WriteAll(logString, logStringBytes ?? "", LogMessageType.Info, LogMessageEncoding.Hex);
+                                    LogManager.WriteAll(logString, logStringBytes ?? "", LogMessageType.Information, LogMessageEncoding.BytesToHexString);
                                     break;
                             }
                         }

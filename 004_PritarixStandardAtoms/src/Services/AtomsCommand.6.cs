@@ -33,7 +33,7 @@ namespace Pritarix.Standard.Atoms.Services
                     atoms.IsCommandCanceled = false;
                     LogManager.WriteAll(
                         $"Sending high level generic Atom group command {atomCommand?.Method?.Name}",
-                        $"Delegate Method: {atomCommand?.Method}", logType: (LogMessageType.Internal | LogMessageType.Info));
+                        $"Delegate Method: {atomCommand?.Method}", logType: (LogMessageType.Verbose | LogMessageType.Information));
                     atoms.IsCommandInProgress = true;
                     atoms.NetworkInterface.IsCommandInProgress = true;
                     atoms.NetworkInterface.NetworkInterfacesGroup.IsCommandInProgress = true;
@@ -51,12 +51,12 @@ namespace Pritarix.Standard.Atoms.Services
                     {
                         LogManager.WriteAll(
                             $"Started sending high level generic Atom command {index + 1} of {atomsCount} to Atom {atom?.SerialNumber}", "",
-                            logType: (LogMessageType.Internal | LogMessageType.Info));
+                            logType: (LogMessageType.Verbose | LogMessageType.Information));
                         tasks[index++] = Task.Run(() => AtomCommand(atom, atomCommand, false, selectionType, args));
                     }
                     LogManager.WriteAll(
                         $"High level generic Atom group command has been sent to {atomsCount} Atom", "",
-                        logType: (LogMessageType.Internal | LogMessageType.Info));
+                        logType: (LogMessageType.Verbose | LogMessageType.Information));
                     var results = await Task.WhenAll(tasks);
                     foreach (var res in results)
                     {
@@ -73,7 +73,7 @@ namespace Pritarix.Standard.Atoms.Services
                         LogManager.WriteAll(
                             $"High level generic group command {atomCommand?.Method?.Name} succeed",
                             $"Delegate Method: {atomCommand?.Method}",
-                            logType: (LogMessageType.Internal | LogMessageType.Info));
+                            logType: (LogMessageType.Verbose | LogMessageType.Information));
                     }
                     else
                     {
@@ -83,7 +83,7 @@ namespace Pritarix.Standard.Atoms.Services
                             LogManager.WriteAll(
                                 $"High level generic group command {atomCommand?.Method?.Name}  was canceled by user",
                                 $"Delegate Method: {atomCommand?.Method}",
-                                logType: (LogMessageType.Internal | LogMessageType.Info));
+                                logType: (LogMessageType.Verbose | LogMessageType.Information));
                             if (atoms != null)
                                 atoms.IsCommandCanceled = true;
                         }
@@ -92,7 +92,7 @@ namespace Pritarix.Standard.Atoms.Services
                             LogManager.WriteAll(
                                 $"High level generic group command {atomCommand?.Method?.Name} failed",
                                 $"Delegate Method: {atomCommand?.Method}",
-                                logType: (LogMessageType.Internal | LogMessageType.Error));
+                                logType: (LogMessageType.Verbose | LogMessageType.Error));
                         }
                     }
                 }
@@ -115,7 +115,7 @@ namespace Pritarix.Standard.Atoms.Services
             {
                 LogManager.WriteAll(
                     $"Exception for generic Atom group command : {ex.Message}",
-                    $"{ex.StackTrace}", logType: (LogMessageType.Internal | LogMessageType.Error));
+                    $"{ex.StackTrace}", logType: (LogMessageType.Verbose | LogMessageType.Error));
                 return false;
             }
         }
@@ -142,7 +142,7 @@ namespace Pritarix.Standard.Atoms.Services
                     networkInterfacesGroup.IsCommandCanceled = false;
                     LogManager.WriteAll(
                                         $"Sending high level generic network interface command {atomCommand?.Method?.Name}",
-                                        $"Delegate Method: {atomCommand?.Method}", logType: (LogMessageType.Internal | LogMessageType.Info));
+                                        $"Delegate Method: {atomCommand?.Method}", logType: (LogMessageType.Verbose | LogMessageType.Information));
                     networkInterfacesGroup.IsCommandInProgress = true;
                     networkInterfacesGroup.PC.IsCommandInProgress = true;
                     pc?.RestartAverageNetworkSpeedMeasurement();
@@ -159,11 +159,11 @@ namespace Pritarix.Standard.Atoms.Services
                         if (networkInterface is not null)
                             LogManager.WriteAll(
                                 $"Started sending high level generic Network interface Group command {count1 + 1} of {networkInterfacesGroupCount} to Network interface {networkInterface.Interface?.IndexInfo}", "",
-                                logType: (LogMessageType.Internal | LogMessageType.Info));
+                                logType: (LogMessageType.Verbose | LogMessageType.Information));
                         tasks[count1++] = Task.Run(() => NetworkInterfaceCommand(networkInterface, atomCommand, false, selectionType, args));
                     }
                     LogManager.WriteAll(string.Format("High level generic group command has been sent to {0} Network interface", networkInterfacesGroupCount), "",
-                                        logType: (LogMessageType.Internal | LogMessageType.Info));
+                                        logType: (LogMessageType.Verbose | LogMessageType.Information));
                     var results = await Task.WhenAll(tasks);
                     foreach (var res in results)
                     {
@@ -181,7 +181,7 @@ namespace Pritarix.Standard.Atoms.Services
                         LogManager.WriteAll(
                             $"High level generic network interface command {atomCommand?.Method?.Name} succeed",
                             $"Delegate Method: {atomCommand?.Method}",
-                            logType: (LogMessageType.Internal | LogMessageType.Info));
+                            logType: (LogMessageType.Verbose | LogMessageType.Information));
                     }
                     else
                     {
@@ -191,7 +191,7 @@ namespace Pritarix.Standard.Atoms.Services
                             LogManager.WriteAll(
                                 $"High level generic network interface command {atomCommand?.Method?.Name} was canceled by user",
                                 $"Delegate Method: {atomCommand?.Method}",
-                                logType: (LogMessageType.Internal | LogMessageType.Info));
+                                logType: (LogMessageType.Verbose | LogMessageType.Information));
                             if (networkInterfacesGroup != null)
                                 networkInterfacesGroup.IsCommandCanceled = true;
                         }
@@ -200,7 +200,7 @@ namespace Pritarix.Standard.Atoms.Services
                             LogManager.WriteAll(
                                 $"High level generic network interface  command {atomCommand?.Method?.Name} failed",
                                 $"Delegate Method: {atomCommand?.Method}",
-                                logType: (LogMessageType.Internal | LogMessageType.Error));
+                                logType: (LogMessageType.Verbose | LogMessageType.Error));
                         }
                     }
                 }
@@ -223,7 +223,7 @@ namespace Pritarix.Standard.Atoms.Services
             {
                 LogManager.WriteAll(
                     $"Exception for generic network interface command: {ex.Message}",
-                    $"{ex.StackTrace}", logType: (LogMessageType.Internal | LogMessageType.Error));
+                    $"{ex.StackTrace}", logType: (LogMessageType.Verbose | LogMessageType.Error));
                 return false;
             }
         }
@@ -250,7 +250,7 @@ namespace Pritarix.Standard.Atoms.Services
                     networkInterface.IsCommandCanceled = false;
                     LogManager.WriteAll(
                                         $"Sending high level generic network interface command {atomCommand?.Method?.Name}",
-                                        $"Delegate Method: {atomCommand?.Method}", logType: (LogMessageType.Internal | LogMessageType.Info));
+                                        $"Delegate Method: {atomCommand?.Method}", logType: (LogMessageType.Verbose | LogMessageType.Information));
                     networkInterface.IsCommandInProgress = true;
                     networkInterface.NetworkInterfacesGroup.IsCommandInProgress = true;
                     networkInterface.NetworkInterfacesGroup.PC.IsCommandInProgress = true;
@@ -266,12 +266,12 @@ namespace Pritarix.Standard.Atoms.Services
                     {
                         if (atomsGroup is not null)
                             LogManager.WriteAll($"Started sending high level generic Atom group command {count1 + 1} of {atomGroupsCount} to Atom group {atomsGroup.Index + 1}", "",
-                                logType: (LogMessageType.Internal | LogMessageType.Info));
+                                logType: (LogMessageType.Verbose | LogMessageType.Information));
                         result &= await GroupCommand(atomsGroup, atomCommand, false, selectionType, args);
                         count1++;
                     }
                     LogManager.WriteAll($"High level generic network interface command has been sent to {atomGroupsCount} Atom groups", "",
-                        logType: (LogMessageType.Internal | LogMessageType.Info));
+                        logType: (LogMessageType.Verbose | LogMessageType.Information));
                     networkInterface?.ResetAverageNetworkSpeedMeasurement();
                     networkInterface?.ResetRealTimeNetworkSpeedMeasurement();
                     if (result)
@@ -279,7 +279,7 @@ namespace Pritarix.Standard.Atoms.Services
                         LogManager.WriteAll(
                             $"High level generic network interface command {atomCommand?.Method?.Name} succeed",
                             $"Delegate Method: {atomCommand?.Method}",
-                            logType: (LogMessageType.Internal | LogMessageType.Info));
+                            logType: (LogMessageType.Verbose | LogMessageType.Information));
                     }
                     else
                     {
@@ -289,7 +289,7 @@ namespace Pritarix.Standard.Atoms.Services
                             LogManager.WriteAll(
                                 $"High level generic network interface command {atomCommand?.Method?.Name} was canceled by user",
                                 $"Delegate Method: {atomCommand?.Method}",
-                                logType: (LogMessageType.Internal | LogMessageType.Info));
+                                logType: (LogMessageType.Verbose | LogMessageType.Information));
                             if (networkInterface != null)
                                 networkInterface.IsCommandCanceled = true;
                         }
@@ -298,7 +298,7 @@ namespace Pritarix.Standard.Atoms.Services
                             LogManager.WriteAll(
                                 $"High level generic network interface command {atomCommand?.Method?.Name} failed",
                                 $"Delegate Method: {atomCommand?.Method}",
-                                logType: (LogMessageType.Internal | LogMessageType.Error));
+                                logType: (LogMessageType.Verbose | LogMessageType.Error));
                         }
                     }
                 }
@@ -321,7 +321,7 @@ namespace Pritarix.Standard.Atoms.Services
             {
                 LogManager.WriteAll(
                     $"Exception for generic network interface command: {ex.Message}",
-                    $"{ex.StackTrace}", logType: (LogMessageType.Internal | LogMessageType.Error));
+                    $"{ex.StackTrace}", logType: (LogMessageType.Verbose | LogMessageType.Error));
                 return false;
             }
         }

@@ -56,7 +56,7 @@ namespace Pritarix.Standard.Atoms.Services
                     LogManager.WriteAll(
                         "Sending high level generic network interface group command " + atomCommand?.Method?.Name,
                         $"Delegate Method: {atomCommand?.Method}",
-                        LogMessageType.INFO, LogMessageEncoding.ASCII);
+                        LogMessageType.Information, LogMessageEncoding.ASCII);
 
                     networkInterfacesGroup.IsCommandInProgress = true;
                     networkInterfacesGroup.PC.IsCommandInProgress = true;
@@ -79,14 +79,14 @@ namespace Pritarix.Standard.Atoms.Services
                     {
                         LogManager.WriteAll(
                             $"Started sending high level generic network interface command {i + 1} of {AtomsInBatch} to network interface {networkInterface?.AdapterIP}",
-                            "", LogMessageType.INFO, LogMessageEncoding.ASCII);
+                            "", LogMessageType.Information, LogMessageEncoding.ASCII);
 
                         tasks[i++] = Task.Run(async () => await NetworkInterfaceCommand(atomCommand, selectionType, false, networkInterface, args));
                     }
 
                     LogManager.WriteAll(
                         $"High level generic network interface group command has been sent to {AtomsInBatch} network interfaces",
-                        "", LogMessageType.INFO, LogMessageEncoding.ASCII);
+                        "", LogMessageType.Information, LogMessageEncoding.ASCII);
 
                     // bool[] is an array of the return result of all atom commands issued in the network interface group
                     bool[] tasksResult = await Task.WhenAll(tasks);
@@ -109,7 +109,7 @@ namespace Pritarix.Standard.Atoms.Services
                         LogManager.WriteAll(
                             "High level generic network interface group command " + atomCommand?.Method?.Name + " succeed",
                             $"Delegate Method: {atomCommand?.Method}",
-                            LogMessageType.INFO, LogMessageEncoding.ASCII);
+                            LogMessageType.Information, LogMessageEncoding.ASCII);
                     }
                     else
                     {
@@ -119,7 +119,7 @@ namespace Pritarix.Standard.Atoms.Services
                             LogManager.WriteAll(
                                 "High level generic network interface group command " + atomCommand?.Method?.Name + " was canceled by user",
                                 $"Delegate Method: {atomCommand?.Method}",
-                                LogMessageType.INFO, LogMessageEncoding.ASCII);
+                                LogMessageType.Information, LogMessageEncoding.ASCII);
 
                             if(networkInterfacesGroup != null)
                             {
@@ -131,7 +131,7 @@ namespace Pritarix.Standard.Atoms.Services
                             LogManager.WriteAll(
                                 "High level generic network interface group command " + atomCommand?.Method?.Name + " failed or was canceled by user",
                                 $"Delegate Method: {atomCommand?.Method}",
-                                LogMessageType.ERROR, LogMessageEncoding.ASCII);
+                                LogMessageType.Error, LogMessageEncoding.ASCII);
                         }
                     }
                 }
@@ -171,7 +171,7 @@ namespace Pritarix.Standard.Atoms.Services
                 LogManager.WriteAll(
                     "Exception for generic network interface group command: " + exception.Message,
                     exception.StackTrace ?? "",
-                    LogMessageType.ERROR, LogMessageEncoding.ASCII);
+                    LogMessageType.Error, LogMessageEncoding.ASCII);
                 return false;
             }
         }
@@ -180,7 +180,7 @@ namespace Pritarix.Standard.Atoms.Services
         {
             try
             {
-                LogManager.WriteAll($"Downloading Files from Atoms in Atom Group {atoms?.Index + 1}", "", LogMessageType.COMMAND, LogMessageEncoding.ASCII);
+                LogManager.WriteAll($"Downloading Files from Atoms in Atom Group {atoms?.Index + 1}", "", LogMessageType.Verbose, LogMessageEncoding.ASCII);
 
                 // Delegate Method to be called by GroupCommand
                 Func<Atom, BaseAtomObject.SelectionType, TimePeriodCollection, Task<bool>> atomCommand = (x, selection, timePeriod) =>
@@ -195,7 +195,7 @@ namespace Pritarix.Standard.Atoms.Services
             }
             catch (Exception exception)
             {
-                LogManager.WriteAll("Exception For Download Files Data Command", exception.StackTrace ?? "", LogMessageType.ERROR, LogMessageEncoding.ASCII);
+                LogManager.WriteAll("Exception For Download Files Data Command", exception.StackTrace ?? "", LogMessageType.Error, LogMessageEncoding.ASCII);
                 return false;
             }
         }
@@ -204,7 +204,7 @@ namespace Pritarix.Standard.Atoms.Services
         {
             try
             {
-                LogManager.WriteAll($"Deleting Directories in all Atoms in Atom Group {atoms?.Index + 1}", "", LogMessageType.COMMAND, LogMessageEncoding.ASCII);
+                LogManager.WriteAll($"Deleting Directories in all Atoms in Atom Group {atoms?.Index + 1}", "", LogMessageType.Verbose, LogMessageEncoding.ASCII);
 
                 // Delegate Method to be called by GroupCommand
                 Func<Atom, BaseAtomObject.SelectionType, TimePeriodCollection, Task<bool>> atomCommand = (x, selection, timePeriod) =>
@@ -218,7 +218,7 @@ namespace Pritarix.Standard.Atoms.Services
             }
             catch (Exception exception)
             {
-                LogManager.WriteAll("Exception For Delete Directories Command", exception.StackTrace ?? "", LogMessageType.ERROR, LogMessageEncoding.ASCII);
+                LogManager.WriteAll("Exception For Delete Directories Command", exception.StackTrace ?? "", LogMessageType.Error, LogMessageEncoding.ASCII);
                 return false;
             }
         }
@@ -227,7 +227,7 @@ namespace Pritarix.Standard.Atoms.Services
         {
             try
             {
-                LogManager.WriteAll($"Start Recording in all Atoms in Atom Group {atoms?.Index + 1}", "", LogMessageType.COMMAND, LogMessageEncoding.ASCII);
+                LogManager.WriteAll($"Start Recording in all Atoms in Atom Group {atoms?.Index + 1}", "", LogMessageType.Verbose, LogMessageEncoding.ASCII);
 
                 // Delegate Method to be called by GroupCommand
                 Func<Atom, BaseAtomObject.SelectionType, Task<bool>> atomCommand = (x, selection) =>
@@ -241,7 +241,7 @@ namespace Pritarix.Standard.Atoms.Services
             }
             catch (Exception exception)
             {
-                LogManager.WriteAll("Exception For Start Recording Command", exception.StackTrace ?? "", LogMessageType.ERROR, LogMessageEncoding.ASCII);
+                LogManager.WriteAll("Exception For Start Recording Command", exception.StackTrace ?? "", LogMessageType.Error, LogMessageEncoding.ASCII);
                 return false;
             }
         }
@@ -251,7 +251,7 @@ namespace Pritarix.Standard.Atoms.Services
         {
             try
             {
-                LogManager.WriteAll($"Stop Recording in all Atoms in Atom Group {atoms?.Index + 1}", "", LogMessageType.COMMAND, LogMessageEncoding.ASCII);
+                LogManager.WriteAll($"Stop Recording in all Atoms in Atom Group {atoms?.Index + 1}", "", LogMessageType.Verbose, LogMessageEncoding.ASCII);
 
                 // Delegate Method to be called by GroupCommand
                 Func<Atom, BaseAtomObject.SelectionType, Task<bool>> atomCommand = (x, selection) =>
@@ -265,7 +265,7 @@ namespace Pritarix.Standard.Atoms.Services
             }
             catch (Exception exception)
             {
-                LogManager.WriteAll("Exception For Stop Recording Command", exception.StackTrace ?? "", LogMessageType.ERROR, LogMessageEncoding.ASCII);
+                LogManager.WriteAll("Exception For Stop Recording Command", exception.StackTrace ?? "", LogMessageType.Error, LogMessageEncoding.ASCII);
                 return false;
             }
         }
@@ -274,7 +274,7 @@ namespace Pritarix.Standard.Atoms.Services
         {
             try
             {
-                LogManager.WriteAll($"Quick Format of all Atoms in Atom Group {atoms?.Index + 1}", "", LogMessageType.COMMAND, LogMessageEncoding.ASCII);
+                LogManager.WriteAll($"Quick Format of all Atoms in Atom Group {atoms?.Index + 1}", "", LogMessageType.Verbose, LogMessageEncoding.ASCII);
 
                 // Delegate Method to be called by GroupCommand
                 Func<Atom, BaseAtomObject.SelectionType, Task<bool>> atomCommand = (x, selection) =>
@@ -288,7 +288,7 @@ namespace Pritarix.Standard.Atoms.Services
             }
             catch (Exception exception)
             {
-                LogManager.WriteAll("Exception For QuickFormat Command", exception.StackTrace ?? "", LogMessageType.ERROR, LogMessageEncoding.ASCII);
+                LogManager.WriteAll("Exception For QuickFormat Command", exception.StackTrace ?? "", LogMessageType.Error, LogMessageEncoding.ASCII);
                 return false;
             }
         }
@@ -297,7 +297,7 @@ namespace Pritarix.Standard.Atoms.Services
         {
             try
             {
-                LogManager.WriteAll($"Setting Sampling Rate in all Atoms in Atom Group {atoms?.Index + 1}", "", LogMessageType.COMMAND, LogMessageEncoding.ASCII);
+                LogManager.WriteAll($"Setting Sampling Rate in all Atoms in Atom Group {atoms?.Index + 1}", "", LogMessageType.Verbose, LogMessageEncoding.ASCII);
 
                 // Delegate Method to be called by GroupCommand
                 Func<Atom, BaseAtomObject.SelectionType, SampleRatesChoice, Task<bool>> atomCommand = (x, selection, sampleRate) =>
@@ -312,7 +312,7 @@ namespace Pritarix.Standard.Atoms.Services
             }
             catch (Exception exception)
             {
-                LogManager.WriteAll("Exception For Setting Sample Rate Command", exception.StackTrace ?? "", LogMessageType.ERROR, LogMessageEncoding.ASCII);
+                LogManager.WriteAll("Exception For Setting Sample Rate Command", exception.StackTrace ?? "", LogMessageType.Error, LogMessageEncoding.ASCII);
                 return false;
             }
         }

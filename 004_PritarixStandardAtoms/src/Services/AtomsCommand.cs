@@ -154,7 +154,7 @@ namespace Pritarix.Standard.Atoms.Services
             }
             catch (Exception err)
             {
-                LogManager.WriteAll("Exception for generic Atom command: " + err.Message, err.StackTrace ?? "", LogMessageType.Exception);
+                LogManager.WriteAll("Exception for generic Atom command: " + err.Message, err.StackTrace ?? "", LogMessageType.Error);
                 atom.LastAtomCommandSent = AtomSocket.AtomCommand.None;
                 return false;
             }
@@ -240,7 +240,7 @@ namespace Pritarix.Standard.Atoms.Services
             if (finalResult)
                 LogManager.WriteAll($"{atomCommand} succeed", "");
             else
-                LogManager.WriteAll($"{atomCommand} failed", "", LogMessageType.Exception);
+                LogManager.WriteAll($"{atomCommand} failed", "", LogMessageType.Error);
 
             //Clear command has scheduled
             pc?.ScheduleCommand(false);
@@ -355,7 +355,7 @@ namespace Pritarix.Standard.Atoms.Services
 
         public async static Task<bool> DownloadFileData(Atom atom, AtomFile atomFile, SelectionType selectionType = SelectionType.None)
         {
-            LogManager.WriteAll($"Downloading File {atomFile?.OriginalRootNameAsString} in Atom {atom?.SerialNumber}", "", LogMessageType.Profil | LogMessageType.Information);
+            LogManager.WriteAll($"Downloading File {atomFile?.OriginalRootNameAsString} in Atom {atom?.SerialNumber}", "", LogMessageType.Verbose | LogMessageType.Information);
             Func<Atom, AtomFile, SelectionType, Task<bool>> atomCommand = (x, file, selection) => { x.LastAtomCommandSent = AtomSocket.AtomCommand.FileData; return x.AtomSocket.GetFilesData(file, selection); };
             var result = await Command(atom, atomCommand, true, selectionType, atomFile, selectionType).ConfigureAwait(true);
             atom.LastAtomCommandSent = AtomSocket.AtomCommand.None;
@@ -364,7 +364,7 @@ namespace Pritarix.Standard.Atoms.Services
 
         public async static Task<bool> DownloadFilesData(Atom atom, AtomDirectory atomDirectory, SelectionType selectionType = SelectionType.None, TimePeriodCollection timePeriodCollection = null)
         {
-            LogManager.WriteAll($"Downloading Files from directory {atomDirectory?.OriginalNameAsString} in Atom {atom?.SerialNumber}", "", LogMessageType.Profil | LogMessageType.Information);
+            LogManager.WriteAll($"Downloading Files from directory {atomDirectory?.OriginalNameAsString} in Atom {atom?.SerialNumber}", "", LogMessageType.Verbose | LogMessageType.Information);
             atom.LastAtomCommandSent = AtomSocket.AtomCommand.FileData;
             Func<Atom, AtomDirectory, SelectionType, TimePeriodCollection, Task<bool>> atomCommand = (x, dir, selection, timePeriod) => { x.LastAtomCommandSent = AtomSocket.AtomCommand.FileData; return x.AtomSocket.GetFilesData(dir, selection, timePeriod); };
             var result = await Command(atom, atomCommand, true, selectionType, atomDirectory, selectionType, timePeriodCollection).ConfigureAwait(true);

@@ -1088,7 +1088,7 @@ namespace Pritarix.Standard.Atoms.Services
         this.Listener = null;
       }
 
-      LogManager.WriteAll(displayMessage, "", LogMessageType.Normal);
+      LogManager.WriteAll(displayMessage, "", LogMessageType.Information);
       if (error != "")
       {
         LogManager.WriteAll(error, errorStackTrace, LogMessageType.Warning);
@@ -1366,7 +1366,7 @@ namespace Pritarix.Standard.Atoms.Services
                   LogManager.WriteAll(displayInfo, "");
 
                   displayInfo = "Discovered a new Atom from a TCP connection with IP " + atomIP + " and MAC address " + atomMACAddressString + " on network adapter with IP " + listenerIP;
-                  LogManager.WriteAll(displayInfo, "", LogMessageType.Info);
+                  LogManager.WriteAll(displayInfo, "", LogMessageType.Information);
 
                   if (AtomsDiscoveryService.AllowNullAtomSerialNumber == false)
                   {
@@ -1553,7 +1553,7 @@ namespace Pritarix.Standard.Atoms.Services
       {
         log = "Received UDP packet from PC with IP " + atomIPString;
         atomPacketString = atomPacket.BytesToHexString('-');
-        LogManager.WriteAll(log, atomPacketString, LogMessageType.Normal, LogMessageEncoding.Hex);
+        LogManager.WriteAll(log, atomPacketString, LogMessageType.Information, LogMessageEncoding.BytesToHexString);
       }
       else if (atomPacketString.Contains("Atom Simulator Discovered"))  // Ignore the Atom Simulator
       {
@@ -1567,7 +1567,7 @@ namespace Pritarix.Standard.Atoms.Services
         {
           log = "Received UDP Packet from Atom " + atomIPString;
           atomPacketString = atomPacket.BytesToHexString('-');
-          LogManager.WriteAll(log, atomPacketString, LogMessageType.Normal, LogMessageEncoding.Hex);
+          LogManager.WriteAll(log, atomPacketString, LogMessageType.Information, LogMessageEncoding.BytesToHexString);
         }
         // Process the incoming packet which contains the response to our discovery command
         ParseDiscoveryResponsePacket(atomPacket, atomIPAddress);
@@ -1629,21 +1629,21 @@ namespace Pritarix.Standard.Atoms.Services
         if (atom == null)
         {
           log = string.Format("No Atom currently exist with Serial Number {0} and IP {1}. Retrieving MAC Address for IP {1} ", serialNumber, atomIP);
-          LogManager.WriteAll(log, "", LogMessageType.Normal);
+          LogManager.WriteAll(log, "", LogMessageType.Information);
 
           atomMacAddressString = MacAddresses.GetMacAddressString(atomIPAddress);
 
           if (MacAddresses.IsValidMacAddress(ref atomMacAddressString))
           {
             log = "MAC Address for IP " + atomIP + " is " + atomMacAddressString + ". Checking if an Atom with that MAC Address already exist";
-            LogManager.WriteAll(log, "", LogMessageType.Normal);
+            LogManager.WriteAll(log, "", LogMessageType.Information);
             atom = NetworkInterface.GetAtomByMacAddress(atomMacAddressString);
           }
           if (atom == null)
           {
             // try to create a new atom
             log = "No Atom currently exist with MAC address " + atomMacAddressString + ". Creating Atom with IP " + atomIP;
-            LogManager.WriteAll(log, "", LogMessageType.Normal);
+            LogManager.WriteAll(log, "", LogMessageType.Information);
             int size = NetworkInterface.AtomsGroupsCollection.Count;
             if (size <= 0)
             {
@@ -1675,7 +1675,7 @@ namespace Pritarix.Standard.Atoms.Services
             }
 
 
-            LogManager.WriteAll(log, "", LogMessageType.Info);
+            LogManager.WriteAll(log, "", LogMessageType.Information);
           }
           else
           {
@@ -1715,7 +1715,7 @@ namespace Pritarix.Standard.Atoms.Services
           {
             currentAtomsGroup?.AddAtom(atom);
             log = string.Format("Added Atom with Serial Number {0}, IP {1} and MAC Address {2} to Atom Group {3}", atom?.SerialNumber, atom?.IP, atom?.MacAddress, currentAtomsGroup.Index + 1);
-            LogManager.WriteAll(log, "", LogMessageType.Normal);
+            LogManager.WriteAll(log, "", LogMessageType.Information);
           }
         }
       }, true);

@@ -1058,13 +1058,13 @@ namespace Pritarix.Standard.Atoms.ViewModels
                     catch (Exception ex)
                     {
                         var message = $"Exception when creating AtomViewModel for Atom {atom?.SerialNumber}: {ex.Message}";
-                        LogManager.WriteAll(message, ex.StackTrace, LogMessageType.Exception);
+                        LogManager.WriteAll(message, ex.StackTrace, LogMessageType.Error);
                     }
                 }
                 catch (Exception ex)
                 {
                     var message = $"Exception when adding atom {atom?.SerialNumber} to AllAtomsDescendantViewModel: {ex.Message}";
-                    LogManager.WriteAll(message, ex.StackTrace, LogMessageType.Exception);
+                    LogManager.WriteAll(message, ex.StackTrace, LogMessageType.Error);
                 }
             });
         }
@@ -1111,7 +1111,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
                             catch (Exception ex)
                             {
                                 var message = $"Exception when removing atom {atom?.SerialNumber} from AtomsViewModelsCollection: {ex.Message}";
-                                LogManager.WriteAll(message, ex.StackTrace, LogMessageType.Exception);
+                                LogManager.WriteAll(message, ex.StackTrace, LogMessageType.Error);
                             }
                         }
                     }
@@ -1119,7 +1119,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 catch (Exception ex)
                 {
                     var message = $"Exception when removing atom  {atom?.SerialNumber} from AllAtomsDescendantViewModel: {ex.Message}";
-                    LogManager.WriteAll(message, ex.StackTrace, LogMessageType.Exception);
+                    LogManager.WriteAll(message, ex.StackTrace, LogMessageType.Error);
                 }
             });
         }

@@ -137,7 +137,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
         private double _maxNetworkSpeed = 150;
 
         private string _networkSpeedUnitString = "KBytes/s";
-        private ByteUnit _networkSpeedUnit = ByteUnit.KiloByte;
+        private ByteUnit _networkSpeedUnit = ByteUnit.KBytes;
         private SampleRatesViewModel _sampleRatesViewModel;
         private GainsViewModel _gainsViewModel;
         private bool _userChangingSelection;
@@ -349,19 +349,19 @@ namespace Pritarix.Standard.Atoms.ViewModels
 
                 switch (value)
                 {
-                    case ByteUnit.Byte:
+                    case ByteUnit.Bytes:
                         NetworkSpeedUnitString = "Bytes/s";
                         break;
-                    case ByteUnit.KiloByte:
+                    case ByteUnit.KBytes:
                         NetworkSpeedUnitString = "KBytes/s";
                         break;
-                    case ByteUnit.MegaByte:
+                    case ByteUnit.MBytes:
                         NetworkSpeedUnitString = "MBytes/s";
                         break;
-                    case ByteUnit.GigaByte:
+                    case ByteUnit.GBytes:
                         NetworkSpeedUnitString = "GBytes/s";
                         break;
-                    case ByteUnit.TeraByte:
+                    case ByteUnit.TBytes:
                         NetworkSpeedUnitString = "TBytes/s";
                         break;
                 }

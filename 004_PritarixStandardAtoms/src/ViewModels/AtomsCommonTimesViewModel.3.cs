@@ -650,7 +650,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
 						catch (Exception ex)
 						{
 							string message = "Exception while creating CommonTimesViewModel for Atom " + atom?.SerialNumber + " with IP " + atom?.IP + " : " + ex.Message;
-							LogManager.WriteAll(message, ex.StackTrace, LogMessageType.EXCEPTION);
+							LogManager.WriteAll(message, ex.StackTrace, LogMessageType.Error);
 
 						}
 					}
@@ -678,7 +678,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
 
 					string message = "Exception when adding atom to AtomsCommonTimesViewModel: " + ex.Message;
 
-					LogManager.WriteAll(message, ex.StackTrace, LogMessageType.EXCEPTION);
+					LogManager.WriteAll(message, ex.StackTrace, LogMessageType.Error);
 				}
 			}, true);
 		}
@@ -731,7 +731,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
 							{
 								string message = "Exception when removing CommonTimesViewModel from CommonTimesViewModelCollection when Atom " + atom?.SerialNumber + " with IP " + atom?.IP + " was removed: " + ex.Message;
 
-								LogManager.WriteAll(message, ex.StackTrace, LogMessageType.EXCEPTION);
+								LogManager.WriteAll(message, ex.StackTrace, LogMessageType.Error);
 							}
 
 						}
@@ -756,7 +756,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
 
 					string message = "Exception when removing atom from AtomsCommonTimesViewModel: " + ex.Message;
 
-					LogManager.WriteAll(message, ex.StackTrace, LogMessageType.EXCEPTION);
+					LogManager.WriteAll(message, ex.StackTrace, LogMessageType.Error);
 				}
 			}, true);
 		}
@@ -965,7 +965,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
 				{
 					string message = "Exception when disposing AtomsCommonTimesViewModel timer: " + ex.Message;
 
-					LogManager.WriteAll(message, ex.StackTrace, LogMessageType.EXCEPTION);
+					LogManager.WriteAll(message, ex.StackTrace, LogMessageType.Error);
 				}
 			}
 		}
@@ -1019,7 +1019,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 {
 	                DateInitialized = false;
 					string message = "ArgumentNullException when looking for maximum date time in Atom: " + ex.Message;
-	                LogManager.WriteAll(message, ex.StackTrace, LogMessageType.EXCEPTION);
+	                LogManager.WriteAll(message, ex.StackTrace, LogMessageType.Error);
                 }
                 catch (System.InvalidOperationException)
                 {
@@ -1031,7 +1031,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
 					DateInitialized = false;
 					string message =
 						"Exception when looking for maximum date time in Atom: " + ex.Message;
-					LogManager.WriteAll(message, ex.StackTrace, LogMessageType.EXCEPTION);
+					LogManager.WriteAll(message, ex.StackTrace, LogMessageType.Error);
 				}
             }
             else

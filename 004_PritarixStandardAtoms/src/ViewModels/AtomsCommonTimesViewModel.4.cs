@@ -88,7 +88,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 }
                 catch(ArgumentOutOfRangeException aoroex)
                 {
-                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warn);
+                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warning);
                 }
 
                 minsitepblDate = new DateTime(MinDate.Year, 1, 1, 0, 0, 0);
@@ -108,7 +108,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 }
                 catch(ArgumentOutOfRangeException aoroex)
                 {
-                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warn);
+                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warning);
                 }
             }
             else if (diff > 365 * MondayAdjustOffsetForWeekday)
@@ -142,7 +142,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 }
                 catch(ArgumentOutOfRangeException aoroex)
                 {
-                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warn);
+                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warning);
                 }
 
                 minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, 1, 0, 0, 0);
@@ -162,7 +162,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 }
                 catch(ArgumentOutOfRangeException aoroex)
                 {
-                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warn);
+                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warning);
                 }
             }
             else if (diff > (31*5) * MondayAdjustOffsetForWeekday)
@@ -197,7 +197,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 }
                 catch(ArgumentOutOfRangeException aoroex)
                 {
-                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warn);
+                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warning);
                 }
 
                 minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, 1, 0, 0, 0);
@@ -217,7 +217,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 }
                 catch(ArgumentOutOfRangeException aoroex)
                 {
-                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warn);
+                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warning);
                 }
             }
             else if (diff > 31 * MondayAdjustOffsetForWeekday)
@@ -251,7 +251,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 }
                 catch(ArgumentOutOfRangeException aoroex)
                 {
-                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warn);
+                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warning);
                 }
 
                 minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, 0, 0, 0);
@@ -271,7 +271,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 }
                 catch(ArgumentOutOfRangeException aoroex)
                 {
-                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warn);
+                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warning);
                 }
             }
             else if (diff > 7 * MondayAdjustOffsetForWeekday)    // DaysOfMonths
@@ -305,7 +305,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 }
                 catch(ArgumentOutOfRangeException aoroex)
                 {
-                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warn);
+                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warning);
                 }
 
                 minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, 0, 0, 0);
@@ -325,7 +325,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 }
                 catch(ArgumentOutOfRangeException aoroex)
                 {
-                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warn);
+                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warning);
                 }
             }
             else if (diff > MondayAdjustOffsetForWeekday)        // DaysOfWeeks
@@ -359,7 +359,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 }
                 catch(ArgumentOutOfRangeException aoroex)
                 {
-                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warn);
+                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warning);
                 }
 
                 minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, MinDate.Hour, 0, 0);
@@ -379,7 +379,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 }
                 catch(ArgumentOutOfRangeException aoroex)
                 {
-                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warn);
+                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warning);
                 }
             }
             else if (dSpan.TotalHours > 8 * MondayAdjustOffsetForWeekday)  // Show full 24-hours
@@ -413,7 +413,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 }
                 catch(ArgumentOutOfRangeException aoroex)
                 {
-                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warn);
+                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warning);
                 }
 
                 minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, MinDate.Hour, 0, 0);
@@ -433,7 +433,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 }
                 catch(ArgumentOutOfRangeException aoroex)
                 {
-                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warn);
+                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warning);
                 }
             }
             else if (dSpan.TotalHours > MondayAdjustOffsetForWeekday)
@@ -467,7 +467,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 }
                 catch(ArgumentOutOfRangeException aoroex)
                 {
-                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warn);
+                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warning);
                 }
 
                 minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, MinDate.Hour, MinDate.Minute, 0);
@@ -487,7 +487,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 }
                 catch(ArgumentOutOfRangeException aoroex)
                 {
-                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warn);
+                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warning);
                 }
             }
             else if (dSpan.TotalMinutes > 5 * MondayAdjustOffsetForWeekday)
@@ -522,7 +522,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 }
                 catch(ArgumentOutOfRangeException aoroex)
                 {
-                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warn);
+                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warning);
                 }
 
                 minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, MinDate.Hour, MinDate.Minute, 0);
@@ -542,7 +542,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 }
                 catch(ArgumentOutOfRangeException aoroex)
                 {
-                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warn);
+                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warning);
                 }
             }
             else        // Seconds
@@ -585,7 +585,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 }
                 catch(ArgumentOutOfRangeException aoroex)
                 {
-                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warn);
+                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warning);
                 }
 
                 minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, MinDate.Hour, MinDate.Minute, 0);
@@ -605,7 +605,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 }
                 catch(ArgumentOutOfRangeException aoroex)
                 {
-                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warn);
+                    LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warning);
                 }
             }
         }

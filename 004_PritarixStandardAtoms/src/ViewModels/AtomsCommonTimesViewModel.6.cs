@@ -302,7 +302,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
       }
       catch (ArgumentOutOfRangeException aooEx)
       {
-        LogManager.WriteAll(aooEx.Message, aooEx.StackTrace, LogMessageType.Error, LogMessageEncoding.None);
+        LogManager.WriteAll(aooEx.Message, aooEx.StackTrace, LogMessageType.Error, LogMessageEncoding.ASCII);
         if (unit >= 0)
         {
           MaxDate = DateTime.MaxValue;
@@ -367,7 +367,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
       }
       catch (ArgumentOutOfRangeException aooEx)
       {
-        LogManager.WriteAll(aooEx.Message, aooEx.StackTrace, LogMessageType.Error, LogMessageEncoding.None);
+        LogManager.WriteAll(aooEx.Message, aooEx.StackTrace, LogMessageType.Error, LogMessageEncoding.ASCII);
         MinDate = DateTime.MinValue;
         MaxDate = MinDate + timeSpan;
       }
@@ -582,7 +582,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
         }
         catch (ArgumentOutOfRangeException aooEx)
         {
-          LogManager.WriteAll(aooEx.Message, aooEx.StackTrace, LogMessageType.Error, LogMessageEncoding.None);
+          LogManager.WriteAll(aooEx.Message, aooEx.StackTrace, LogMessageType.Error, LogMessageEncoding.ASCII);
           MaxDate = DateTime.MaxValue;
         }
 
@@ -592,7 +592,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
         }
         catch (ArgumentOutOfRangeException aooEx)
         {
-          LogManager.WriteAll(aooEx.Message, aooEx.StackTrace, LogMessageType.Error, LogMessageEncoding.None);
+          LogManager.WriteAll(aooEx.Message, aooEx.StackTrace, LogMessageType.Error, LogMessageEncoding.ASCII);
           MinDate =  DateTime.MinValue;
         }
       }
@@ -609,7 +609,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
         }
         catch (ArgumentOutOfRangeException aooEx)
         {
-          LogManager.WriteAll(aooEx.Message, aooEx.StackTrace, LogMessageType.Error, LogMessageEncoding.None);
+          LogManager.WriteAll(aooEx.Message, aooEx.StackTrace, LogMessageType.Error, LogMessageEncoding.ASCII);
           MaxDate = DateTime.MaxValue;
           MinDate = DateTime.MinValue;
           return;
@@ -621,12 +621,12 @@ namespace Pritarix.Standard.Atoms.ViewModels
         }
         catch (ArgumentOutOfRangeException aooEx)
         {
-          LogManager.WriteAll(aooEx.Message, aooEx.StackTrace, LogMessageType.Error, LogMessageEncoding.None);
+          LogManager.WriteAll(aooEx.Message, aooEx.StackTrace, LogMessageType.Error, LogMessageEncoding.ASCII);
           MaxDate = DateTime.MaxValue;
         }
         catch (OverflowException ofEx)
         {
-          LogManager.WriteAll(ofEx.Message, ofEx.StackTrace, LogMessageType.Error, LogMessageEncoding.None);
+          LogManager.WriteAll(ofEx.Message, ofEx.StackTrace, LogMessageType.Error, LogMessageEncoding.ASCII);
           MaxDate = DateTime.MaxValue;
         }
 
@@ -636,12 +636,12 @@ namespace Pritarix.Standard.Atoms.ViewModels
         }
         catch (ArgumentOutOfRangeException aooEx)
         {
-          LogManager.WriteAll(aooEx.Message, aooEx.StackTrace, LogMessageType.Error, LogMessageEncoding.None);
+          LogManager.WriteAll(aooEx.Message, aooEx.StackTrace, LogMessageType.Error, LogMessageEncoding.ASCII);
           MinDate = DateTime.MinValue;
         }
         catch (OverflowException ofEx)
         {
-          LogManager.WriteAll(ofEx.Message, ofEx.StackTrace, LogMessageType.Error, LogMessageEncoding.None);
+          LogManager.WriteAll(ofEx.Message, ofEx.StackTrace, LogMessageType.Error, LogMessageEncoding.ASCII);
           MinDate = DateTime.MinValue;
         }
       }

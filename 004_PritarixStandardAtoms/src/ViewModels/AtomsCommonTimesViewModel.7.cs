@@ -562,7 +562,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
         {
           if (!atom.DirectoriesListCommandCompleted)
           {
-            LogManager.WriteAll("Atom is null so cannot retrieve directories for Atom", "", LogMessageType.Debug);
+            LogManager.WriteAll("Atom is null so cannot retrieve directories for Atom", "", LogMessageType.Verbose);
           }
           return;
         }
@@ -583,7 +583,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
           {
             return;
           }
-          LogManager.WriteAll($"Atom {atom.SerialNumber} with IP {atom?.IP} locked and Dir command being sent for {AtomObjectNode}  {_instanceNumber}", "", LogMessageType.Debug);
+          LogManager.WriteAll($"Atom {atom.SerialNumber} with IP {atom?.IP} locked and Dir command being sent for {AtomObjectNode}  {_instanceNumber}", "", LogMessageType.Verbose);
           task = AtomsCommand.DirectoriesList(atom, BaseAtomObject.SelectionType.None, false);
         }
       }
@@ -592,7 +592,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
       {
         await task;
 
-        LogManager.WriteAll($"Atom {atom.SerialNumber} with IP {atom.IP} Dir command sent for {AtomObjectNode} {_instanceNumber}", "", LogMessageType.Debug);
+        LogManager.WriteAll($"Atom {atom.SerialNumber} with IP {atom.IP} Dir command sent for {AtomObjectNode} {_instanceNumber}", "", LogMessageType.Verbose);
       }
     }
 

@@ -265,7 +265,7 @@ namespace Pritarix.AtomDownloader.Views
                 // Turning debug on sets up an XML log file in App.DebugLogDirectory and a log
                 // list. The toolbar is refreshed in both branches, so its options follow the
                 // switch.
-                LogManager.CreateAndConfigureXmlLogFile(App.DebugLogDirectory, "AtomDownloader", "xml", 20, LogMessageType.MaxValue, LogMessageAttributes.MaxValue);
+                LogManager.CreateAndConfigureXmlLogFile(App.DebugLogDirectory, "AtomDownloader", "xml", 20, LogMessageType.All, LogMessageAttributes.All);
                 LogManager.CreateAndConfigureLogList(default(List<LogMessage>));
                 RefreshToolbarOptions();
             }

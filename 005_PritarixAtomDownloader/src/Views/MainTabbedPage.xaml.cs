@@ -129,7 +129,7 @@ namespace Pritarix.AtomDownloader.Views
                 DisplayAlert("Error", ex.Message, "OK");
             }
 
-            LogManager.WriteAll("Main Window Initialized", "", LogMessageType.Debug);
+            LogManager.WriteAll("Main Window Initialized", "", LogMessageType.Verbose);
         }
     }
 }

@@ -16,6 +16,12 @@ namespace Pritarix.Standard.Models.Diagnostics
     public enum LogMessageAttributes : long
     {
         /// <summary>
+        /// Logged message has no attribute
+        /// </summary>
+        [XmlEnum(Name = "None")]
+        None = 0x0000,
+
+        /// <summary>
         /// Logged message has the "MessageId"
         /// </summary>
         [XmlEnum(Name = "MessageId")]
@@ -62,6 +68,12 @@ namespace Pritarix.Standard.Models.Diagnostics
         /// </summary>
         [XmlEnum(Name = "CallingFileLineNumber")]
         CallingFileLineNumber = 0x0080,
+
+        /// <summary>
+        /// Logged message data is shortened instead of written in full
+        /// </summary>
+        [XmlEnum(Name = "ShortDataInsteadOfFullData")]
+        ShortDataInsteadOfFullData = 0x0100,
 
         /// <summary>
         /// 0x04 | 0x08 | 0x20 | 0x40 = 0x6C, which leaves out the id, time, type and line number.

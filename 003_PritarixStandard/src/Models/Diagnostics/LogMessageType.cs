@@ -16,6 +16,12 @@ namespace Pritarix.Standard.Models.Diagnostics
     public enum LogMessageType : long
     {
         /// <summary>
+        /// No message type
+        /// </summary>
+        [XmlEnum(Name = "None")]
+        None = 0x0000,
+
+        /// <summary>
         /// Logged message is a Critical error report
         /// </summary>
         [XmlEnum(Name = "Critical")]
