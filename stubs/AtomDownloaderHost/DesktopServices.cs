@@ -1,8 +1,9 @@
 /*
  * The platform services that 011 (Pritarix.XF.Droid.Helper.Init) registers on Android, in their
  * plainest desktop form: files in one local folder, text measured on a character grid, the
- * process culture as the locale, CloseApp ending the host, and Wi-Fi control and location
- * settings answered as not supported on the desktop.
+ * process culture as the locale, CloseApp ending the host, Wi-Fi control answered as not
+ * supported, location on and permissions granted. 011's keyboard, battery, input-device and
+ * app-settings services are left out: the app's callers go on without them.
  */
 using System;
 using System.Globalization;
@@ -11,6 +12,8 @@ using System.Threading;
 using System.Threading.Tasks;
 
 using Xamarin.Forms;
+
+using Plugin.Permissions.Abstractions;
 
 using Pritarix.Standard.Models.Cultures;
 using Pritarix.XF.Models.App;
@@ -82,6 +85,14 @@ namespace Pritarix.AtomDownloaderHost
         public bool CanGetLocation() => false;
         public string GetConnectedWifiSSID() => "";
         public Task ConnectToOpenWifi(string ssid, string password = null) => throw new NotSupportedException("Wi-Fi control is not supported on the desktop.");
+    }
+
+    /// <summary>A desktop program asks for no permission: each one is granted.</summary>
+    public class DesktopPermissions : IPermissions
+    {
+        public Task<bool?> IsPermissionGranted(Permission permission) => Task.FromResult<bool?>(true);
+
+        public Task<bool?> RequestPermission(Permission permission) => Task.FromResult<bool?>(true);
     }
 
     /// <summary>No location settings on the desktop: location counts as enabled, a request as answered.</summary>

@@ -66,6 +66,7 @@ namespace Pritarix.AtomDownloaderHost
                 DependencyService.Register<ILocale, DesktopLocale>();
                 DependencyService.Register<IFileHelper, DesktopFileHelper>();
                 DependencyService.Register<INativeAppHelper, DesktopNativeAppHelper>();
+                DependencyService.Register<IPermissions, DesktopPermissions>();
                 DependencyService.Register<IPlatformHardwareServices, DesktopPlatformHardwareServices>();
                 DependencyService.Register<IWifiConnection, DesktopWifiConnection>();
 

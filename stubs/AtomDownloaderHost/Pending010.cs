@@ -41,6 +41,12 @@ namespace Pritarix.XF.Models.Hardware
         bool IsWifiCodeImplementedOrSupported();
     }
 
+    public interface IPermissions
+    {
+        Task<bool?> IsPermissionGranted(Plugin.Permissions.Abstractions.Permission permission);
+        Task<bool?> RequestPermission(Plugin.Permissions.Abstractions.Permission permission);
+    }
+
     public interface IPlatformHardwareServices
     {
         bool IsLocationEnabled();
@@ -50,7 +56,7 @@ namespace Pritarix.XF.Models.Hardware
 
 namespace Pritarix.XF.UI.Controls
 {
-    public class TextBoundary
+    public struct TextBoundary
     {
         public double Width { get; set; }
         public double Height { get; set; }
@@ -62,4 +68,9 @@ namespace Pritarix.XF.UI.Controls
         TextBoundary CalculateTextSize(string text, double fontSize);
         TextBoundary CalculateTextSize(string text, Font font);
     }
+}
+
+namespace Plugin.Permissions.Abstractions
+{
+    public enum Permission { Location, Storage }
 }
