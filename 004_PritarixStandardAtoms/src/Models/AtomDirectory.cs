@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Globalization;
 using System.Linq;
-using Pritarix.Standard.Exceptions;
 using Pritarix.Standard.ExtensionsUtils;
 using Pritarix.Standard.Models.Diagnostics;
 using Pritarix.Standard.MVVM;

@@ -5,14 +5,10 @@ using System.Linq;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
-using Pritarix.Standard.Atoms.Extensions;
 using Pritarix.Standard.Atoms.Models;
-using Pritarix.Standard.Atoms.Utilities;
 using Pritarix.Standard.ExtensionsUtils;
 using Pritarix.Standard.MVVM;
-using Pritarix.Standard.Station.Models.Diagnostics;
 using Itenso.TimePeriod;
-using LogField = Pritarix.Standard.Models.Diagnostics.LogField;
 using LogManager = Pritarix.Standard.Models.Diagnostics.LogManager;
 using LogMessageType = Pritarix.Standard.Models.Diagnostics.LogMessageType;
 
@@ -88,6 +84,7 @@ namespace Pritarix.Standard.Atoms.Services
             return atomDirectory.FilesListCommandCompleted;
         }
 
+#if false // piece of another protocol stack, kept out of the build (AtomSocket.6/.7 hold the member)
         public async Task<bool?> GetFilesListOnce(AtomDirectory atomDirectory)
         {
             if (Atom == null || atomDirectory == null)
@@ -314,6 +311,7 @@ namespace Pritarix.Standard.Atoms.Services
 
             return !failedEvaluating;
         }
+#endif
 
         public async Task<bool> GetFilesData(BaseAtomObject.SelectionType selectionType, TimePeriodCollection timePeriodCollection)
         {
@@ -702,6 +700,7 @@ namespace Pritarix.Standard.Atoms.Services
             return commandResult;
         }
 
+#if false // piece of another protocol stack, kept out of the build (AtomSocket.6/.7 hold the member)
         async Task<CommandResult> GetFileDataOnceWithCommandResult(AtomFile atomFile, BaseAtomObject.SelectionType selectionType)
         {
             atomFile.DownloadedSucceed = false;
@@ -854,6 +853,7 @@ namespace Pritarix.Standard.Atoms.Services
 
             return result;
         }
+#endif
 
         public async Task<bool> DeleteFile(AtomFile atomFile, BaseAtomObject.SelectionType selectionType)
         {
@@ -931,6 +931,7 @@ namespace Pritarix.Standard.Atoms.Services
             return commandResult;
         }
 
+#if false // piece of another protocol stack, kept out of the build (AtomSocket.6/.7 hold the member)
         async Task<CommandResult> DeleteFileOnceWithCommandResult(AtomFile atomFile, BaseAtomObject.SelectionType selectionType)
         {
             string request = Commands.General.CreateFileDeleteRequest(atomFile.AtomParentDirectoryIndex, atomFile.AtomIndex);
@@ -1025,6 +1026,7 @@ namespace Pritarix.Standard.Atoms.Services
 
             return new CommandResult(true, false, false, ErrorType.None, null, null);
         }
+#endif
 
         public async Task<bool> DeleteDirectories(BaseAtomObject.SelectionType selectionType, TimePeriodCollection timePeriodCollection = null)
         {

@@ -1,8 +1,6 @@
 using Pritarix.Standard.Atoms.Models;
-using Pritarix.Standard.Atoms.Models.AtomEntityData;
 using Pritarix.Standard.Atoms.Properties;
 using Pritarix.Standard.Atoms.Services.RealTimeMonitor;
-using Pritarix.Standard.Atoms.Services.Tiltmeters;
 using Pritarix.Standard.ExtensionsUtils;
 using Pritarix.Standard.Models.Diagnostics;
 using Pritarix.Standard.MVVM;

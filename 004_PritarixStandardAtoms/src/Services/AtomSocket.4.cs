@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
-using Pritarix.Standard.Atoms.Extensions;
 using Pritarix.Standard.Atoms.Models;
 using Pritarix.Standard.Models.Diagnostics;
 using Pritarix.Standard.MVVM;
 using Pritarix.Standard.Network;
-using Pritarix.Standard.Network.ManagedTcpClient;
 
 namespace Pritarix.Standard.Atoms.Services
 {

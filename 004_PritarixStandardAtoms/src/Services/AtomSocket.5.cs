@@ -9,12 +9,6 @@ using Pritarix.Standard.Atoms.Models;
 using Pritarix.Standard.MVVM;
 using Pritarix.Standard.Models.Diagnostics;
 using Pritarix.Standard.Atoms.Properties;
-using Pritarix.Standard.Helpers.Devices;
-using Pritarix.Standard.Helpers.Extensions;
-using Pritarix.Standard.Models.Command;
-using Pritarix.Standard.Models.Location;
-using Pritarix.Standard.CMS.Helpers;
-using Pritarix.Standard.Helpers.Commands;
 using System.Threading;
 
 namespace Pritarix.Standard.Atoms.Services
@@ -357,6 +351,7 @@ namespace Pritarix.Standard.Atoms.Services
             return null;
         }
 
+#if false // repeats AtomSocket.6 GetFilesListOnce, kept out of the build
         protected async Task<bool?> GetFilesListOnce(AtomDirectory atomDirectory)
         {
             if (Atom == null || atomDirectory == null) return null;
@@ -447,5 +442,6 @@ namespace Pritarix.Standard.Atoms.Services
 
             return null;
         }
+#endif
     }
 }

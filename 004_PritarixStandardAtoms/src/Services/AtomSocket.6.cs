@@ -9,10 +9,8 @@ using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Pritarix.Standard.Atoms.Models;
-using Pritarix.Standard.Models.ApplicationThreads;
 using Pritarix.Standard.Models.Diagnostics;
 using Pritarix.Standard.MVVM;
-using Pritarix.Standard.Tools.IO;
 
 namespace Pritarix.Standard.Atoms.Services
 {

@@ -20,8 +20,6 @@ using System.Threading.Tasks;
 
 using Pritarix.Standard.Models.Diagnostics;
 using Pritarix.Standard.Atoms.Models;
-using Pritarix.Standard.Atoms.Services.Configuration;
-using Pritarix.Standard.Atoms.Services.Models;
 using Pritarix.Standard.MVVM;
 
 

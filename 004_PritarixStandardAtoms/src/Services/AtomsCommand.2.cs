@@ -1,14 +1,9 @@
 using Pritarix.Standard.Atoms.Models;
-using Pritarix.Standard.Atoms.Resources;
 using Pritarix.Standard.ExtensionsUtils;
 using Pritarix.Standard.Models.Diagnostics;
-using Pritarix.Standard.Models.Network;
-using Pritarix.Standard.Atoms.Resources.Types;
 using Itenso.TimePeriod;
-using Pritarix.Standard.Atoms.Services.AtomSocket;
 using static Pritarix.Standard.Atoms.Models.BaseAtomObject;
 using System.Threading.Tasks;
-using Pritarix.Standard.Text;
 using System.Linq;
 
 namespace Pritarix.Standard.Atoms.Services

@@ -1,5 +1,4 @@
 using Pritarix.Standard.Atoms.Models;
-using Pritarix.Standard.Extensions;
 using Pritarix.Standard.ExtensionsUtils;
 using Pritarix.Standard.Models.Diagnostics;
 using System;
@@ -9,7 +8,7 @@ namespace Pritarix.Standard.Atoms.Services
 {
     public static partial class AtomsCommand
     {
-        public static async Task<bool> GroupCommand(AtomsGroup atoms, Delegate atomCommand, bool IsParentCommand = true, BaseAtomObject.SelectionType selectionType = BaseAtomObject.SelectionType.Atoms, object[] args = null)
+        public static async Task<bool> GroupCommand(AtomsGroup atoms, Delegate atomCommand, bool IsParentCommand = true, BaseAtomObject.SelectionType selectionType = BaseAtomObject.SelectionType.Atoms, params object[] args)
         {
             try
             {
@@ -120,7 +119,8 @@ namespace Pritarix.Standard.Atoms.Services
             }
         }
 
-        public static async Task<bool> GroupCommand(NetworkInterfacesGroup networkInterfacesGroup, Delegate atomCommand, bool IsParentCommand = true, BaseAtomObject.SelectionType selectionType = BaseAtomObject.SelectionType.Atoms, object[] args = null)
+#if false // another design of AtomsCommand.7 NetworkInterfacesGroupCommand, kept out of the build
+        public static async Task<bool> GroupCommand(NetworkInterfacesGroup networkInterfacesGroup, Delegate atomCommand, bool IsParentCommand = true, BaseAtomObject.SelectionType selectionType = BaseAtomObject.SelectionType.Atoms, params object[] args)
         {
             try
             {
@@ -227,8 +227,9 @@ namespace Pritarix.Standard.Atoms.Services
                 return false;
             }
         }
+#endif
 
-        public static async Task<bool> NetworkInterfaceCommand(NetworkInterface networkInterface, Delegate atomCommand, bool IsParentCommand = true, BaseAtomObject.SelectionType selectionType = BaseAtomObject.SelectionType.Atoms, object[] args = null)
+        public static async Task<bool> NetworkInterfaceCommand(NetworkInterface networkInterface, Delegate atomCommand, bool IsParentCommand = true, BaseAtomObject.SelectionType selectionType = BaseAtomObject.SelectionType.Atoms, params object[] args)
         {
             try
             {

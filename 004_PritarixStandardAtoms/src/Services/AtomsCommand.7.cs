@@ -4,12 +4,10 @@ using System.Linq;
 using System.Threading.Tasks;
 using Itenso.TimePeriod;
 using Pritarix.Standard.Atoms.Models;
-using Pritarix.Standard.Enums;
 using Pritarix.Standard.ExtensionsUtils;
 using Pritarix.Standard.Models;
 using Pritarix.Standard.Models.Diagnostics;
 using Pritarix.Standard.MVVM;
-using Pritarix.Standard.Utils;
 
 namespace Pritarix.Standard.Atoms.Services
 {
@@ -17,7 +15,7 @@ namespace Pritarix.Standard.Atoms.Services
     {
         //------------------------------------ Atom Services ---------------------------------------
 
-        public static async Task<bool> NetworkInterfacesGroupCommand(Delegate atomCommand, BaseAtomObject.SelectionType selectionType, bool IsParentCommand, NetworkInterfacesGroup networkInterfacesGroup, object[] args)
+        public static async Task<bool> NetworkInterfacesGroupCommand(NetworkInterfacesGroup networkInterfacesGroup, Delegate atomCommand, bool IsParentCommand, BaseAtomObject.SelectionType selectionType, params object[] args)
         {
             try
             {
@@ -81,7 +79,7 @@ namespace Pritarix.Standard.Atoms.Services
                             $"Started sending high level generic network interface command {i + 1} of {AtomsInBatch} to network interface {networkInterface?.AdapterIP}",
                             "", LogMessageType.Information, LogMessageEncoding.ASCII);
 
-                        tasks[i++] = Task.Run(async () => await NetworkInterfaceCommand(atomCommand, selectionType, false, networkInterface, args));
+                        tasks[i++] = Task.Run(async () => await NetworkInterfaceCommand(networkInterface, atomCommand, false, selectionType, args));
                     }
 
                     LogManager.WriteAll(
@@ -176,6 +174,7 @@ namespace Pritarix.Standard.Atoms.Services
             }
         }
 
+#if false // repeats the AtomsGroup overload in AtomsCommand.2/.3/.4 with swapped parameters, kept out of the build
         public static async Task<bool> DownloadFilesData(BaseAtomObject.SelectionType selectionType, AtomsGroup atoms, TimePeriodCollection timePeriodCollection)
         {
             try
@@ -199,7 +198,9 @@ namespace Pritarix.Standard.Atoms.Services
                 return false;
             }
         }
+#endif
 
+#if false // repeats the AtomsGroup overload in AtomsCommand.2/.3/.4 with swapped parameters, kept out of the build
         public static async Task<bool> DeleteDirectories(BaseAtomObject.SelectionType selectionType, AtomsGroup atoms, TimePeriodCollection timePeriodCollection)
         {
             try
@@ -222,7 +223,9 @@ namespace Pritarix.Standard.Atoms.Services
                 return false;
             }
         }
+#endif
 
+#if false // repeats the AtomsGroup overload in AtomsCommand.2/.3/.4 with swapped parameters, kept out of the build
         public static async Task<bool> StartRecordingData(BaseAtomObject.SelectionType selectionType, AtomsGroup atoms)
         {
             try
@@ -245,8 +248,10 @@ namespace Pritarix.Standard.Atoms.Services
                 return false;
             }
         }
+#endif
 
 
+#if false // repeats the AtomsGroup overload in AtomsCommand.2/.3/.4 with swapped parameters, kept out of the build
         public static async Task<bool> StopRecordingData(BaseAtomObject.SelectionType selectionType, AtomsGroup atoms)
         {
             try
@@ -269,7 +274,9 @@ namespace Pritarix.Standard.Atoms.Services
                 return false;
             }
         }
+#endif
 
+#if false // repeats the AtomsGroup overload in AtomsCommand.2/.3/.4 with swapped parameters, kept out of the build
         public static async Task<bool> QuickFormat(BaseAtomObject.SelectionType selectionType, AtomsGroup atoms)
         {
             try
@@ -292,7 +299,9 @@ namespace Pritarix.Standard.Atoms.Services
                 return false;
             }
         }
+#endif
 
+#if false // repeats the AtomsGroup overload in AtomsCommand.2/.3/.4 with swapped parameters, kept out of the build
         public static async Task<bool> SetSampleRate(BaseAtomObject.SelectionType selectionType, SampleRatesChoice atomSampleRate, AtomsGroup atoms)
         {
             try
@@ -316,5 +325,6 @@ namespace Pritarix.Standard.Atoms.Services
                 return false;
             }
         }
+#endif
     }
 }

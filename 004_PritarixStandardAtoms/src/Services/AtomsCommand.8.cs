@@ -1,6 +1,5 @@
 using Pritarix.Standard.Atoms.Models;
 using Pritarix.Standard.ExtensionsUtils;
-using Pritarix.Standard.ExtensionsUtils.Records;
 using Pritarix.Standard.Models.Diagnostics;
 using System;
 using System.Threading.Tasks;

@@ -6,7 +6,6 @@ using Pritarix.Standard.Atoms.Services;
 using Pritarix.Standard.ExtensionsUtils;
 using Pritarix.Standard.MVVM;
 using Pritarix.Standard.Models.Diagnostics;
-using Pritarix.Standard.Utils;
 
 
 using Array = System.Array;

@@ -11,7 +11,6 @@ using Pritarix.Standard.Atoms.Models;
 using Pritarix.Standard.Atoms.Services;
 using Pritarix.Standard.Helpers;
 using Pritarix.Standard.Models.Diagnostics;
-using Pritarix.Standard.Models.Serialization;
 using Pritarix.Standard.MVVM;
 using Itenso.TimePeriod;
 

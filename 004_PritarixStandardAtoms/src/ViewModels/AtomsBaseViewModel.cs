@@ -1,6 +1,5 @@
 using Pritarix.Standard.Atoms.Models;
 using Pritarix.Standard.MVVM;
-using Pritarix.Standard.Utils;
 
 
 namespace Pritarix.Standard.Atoms.ViewModels

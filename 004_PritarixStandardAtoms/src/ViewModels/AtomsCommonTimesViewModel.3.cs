@@ -19,21 +19,14 @@ using System.Threading;
 using System.Windows.Input;
 
 using Pritarix.Standard.Atoms.ViewModels;
-using Pritarix.Standard.Atoms.Models.Commands;
 using Pritarix.Standard.Atoms.Models;
-using Pritarix.Standard.Atoms.Models.Diagnostics;
-using Pritarix.Standard.Atoms.Models.Network;
 
 using Pritarix.Standard.Atoms.Services;
-using Pritarix.Standard.Atoms.Models.Constants;
 using Pritarix.Standard.ExtensionsUtils;
 using Pritarix.Standard.MVVM;
-using Pritarix.Standard.Dates_And_Times.Extensions;
 using Pritarix.Standard.Atoms.Settings;
 using WaitHandleExtension = Pritarix.Standard.ExtensionsUtils.WaitHandleExtension;
-using Pritarix.Standard.Win32.PowerManagement;
 using Pritarix.Standard.Models.DatesTimes;
-using Pritarix.Standard.VM;
 using Pritarix.Standard.Models.Diagnostics;
 using Pritarix.Standard.Helpers;
 using Pritarix.Standard.Models;

@@ -5,25 +5,13 @@ using System.Linq;
 using System.Threading.Tasks;
 using Pritarix.Standard.Atoms.Models;
 using Pritarix.Standard.Atoms.Services;
-using Pritarix.Standard.AtomsView.Services.ViewModels;
 using Pritarix.Standard.ExtensionsUtils;
-using Pritarix.Standard.Framework.CloudFileStore;
-using Pritarix.Standard.Framework.Uri;
 using Pritarix.Standard.Helpers;
-using Pritarix.Standard.Helpers.UriBuilder;
-using Pritarix.Standard.Helpers.UriBuilder.SharedAccessSignature;
 using Pritarix.Standard.MVVM;
 using Pritarix.Standard.Models;
-using Pritarix.Standard.Models.Collections;
 using Pritarix.Standard.Models.DatesTimes;
 using Pritarix.Standard.Models.Diagnostics;
-using Pritarix.Standard.RestApiModels;
-using Pritarix.Standard.RestApiModels.Base;
-using Pritarix.Standard.RestApiModels.FileList.Base;
-using Pritarix.Standard.RestApiModels.FileList.Json;
-using Pritarix.Standard.RestApiModels.Services;
 using Itenso.TimePeriod;
-using Pritarix.Standard.Models.Tasks;
 
 namespace Pritarix.Standard.Atoms.ViewModels
 {

@@ -7,10 +7,6 @@ using System.Linq;
 using System.Timers;
 using Pritarix.Standard.ExtensionsUtils;
 using System.Globalization;
-using Pritarix.Standard.Atoms.Helpers;
-using static Pritarix.Standard.Atoms.Helpers.StaticMethods;
-using GeomDBModels = Pritarix.Standard.Database.Models;
-using GeomDBServices = Pritarix.Standard.Database.Services;
 using Pritarix.Standard.Models.Diagnostics;
 
 namespace Pritarix.Standard.Atoms.ViewModels

@@ -1,4 +1,3 @@
-using Pritarix.Standard.Atoms.Helpers;
 using Pritarix.Standard.Atoms.Models;
 using Pritarix.Standard.Atoms.Services;
 using Pritarix.Standard.MVVM;
@@ -7,8 +6,6 @@ using System.Diagnostics;
 using System.Collections.Generic;
 using System.Linq;
 using Pritarix.Standard.ExtensionsUtils;
-using GeomDBModels = Pritarix.Standard.Database.Models;
-using GeomDBServices = Pritarix.Standard.Database.Services;
 using Pritarix.Standard.Models.Diagnostics;
 
 namespace Pritarix.Standard.Atoms.ViewModels

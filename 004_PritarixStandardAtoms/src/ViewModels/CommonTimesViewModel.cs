@@ -1,0 +1,20 @@
+using Pritarix.Standard.Atoms.Models;
+
+namespace Pritarix.Standard.Atoms.ViewModels
+{
+    /// <summary>
+    /// One Atom's row in the common times view: the Atom's view model, owned by the AtomsCommonTimesViewModel that made it.
+    /// </summary>
+    public class CommonTimesViewModel : AtomViewModel
+    {
+        public CommonTimesViewModel(Atom atom, AtomsCommonTimesViewModel parent) : base(atom)
+        {
+            ItemName = "CommonTimesViewModel";
+        }
+
+        protected virtual bool CanDeleteSelectedWarning()
+        {
+            return false;
+        }
+    }
+}
