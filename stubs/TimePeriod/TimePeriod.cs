@@ -23,10 +23,14 @@ namespace Itenso.TimePeriod
     {
         new DateTime Start { get; set; }
         new DateTime End { get; set; }
+        bool IsSamePeriod(ITimePeriod test);
     }
 
     public interface ITimePeriodCollection : IList<ITimePeriod>
     {
+        /// <summary>The earliest start and the latest end of the periods (DateTime.MinValue / MaxValue when empty).</summary>
+        DateTime Start { get; }
+        DateTime End { get; }
         bool HasIntersectionPeriods(ITimePeriod test);
     }
 
@@ -77,6 +81,9 @@ namespace Itenso.TimePeriod
         }
 
         public void AddAll(IEnumerable<ITimePeriod> periods) => AddRange(periods);
+
+        public DateTime Start => this.Any(p => p != null) ? this.Where(p => p != null).Min(p => p.Start) : DateTime.MinValue;
+        public DateTime End => this.Any(p => p != null) ? this.Where(p => p != null).Max(p => p.End) : DateTime.MaxValue;
 
         public bool HasIntersectionPeriods(ITimePeriod test) =>
             test != null && this.Any(p => p != null && test.Start <= p.End && test.End >= p.Start);

@@ -337,7 +337,7 @@ namespace Pritarix.Standard.Atoms.Models
       set {
         SetProperty(ref _lastAtomCommandSent, value);
         if(_lastAtomCommandSent == Services.AtomSocket.AtomCommand.FileData || 
-          (_lastAtomCommandSent == Services.AtomSocket.AtomCommand.NotSet && IsFileDataLastCommandSent)) {
+          (_lastAtomCommandSent == Services.AtomSocket.AtomCommand.None && IsFileDataLastCommandSent)) {
           IsFileDataLastCommandSent = true;
         } else {
           IsFileDataLastCommandSent = false;
@@ -1117,7 +1117,7 @@ namespace Pritarix.Standard.Atoms.Models
       return Selected;
     }
 
-    public override bool? SelectAtom(Itenso.TimePeriod.TimePeriodCollection timePeriodCollection) {
+    public override bool? SelectAtom(Itenso.TimePeriod.TimePeriodCollection timePeriodCollection = null) {
       if (timePeriodCollection == null || timePeriodCollection.HasIntersectionPeriods(TimeRange)) {
         Selected = true;
       } else {

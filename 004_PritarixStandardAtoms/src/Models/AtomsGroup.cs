@@ -84,6 +84,7 @@ namespace Pritarix.Standard.Atoms.Models
         }
 
         public int Index { get { return NetworkInterface.AtomsGroupsCollection.IndexOf(this); } }
+        public string Name => $"Atom Group {Index + 1}";
         #endregion
 
         #region Methods
@@ -363,7 +364,7 @@ namespace Pritarix.Standard.Atoms.Models
             TotalFiles = n;
         }
 
-        public void ScheduleCommand(bool enable, bool setChildren, bool setParents)
+        public void ScheduleCommand(bool enable, bool setChildren, bool setParents = false)
         {
             ScheduleCommand(enable);
             if (setParents)

@@ -271,7 +271,7 @@ public class NetworkInterface : BaseAtomObject
         TotalDirectories = totalDirectories;
     }
 
-    public void ScheduleCommand(bool enable, bool setChildren, bool setParents)
+    public void ScheduleCommand(bool enable, bool setChildren, bool setParents = false)
     {
         ScheduleCommand(enable);
 

@@ -399,7 +399,7 @@ namespace Pritarix.Standard.Atoms.Models
 			return true;
 		}
 
-		public void ScheduleCommand(bool enable, bool setChildren, bool setParents)
+		public void ScheduleCommand(bool enable, bool setChildren, bool setParents = false)
 		{
 			ScheduleCommand(enable);
 
@@ -411,7 +411,7 @@ namespace Pritarix.Standard.Atoms.Models
 					networkInterface?.ScheduleCommand(enable, true, false);
 		}
 
-		public void EnableDiskCommand(bool enable, bool setChildren, bool setParents)
+		public void EnableDiskCommand(bool enable, bool setChildren, bool setParents = false)
 		{
 			EnableDiskCommand(enable);
 
@@ -423,7 +423,7 @@ namespace Pritarix.Standard.Atoms.Models
 					networkInterface?.EnableDiskCommand(enable, true, false);
 		}
 
-		public void RestartAverageNetworkSpeedMeasurement(bool restartChildren, bool restartParents)
+		public void RestartAverageNetworkSpeedMeasurement(bool restartChildren, bool restartParents = false)
 		{
 			RestartAverageNetworkSpeedMeasurement();
 			if (restartParents)
@@ -433,7 +433,7 @@ namespace Pritarix.Standard.Atoms.Models
 					networkInterface?.RestartAverageNetworkSpeedMeasurement(true, false);
 		}
 
-		public void ResetAverageNetworkSpeedMeasurement(bool resetChildren, bool resetParents)
+		public void ResetAverageNetworkSpeedMeasurement(bool resetChildren, bool resetParents = false)
 		{
 			ResetAverageNetworkSpeedMeasurement();
 			if (resetParents)
@@ -443,7 +443,7 @@ namespace Pritarix.Standard.Atoms.Models
 					networkInterface?.ResetAverageNetworkSpeedMeasurement(true, false);
 		}
 
-		public void UpdateAverageNetworkSpeed(bool updateChildren, bool updateParents)
+		public void UpdateAverageNetworkSpeed(bool updateChildren, bool updateParents = false)
 		{
 			UpdateAverageNetworkSpeed();
 			if (updateParents)
@@ -453,7 +453,7 @@ namespace Pritarix.Standard.Atoms.Models
 					networkInterface?.UpdateAverageNetworkSpeed(true, false);
 		}
 
-		public void RestartRealTimeNetworkSpeedMeasurement(bool restartChildren, bool restartParents)
+		public void RestartRealTimeNetworkSpeedMeasurement(bool restartChildren, bool restartParents = false)
 		{
 			RestartRealTimeNetworkSpeedMeasurement();
 			if (restartParents)
@@ -463,7 +463,7 @@ namespace Pritarix.Standard.Atoms.Models
 					networkInterface?.RestartRealTimeNetworkSpeedMeasurement(true, false);
 		}
 
-		public void ResetRealTimeNetworkSpeedMeasurement(bool resetChildren, bool resetParents)
+		public void ResetRealTimeNetworkSpeedMeasurement(bool resetChildren, bool resetParents = false)
 		{
 			ResetRealTimeNetworkSpeedMeasurement();
 			if (resetParents)

@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace Pritarix.Standard.Atoms.Services
 {
-    public class AtomFieldsParser
+    public static class AtomFieldsParser
     {
         /// <summary>
         /// Parses string field starting at fieldFirstByteIndexInPacket.
@@ -38,7 +38,7 @@ namespace Pritarix.Standard.Atoms.Services
             return returnString; 
         }
 
-        public static string ParseSerialNumberInDiscoveryPacket(byte[] atomPacket)
+        public static string ParseSerialNumberInDiscoveryPacket(this byte[] atomPacket)
         {
             int firstByteOfTheTimeField = 23;
             int maxSizeOfTheTimeField = 6;
@@ -46,28 +46,28 @@ namespace Pritarix.Standard.Atoms.Services
                 maxSizeOfTheTimeField);
         }
 
-        public static string ParseMCFirmwareVersionInDiscoveryPacket(byte[] atomPacket)
+        public static string ParseMCFirmwareVersionInDiscoveryPacket(this byte[] atomPacket)
         {
             int firstByteOfTheTimeField = 98;
             int maxSizeOfTheTimeField = 5;
             return ParseStringField(atomPacket, firstByteOfTheTimeField,
                 maxSizeOfTheTimeField);
         }
-        public static string ParseTCFirmwareVersionInDiscoveryPacket(byte[] atomPacket)
+        public static string ParseTCFirmwareVersionInDiscoveryPacket(this byte[] atomPacket)
         {
             int firstByteOfTheTimeField = 104;
             int maxSizeOfTheTimeField = 5;
             return ParseStringField(atomPacket, firstByteOfTheTimeField,
                 maxSizeOfTheTimeField);
         }
-        public static string ParseSGFirmwareVersionInDiscoveryPacket(byte[] atomPacket)
+        public static string ParseSGFirmwareVersionInDiscoveryPacket(this byte[] atomPacket)
         {
             int firstByteOfTheTimeField = 110;
             int maxSizeOfTheTimeField = 5;
             return ParseStringField(atomPacket, firstByteOfTheTimeField,
                 maxSizeOfTheTimeField);
         }
-        public static string ParseCommandVersionInDiscoveryPacket(byte[] atomPacket)
+        public static string ParseCommandVersionInDiscoveryPacket(this byte[] atomPacket)
         {
             int firstByteOfTheTimeField = 10;
             int maxSizeOfTheTimeField = 5;
@@ -76,7 +76,7 @@ namespace Pritarix.Standard.Atoms.Services
         }
 
 
-        public static float ParseBatteryVoltageInDiscoveryPacket(byte[] atomPacket)
+        public static float ParseBatteryVoltageInDiscoveryPacket(this byte[] atomPacket)
         {
             float packetBatteryVoltage = 0;
 
@@ -118,7 +118,7 @@ namespace Pritarix.Standard.Atoms.Services
             return packetBatteryVoltage;
         }
 
-        public static float ParseBatteryCurrentInDiscoveryPacket(byte[] atomPacket)
+        public static float ParseBatteryCurrentInDiscoveryPacket(this byte[] atomPacket)
         {
             int firstByteOfBatteryCurrent = 77;
             string batteryCurrentString = ParseStringField(atomPacket, firstByteOfBatteryCurrent, 5);
@@ -134,7 +134,7 @@ namespace Pritarix.Standard.Atoms.Services
             return 0;
         }
 
-        public static float ParseBatteryChargeInDiscoveryPacket(byte[] atomPacket)
+        public static float ParseBatteryChargeInDiscoveryPacket(this byte[] atomPacket)
         {
             int firstByteOfBatteryCurrent = 83;
             string batteryCurrentString = ParseStringField(atomPacket, firstByteOfBatteryCurrent, 4);
@@ -150,7 +150,7 @@ namespace Pritarix.Standard.Atoms.Services
             return 0;
         }
 
-        public static float ParseSampleRateInDiscoveryPacket(byte[] atomPacket)
+        public static float ParseSampleRateInDiscoveryPacket(this byte[] atomPacket)
         {
             int sampleRateIndexInPacket = 125;
             byte sampleRateIndex = atomPacket[sampleRateIndexInPacket];
@@ -172,7 +172,7 @@ namespace Pritarix.Standard.Atoms.Services
         /// </summary>
         /// <param name="atomPacket"></param>
         /// <returns>Preamp gain in db or -1 on parse error.</returns>
-        public static int ParsePreampGainInDiscoveryPacket(byte[] atomPacket)
+        public static int ParsePreampGainInDiscoveryPacket(this byte[] atomPacket)
         {
             int preampIndexInPacket = 126;
             byte preampIndex = atomPacket[preampIndexInPacket];

@@ -196,7 +196,7 @@ namespace Pritarix.Standard.Atoms.Services
         public async Task<bool> PowerOff(BaseAtomObject.SelectionType selectionType)
         {
             await SendSimpleCommandOnceWithCommandResult("Atom v1.00 Cmd:025000\0", AtomCommand.PowerOff, Resources.PoweringOffAtom, 0, selectionType);
-            Atom.RemoveFromParent(force: true);
+            Atom.RemoveFromParent(closeAtomTcpSocket: true);
 
             return true;
         }
@@ -209,7 +209,7 @@ namespace Pritarix.Standard.Atoms.Services
                 return true;
             }
             bool result = await SendSimpleCommand("Atom v1.00 Cmd:026000\0", AtomCommand.QuickFormat, "Formatting SD card", 14, selectionType);
-            if (result) { await GetDirectoriesList(force: true); }
+            if (result) { await GetDirectoriesList(forceDirectoriesList: true); }
             return result;
         }
 

@@ -26,7 +26,7 @@ namespace Pritarix.Standard.Atoms.Services
         /// <param name="commandToSend">Command to send with no line terminator</param>
         /// <param name="commandResponseExpectedSize">Size in bytes of expected response</param>
         /// <returns>Success</returns>
-        public async Task<CommandResult> SendSimpleCommandOnceWithCommandResult(AtomCommand atomCommand, string commandToSend, uint commandResponseExpectedSize, 
+        public async Task<CommandResult> SendSimpleCommandOnceWithCommandResult(string commandToSend, AtomCommand atomCommand, string commandStatusDescription, uint commandResponseExpectedSize, 
             BaseAtomObject.SelectionType selectionType = BaseAtomObject.SelectionType.Atoms)
         {
             var cr = new CommandResult(true, false);

@@ -71,7 +71,7 @@ namespace Pritarix.Standard.Atoms.Services
                 if (Atom?.AtomsGroup?.NetworkInterface?.IsActive == true)
                 {
                     CommandCompletedTask?.TrySetResult(new CommandResult(false, false, false, ErrorType.PCError, null, null));
-                    LogManager.WriteAll("TCP File List Command sent to Atom " + Atom?.SerialNumber + " with IP " + Atom?.IP + " Failed", "Command sent: " + commandToSend, type: LogMessageType.Error);
+                    LogManager.WriteAll("TCP File List Command sent to Atom " + Atom?.SerialNumber + " with IP " + Atom?.IP + " Failed", "Command sent: " + commandToSend, messageType: LogMessageType.Error);
                     return false;
                 }
                 CommandCompletedTask?.TrySetResult(new CommandResult(false, true, false, ErrorType.PCError, null, null));
@@ -105,7 +105,7 @@ namespace Pritarix.Standard.Atoms.Services
             {
                 if (Atom?.AtomsGroup?.NetworkInterface?.IsActive == true)
                 {
-                    LogManager.WriteAll("TCP File List Command sent to Atom " + Atom?.SerialNumber + " with IP " + Atom?.IP + " did not get a response", "Command sent: " + commandToSend, type: LogMessageType.Error);
+                    LogManager.WriteAll("TCP File List Command sent to Atom " + Atom?.SerialNumber + " with IP " + Atom?.IP + " did not get a response", "Command sent: " + commandToSend, messageType: LogMessageType.Error);
                     return false;
                 }
                 return null;
@@ -203,7 +203,7 @@ namespace Pritarix.Standard.Atoms.Services
                         error = "Exception while writing Atom data file to Disk from Atom " + Atom?.SerialNumber + " Directory " + LastAtomFileSent?.AtomDirectory?.DisplayName + " File " + LastAtomFileSent?.DisplayName;
                     }
 
-                    LogManager.WriteAll(error, "", type: LogMessageType.Error);
+                    LogManager.WriteAll(error, "", messageType: LogMessageType.Error);
                     CommandErrorDescription = error;
                     return new CommandResult(false, true, false, ErrorType.PCError, errorCode, error);
                 }
@@ -211,7 +211,7 @@ namespace Pritarix.Standard.Atoms.Services
             catch (Exception exception)
             {
                 var error = "Exception while writing Atom data file to Disk from Atom " + Atom?.SerialNumber + " Directory " + LastAtomFileSent?.AtomDirectory?.DisplayName + " File " + LastAtomFileSent?.DisplayName + ": " + exception.Message;
-                LogManager.WriteAll(error, exception.StackTrace, type: LogMessageType.Error);
+                LogManager.WriteAll(error, exception.StackTrace, messageType: LogMessageType.Error);
                 CommandErrorDescription = error;
                 return new CommandResult(false, true, false, ErrorType.PCError, 1, error);
             }
@@ -283,7 +283,7 @@ namespace Pritarix.Standard.Atoms.Services
                 if (LogPacket)
                 {
                     string log = "TCP File Data Command sent to Atom " + Atom?.SerialNumber + " with IP " + Atom?.IP + " Succeed";
-                    LogManager.WriteAll(log, "Command sent: " + commandToSend, type: LogMessageType.Verbose);
+                    LogManager.WriteAll(log, "Command sent: " + commandToSend, messageType: LogMessageType.Verbose);
                 }
             }
             else
@@ -298,7 +298,7 @@ namespace Pritarix.Standard.Atoms.Services
                     returnValue.ErrorCode = 6;
                     returnValue.ErrorMessage = log;
                     CommandCompletedTask?.TrySetResult(returnValue);
-                    LogManager.WriteAll(log, "Command sent: " + commandToSend, type: LogMessageType.Error);
+                    LogManager.WriteAll(log, "Command sent: " + commandToSend, messageType: LogMessageType.Error);
                     return returnValue;
                 }
                 returnValue.IsCompleted = false;
@@ -328,7 +328,7 @@ namespace Pritarix.Standard.Atoms.Services
                     if (LogPacket)
                     {
                         string log = "TCP File Data Command sent to Atom " + Atom?.SerialNumber + " with IP " + Atom?.IP + " received a response successfully";
-                        LogManager.WriteAll(log, "Command sent: " + commandToSend, type: LogMessageType.Verbose);
+                        LogManager.WriteAll(log, "Command sent: " + commandToSend, messageType: LogMessageType.Verbose);
                     }
 
                     atomFile.DownloadedSucceed = true;
@@ -348,7 +348,7 @@ namespace Pritarix.Standard.Atoms.Services
                     returnValue.ErrorType = ErrorType.PCError;
                     returnValue.ErrorCode = 6;
                     returnValue.ErrorMessage = log;
-                    LogManager.WriteAll(log, "Command sent: " + commandToSend, type: LogMessageType.Error);
+                    LogManager.WriteAll(log, "Command sent: " + commandToSend, messageType: LogMessageType.Error);
                     return returnValue;
                 }
                 returnValue.IsCompleted = false;

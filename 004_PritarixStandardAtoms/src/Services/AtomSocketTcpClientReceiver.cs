@@ -12,7 +12,7 @@ namespace Pritarix.Standard.Atoms.Services
 {
     public partial class AtomSocket
     {
-        private async void CreateSimulatorDiscoveryReceiverThread(int localUdpPort, int remoteUdpPort)
+        internal async void CreateSimulatorDiscoveryReceiverThread(int localUdpPort, int remoteUdpPort)
         {
             UdpClient udpClient = null;
             string error = null;
@@ -22,7 +22,7 @@ namespace Pritarix.Standard.Atoms.Services
 
             while (udpClient == null)
             {
-                udpClient = udp.CreateUdpClient(ref abort, localUdpPort, null);
+                udpClient = udp.CreateUdpClient(out abort, localUdpPort, null);
                 if (abort)
                     return;
 
@@ -147,7 +147,7 @@ namespace Pritarix.Standard.Atoms.Services
                     bufferSize = Atom.RealTimeMonitorEnable ? BufferSizes.TcpBufferSize_544 : BufferSizes.TcpBufferSize;
 
                     Atom.IsConnected = ClientTCPSocket?.Connected ?? false;
-                    int? dataLength = ClientTCPSocket?.Receive(receiveBuffer, offset, bufferSize, SocketFlags.None, ref error, ref errorStackTrace);
+                    int? dataLength = ClientTCPSocket?.Receive(receiveBuffer, offset, bufferSize, SocketFlags.None, out error, out errorStackTrace);
                     Atom.IsConnected = ClientTCPSocket?.Connected ?? false;
 
                     if (Atom?.AtomsGroup?.NetworkInterface?.IsActive != true)
@@ -253,7 +253,7 @@ namespace Pritarix.Standard.Atoms.Services
                     }
                 } while ((ClientTCPSocket != null) && (Atom?.AtomsGroup?.NetworkInterface?.IsActive == true));
 
-                CommandCompletedTask?.TrySetResult(new CommandResult(false, false, false, ErrorType.Errors, null, null));
+                CommandCompletedTask?.TrySetResult(new CommandResult(false, false, false, ErrorType.PCError, null, null));
             }
             catch (SocketException ex)
             {
@@ -283,13 +283,32 @@ namespace Pritarix.Standard.Atoms.Services
             Trace.WriteLine(logString); // Log message to debug output
         }
 
+        /// <summary>
+        /// Waits for the response of the command just sent, as long as the TCP socket stays connected.
+        /// </summary>
+        private async Task<CommandResult> CheckActiveSocketAndPacketResponse(Atoms.Models.BaseAtomObject.SelectionType selectionType, uint commandResponseExpectedSize, AtomCommand atomCommand)
+        {
+            Atom.IsConnected = ClientTCPSocket?.Connected ?? false;
+            if (!Atom.IsConnected)
+                return new CommandResult(false, false, false, ErrorType.PCError, CommandResult.InvalidTcpSocket, "Application Lost TCP Socket Connection with Atom");
+
+            if (commandResponseExpectedSize <= 0 || CommandCompletedTask == null)
+                return new CommandResult();
+
+            await Task.WhenAny(CommandCompletedTask.Task, Task.Delay(AtomNetworkSettings.TcpCommandResponseTimeoutInMs + AtomNetworkSettings.TcpCommandResponseAdditionalTimeoutPerPacketInMs * TotalExpectedPackets));
+            if (CommandCompletedTask.Task.IsCompleted)
+                return CommandCompletedTask.Task.Result;
+
+            return new CommandResult(false, false, false, ErrorType.PCError, CommandResult.TcpSendError, $"Command '{atomCommand}' sent to Atom {Atom?.SerialNumber} with IP {Atom?.IP} did not get a response");
+        }
+
         private async Task<CommandResult> SendTcpData(Atoms.Models.BaseAtomObject.SelectionType selectionType, uint commandResponseExpectedSize, AtomCommand atomCommand, string commandToSend)
         {
             try
             {
                 var syncTask = Task.Factory.StartNew(delegate ()
                 {
-                    ClientTCPSocket.Send(commandToSend);
+                    SendTcpString(commandToSend);
                 }, TaskCreationOptions.LongRunning);
 
                 await syncTask;
@@ -304,7 +323,7 @@ namespace Pritarix.Standard.Atoms.Services
 
                 var logstring =
                     $"Exception sending command '{atomCommand}' to Atom {Atom?.SerialNumber} with IP {Atom?.IP} on Adapter IP {Atom?.AtomsGroup?.NetworkInterface?.AdapterIP}: {ex.Message}";
-                return new CommandResult(null, null, true, ErrorType.Errors, null, logstring);
+                return new CommandResult(null, null, true, ErrorType.PCError, null, logstring);
             }
         }
 

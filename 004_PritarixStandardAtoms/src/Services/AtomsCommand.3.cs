@@ -14,7 +14,7 @@ namespace Pritarix.Standard.Atoms.Services
         {
         
             var success = await NetworkInterfacesGroupCommand(networkInterfacesGroup,
-                async (x, selection) =>
+                async (Atom x, SelectionType selection) =>
                 {
                     x.LastAtomCommandSent = AtomCommand.PowerOff;
                     return await x.AtomSocket.PowerOff(selection);
@@ -28,7 +28,7 @@ namespace Pritarix.Standard.Atoms.Services
         public static async Task<bool> PowerOff(PC pc, SelectionType selectionType = SelectionType.None)
         {
             var success = await NetworkInterfacesGroupCommand(pc.NetworkInterfacesGroup,
-                async (x, selection) =>
+                async (Atom x, SelectionType selection) =>
                 {
                     x.LastAtomCommandSent = AtomCommand.PowerOff;
                     return await x.AtomSocket.PowerOff(selection);
@@ -43,7 +43,7 @@ namespace Pritarix.Standard.Atoms.Services
             SelectionType selectionType = SelectionType.None)
         {
             LogManager.WriteAll("Start Recording in Atom " + atom?.SerialNumber);
-            var success = await Command(atom, async (x, selection) =>
+            var success = await Command(atom, async (Atom x, SelectionType selection) =>
             {
                 x.LastAtomCommandSent = AtomCommand.StartRecording;
                 return await x.AtomSocket.StartRecordingData(selection);
@@ -55,7 +55,7 @@ namespace Pritarix.Standard.Atoms.Services
         public static async Task<bool> StartRecordingData(AtomsGroup atoms,
             SelectionType selectionType = SelectionType.None)
         {
-            var success = await Command(atoms, async (x, selection) =>
+            var success = await GroupCommand(atoms, async (Atom x, SelectionType selection) =>
             {
                 x.LastAtomCommandSent = AtomCommand.StartRecording;
                 return await x.AtomSocket.StartRecordingData(selection);
@@ -68,7 +68,7 @@ namespace Pritarix.Standard.Atoms.Services
         {
             LogManager.WriteAll("Start Recording in all Atoms connected to Network Interface with IP " +
                                 networkInterface.AdapterIP);
-            var success = await NetworkInterfaceCommand(networkInterface, async (x, selection) =>
+            var success = await NetworkInterfaceCommand(networkInterface, async (Atom x, SelectionType selection) =>
             {
                 x.LastAtomCommandSent = AtomCommand.StartRecording;
                 return await x.AtomSocket.StartRecordingData(selection);
@@ -81,7 +81,7 @@ namespace Pritarix.Standard.Atoms.Services
             SelectionType selectionType = SelectionType.None)
         {
             LogManager.WriteAll("Start Recording in all Atoms connected to a Network Interface");
-            var success = await NetworkInterfacesGroupCommand(networkInterfacesGroup, async (x, selection) =>
+            var success = await NetworkInterfacesGroupCommand(networkInterfacesGroup, async (Atom x, SelectionType selection) =>
             {
                 x.LastAtomCommandSent = AtomCommand.StartRecording;
                 return await x.AtomSocket.StartRecordingData(selection);
@@ -93,7 +93,7 @@ namespace Pritarix.Standard.Atoms.Services
         public static async Task<bool> StartRecordingData(PC pc, SelectionType selectionType = SelectionType.None)
         {
             LogManager.WriteAll("Start Recording in all Atoms in PC");
-            var success = await NetworkInterfacesGroupCommand(pc.NetworkInterfacesGroup, async (x, selection) =>
+            var success = await NetworkInterfacesGroupCommand(pc.NetworkInterfacesGroup, async (Atom x, SelectionType selection) =>
             {
                 x.LastAtomCommandSent = AtomCommand.StartRecording;
                 return await x.AtomSocket.StartRecordingData(selection);
@@ -105,7 +105,7 @@ namespace Pritarix.Standard.Atoms.Services
         public static async Task<bool> StopRecordingData(Atom atom, SelectionType selectionType = SelectionType.None)
         {
             LogManager.WriteAll("Stop Recording in Atom " + atom?.SerialNumber);
-            var success = await Command(atom, async (x, selection) =>
+            var success = await Command(atom, async (Atom x, SelectionType selection) =>
             {
                 x.LastAtomCommandSent = AtomCommand.StopRecording;
                 return await x.AtomSocket.StopRecordingData(selection);
@@ -117,7 +117,7 @@ namespace Pritarix.Standard.Atoms.Services
 
         public static async Task<bool> StopRecordingData(AtomsGroup atoms, SelectionType selectionType = SelectionType.None)
         {
-            var success = await Command(atoms, async (x, selection) =>
+            var success = await GroupCommand(atoms, async (Atom x, SelectionType selection) =>
             {
                 x.LastAtomCommandSent = AtomCommand.StopRecording;
                 return await x.AtomSocket.StopRecordingData(selection);
@@ -131,7 +131,7 @@ namespace Pritarix.Standard.Atoms.Services
         {
             LogManager.WriteAll("Stop Recording in all Atoms connected to Network Interface with IP " +
                                 networkInterface.AdapterIP);
-            var success = await NetworkInterfaceCommand(networkInterface, async (x, selection) =>
+            var success = await NetworkInterfaceCommand(networkInterface, async (Atom x, SelectionType selection) =>
             {
                 x.LastAtomCommandSent = AtomCommand.StopRecording;
                 return await x.AtomSocket.StopRecordingData(selection);
@@ -144,7 +144,7 @@ namespace Pritarix.Standard.Atoms.Services
             SelectionType selectionType = SelectionType.None)
         {
             LogManager.WriteAll("Stop Recording in all Atoms connected to a Network Interface");
-            var success = await NetworkInterfacesGroupCommand(networkInterfacesGroup, async (x, selection) =>
+            var success = await NetworkInterfacesGroupCommand(networkInterfacesGroup, async (Atom x, SelectionType selection) =>
             {
                 x.LastAtomCommandSent = AtomCommand.StopRecording;
                 return await x.AtomSocket.StopRecordingData(selection);
@@ -156,7 +156,7 @@ namespace Pritarix.Standard.Atoms.Services
         public static async Task<bool> StopRecordingData(PC pc, SelectionType selectionType = SelectionType.None)
         {
             LogManager.WriteAll("Stop Recording in all Atoms in PC");
-            var success = await NetworkInterfacesGroupCommand(pc.NetworkInterfacesGroup, async (x, selection) =>
+            var success = await NetworkInterfacesGroupCommand(pc.NetworkInterfacesGroup, async (Atom x, SelectionType selection) =>
             {
                 x.LastAtomCommandSent = AtomCommand.StopRecording;
                 return await x.AtomSocket.StopRecordingData(selection);
@@ -168,7 +168,7 @@ namespace Pritarix.Standard.Atoms.Services
         public static async Task<bool> StartRealTimeMonitor(Atom atom, SelectionType selectionType = SelectionType.None)
         {
             LogManager.WriteAll("Start Real Time Monitor in Atom " + atom?.SerialNumber);
-            var success = await Command(atom, async (x, selection) =>
+            var success = await Command(atom, async (Atom x, SelectionType selection) =>
             {
                 x.LastAtomCommandSent = AtomCommand.StartRealTimeMonitor;
                 return await x.AtomSocket.StartRealTimeMonitor(selection);
@@ -180,7 +180,7 @@ namespace Pritarix.Standard.Atoms.Services
         public static async Task<bool> StopRealTimeMonitor(Atom atom, SelectionType selectionType = SelectionType.None)
         {
             LogManager.WriteAll("Stop Real Time Monitor in Atom " + atom?.SerialNumber);
-            var success = await Command(atom, async (x, selection) =>
+            var success = await Command(atom, async (Atom x, SelectionType selection) =>
             {
                 x.LastAtomCommandSent = AtomCommand.StopRealTimeMonitor;
                 return await x.AtomSocket.StopRealTimeMonitor(selection);
@@ -193,7 +193,7 @@ namespace Pritarix.Standard.Atoms.Services
         {
             atom.LastAtomCommandSent = AtomCommand.QuickFormat;
             LogManager.WriteAll("Quick Format of Atom " + atom?.SerialNumber);
-            var success = await Command(atom, async (x, selection) =>
+            var success = await Command(atom, async (Atom x, SelectionType selection) =>
             {
                 x.LastAtomCommandSent = AtomCommand.QuickFormat;
                 return await x.AtomSocket.QuickFormat(selection);
@@ -205,7 +205,7 @@ namespace Pritarix.Standard.Atoms.Services
 
         public static async Task<bool> QuickFormat(AtomsGroup atoms, SelectionType selectionType = SelectionType.None)
         {
-            var success = await Command(atoms, async (x, selection) =>
+            var success = await GroupCommand(atoms, async (Atom x, SelectionType selection) =>
             {
                 x.LastAtomCommandSent = AtomCommand.QuickFormat;
                 return await x.AtomSocket.QuickFormat(selection);
@@ -218,7 +218,7 @@ namespace Pritarix.Standard.Atoms.Services
         {
             LogManager.WriteAll("Quick Format of all Atoms connected to Network Interface with IP " +
                                 networkInterface.AdapterIP);
-            var success = await NetworkInterfaceCommand(networkInterface, async (x, selection) =>
+            var success = await NetworkInterfaceCommand(networkInterface, async (Atom x, SelectionType selection) =>
             {
                 x.LastAtomCommandSent = AtomCommand.QuickFormat;
                 return await x.AtomSocket.QuickFormat(selection);
@@ -231,7 +231,7 @@ namespace Pritarix.Standard.Atoms.Services
             SelectionType selectionType = SelectionType.None)
         {
             LogManager.WriteAll("Quick Format of all Atoms connected to a Network Interface");
-            var success = await NetworkInterfacesGroupCommand(networkInterfacesGroup, async (x, selection) =>
+            var success = await NetworkInterfacesGroupCommand(networkInterfacesGroup, async (Atom x, SelectionType selection) =>
             {
                 x.LastAtomCommandSent = AtomCommand.QuickFormat;
                 return await x.AtomSocket.QuickFormat(selection);
@@ -243,7 +243,7 @@ namespace Pritarix.Standard.Atoms.Services
         public static async Task<bool> QuickFormat(PC pc, SelectionType selectionType = SelectionType.None)
         {
             LogManager.WriteAll("Quick Format of all Atoms in PC");
-            var success = await NetworkInterfacesGroupCommand(pc.NetworkInterfacesGroup, async (x, selection) =>
+            var success = await NetworkInterfacesGroupCommand(pc.NetworkInterfacesGroup, async (Atom x, SelectionType selection) =>
             {
                 x.LastAtomCommandSent = AtomCommand.QuickFormat;
                 return await x.AtomSocket.QuickFormat(selection);
@@ -254,7 +254,7 @@ namespace Pritarix.Standard.Atoms.Services
 
         public static async Task<bool> SetAcquisitionParameters(Atom atom, SampleRatesChoice atomSampleRate, GainsChoice atomGain, SelectionType selectionType = SelectionType.None)
         {
-            var success = await Command(atom, async (x, sampleRate, gain, selection) =>
+            var success = await Command(atom, async (Atom x, SampleRatesChoice sampleRate, GainsChoice gain, SelectionType selection) =>
             {
                 x.LastAtomCommandSent = AtomCommand.SetAcquisitionParameters;
                 return await x.AtomSocket.SetAcquisitionParameters(selection, sampleRate, gain);

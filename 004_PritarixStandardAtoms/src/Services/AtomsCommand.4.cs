@@ -351,7 +351,7 @@ namespace Pritarix.Standard.Atoms.Services
         /// <param name="atoms">The group of Atoms to reset wifi</param>
         public static async Task ResetAtomWifi(AtomsGroup atoms)
         {
-            await GroupCommand(atoms, ResetAtomWifi, false, BaseAtomObject.SelectionType.All);
+            await GroupCommand(atoms, async (Atom a) => { await ResetAtomWifi(a); return true; }, false, BaseAtomObject.SelectionType.None);
         }
 
         /// <summary>
@@ -374,7 +374,7 @@ namespace Pritarix.Standard.Atoms.Services
         /// <param name="networkInterfacesGroup">The Network interfaces to get list of Atoms from</param>
         public static async Task ResetAtomWifi(NetworkInterfacesGroup networkInterfacesGroup)
         {
-            await NetworkInterfacesGroupCommand(networkInterfacesGroup, ResetAtomWifi, false, BaseAtomObject.SelectionType.All);
+            await NetworkInterfacesGroupCommand(networkInterfacesGroup, async (Atom a) => { await ResetAtomWifi(a); return true; }, false, BaseAtomObject.SelectionType.None);
         }
 
         /// <summary>

@@ -32,7 +32,7 @@ namespace Pritarix.Standard.Atoms.Services
                     atoms.IsCommandCanceled = false;
                     LogManager.WriteAll(
                         $"Sending high level generic Atom group command {atomCommand?.Method?.Name}",
-                        $"Delegate Method: {atomCommand?.Method}", logType: (LogMessageType.Verbose | LogMessageType.Information));
+                        $"Delegate Method: {atomCommand?.Method}", messageType: (LogMessageType.Verbose | LogMessageType.Information));
                     atoms.IsCommandInProgress = true;
                     atoms.NetworkInterface.IsCommandInProgress = true;
                     atoms.NetworkInterface.NetworkInterfacesGroup.IsCommandInProgress = true;
@@ -50,12 +50,12 @@ namespace Pritarix.Standard.Atoms.Services
                     {
                         LogManager.WriteAll(
                             $"Started sending high level generic Atom command {index + 1} of {atomsCount} to Atom {atom?.SerialNumber}", "",
-                            logType: (LogMessageType.Verbose | LogMessageType.Information));
-                        tasks[index++] = Task.Run(() => AtomCommand(atom, atomCommand, false, selectionType, args));
+                            messageType: (LogMessageType.Verbose | LogMessageType.Information));
+                        tasks[index++] = Task.Run(() => Command(atom, atomCommand, false, selectionType, args));
                     }
                     LogManager.WriteAll(
                         $"High level generic Atom group command has been sent to {atomsCount} Atom", "",
-                        logType: (LogMessageType.Verbose | LogMessageType.Information));
+                        messageType: (LogMessageType.Verbose | LogMessageType.Information));
                     var results = await Task.WhenAll(tasks);
                     foreach (var res in results)
                     {
@@ -72,7 +72,7 @@ namespace Pritarix.Standard.Atoms.Services
                         LogManager.WriteAll(
                             $"High level generic group command {atomCommand?.Method?.Name} succeed",
                             $"Delegate Method: {atomCommand?.Method}",
-                            logType: (LogMessageType.Verbose | LogMessageType.Information));
+                            messageType: (LogMessageType.Verbose | LogMessageType.Information));
                     }
                     else
                     {
@@ -82,7 +82,7 @@ namespace Pritarix.Standard.Atoms.Services
                             LogManager.WriteAll(
                                 $"High level generic group command {atomCommand?.Method?.Name}  was canceled by user",
                                 $"Delegate Method: {atomCommand?.Method}",
-                                logType: (LogMessageType.Verbose | LogMessageType.Information));
+                                messageType: (LogMessageType.Verbose | LogMessageType.Information));
                             if (atoms != null)
                                 atoms.IsCommandCanceled = true;
                         }
@@ -91,7 +91,7 @@ namespace Pritarix.Standard.Atoms.Services
                             LogManager.WriteAll(
                                 $"High level generic group command {atomCommand?.Method?.Name} failed",
                                 $"Delegate Method: {atomCommand?.Method}",
-                                logType: (LogMessageType.Verbose | LogMessageType.Error));
+                                messageType: (LogMessageType.Verbose | LogMessageType.Error));
                         }
                     }
                 }
@@ -114,7 +114,7 @@ namespace Pritarix.Standard.Atoms.Services
             {
                 LogManager.WriteAll(
                     $"Exception for generic Atom group command : {ex.Message}",
-                    $"{ex.StackTrace}", logType: (LogMessageType.Verbose | LogMessageType.Error));
+                    $"{ex.StackTrace}", messageType: (LogMessageType.Verbose | LogMessageType.Error));
                 return false;
             }
         }
@@ -142,7 +142,7 @@ namespace Pritarix.Standard.Atoms.Services
                     networkInterfacesGroup.IsCommandCanceled = false;
                     LogManager.WriteAll(
                                         $"Sending high level generic network interface command {atomCommand?.Method?.Name}",
-                                        $"Delegate Method: {atomCommand?.Method}", logType: (LogMessageType.Verbose | LogMessageType.Information));
+                                        $"Delegate Method: {atomCommand?.Method}", messageType: (LogMessageType.Verbose | LogMessageType.Information));
                     networkInterfacesGroup.IsCommandInProgress = true;
                     networkInterfacesGroup.PC.IsCommandInProgress = true;
                     pc?.RestartAverageNetworkSpeedMeasurement();
@@ -159,11 +159,11 @@ namespace Pritarix.Standard.Atoms.Services
                         if (networkInterface is not null)
                             LogManager.WriteAll(
                                 $"Started sending high level generic Network interface Group command {count1 + 1} of {networkInterfacesGroupCount} to Network interface {networkInterface.Interface?.IndexInfo}", "",
-                                logType: (LogMessageType.Verbose | LogMessageType.Information));
+                                messageType: (LogMessageType.Verbose | LogMessageType.Information));
                         tasks[count1++] = Task.Run(() => NetworkInterfaceCommand(networkInterface, atomCommand, false, selectionType, args));
                     }
                     LogManager.WriteAll(string.Format("High level generic group command has been sent to {0} Network interface", networkInterfacesGroupCount), "",
-                                        logType: (LogMessageType.Verbose | LogMessageType.Information));
+                                        messageType: (LogMessageType.Verbose | LogMessageType.Information));
                     var results = await Task.WhenAll(tasks);
                     foreach (var res in results)
                     {
@@ -181,7 +181,7 @@ namespace Pritarix.Standard.Atoms.Services
                         LogManager.WriteAll(
                             $"High level generic network interface command {atomCommand?.Method?.Name} succeed",
                             $"Delegate Method: {atomCommand?.Method}",
-                            logType: (LogMessageType.Verbose | LogMessageType.Information));
+                            messageType: (LogMessageType.Verbose | LogMessageType.Information));
                     }
                     else
                     {
@@ -191,7 +191,7 @@ namespace Pritarix.Standard.Atoms.Services
                             LogManager.WriteAll(
                                 $"High level generic network interface command {atomCommand?.Method?.Name} was canceled by user",
                                 $"Delegate Method: {atomCommand?.Method}",
-                                logType: (LogMessageType.Verbose | LogMessageType.Information));
+                                messageType: (LogMessageType.Verbose | LogMessageType.Information));
                             if (networkInterfacesGroup != null)
                                 networkInterfacesGroup.IsCommandCanceled = true;
                         }
@@ -200,7 +200,7 @@ namespace Pritarix.Standard.Atoms.Services
                             LogManager.WriteAll(
                                 $"High level generic network interface  command {atomCommand?.Method?.Name} failed",
                                 $"Delegate Method: {atomCommand?.Method}",
-                                logType: (LogMessageType.Verbose | LogMessageType.Error));
+                                messageType: (LogMessageType.Verbose | LogMessageType.Error));
                         }
                     }
                 }
@@ -223,7 +223,7 @@ namespace Pritarix.Standard.Atoms.Services
             {
                 LogManager.WriteAll(
                     $"Exception for generic network interface command: {ex.Message}",
-                    $"{ex.StackTrace}", logType: (LogMessageType.Verbose | LogMessageType.Error));
+                    $"{ex.StackTrace}", messageType: (LogMessageType.Verbose | LogMessageType.Error));
                 return false;
             }
         }
@@ -251,7 +251,7 @@ namespace Pritarix.Standard.Atoms.Services
                     networkInterface.IsCommandCanceled = false;
                     LogManager.WriteAll(
                                         $"Sending high level generic network interface command {atomCommand?.Method?.Name}",
-                                        $"Delegate Method: {atomCommand?.Method}", logType: (LogMessageType.Verbose | LogMessageType.Information));
+                                        $"Delegate Method: {atomCommand?.Method}", messageType: (LogMessageType.Verbose | LogMessageType.Information));
                     networkInterface.IsCommandInProgress = true;
                     networkInterface.NetworkInterfacesGroup.IsCommandInProgress = true;
                     networkInterface.NetworkInterfacesGroup.PC.IsCommandInProgress = true;
@@ -267,12 +267,12 @@ namespace Pritarix.Standard.Atoms.Services
                     {
                         if (atomsGroup is not null)
                             LogManager.WriteAll($"Started sending high level generic Atom group command {count1 + 1} of {atomGroupsCount} to Atom group {atomsGroup.Index + 1}", "",
-                                logType: (LogMessageType.Verbose | LogMessageType.Information));
+                                messageType: (LogMessageType.Verbose | LogMessageType.Information));
                         result &= await GroupCommand(atomsGroup, atomCommand, false, selectionType, args);
                         count1++;
                     }
                     LogManager.WriteAll($"High level generic network interface command has been sent to {atomGroupsCount} Atom groups", "",
-                        logType: (LogMessageType.Verbose | LogMessageType.Information));
+                        messageType: (LogMessageType.Verbose | LogMessageType.Information));
                     networkInterface?.ResetAverageNetworkSpeedMeasurement();
                     networkInterface?.ResetRealTimeNetworkSpeedMeasurement();
                     if (result)
@@ -280,7 +280,7 @@ namespace Pritarix.Standard.Atoms.Services
                         LogManager.WriteAll(
                             $"High level generic network interface command {atomCommand?.Method?.Name} succeed",
                             $"Delegate Method: {atomCommand?.Method}",
-                            logType: (LogMessageType.Verbose | LogMessageType.Information));
+                            messageType: (LogMessageType.Verbose | LogMessageType.Information));
                     }
                     else
                     {
@@ -290,7 +290,7 @@ namespace Pritarix.Standard.Atoms.Services
                             LogManager.WriteAll(
                                 $"High level generic network interface command {atomCommand?.Method?.Name} was canceled by user",
                                 $"Delegate Method: {atomCommand?.Method}",
-                                logType: (LogMessageType.Verbose | LogMessageType.Information));
+                                messageType: (LogMessageType.Verbose | LogMessageType.Information));
                             if (networkInterface != null)
                                 networkInterface.IsCommandCanceled = true;
                         }
@@ -299,7 +299,7 @@ namespace Pritarix.Standard.Atoms.Services
                             LogManager.WriteAll(
                                 $"High level generic network interface command {atomCommand?.Method?.Name} failed",
                                 $"Delegate Method: {atomCommand?.Method}",
-                                logType: (LogMessageType.Verbose | LogMessageType.Error));
+                                messageType: (LogMessageType.Verbose | LogMessageType.Error));
                         }
                     }
                 }
@@ -322,7 +322,7 @@ namespace Pritarix.Standard.Atoms.Services
             {
                 LogManager.WriteAll(
                     $"Exception for generic network interface command: {ex.Message}",
-                    $"{ex.StackTrace}", logType: (LogMessageType.Verbose | LogMessageType.Error));
+                    $"{ex.StackTrace}", messageType: (LogMessageType.Verbose | LogMessageType.Error));
                 return false;
             }
         }

@@ -1363,19 +1363,19 @@ namespace Pritarix.Standard.Atoms.ViewModels
         {
             if (BaseAtomObject is NetworkInterfacesGroup networkInterfacesGroup)
             {
-                var taskResult = networkInterfacesGroup.ScheduleCommand(false, true);
+                networkInterfacesGroup.ScheduleCommand(false, true);
             }
             else if (BaseAtomObject is NetworkInterface networkInterface)
             {
-                var taskResult = networkInterface.ScheduleCommand(false, true);
+                networkInterface.ScheduleCommand(false, true);
             }
             else if (BaseAtomObject is AtomsGroup atomsGroup)
             {
-                var taskResult = atomsGroup.ScheduleCommand(false, true);
+                atomsGroup.ScheduleCommand(false, true);
             }
             else if (BaseAtomObject is Atom atom)
             {
-                var taskResult = atom.ScheduleCommand(false);
+                atom.ScheduleCommand(false);
             }
         }
 

@@ -120,6 +120,11 @@ namespace Pritarix.Standard.Atoms.ViewModels
             }
         }
 
+        /// <summary>
+        /// Directories are listed oldest first when true, newest first otherwise.
+        /// </summary>
+        public bool SortByAscendingOrder { get; set; } = true;
+
         public int SequenceNumber => Parent.Children.IndexOf(this) + 1;
 
         private int _discoveryCommandCount;

@@ -115,7 +115,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 }
             }
 
-            if (ComputeTimeWindowsObjectType == ObjectType.Files)
+            if (ComputeTimeWindowsObjectType == ObjectType.File)
             {
                 fileListSuccess = await AtomsFilesListRange(false,ComputeTimeWindowMode,useSelection: true);
             }
@@ -158,7 +158,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
             var computeEndDateTime = MaxDate;
             var computeStartDateTime = MinDate;
 
-            if (ComputeTimeWindowMode == OperationRange.AllRange)
+            if (ComputeTimeWindowMode == OperationRange.FullRange)
             {
                 computeStartDateTime = DateTime.MinValue;
                 computeEndDateTime = DateTime.MaxValue;
@@ -202,7 +202,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
                         {
                             if (dir != null && dir.StartDate <= computeEndDateTime && dir.EndDate >= computeStartDateTime)
                             {
-                                if (ComputeTimeWindowsObjectType == ObjectType.Directories)
+                                if (ComputeTimeWindowsObjectType == ObjectType.Directory)
                                 {
                                     intersectStartDateTime = dir.StartDate;
                                     intersectEndDateTime = dir.EndDate;
@@ -302,7 +302,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
                         {
                             if (dir != null && dir.StartDate <= computeEndDateTime && dir.EndDate >= computeStartDateTime)
                             {
-                                if (ComputeTimeWindowsObjectType == ObjectType.Directories)
+                                if (ComputeTimeWindowsObjectType == ObjectType.Directory)
                                 {
                                     intersectStartDateTime = dir.StartDate;
                                     intersectEndDateTime = dir.EndDate;

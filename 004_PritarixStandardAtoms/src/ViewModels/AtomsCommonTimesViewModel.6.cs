@@ -104,7 +104,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
           };
       }
 
-      allUpdatedPendingUpdate = allAtoms.AnyElements(atom => atom.SelectedParameters.SampleRatePending);
+      allUpdatedPendingUpdate = allAtoms.AnyElements(atom => atom.SampleRate.PendingUpdate);
 
       SampleRatesViewModel.PendingUpdate = allUpdatedPendingUpdate;
     }
@@ -198,7 +198,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
           };
       }
 
-      allGainsPendingUpdate = allAtoms.AnyElements(atom => atom.SelectedParameters.GainPending);
+      allGainsPendingUpdate = allAtoms.AnyElements(atom => atom.Gain.PendingUpdate);
 
       GainsViewModel.PendingUpdate = allGainsPendingUpdate;
     }

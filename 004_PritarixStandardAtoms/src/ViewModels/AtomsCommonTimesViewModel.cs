@@ -594,9 +594,9 @@ namespace Pritarix.Standard.Atoms.ViewModels
                     ByteUnit filesSizeUnit = default(ByteUnit);
                     ByteUnit filesDownloadedSizeUnit = default(ByteUnit);
                     ByteUnit filesNotDownloadedSizeUnit = default(ByteUnit);
-                    FormattedSelectedFilesSize = UnitFormat.FormatFilesSize((double)SelectedFilesSizeInBytes, ref filesSizeUnit);
-                    FormattedSelectedFilesDownloadedSize = UnitFormat.FormatFilesSize((double)SelectedFilesDownloadedSizeInBytes, ref filesDownloadedSizeUnit);
-                    FormattedSelectedFilesNotDownloadedSize = UnitFormat.FormatFilesSize((double)SelectedFilesNotDownloadedSizeInBytes, ref filesNotDownloadedSizeUnit);
+                    FormattedSelectedFilesSize = UnitFormat.FormatFilesSize((double)SelectedFilesSizeInBytes, out filesSizeUnit);
+                    FormattedSelectedFilesDownloadedSize = UnitFormat.FormatFilesSize((double)SelectedFilesDownloadedSizeInBytes, out filesDownloadedSizeUnit);
+                    FormattedSelectedFilesNotDownloadedSize = UnitFormat.FormatFilesSize((double)SelectedFilesNotDownloadedSizeInBytes, out filesNotDownloadedSizeUnit);
                 }
             }
 

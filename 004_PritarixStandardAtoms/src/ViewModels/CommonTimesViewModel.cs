@@ -12,6 +12,19 @@ namespace Pritarix.Standard.Atoms.ViewModels
             ItemName = "CommonTimesViewModel";
         }
 
+        public bool IgnoreInComputeTimeWindow
+        {
+            get => Atom?.IgnoreInComputeTimeWindow ?? false;
+            set
+            {
+                if (Atom != null && Atom.IgnoreInComputeTimeWindow != value)
+                {
+                    Atom.IgnoreInComputeTimeWindow = value;
+                    OnPropertyChanged();
+                }
+            }
+        }
+
         protected virtual bool CanDeleteSelectedWarning()
         {
             return false;
