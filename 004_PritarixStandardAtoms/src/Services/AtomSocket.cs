@@ -262,7 +262,6 @@ namespace Pritarix.Standard.Atoms.Services
         {
             if (!WaitForClientTCPReceiverTaskToExitIfNeeded())
             {
-                _receiverThread?.Abort();
                 _receiverThread = null;
                 CloseSocket("Aborting brutally TCP receiver");
                 _clientTCPReceiverTaskExitEvent?.Set();
@@ -413,7 +412,6 @@ namespace Pritarix.Standard.Atoms.Services
 
                 msgError = "Waiting timeout. Client TCP receiver task did not exit so killing task brutally for Atom " + Atom?.SerialNumber + " with IP " + Atom?.IP + " on Adapter IP " + Atom?.AtomsGroup?.NetworkInterface?.AdapterIP;
                 LogManager.WriteAll(msgError, "", LogMessageType.Error);
-                _receiverThread?.Abort();
                 _receiverThread = null;
                 CloseSocket("WaitForClientTCPReceiverTaskToExitIfNeeded");
                 _clientTCPReceiverTaskExitEvent?.Set();
@@ -424,7 +422,6 @@ namespace Pritarix.Standard.Atoms.Services
                 msgError = "Exception when waiting for existing client TCP receiver task to exit : " + e.Message;
                 LogManager.WriteAll(msgError, e.StackTrace, LogMessageType.Error);
             }
-            _receiverThread?.Abort();
             _receiverThread = null;
             CloseSocket("Aborting brutally TcpClientPacketReceiver");
             _clientTCPReceiverTaskExitEvent?.Set();
