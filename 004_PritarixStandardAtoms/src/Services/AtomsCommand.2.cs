@@ -37,7 +37,7 @@ namespace Pritarix.Standard.Atoms.Services
 				return await x.AtomSocket.GetFilesData(selection, timePeriod);
 			}
 
-			bool value = await NetworkInterfaceCommand(atoms.NetworkInterface, func, true, selectionType, selectionType, timePeriodCollection);
+			bool value = await GroupCommand(atoms, func, true, selectionType, selectionType, timePeriodCollection);
 			return value;
 		}
 
@@ -143,7 +143,7 @@ namespace Pritarix.Standard.Atoms.Services
 				return await x.AtomSocket.DeleteDirectories(selection, timePeriod);
 			}
 
-			bool value = await NetworkInterfaceCommand(atoms.NetworkInterface, func, true, selectionType, selectionType, timePeriodCollection);
+			bool value = await GroupCommand(atoms, func, true, selectionType, selectionType, timePeriodCollection);
 			return value;
 		}
 
