@@ -48,10 +48,12 @@ namespace Pritarix.Tests.Atoms
                     return atom;
                 }).ToList();
 
+            var (objectType, mode) = (AtomsCommonTimesViewModel.ComputeTimeWindowsObjectType, AtomsCommonTimesViewModel.ComputeTimeWindowMode);
             AtomsCommonTimesViewModel.ComputeTimeWindowsObjectType = ObjectType.Directory;
             AtomsCommonTimesViewModel.ComputeTimeWindowMode = OperationRange.FullRange;
-            using var commonTimes = new AtomsCommonTimesViewModel(atoms);
-            await commonTimes.ComputeTimeWindowsAsync();
+            using (var commonTimes = new AtomsCommonTimesViewModel(atoms))
+                await commonTimes.ComputeTimeWindowsAsync();
+            (AtomsCommonTimesViewModel.ComputeTimeWindowsObjectType, AtomsCommonTimesViewModel.ComputeTimeWindowMode) = (objectType, mode);
 
             var window = Assert.Single(AtomsCommonTimesViewModel.MarkersRangeCollection.Markers);
             Assert.Equal((new DateTime(2024, 3, 15, 12, 0, 0), new DateTime(2024, 3, 15, 13, 0, 0)), (window.StartDate, window.EndDate));
