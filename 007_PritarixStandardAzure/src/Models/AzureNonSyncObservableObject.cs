@@ -1,5 +1,4 @@
 using Pritarix.Standard.Azure.Models;
-using Pritarix.Standard.Data;
 using Pritarix.Standard.MVVM;
 
 using Microsoft.WindowsAzure.MobileServices;

@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using Pritarix.Standard.Assemblies;
 using System.Net.Http;
 using Newtonsoft.Json;
 using System.Net.Http.Headers;

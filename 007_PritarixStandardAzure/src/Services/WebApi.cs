@@ -1,7 +1,6 @@
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
-using Pritarix.Standard.Assemblies;
 using Newtonsoft.Json;
 using System.Text;
 using System.Net.Http.Headers;

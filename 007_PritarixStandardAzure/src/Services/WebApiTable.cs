@@ -1,5 +1,4 @@
 using Pritarix.Standard.Azure.Models;
-using Pritarix.Standard.Data;
 using Microsoft.WindowsAzure.MobileServices;
 using System;
 using System.Collections.Generic;
