@@ -69,7 +69,7 @@ namespace Pritarix.Standard.Azure.Services
                     if (!loggedIn) return null;
                 }
 
-                await this.AzureService.Initialize();
+                await Initialize();
 
                 if (OffLineSyncEnable)
                 {
@@ -109,7 +109,7 @@ namespace Pritarix.Standard.Azure.Services
 
             try
             {
-                await this.AzureService.Initialize();
+                await Initialize();
             }
             catch (Exception)
             {
@@ -146,7 +146,7 @@ namespace Pritarix.Standard.Azure.Services
                 if (!loggedIn) return null;
             }
 
-            await this.AzureService.Initialize();
+            await Initialize();
 
             if (OffLineSyncEnable)
             {
@@ -175,7 +175,7 @@ namespace Pritarix.Standard.Azure.Services
                     if (!loggedIn) return null;
                 }
 
-                await this.AzureService.Initialize();
+                await Initialize();
 
                 if (OffLineSyncEnable)
                 {
@@ -212,7 +212,7 @@ namespace Pritarix.Standard.Azure.Services
                     if (!loggedIn) return null;
                 }
 
-                await this.AzureService.Initialize();
+                await Initialize();
 
                 if (OffLineSyncEnable)
                 {
@@ -252,7 +252,7 @@ namespace Pritarix.Standard.Azure.Services
                     if (!loggedIn) return count;
                 }
 
-                await this.AzureService.Initialize();
+                await Initialize();
 
                 IEnumerable<T> azureSource;
                 if (OffLineSyncEnable)
@@ -296,7 +296,7 @@ namespace Pritarix.Standard.Azure.Services
                     if (!loggedIn) return count;
                 }
 
-                await this.AzureService.Initialize();
+                await Initialize();
 
                 IEnumerable<T> azureSource;
                 if (OffLineSyncEnable)
@@ -340,7 +340,7 @@ namespace Pritarix.Standard.Azure.Services
                     if (!loggedIn) return null;
                 }
 
-                await this.AzureService.Initialize();
+                await Initialize();
 
                 if (OffLineSyncEnable)
                 {
@@ -376,7 +376,7 @@ namespace Pritarix.Standard.Azure.Services
                 if (!loggedIn) return false;
             }
 
-            await this.AzureService.Initialize();
+            await Initialize();
 
             if (OffLineSyncEnable)
             {

@@ -28,11 +28,13 @@ namespace Pritarix.Standard.Azure.Mag.Models.Survey
 
         public FieldNote(TimedPosition position, string note = null)
         {
-
+            TimedGPSPosition = position;
+            Note = note;
         }
         public FieldNote(double latitude, double longitude, string note = null)
         {
-
+            TimedGPSPosition = new TimedPosition(latitude, longitude);
+            Note = note;
         }
     }
 }
