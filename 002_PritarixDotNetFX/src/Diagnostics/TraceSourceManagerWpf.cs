@@ -44,27 +44,22 @@ namespace Pritarix.DotNetFX.Diagnostics
         {
             switch (messageType)
             {
-                case LogMessageType.Verbosity_3:
+                case LogMessageType.Verbose:
                     TraceSource.Listeners["XmlWriterTraceListener"].TraceOutputOptions =
                         TraceOptions.DateTime | TraceOptions.Timestamp | TraceOptions.ProcessId
                         | TraceOptions.ThreadId | TraceOptions.Callstack;
                     break;
-                case LogMessageType.ApplicationWarning:
+                case LogMessageType.Warning:
                     TraceSource.Listeners["XmlWriterTraceListener"].TraceOutputOptions = TraceOptions.DateTime;
                     break;
-                case LogMessageType.Verbosity_1:
-                    TraceSource.Listeners["XmlWriterTraceListener"].TraceOutputOptions =
-                        TraceOptions.DateTime | TraceOptions.Timestamp | TraceOptions.ProcessId | TraceOptions.ThreadId |
-                        TraceOptions.Callstack;
-                    break;
-                case LogMessageType.ApplicationError:
+                case LogMessageType.Error:
                     TraceSource.Listeners["XmlWriterTraceListener"].TraceOutputOptions = TraceOptions.DateTime;
                     break;
-                case LogMessageType.ApplicationEvent:
+                case LogMessageType.Information:
                     TraceSource.Listeners["XmlWriterTraceListener"].TraceOutputOptions =
                         TraceOptions.DateTime | TraceOptions.Timestamp | TraceOptions.ProcessId | TraceOptions.ThreadId;
                     break;
-                case LogMessageType.RawMessage:
+                case LogMessageType.NoLabel:
                     SetNoTraceOutputOptions();
                     break;
                 default:
@@ -99,7 +94,7 @@ namespace Pritarix.DotNetFX.Diagnostics
                 }
 
                 if (TraceSource.Switch.ShouldTrace(traceEventType)) {
-                    if (logMessageType == LogMessageType.RawMessage) {
+                    if (logMessageType == LogMessageType.NoLabel) {
                         TraceSource.TraceData(traceEventType, 1, navigator);
                     } else {
                         TraceSource.TraceData(traceEventType, 1, navigator);
@@ -126,7 +121,7 @@ namespace Pritarix.DotNetFX.Diagnostics
                 TraceEventType traceEventType = (TraceEventType)0;
                 TraceEventType traceEventType2 = TraceEventType.Verbose;
 
-                if (logMessageType == LogMessageType.RawMessage) {
+                if (logMessageType == LogMessageType.NoLabel) {
                     TraceSource.Listeners["XmlWriterTraceListener"].TraceOutputOptions = TraceOptions.None;
                     sb.Append(logMessage.BasicMessage);
                     TraceSource.TraceInformation(sb.ToString());
@@ -151,7 +146,7 @@ namespace Pritarix.DotNetFX.Diagnostics
                     TraceSource?.Flush();
 
                         switch (logMessageType) {
-                            case LogMessageType.ApplicationError:
+                            case LogMessageType.Error:
                                 sb.Append(logMessage.BasicMessage).Append(": ").Append(Environment.NewLine);
                                 sb.Append("\t(File: ").Append(logMessage.CallingFilePath).Append(" Method: ").Append(logMessage.CallingMethod).Append(" Line: ")
                                            .Append(logMessage.CallingFileLineNumber).Append(")");
@@ -159,14 +154,14 @@ namespace Pritarix.DotNetFX.Diagnostics
                                 TraceSource.Listeners["XmlWriterTraceListener"].TraceOutputOptions = TraceOptions.DateTime;
                                 break;
 
-                            case LogMessageType.ApplicationWarning:
+                            case LogMessageType.Warning:
                                 sb.Append(logMessage.BasicMessage).Append(": ").Append(Environment.NewLine);
                                 sb.Append("\t(File: ").Append(logMessage.CallingFilePath).Append(" Method: ").Append(logMessage.CallingMethod).Append(" Line: ").Append(logMessage.CallingFileLineNumber).Append(")");
                                 traceEventType = TraceEventType.Warning;
                                 TraceSource.Listeners["XmlWriterTraceListener"].TraceOutputOptions = TraceOptions.DateTime;
                                 break;
 
-                            case LogMessageType.ApplicationEvent:
+                            case LogMessageType.Information:
                                 sb.Append(logMessage.BasicMessage).Append(": ").Append(Environment.NewLine);
                                 sb.Append("\t(File: ").Append(logMessage.CallingFilePath).Append(" Method: ").Append(logMessage.CallingMethod).Append(" Line: ")
                                            .Append(logMessage.CallingFileLineNumber).Append(")");
@@ -174,18 +169,11 @@ namespace Pritarix.DotNetFX.Diagnostics
                                 TraceSource.Listeners["XmlWriterTraceListener"].TraceOutputOptions = TraceOptions.DateTime | TraceOptions.Timestamp | TraceOptions.ProcessId | TraceOptions.ThreadId;
                                 break;
 
-                            case LogMessageType.Verbosity_3:
+                            case LogMessageType.Verbose:
                                 sb.Append(logMessage.BasicMessage).Append(": ").Append(Environment.NewLine);
                                 sb.Append("\t(File: ").Append(logMessage.CallingFilePath).Append(" Method: ")
                                            .Append(logMessage.CallingMethod).Append(" Line: ").Append(logMessage.CallingFileLineNumber).Append(")");
                                 traceEventType = TraceEventType.Critical;
-                                TraceSource.Listeners["XmlWriterTraceListener"].TraceOutputOptions = TraceOptions.DateTime | TraceOptions.Timestamp | TraceOptions.ProcessId | TraceOptions.ThreadId | TraceOptions.Callstack;
-                                break;
-
-                            case LogMessageType.Verbosity_1:
-                                sb.Append(logMessage.BasicMessage).Append(": ").Append(Environment.NewLine);
-                                sb.Append("\t(File: ").Append(logMessage.CallingFilePath).Append(" Method: ").Append(logMessage.CallingMethod).Append(" Line: ").Append(logMessage.CallingFileLineNumber).Append(")");
-                                traceEventType = TraceEventType.Error;
                                 TraceSource.Listeners["XmlWriterTraceListener"].TraceOutputOptions = TraceOptions.DateTime | TraceOptions.Timestamp | TraceOptions.ProcessId | TraceOptions.ThreadId | TraceOptions.Callstack;
                                 break;
 
