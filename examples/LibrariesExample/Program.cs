@@ -146,8 +146,8 @@ namespace LibrariesExample
         static void Circle()
         {
             Section("Circle (GeoCircle)");
-            var circle = new GeoCircle();
-            circle.UpdateCircle(new BasicPosition(45.0, 5.0), 100);
+            var circle = new GeoCircle { RadiusInMeter = 100 };
+            circle.UpdateCircle(new BasicPosition(45.0, 5.0), circle.RadiusInMeter);
             var north = circle.CirconferencePositions[0];
             Console.WriteLine($"{circle.CirconferencePositions.Count} points, north point {north.Latitude:F5}, {north.Longitude:F5}, " +
                               $"{GeoPosition.CalculateDistance(circle.Center, north):F1} m from the center");
