@@ -79,9 +79,13 @@ namespace LibrariesExample
             };
             Console.WriteLine($"logged in: {await service.LoginAsync()} as {service.AzureUserId}");
 
+            AzureSyncTableLocator.Instance.Add<SurveyInfo>();
             var table = new AzureSyncTable<StationInfo>(service);
             var station = await table.CreateAsync(new StationInfo { Line = 2, Station = 20 });
             Console.WriteLine($"created  {station.Id} (offline sync: {table.OffLineSyncEnable})");
+            var surveys = AzureSyncTableLocator.Instance.Resolve<SurveyInfo>();
+            var survey = await surveys.CreateAsync(new SurveyInfo { SurveyName = "Synced survey" });
+            Console.WriteLine($"located  survey table: created '{(await surveys.ReadAsync(survey.Id)).SurveyName}'");
             station.Station = 21;
             await table.UpdateAsync(station);
             var read = await table.ReadAsync(station.Id);
