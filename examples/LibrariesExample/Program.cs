@@ -79,9 +79,13 @@ namespace LibrariesExample
             };
             Console.WriteLine($"logged in: {await service.LoginAsync()} as {service.AzureUserId}");
 
+            AzureSyncTableLocator.Instance.Add<SurveyInfo>();
             var table = new AzureSyncTable<StationInfo>(service);
             var station = await table.CreateAsync(new StationInfo { Line = 2, Station = 20 });
             Console.WriteLine($"created  {station.Id} (offline sync: {table.OffLineSyncEnable})");
+            var surveys = AzureSyncTableLocator.Instance.Resolve<SurveyInfo>();
+            var survey = await surveys.CreateAsync(new SurveyInfo { SurveyName = "Synced survey" });
+            Console.WriteLine($"located  survey table: created '{(await surveys.ReadAsync(survey.Id)).SurveyName}'");
             station.Station = 21;
             await table.UpdateAsync(station);
             var read = await table.ReadAsync(station.Id);
@@ -146,8 +150,8 @@ namespace LibrariesExample
         static void Circle()
         {
             Section("Circle (GeoCircle)");
-            var circle = new GeoCircle();
-            circle.UpdateCircle(new BasicPosition(45.0, 5.0), 100);
+            var circle = new GeoCircle { RadiusInMeter = 100 };
+            circle.UpdateCircle(new BasicPosition(45.0, 5.0), circle.RadiusInMeter);
             var north = circle.CirconferencePositions[0];
             Console.WriteLine($"{circle.CirconferencePositions.Count} points, north point {north.Latitude:F5}, {north.Longitude:F5}, " +
                               $"{GeoPosition.CalculateDistance(circle.Center, north):F1} m from the center");
