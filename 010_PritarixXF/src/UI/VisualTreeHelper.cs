@@ -1,4 +1,3 @@
-using Pritarix.Standard.Utils;
 using System;
 using System.Collections;
 using System.Collections.Generic;

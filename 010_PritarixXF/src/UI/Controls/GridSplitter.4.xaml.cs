@@ -8,7 +8,7 @@ namespace Pritarix.XF.UI.Controls
 	public partial class GridSplitter : ContentView
 	{
 		#region Update Splitter Definition
-		private void UpdateRow(double offsetY)
+		private void UpdateRow(double offsetY = 0)
 		{
 			if (!(Parent is Grid Grid1)) return;
 			var rowIndex = Grid.GetRow(this);
@@ -59,7 +59,7 @@ namespace Pritarix.XF.UI.Controls
 			AdjustRowsHeight(Grid1, true);
 		}
 
-		private void UpdateColumn(double offsetX)
+		private void UpdateColumn(double offsetX = 0)
 		{
 			if (!(Parent is Grid Grid1)) return;
 			var colIndex = Grid.GetColumn(this);

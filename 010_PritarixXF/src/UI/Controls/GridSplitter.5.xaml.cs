@@ -106,7 +106,7 @@ namespace Pritarix.XF.UI.Controls
 
             // Splitter frames
             var splitterFrameBaseStyle = new Style(typeof(Frame));
-            splitterFrameBaseStyle.Setters.Add(new Setter { Property = Layout.PaddingProperty, Value = new Thickness(1d) });
+            splitterFrameBaseStyle.Setters.Add(new Setter { Property = Xamarin.Forms.Layout.PaddingProperty, Value = new Thickness(1d) });
             splitterFrameBaseStyle.Setters.Add(new Setter { Property = Frame.HasShadowProperty, Value = true });
             splitterFrameBaseStyle.Setters.Add(new Setter { Property = View.VerticalOptionsProperty, Value = LayoutOptions.FillAndExpand });
             splitterFrameBaseStyle.Setters.Add(new Setter { Property = View.HorizontalOptionsProperty, Value = LayoutOptions.FillAndExpand });
@@ -127,7 +127,7 @@ namespace Pritarix.XF.UI.Controls
             var splitterGridStyle = new Style(typeof(Grid));
             splitterGridStyle.Setters.Add(new Setter { Property = VisualElement.BackgroundColorProperty, Value = new Binding("BackgroundColor", source: this) });
             splitterGridStyle.Setters.Add(new Setter { Property = View.MarginProperty, Value = new Thickness(0d) });
-            splitterGridStyle.Setters.Add(new Setter { Property = Layout.PaddingProperty, Value = new Thickness(0d) });
+            splitterGridStyle.Setters.Add(new Setter { Property = Xamarin.Forms.Layout.PaddingProperty, Value = new Thickness(0d) });
             splitterGridStyle.Setters.Add(new Setter { Property = Grid.ColumnSpacingProperty, Value = 0d });
             splitterGridStyle.Setters.Add(new Setter { Property = Grid.RowSpacingProperty, Value = 0d });
             resources.Add("splitterGridStyle", splitterGridStyle);

@@ -18,21 +18,21 @@ namespace Pritarix.XF.UI.Controls
 
         public static readonly Color DefaultToolItemBackgroundColor = Color.FromHex("#40ffffff");
 
-        public static readonly ImageSource DefaultMinimizeRowImageSource = ImageSource.FromResource("Pritarix.XF.Assets.minimizeRow.png", null);
+        public static readonly ImageSource DefaultMinimizeRowImageSource = ImageSource.FromResource("Pritarix.XF.Assets.minimizeRow.png", typeof(GridSplitter));
 
-        public static readonly ImageSource DefaultMinimizeColumnImageSource = ImageSource.FromResource("Pritarix.XF.Assets.minimizeColumn.png", null);
+        public static readonly ImageSource DefaultMinimizeColumnImageSource = ImageSource.FromResource("Pritarix.XF.Assets.minimizeColumn.png", typeof(GridSplitter));
 
-        public static readonly ImageSource DefaultMaximizeRowImageSource = ImageSource.FromResource("Pritarix.XF.Assets.maximizeRow.png", null);
+        public static readonly ImageSource DefaultMaximizeRowImageSource = ImageSource.FromResource("Pritarix.XF.Assets.maximizeRow.png", typeof(GridSplitter));
 
-        public static readonly ImageSource DefaultMaximizeColumnImageSource = ImageSource.FromResource("Pritarix.XF.Assets.maximizeColumn.png", null);
+        public static readonly ImageSource DefaultMaximizeColumnImageSource = ImageSource.FromResource("Pritarix.XF.Assets.maximizeColumn.png", typeof(GridSplitter));
 
-        public static readonly ImageSource DefaultRestoreRowImageSource = ImageSource.FromResource("Pritarix.XF.Assets.restore.png", null);
+        public static readonly ImageSource DefaultRestoreRowImageSource = ImageSource.FromResource("Pritarix.XF.Assets.restore.png", typeof(GridSplitter));
 
-        public static readonly ImageSource DefaultRestoreColumnImageSource = ImageSource.FromResource("Pritarix.XF.Assets.restore.png", null);
+        public static readonly ImageSource DefaultRestoreColumnImageSource = ImageSource.FromResource("Pritarix.XF.Assets.restore.png", typeof(GridSplitter));
 
-        public static readonly ImageSource DefaultPreviousFullMaximizeRowImageSource = ImageSource.FromResource("Pritarix.XF.Assets.previousFullMaximizeRow.png", null);
+        public static readonly ImageSource DefaultPreviousFullMaximizeRowImageSource = ImageSource.FromResource("Pritarix.XF.Assets.previousFullMaximizeRow.png", typeof(GridSplitter));
 
-        public static readonly ImageSource DefaultPreviousFullMaximizeColumnImageSource = ImageSource.FromResource("Pritarix.XF.Assets.previousFullMaximizeColumn.png", null);
+        public static readonly ImageSource DefaultPreviousFullMaximizeColumnImageSource = ImageSource.FromResource("Pritarix.XF.Assets.previousFullMaximizeColumn.png", typeof(GridSplitter));
 
         public static readonly BindableProperty VerticalOrientationProperty = BindableProperty.Create(nameof(VerticalOrientation), typeof(bool), typeof(GridSplitter), true, BindingMode.TwoWay);
         public static readonly BindableProperty SplitterSizeProperty = BindableProperty.Create(nameof(SplitterSize), typeof(double), typeof(GridSplitter), 20.0, BindingMode.TwoWay);

@@ -6,7 +6,7 @@ namespace Pritarix.XF.UI.Controls
 {
     public partial class GridSplitter : ContentView
 	{
-        private sealed partial class u
+        private sealed partial class HorizontalTemplateLoader
         {
             internal object LoadDataTemplate()
             {

@@ -6,7 +6,7 @@ namespace Pritarix.XF.UI.Controls
 {
 	public partial class GridSplitter : ContentView
 	{
-		private sealed partial class t
+		private sealed partial class VerticalTemplateLoader
 		{
 			internal object LoadDataTemplate()
 			{

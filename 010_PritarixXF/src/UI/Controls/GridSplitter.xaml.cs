@@ -4,7 +4,7 @@ using Pritarix.Standard.Models.Diagnostics;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
-using VisualTreeHelper = Pritarix.XF.UI.Controls.VisualTreeHelper;
+using VisualTreeHelper = Pritarix.XF.UI.VisualTreeHelper;
 
 namespace Pritarix.XF.UI.Controls
 {

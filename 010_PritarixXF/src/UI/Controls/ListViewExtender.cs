@@ -4,10 +4,6 @@ using System.Threading;
 using Xamarin.Forms;
 
 using Pritarix.Standard;
-using Pritarix.Standard.UI.Controls.Charts;
-using Pritarix.Standard.UI.Controls.Annotations;
-using Pritarix.Standard.UI.Controls.Axes;
-using Pritarix.Standard.UI.Controls.Skia;
 
 namespace Pritarix.XF.UI.Controls
 {

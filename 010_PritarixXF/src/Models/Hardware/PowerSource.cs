@@ -1,0 +1,11 @@
+namespace Pritarix.XF.Models.Hardware
+{
+    public enum PowerSource
+    {
+        Battery,
+        AC,
+        USB,
+        Wireless,
+        Other
+    }
+}

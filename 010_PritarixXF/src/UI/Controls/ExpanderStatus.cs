@@ -1,0 +1,10 @@
+namespace Pritarix.XF.UI.Controls
+{
+    public enum ExpanderStatus
+    {
+        Collapsing,
+        Collapsed,
+        Expanding,
+        Expanded
+    }
+}

@@ -1,0 +1,27 @@
+using Xamarin.Forms;
+
+namespace Pritarix.XF.UI.Controls
+{
+    /// <summary>
+    /// What InitializeComponent (GridSplitter.5) sets and the two template loaders (GridSplitter.cs, .7) read:
+    /// the named elements of the splitter and, per loader, the splitter and the chain of parents of its template.
+    /// </summary>
+    public partial class GridSplitter : ContentView
+    {
+        private GridSplitter gridSplitter;
+        private ResourceDictionary gridSplitterResourceDictionnary;
+        private Style gridSplitterStyle;
+
+        private sealed partial class VerticalTemplateLoader
+        {
+            internal GridSplitter root;
+            internal object[] parentValues;
+        }
+
+        private sealed partial class HorizontalTemplateLoader
+        {
+            internal GridSplitter root;
+            internal object[] parentValues;
+        }
+    }
+}

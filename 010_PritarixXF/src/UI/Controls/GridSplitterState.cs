@@ -1,0 +1,10 @@
+namespace Pritarix.XF.UI.Controls
+{
+    public enum GridSplitterState
+    {
+        Normal,
+        Minimized,
+        Maximized,
+        FullMaximized
+    }
+}
