@@ -11,12 +11,12 @@ namespace Pritarix.XF.ViewModels
                new AcquisitionMode
                 {
                     Name = LibResources.AcquisitionModeContinuous,
-                    Id = Mode.Continuous
+                    Id = Mode.CONTINUOUS
                 },
                new AcquisitionMode
                 {
                     Name = LibResources.AcquisitionModeDiscrete,
-                    Id = Mode.Discrete
+                    Id = Mode.DISCRETE
                 }
         };
         public AcquisitionModeViewModel()

@@ -42,7 +42,7 @@ namespace Pritarix.XF.ViewModels
 		}
         public GPSListener (GPSMode mode)
 		{
-            if (mode == GPSMode.Simulation)            
+            if (mode == GPSMode.SIMULATOR)            
             {
                 AttachGPSSimulator(new GPSSimulatorViewModel());
             }

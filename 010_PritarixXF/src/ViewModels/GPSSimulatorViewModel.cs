@@ -2,7 +2,6 @@ using System;
 using Pritarix.Standard.Azure.Location;
 using Pritarix.Standard.Azure.Location.Events;
 using Pritarix.Standard.Azure.Mag.Models.Hardware.Events;
-using Pritarix.Standard.Azure.Mag.Models.Magnetics;
 using System.Threading;
 using Pritarix.Standard.MVVM;
 
@@ -280,10 +279,10 @@ namespace Pritarix.XF.ViewModels
         {
             switch (e.KeyType)
             {
-                case KeyType.KeyOn:
+                case KeyType.Mark:
                     break;
 
-                case KeyType.RightArrow:
+                case KeyType.End:
                     double turnRightBearing = UserBearing;
                     if (turnRightBearing >= 0)
                     {
@@ -298,7 +297,7 @@ namespace Pritarix.XF.ViewModels
                     _endOfLineReached = true;
                     break;
 
-                case KeyType.LeftArrow:
+                case KeyType.Pause:
                     if (_endOfLineReached)
                     {
                         _endOfLineReached = false;

@@ -19,7 +19,7 @@ namespace Pritarix.XF.ViewModels
             Line            = 0;
             Station         = 0;
             TabletUtcTime   = DateTime.UtcNow;
-            StationType     = MarkerType.Normal;
+            StationType     = MarkerType.INTERMEDIATE;
         }
 
         public void ResetStationNumber() =>

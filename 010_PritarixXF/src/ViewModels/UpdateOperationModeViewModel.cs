@@ -15,10 +15,10 @@ namespace Pritarix.XF.ViewModels
         {
             UpdateOperationModeList = new List<UpdateOperationMode>
             {
-                new UpdateOperationMode { Name = LibResources.ByTime,              Id = UpdateOperationType.Time},
-                new UpdateOperationMode { Name = LibResources.ByDistance,          Id = UpdateOperationType.Distance},
-                new UpdateOperationMode { Name = LibResources.ByTimeOrDistance,    Id = UpdateOperationType.TimeOrDistance},
-                new UpdateOperationMode { Name = LibResources.ByTimeAndDistance,   Id = UpdateOperationType.TimeAndDistance}
+                new UpdateOperationMode { Name = LibResources.ByTime,              Id = UpdateOperationType.BY_TIME},
+                new UpdateOperationMode { Name = LibResources.ByDistance,          Id = UpdateOperationType.BY_DISTANCE},
+                new UpdateOperationMode { Name = LibResources.ByTimeOrDistance,    Id = UpdateOperationType.BY_TIME_OR_DISTANCE},
+                new UpdateOperationMode { Name = LibResources.ByTimeAndDistance,   Id = UpdateOperationType.BY_TIME_AND_DISTANCE}
             };
             SelectedMode = UpdateOperationModeList[0];
         }            
