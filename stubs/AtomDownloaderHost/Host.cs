@@ -7,6 +7,7 @@
  */
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
 
 using Xamarin.Forms;
@@ -60,6 +61,7 @@ namespace Pritarix.AtomDownloaderHost
                 DependencyService.Register<ISystemResourcesProvider, DesktopSystemResources>();
 
                 // Pritarix.XF.Droid.Helper.Init
+                Pritarix.XF.Helper.Init();
                 DesktopFileHelper.Folder = host.Folder;
                 DesktopNativeAppHelper.Close = host.Close;
                 DependencyService.Register<ITextSize, DesktopTextSize>();
@@ -121,6 +123,12 @@ namespace Pritarix.AtomDownloaderHost
         /// <summary>The back button, as MainActivity.OnBackPressed: the page's own back action, else the main page's; unhandled, the app closes.</summary>
         public void Back()
         {
+            var page = Application.Current?.MainPage?.Navigation.NavigationStack.LastOrDefault() as ContentPageExtended;
+            if (page?.CustomBackButtonAction != null)
+            {
+                page.CustomBackButtonAction();
+                return;
+            }
             if (!(Application.Current?.MainPage?.SendBackButtonPressed() ?? false))
                 Close();
         }
