@@ -77,6 +77,7 @@ namespace AtomDevice
         public int BeepCount { get; private set; }
         public int WifiResetCount { get; private set; }
         public int DiscoveryReplyCount { get; private set; }
+        public int FileDataRequestCount { get; private set; }
         public bool IsConnected => _stream != null;
 
         /// <summary>The streamed signal: a 2 Hz sine per channel (1, 2, 3 mV peak, 120 degrees apart), in microvolts.</summary>
@@ -326,6 +327,7 @@ namespace AtomDevice
             switch (command.Length >= 6 ? command.Substring(0, 6) : command)
             {
                 case "001000":
+                    FileDataRequestCount++;
                     Send(FileData(argument));
                     break;
                 case "004000":
