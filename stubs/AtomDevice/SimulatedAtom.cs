@@ -140,9 +140,9 @@ namespace AtomDevice
                 return;
             }
 
+            Disconnect();
             WifiResetCount++;
             Log("Wi-Fi module reset: TCP connection dropped");
-            Disconnect();
         }
 
         /// <summary>Discovery reply, 133 Latin-1 bytes, at the offsets 004's AtomFieldsParser reads.</summary>

@@ -1,0 +1,50 @@
+/*
+ * The real-time monitor run from AtomsCommand against a stand-in Atom device.
+ */
+using System;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using AtomDevice;
+using Pritarix.Standard.Atoms.Models;
+using Pritarix.Standard.Atoms.Services;
+using Pritarix.Standard.Atoms.Services.RealTimeMonitor;
+using Xunit;
+
+namespace Pritarix.Tests.Device
+{
+    [Collection("Atom device")]
+    public class RealTimeMonitorTests
+    {
+        [Fact]
+        public void RealTimeMonitor_FillsDataSamplesWithTheDeviceSignal_AndStops()
+        {
+            using var rig = new DeviceRig(components: 3);
+            Atom atom = rig.WaitForAtoms()[0];
+
+            Assert.True(DeviceRig.Run(() => AtomsCommand.StartRealTimeMonitor(atom)));
+            Assert.True(DeviceRig.WaitUntil(() => atom.AtomSocket.AtomRealTimeMonitor?.DataSamples.DataSampleList.Count >= 200));
+
+            AtomRealTimeMonitor monitor = atom.AtomSocket.AtomRealTimeMonitor;
+            Assert.Equal(3, monitor.RthNumberOfComponents);
+            Assert.Equal(4000, monitor.RthSampleRateInMicroSeconds);
+            DataSample[] samples;
+            lock (monitor.DataSamples.LockBuffer)
+            {
+                samples = monitor.DataSamples.DataSampleList.ToArray();
+            }
+            foreach (DataSample sample in samples)
+            {
+                long microSeconds = (sample.DateTime - DateTime.UnixEpoch).Ticks / 10;
+                Assert.Equal(SimulatedAtom.SignalInMicroVolts(microSeconds, 0) / 1000.0, sample.Channel1);
+                Assert.Equal(SimulatedAtom.SignalInMicroVolts(microSeconds, 1) / 1000.0, sample.Channel2);
+                Assert.Equal(SimulatedAtom.SignalInMicroVolts(microSeconds, 2) / 1000.0, sample.Channel3);
+            }
+
+            Assert.True(DeviceRig.Run(() => AtomsCommand.StopRealTimeMonitor(atom)));
+            Thread.Sleep(1500);
+            Assert.Empty(monitor.DataSamples.DataSampleList);
+            Assert.False(rig.Devices.Devices[0].RealTimeMonitor);
+        }
+    }
+}
