@@ -20,26 +20,13 @@ namespace Pritarix.Tests.Atoms
     /// </summary>
     public sealed class AtomsOnLoopback : IDisposable
     {
-        private sealed class Settings : AtomNetworkSettings, IPcGroupSettings, IPcSettings, INetworkInterfacesGroupSettings
-        {
-            public IPcSettings CommonPcSettings => this;
-            public INetworkInterfacesGroupSettings CommonNetworkInterfacesGroupSettings => this;
-            public ISpecialSettings SpecialSettings => null;
-            public string MirrorRootDirectoryInPC { get; set; }
-            public StringCollection SelectedNetworkAdaptersIP { get; set; } = new StringCollection { "127.0.0.255" };
-            public bool UpgradeSettings { get; set; }
-            public void LoadSettings() { }
-            public void SaveSettings() { }
-            public void SetDefaultSimpleMode() { }
-        }
-
         public NetworkInterface Adapter { get; }
 
         public AtomsOnLoopback()
         {
             Invoker.IsOnUIThread = () => false;
             // Ports 0: the PC side takes free ports, so runs never meet other programs; no broadcasts are sent.
-            var settings = new Settings
+            var settings = new Pritarix.Tests.Device.RigSettings
             {
                 AutoDiscoverAtomsOnStart = false, UdpLocalPort = 0, TcpLocalPort = 0, TcpCommandResponseTimeoutInMs = 3000,
                 MirrorRootDirectoryInPC = Path.Combine(Path.GetTempPath(), "pritarix-atoms-tests"),
