@@ -29,9 +29,9 @@ namespace Pritarix.XF.ViewModels
 			_batteryStatus = CurrentBattery.Status;
 			_powerSource = CurrentBattery.PowerSource;
 			_remainingChargeInPercent = CurrentBattery.RemainingChargeInPercent;
-			_formattedStatus = FormatBatteryStatus();
 			_batteryStatusString = GetBatteryStatusAsString();
 			_powerSourceString = GetPowerSourceAsString();
+			_formattedStatus = FormatBatteryStatus();
 
 			Xamarin.Forms.Device.StartTimer(TimeSpan.FromMilliseconds(2000), OnTimerTick);
 		}
@@ -41,9 +41,9 @@ namespace Pritarix.XF.ViewModels
 			BatteryStatus = CurrentBattery.Status;
 			PowerSource = CurrentBattery.PowerSource;
 			RemainingChargeInPercent = CurrentBattery.RemainingChargeInPercent;
-			FormattedStatus = FormatBatteryStatus();
 			BatteryStatusString = GetBatteryStatusAsString();
 			PowerSourceString = GetPowerSourceAsString();
+			FormattedStatus = FormatBatteryStatus();
 			return true;
 		}
 
