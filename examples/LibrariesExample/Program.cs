@@ -2,7 +2,9 @@
  * Calls each job of the libraries 007 (Pritarix.Standard.Azure), 008 (Pritarix.Standard.Azure.Location)
  * and 009 (Pritarix.Standard.Azure.Mag) once and prints what came back. Nothing leaves 127.0.0.1: the
  * cloud tables are the in-memory stand-in of stubs/AzureMobileClient, and the REST server is
- * stubs/RestServer, started here on a free loopback port. Run: dotnet run --project examples/LibrariesExample
+ * stubs/RestServer, started here on a free loopback port. The last section runs the GPS simulator, station,
+ * acquisition-mode and update-mode view models of 010 (Pritarix.XF) on these records.
+ * Run: dotnet run --project examples/LibrariesExample
  */
 using System;
 using System.Collections.Generic;
@@ -21,6 +23,8 @@ using Pritarix.Standard.Azure.Mag.Models.Hardware.Events;
 using Pritarix.Standard.Azure.Mag.Models.Survey;
 using Pritarix.Standard.Azure.Mag.Pin;
 using Pritarix.Standard.Azure.Services;
+using Pritarix.Tests.XF;
+using Pritarix.XF.ViewModels;
 using RestServer;
 
 namespace LibrariesExample
@@ -44,6 +48,7 @@ namespace LibrariesExample
             UserPositionThrottle();
             MapPins();
             Records();
+            FieldViewModels();
         }
 
         static void Section(string title) => Console.WriteLine(Environment.NewLine + "== " + title);
@@ -204,6 +209,45 @@ namespace LibrariesExample
 
             Key.KeyEvent += (s, e) => Console.WriteLine($"key         {e.KeyType} pressed");
             Key.SendKeyEvent(KeyType.Mark);
+        }
+
+        static void FieldViewModels()
+        {
+            Section("Simulated GPS track, station, acquisition and update modes (Pritarix.XF view models)");
+            // The simulator's timer hands its ticks to the Xamarin.Forms main thread: the tests' minimal platform stands in.
+            TestPlatform.Init();
+            GPSSimulatorViewModel._position = new TimedPosition(45.0, 5.0);
+            var simulator = new GPSSimulatorViewModel(5, 10, 100, 45);
+            var track = new List<TimedPosition>();
+            simulator.GPSPositionAdded += (s, e) => { lock (track) track.Add(e.GPSPosition); };
+            simulator.Start();
+            // The walker stands still until the key that sets it off along its line.
+            Key.SendKeyEvent(KeyType.Pause);
+            for (int i = 0; i < 30 && track.Count < 5; i++)
+                System.Threading.Thread.Sleep(100);
+            simulator.Stop();
+            lock (track)
+            {
+                foreach (var position in track.Take(5))
+                    Console.WriteLine($"gps         {position.Latitude:F7}, {position.Longitude:F7} at {position.UtcTime:HH:mm:ss.fff}");
+                Console.WriteLine($"track       {GeoPosition.CalculateDistance(track.First(), track.Last()):F2} m at bearing {simulator.UserBearing} deg");
+            }
+
+            var station = new StationInfoViewModel();
+            station.ResetPosition();
+            station.IncrementLineNumber();
+            station.IncrementStationNumber();
+            station.IncrementStationNumber();
+            station.TimedGPSPosition = track.Last();
+            Console.WriteLine($"station     line {station.Line} station {station.Station} {station.StationType} at {station.TimedGPSPosition.Latitude:F7}, {station.TimedGPSPosition.Longitude:F7}");
+
+            var acquisition = new AcquisitionModeViewModel();
+            acquisition.SelectedMode = acquisition.AcquisitionModeList.Last();
+            Console.WriteLine($"acquisition {string.Join(" / ", acquisition.AcquisitionModeList.Select(m => $"{m.Name} ({m.Id})"))}, selected {acquisition.DisplayedMode}");
+
+            var update = new UpdateOperationModeViewModel();
+            update.SelectedMode = update.UpdateOperationModeList[2];
+            Console.WriteLine($"update      {string.Join(" / ", update.UpdateOperationModeList.Select(m => $"{m.Name} ({m.Id})"))}, selected {update.DisplayedMode}");
         }
     }
 
