@@ -22,8 +22,8 @@ namespace Pritarix.AtomDownloader.WPF.Settings
 
             ComputeTimeWindowsObjectType = ObjectType.File;
 
-            FileListMode = OperationRange.All;
-            ComputeTimeWindowMode = OperationRange.All;
+            FileListMode = OperationRange.FullRange;
+            ComputeTimeWindowMode = OperationRange.FullRange;
 
             ShowHeaderColumn = false;
             ShowSerialNumberColumn = true;

@@ -277,7 +277,7 @@ namespace Pritarix.AtomDownloader.WPF.ViewModels
                     foreach (var item in valuesA)
                     {
                         if (item != null)
-                            item.Value = TotalFilesDownloaded;
+                            item.Value = (double)TotalFilesDownloaded;
                     }
                 }
 
@@ -287,7 +287,7 @@ namespace Pritarix.AtomDownloader.WPF.ViewModels
                     foreach (var item in valuesB)
                     {
                         if (item != null)
-                            item.Value = TotalFilesNotDownloaded;
+                            item.Value = (double)TotalFilesNotDownloaded;
                     }
                 }
 
@@ -297,7 +297,7 @@ namespace Pritarix.AtomDownloader.WPF.ViewModels
                     foreach (var item in valuesC)
                     {
                         if (item != null)
-                            item.Value = TotalBytesDownloaded;
+                            item.Value = (double)TotalBytesDownloaded;
                     }
                 }
 
@@ -307,7 +307,7 @@ namespace Pritarix.AtomDownloader.WPF.ViewModels
                     foreach (var item in valuesD)
                     {
                         if (item != null)
-                            item.Value = TotalBytesNotDownloaded;
+                            item.Value = (double)TotalBytesNotDownloaded;
                     }
                 }
 

@@ -2,7 +2,6 @@ using Pritarix.AtomDownloader.WPF.Views;
 using Pritarix.DotNetFX.NativeApis;
 using Pritarix.Standard.Atoms.Models;
 using Pritarix.Standard.Atoms.Services;
-using Pritarix.Standard.Atoms.Services.ATSP2;
 using Pritarix.Standard.MVVM;
 using Pritarix.Standard.Models.Diagnostics;
 using System;

@@ -1,5 +1,3 @@
-using Pritarix.AtomDownloader.WPF.Core;
-using Pritarix.AtomDownloader.WPF.Models;
 using Pritarix.AtomDownloader.WPF.ViewModels;
 using Pritarix.Standard.Atoms.Models;
 using Pritarix.Standard.Atoms.Settings;

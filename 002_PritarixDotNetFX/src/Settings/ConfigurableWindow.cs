@@ -1,6 +1,6 @@
 /*
  * Window that keeps its placement in the IConfigurableWindowSettings that the derived window
- * gives from CreateSettings: a stored placement is applied when the window is initialized, and
+ * gives from CreateSettings (none by default): a stored placement is applied when the window is initialized, and
  * the window's location, size and state are stored when it closes.
  */
 using System;
@@ -9,11 +9,14 @@ using System.Windows;
 
 namespace Pritarix.DotNetFX.Settings
 {
-    public abstract class ConfigurableWindow : Window
+    public class ConfigurableWindow : Window
     {
         private IConfigurableWindowSettings _settings;
 
-        protected abstract IConfigurableWindowSettings CreateSettings();
+        protected virtual IConfigurableWindowSettings CreateSettings()
+        {
+            return null;
+        }
 
         protected override void OnInitialized(EventArgs e)
         {
