@@ -11,7 +11,6 @@ using Pritarix.Standard.Atoms.Models;
 using Pritarix.Standard.Atoms.Services;
 using Pritarix.Standard.Helpers;
 using Pritarix.Standard.Models.Diagnostics;
-using Pritarix.Standard.Models.Serialization;
 using Pritarix.Standard.MVVM;
 using Itenso.TimePeriod;
 
@@ -120,6 +119,11 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 return children?.Cast<AtomDirectoryViewModel>();
             }
         }
+
+        /// <summary>
+        /// Directories are listed oldest first when true, newest first otherwise.
+        /// </summary>
+        public bool SortByAscendingOrder { get; set; } = true;
 
         public int SequenceNumber => Parent.Children.IndexOf(this) + 1;
 

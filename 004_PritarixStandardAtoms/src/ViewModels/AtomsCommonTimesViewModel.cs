@@ -4,11 +4,8 @@ using System.Linq;
 using System.Threading;
 using System.Collections.ObjectModel;
 using System.Collections;
-using Pritarix.Standard.Utils;
 using Itenso.TimePeriod;
-using Xml = Pritarix.Standard.Text.XML;
 using Pritarix.Standard.ExtensionsUtils;
-using Pritarix.Standard.ExtensionsUtils.DateTimeExtension;
 using Pritarix.Standard.Helpers;
 using Pritarix.Standard.Models.Diagnostics;
 using Pritarix.Standard.Models.DatesTimes;
@@ -597,9 +594,9 @@ namespace Pritarix.Standard.Atoms.ViewModels
                     ByteUnit filesSizeUnit = default(ByteUnit);
                     ByteUnit filesDownloadedSizeUnit = default(ByteUnit);
                     ByteUnit filesNotDownloadedSizeUnit = default(ByteUnit);
-                    FormattedSelectedFilesSize = UnitFormat.FormatFilesSize((double)SelectedFilesSizeInBytes, ref filesSizeUnit);
-                    FormattedSelectedFilesDownloadedSize = UnitFormat.FormatFilesSize((double)SelectedFilesDownloadedSizeInBytes, ref filesDownloadedSizeUnit);
-                    FormattedSelectedFilesNotDownloadedSize = UnitFormat.FormatFilesSize((double)SelectedFilesNotDownloadedSizeInBytes, ref filesNotDownloadedSizeUnit);
+                    FormattedSelectedFilesSize = UnitFormat.FormatFilesSize((double)SelectedFilesSizeInBytes, out filesSizeUnit);
+                    FormattedSelectedFilesDownloadedSize = UnitFormat.FormatFilesSize((double)SelectedFilesDownloadedSizeInBytes, out filesDownloadedSizeUnit);
+                    FormattedSelectedFilesNotDownloadedSize = UnitFormat.FormatFilesSize((double)SelectedFilesNotDownloadedSizeInBytes, out filesNotDownloadedSizeUnit);
                 }
             }
 
