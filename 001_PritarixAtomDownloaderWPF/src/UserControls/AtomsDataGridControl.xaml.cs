@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
@@ -78,7 +79,7 @@ namespace Pritarix.AtomDownloader.WPF.UserControls
         {
             if (!(sender is Button)) return;
 
-            ObservableCollection<AtomViewModel> atomsViewModelList = (sender as Button)?.DataContext as ObservableCollection<AtomViewModel>;
+            List<AtomViewModel> atomsViewModelList = ((sender as Button)?.DataContext as IEnumerable<TreeViewItemViewModel>)?.OfType<AtomViewModel>().ToList();
             if (atomsViewModelList == null) return;
 
             if (atomsViewModelList.Count <= 0) return;
