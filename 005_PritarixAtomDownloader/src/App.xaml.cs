@@ -7,28 +7,21 @@
  * native helper, but only when TerminateApp has been set.
  */
 using Pritarix.AtomDownloader.Internal;
-using Pritarix.AtomDownloader.Properties;
 using Pritarix.AtomDownloader.Settings;
 using Pritarix.AtomDownloader.Views;
 using Pritarix.Standard.Atoms.ViewModels;
 using Pritarix.Standard.Models.Diagnostics;
 using Pritarix.Standard.MVVM;
-using Pritarix.XF.LiveUpdateServices;
 using Pritarix.XF.Models.App;
-using Pritarix.XF.Models.DataAccess;
 using Pritarix.XF.Models.Hardware;
-using Pritarix.XF.Models.Services;
-using Pritarix.XF.Models.Security;
 using Pritarix.XF.Models.Storage;
-using Pritarix.XF.Resources.Styles;
 using Pritarix.XF.UI.Controls;
 using System;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Pritarix.XF.Models.Diagnostics;
 using System.Reflection;
-using Pritarix.XF.Models.Cryptography;
+using AppSettings = Pritarix.AtomDownloader.Settings.AppSettings;
 
 namespace Pritarix.AtomDownloader
 {
@@ -58,7 +51,7 @@ namespace Pritarix.AtomDownloader
         {
             // The experimental Shapes, Brush and SwipeView features are switched on here, before
             // any page is built.
-            _ = Device.SetFlags(new string[] { "Shapes_Experimental", "Brush_Experimental", "SwipeView_Experimental" });
+            Device.SetFlags(new string[] { "Shapes_Experimental", "Brush_Experimental", "SwipeView_Experimental" });
 
             Assembly assemblyOfDownloader = null;
 

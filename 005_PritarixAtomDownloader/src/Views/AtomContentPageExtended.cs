@@ -54,7 +54,7 @@ namespace Pritarix.AtomDownloader.Views
             // itself.
             ToolbarItem toolbarItem = new ToolbarItem
             {
-                Text = AtomDownloaderCultures.Localize(Resources.AppResources.LogInfo),
+                Text = AtomDownloaderCultures.Localize(Pritarix.AtomDownloader.Resources.AppResources.LogInfo),
                 Command = LogInfoCommand,
                 Order = ToolbarItemOrder.Secondary
             };
@@ -76,7 +76,7 @@ namespace Pritarix.AtomDownloader.Views
             HelpCommand = new Command(async () => await OnHelpCommand());
             ToolbarItem toolbarItem = new ToolbarItem
             {
-                Text = AtomDownloaderCultures.Localize(Resources.AppResources.Help),
+                Text = AtomDownloaderCultures.Localize(Pritarix.AtomDownloader.Resources.AppResources.Help),
                 Command = HelpCommand,
                 Order = ToolbarItemOrder.Secondary
             };
@@ -97,7 +97,7 @@ namespace Pritarix.AtomDownloader.Views
             AboutCommand = new Command(async () => await OnAboutCommand());
             ToolbarItem toolbarItem = new ToolbarItem
             {
-                Text = AtomDownloaderCultures.Localize(Resources.AppResources.About),
+                Text = AtomDownloaderCultures.Localize(Pritarix.AtomDownloader.Resources.AppResources.About),
                 Command = AboutCommand,
                 Order = ToolbarItemOrder.Secondary
             };

@@ -18,7 +18,6 @@ using Pritarix.Standard.Atoms.ViewModels;
 using Pritarix.Standard.ExtensionsUtils;
 using Pritarix.Standard.Helpers;
 using Pritarix.Standard.MVVM;
-using Pritarix.Standard.WiFi;
 using Pritarix.XF;
 using Pritarix.XF.Models.Hardware;
 using Pritarix.XF.UI;
@@ -743,8 +742,8 @@ namespace Pritarix.AtomDownloader.Views
       switch (e.Status)
       {
         case ExpanderStatus.ExpandEnded:
-          sampleRateStatusLabel = acquisitionParametersExpander.SecondaryView.GetTemplateChild<Label>("sampleRateStatusLabel");
-          gainStatusLabel = acquisitionParametersExpander.SecondaryView.GetTemplateChild<Label>("gainStatusLabel");
+          sampleRateStatusLabel = VisualTreeHelper.GetTemplateChild<Label>(acquisitionParametersExpander.SecondaryView, "sampleRateStatusLabel");
+          gainStatusLabel = VisualTreeHelper.GetTemplateChild<Label>(acquisitionParametersExpander.SecondaryView, "gainStatusLabel");
           break;
       }
     }

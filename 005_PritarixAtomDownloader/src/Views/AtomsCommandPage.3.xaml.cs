@@ -12,18 +12,14 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
-using Pritarix.XF.Models.Abstract;
 using Pritarix.XF.Models.Hardware;
 using Pritarix.Standard.Atoms.ViewModels;
-using Pritarix.XF.Views.Abstract;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Plugin.Permissions.Abstractions;
 using Device = Xamarin.Forms.Device;
 using Pritarix.AtomDownloader.Internal;
 using Pritarix.AtomDownloader.Resources;
-using Pritarix.XF.Constants;
-using Pritarix.XF.UI.Abstract;
 using Pritarix.XF.UI.Controls;
 using Pritarix.Standard.Atoms.Models;
 using Pritarix.Standard.Atoms.Services;

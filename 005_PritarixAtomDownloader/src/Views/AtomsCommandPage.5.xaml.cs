@@ -7,10 +7,8 @@
  * parameters expander state for every instance of the page.
  */
 using Pritarix.AtomDownloader.ViewModels;
-using Pritarix.Standard.Atoms.Helpers;
 using Pritarix.Standard.Atoms.Models;
 using Pritarix.Standard.Atoms.ViewModels;
-using Pritarix.XF.Helpers;
 using Pritarix.XF.UI.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

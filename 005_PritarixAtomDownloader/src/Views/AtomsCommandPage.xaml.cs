@@ -22,14 +22,11 @@ using Xamarin.Essentials;
 
 using Pritarix.Standard.MVVM;
 using Pritarix.Standard.ExtensionsUtils;
-using Pritarix.Standard.Models.Utils;
 using Pritarix.XF.UI.Controls;
 using Pritarix.XF.Models.Hardware;
-using Pritarix.XF.Models.Location;
 using Pritarix.XF.UI;
 
 using Pritarix.Standard.Atoms;
-using Pritarix.Standard.Atoms.Converters;
 using Pritarix.Standard.Atoms.Events;
 using Pritarix.Standard.Atoms.Models;
 using Pritarix.Standard.Atoms.ViewModels;
@@ -38,9 +35,7 @@ using Pritarix.Standard.Atoms.Services;
 using Pritarix.AtomDownloader.ViewModels;
 using System.Threading.Tasks;
 using Pritarix.Standard.Models.Diagnostics;
-using Pritarix.Standard.Enums;
 
-using Pritarix.AtomDownloader.Controls;
 
 
 
@@ -286,12 +281,12 @@ namespace Pritarix.AtomDownloader.Views
                 {
                     if (gainPicker.SelectedItem != null && GainsViewModel.SelectedGain != gainPicker.SelectedItem as Pritarix.Standard.Atoms.Models.Gain && gainPicker.SelectedItem as Pritarix.Standard.Atoms.Models.Gain != null )
                     {
-                        UpdateGain();
+                        SetGain();
                     }
 
                     if (sampleRatePicker.SelectedItem != null && SampleRatesViewModel.SelectedSampleRate != sampleRatePicker.SelectedItem as Pritarix.Standard.Atoms.Models.SampleRate && sampleRatePicker.SelectedItem as Pritarix.Standard.Atoms.Models.SampleRate != null )
                     {
-                        UpdateSampleRate();
+                        SetSampleRate();
                     }
                 });
 
@@ -313,7 +308,7 @@ namespace Pritarix.AtomDownloader.Views
             if (EnableBackButtonOverride)
             {
                 // The custom back action is installed only when back-button override is enabled.
-                this.CustomBackButtonAction = () => OnBack();
+                this.CustomBackButtonAction = () => OnBackButtonClicked();
             }
 
 

@@ -5,14 +5,9 @@ using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 
-using Pritarix.AtomDownloader.Helpers;
-using Pritarix.AtomDownloader.Models;
 using Pritarix.AtomDownloader.Internal;
 using Pritarix.XF.UI.Controls;
-using Pritarix.XF.UI.Controls.Services;
-using Pritarix.Atoms;
 using Pritarix.AtomDownloader.Resources;
-using Pritarix.Atoms.Messages;
 
 namespace Pritarix.AtomDownloader.Views
 {
@@ -25,12 +20,14 @@ namespace Pritarix.AtomDownloader.Views
       private Xamarin.Forms.Label statusLabel;
       private Xamarin.Forms.Button wifiConnectButton;
 
+#if false // another design (AtomList); the page is built by the constructor in AtomsPage.xaml.cs
 		public AtomsPage()
 		{
 			InitializeComponent();
          atomsListView.ItemsSource = AtomList.ListOfAtoms;
          this.BackButtonOverride = true;
       }
+#endif
 
       private void InitializeComponent()
       {
@@ -164,6 +161,7 @@ namespace Pritarix.AtomDownloader.Views
          Content = grid;
       }
 
+#if false // another design (AtomStatusUpdate, AtomList, ListViewCell); OnAppearing is in AtomsPage.xaml.cs, the cell template in AtomsPage.Templates.xaml.cs
       async protected override void OnAppearing()
       {
          base.OnAppearing();
@@ -334,8 +332,10 @@ namespace Pritarix.AtomDownloader.Views
             catch (Exception e) { global::System.Diagnostics.Debug.WriteLine(@"Warning Xamarin.Forms.Xaml: Cannot create a new instance of ""ListViewCell"", due to a constructor which throws an exception. {0}", e); throw; }
          }
       }
+#endif
 	}
 
+#if false // another design (ListViewCell, ReactiveBindingExpression), kept out of the build
    public class ListViewCell : ViewCell
    {
       public static BindableProperty AtomBackgroundColorProperty =
@@ -355,4 +355,5 @@ namespace Pritarix.AtomDownloader.Views
          set { SetValue(AtomBorderColorProperty, value); }
       }
    }
+#endif
 }

@@ -2,8 +2,6 @@
  * Adds a private GoBack helper to the page that hands every return request to OnBackButtonClicked,
  * so code in this class goes back through that one path.
  */
-using ATOMSettingsMonitor.ViewModels;
-using Pritarix.AtomDownloader.Models;
 using Pritarix.AtomDownloader.ViewModels;
 using Xamarin.Forms;
 using Pritarix.Standard;
@@ -13,7 +11,6 @@ using Xamarin.Forms.Xaml;
 using Pritarix.Standard.Atoms.ViewModels;
 using Pritarix.Standard.Atoms.Models;
 using Plugin.Settings;
-using Pritarix.AtomDownloader.Services;
 using Pritarix.Standard.Atoms;
 using Xamarin.Essentials;
 

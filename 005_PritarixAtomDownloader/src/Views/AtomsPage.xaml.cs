@@ -110,7 +110,7 @@ namespace Pritarix.AtomDownloader.Views
             AllAtomsDescendantViewModel.IsBusy = false;
             IsBusy = false;
 
-            if (DemoEnable)
+            if (DebuggableObservableObject.DemoEnable)
             {
                 // Debug code added to duplicate Atoms
                 AllAtomsDescendantViewModel.AdditionalAtomsGroups = additionalAtomsGroups;

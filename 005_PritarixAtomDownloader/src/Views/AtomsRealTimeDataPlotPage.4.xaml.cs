@@ -17,6 +17,7 @@ namespace Pritarix.AtomDownloader.Views
     /// </summary>
     public partial class AtomsRealTimeDataPlotPage : AtomContentPageExtended
     {
+#if false // repeats the bindable properties of AtomsRealTimeDataPlotPage.xaml.cs (other defaults), kept out of the build
         // Properties
 
         // SerialNumberMargin
@@ -69,6 +70,7 @@ namespace Pritarix.AtomDownloader.Views
         public static readonly BindableProperty InternetStatusProperty =
             BindableProperty.Create(nameof(InternetStatus),
                 typeof(string), typeof(AtomsRealTimeDataPlotPage), "", BindingMode.TwoWay);
+#endif
 
         /// <summary>
         /// Delegates straight to OnBackButtonClicked and does no work of its own.
@@ -81,9 +83,11 @@ namespace Pritarix.AtomDownloader.Views
         // Cache parameter expansion status
         public static bool IsParametersExpanderExpanded { get; set; } = true;
 
+#if false // repeats UIReady of AtomsRealTimeDataPlotPage.xaml.cs, kept out of the build
         /// <summary>
         /// UIReady
         /// </summary>
         public static bool UIReady = false;
+#endif
     }
 }

@@ -1,12 +1,6 @@
 namespace Pritarix.AtomDownloader.Views {
     using SkiaSharp;
     using SkiaSharp.Views.Forms;
-    using Atoms;
-    using Demo.Atoms;
-    using Pritarix.AtomDownloader.Interfaces;
-    using Pritarix.Data;
-    using Pritarix.ExtensionMethods;
-    using Pritarix.AtomDownloader.Services;
     using Pritarix.AtomDownloader.ViewModels;
     using Pritarix.XF;
     using Pritarix.XF.UI.Controls;

@@ -1,5 +1,3 @@
-using Pritarix.Atom;
-using Pritarix.Atom.AtomLoggers;
 using Pritarix.AtomDownloader.Internal;
 using Pritarix.XF.UI.Controls;
 using SkiaSharp;
@@ -13,6 +11,7 @@ namespace Pritarix.AtomDownloader.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AtomsRealTimeDataPlotPage : AtomContentPageExtended
     {
+#if false // another design (AtomsManager, TimerHelper, dataCanvas); the constructor is in .7, OnAppearing and OnDisappearing in .2
         public AtomsRealTimeDataPlotPage()
         {
             InitializeComponent();
@@ -59,6 +58,7 @@ namespace Pritarix.AtomDownloader.Views
 
             TimerHelper.StopTimerIfExist(TimerHelper.XF613_DRAWING_TIMER_NAME);
         }
+#endif
 
         private View CreateAtomItemView()
         {

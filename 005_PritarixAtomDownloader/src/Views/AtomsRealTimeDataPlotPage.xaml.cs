@@ -21,7 +21,6 @@ using Xamarin.Forms.Xaml;
 
 using SkiaSharp;
 using Pritarix.XF.Resources;
-using Pritarix.XF.Fonts;
 
 using Plugin.Settings;
 using Plugin.Settings.Abstractions;
@@ -33,7 +32,6 @@ using Pritarix.Standard.Models;
 using Pritarix.Standard.Atoms.Models;
 using Pritarix.Standard.Atoms.ViewModels;
 using Pritarix.Standard.Atoms.Services;
-using Pritarix.Standard.Atoms.Services.AtomSocket;
 using Pritarix.AtomDownloader.Internal;
 using Pritarix.AtomDownloader.ViewModels;
 
@@ -216,6 +214,11 @@ namespace Pritarix.AtomDownloader.Views
             try
             {
                 InitializeComponent();
+                // The three DataTemplates of the XAML are empty: their content comes from the
+                // builders of the .5, .7 and .9 pieces.
+                helpExpander.SecondaryViewTemplate = new DataTemplate(new HelpTemplateLoader().LoadDataTemplate);
+                parametersExpander.SecondaryViewTemplate = new DataTemplate(CreatePlotSettingsView);
+                atomsListView.ItemTemplate = new DataTemplate(CreateAtomItemView);
             }
             catch (Exception ex)
             {

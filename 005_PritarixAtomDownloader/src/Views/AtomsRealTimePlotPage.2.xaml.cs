@@ -1,15 +1,9 @@
 using Pritarix.AtomDownloader.Internal;
-using Pritarix.SpeciWave;
-using Pritarix.XF.Droid.OS;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Pritarix.AtomDownloader.Models;
-using Pritarix.AtomSelection;
-using Pritarix.XF.UI.Models;
 using Pritarix.XF.UI;
 using Pritarix.XF.UI.Controls;
 using Xamarin.Essentials;
-using Pritarix.AtomDownloader.Controllers;
 using Pritarix.AtomDownloader.Resources;
 
 namespace Pritarix.AtomDownloader.Views

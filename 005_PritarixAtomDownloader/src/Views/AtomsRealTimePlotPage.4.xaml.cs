@@ -7,9 +7,11 @@ using Xamarin.Forms.Xaml;
 namespace Pritarix.AtomDownloader.Views {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AtomsRealTimePlotPage : AtomContentPageExtended {
+#if false // repeats the constructor of AtomsRealTimePlotPage.2, kept out of the build
         public AtomsRealTimePlotPage() {
             InitializeComponent();
         }
+#endif
 
         private object GetStaticResource(string key) {
             if (Resources != null && Resources.TryGetValue(key, out object value))

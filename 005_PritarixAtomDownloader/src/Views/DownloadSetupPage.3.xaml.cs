@@ -3,8 +3,6 @@ using Pritarix.AtomDownloader.ViewModels;
 using Pritarix.Standard;
 using Pritarix.Standard.Atoms;
 using Pritarix.Standard.MVVM;
-using Pritarix.XF.Extensions;
-using Pritarix.XF.UI.ExtendedEvents;
 using System.Collections.Generic;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -1,11 +1,7 @@
-using Pritarix.AtomDownloader.Download;
 using Pritarix.AtomDownloader.Internal;
 using Pritarix.AtomDownloader.Settings;
-using Pritarix.AtomDownloader.Utility;
 using Pritarix.AtomDownloader.ViewModels;
 using Pritarix.Standard.MVVM;
-using Pritarix.XF.Popups;
-using Pritarix.XF.Popups.Export;
 
 using Xamarin.Essentials;
 using Xamarin.Forms;

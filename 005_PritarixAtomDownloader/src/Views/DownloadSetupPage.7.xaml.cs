@@ -136,8 +136,10 @@ namespace Pritarix.AtomDownloader.Views {
 			return grid;
 		}
 
+#if false // repeats Translate of DownloadSetupPage.3, kept out of the build
 		static string Translate(string key) {
 			return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
 		}
+#endif
 	}
 }

@@ -11,7 +11,6 @@
  */
 using Pritarix.Standard.Atoms.Models;
 using Pritarix.Standard.Security;
-using Pritarix.Standard.Threading;
 using Pritarix.XF.UI;
 using Pritarix.XF.UI.Controls;
 using System;
@@ -20,14 +19,11 @@ using Pritarix.AtomDownloader.Internal;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using static Pritarix.Standard.MVVM.DebuggableObservableObject;
+using AppInfoVm = Pritarix.Standard.MVVM.DebuggableObservableObject;
 using System.Windows.Input;
 using Xamarin.Essentials;
 using System.Threading.Tasks;
 using Pritarix.AtomDownloader.Resources;
-using Pritarix.Standard.Security.Encryption;
-using Pritarix.Standard.Atoms.Data;
-using Pritarix.Standard.Logging;
-using Pritarix.Standard.Extensions;
 
 namespace Pritarix.AtomDownloader.Views
 {

@@ -72,7 +72,7 @@ namespace Pritarix.AtomDownloader.Views
             NavigationPage.SetHasNavigationBar(this, true);
             NavigationPage.SetHasBackButton(this, false);
             this.BindingContext = MainViewModelXF;
-            MainViewModelXF.ViewTitle = Title = AtomDownloaderCultures.Localize(Resources.AppResources.SetupPageTitle);
+            MainViewModelXF.ViewTitle = Title = AtomDownloaderCultures.Localize(Pritarix.AtomDownloader.Resources.AppResources.SetupPageTitle);
             CultureVM = new CultureViewModel();
             CultureVM.CultureChangeDelayInMilliSeconds = 0;
             CultureVM.CulturesAssembliesManager = AtomDownloaderAndLibrariesCultures.CulturesAssembliesManager;
@@ -280,7 +280,7 @@ namespace Pritarix.AtomDownloader.Views
             AtomsCommandPage xp = new AtomsCommandPage(MainViewModelXF, DownloadSetupPage.AdditionalAtomsGroups);
             await Navigation.PushAsync(xp);
             // The announcement follows the push, so it plays once the new page is on the stack.
-            await Talk(AtomDownloaderCultures.Localize(Resources.AppResources.SurveySetup));
+            await Talk(AtomDownloaderCultures.Localize(Pritarix.AtomDownloader.Resources.AppResources.SurveySetup));
             _downloading = false;
         }
 
@@ -288,7 +288,7 @@ namespace Pritarix.AtomDownloader.Views
         {
             DownloadSetupPage sp = new DownloadSetupPage(MainViewModelXF);
             await Navigation.PushAsync(sp);
-            await Talk(AtomDownloaderCultures.Localize(Resources.AppResources.DownloadSetup));
+            await Talk(AtomDownloaderCultures.Localize(Pritarix.AtomDownloader.Resources.AppResources.DownloadSetup));
         }
 
         private async void OnClickAtomsRealTimePlot(object sender, EventArgs e)
@@ -325,10 +325,10 @@ namespace Pritarix.AtomDownloader.Views
             if (!MainAppViewModel.ApplicationClosing)
             {
                 var result = await this.DisplayAlert(
-                    AtomDownloaderCultures.Localize(Resources.AppResources.ExitingApplicationTitle),
-                    AtomDownloaderCultures.Localize(Resources.AppResources.ExitingApplicationQuestion),
-                    AtomDownloaderCultures.Localize(Resources.AppResources.ExitingApplicationPositiveAnswer),
-                    AtomDownloaderCultures.Localize(Resources.AppResources.ExitingApplicationNegativeAnswer));
+                    AtomDownloaderCultures.Localize(Pritarix.AtomDownloader.Resources.AppResources.ExitingApplicationTitle),
+                    AtomDownloaderCultures.Localize(Pritarix.AtomDownloader.Resources.AppResources.ExitingApplicationQuestion),
+                    AtomDownloaderCultures.Localize(Pritarix.AtomDownloader.Resources.AppResources.ExitingApplicationPositiveAnswer),
+                    AtomDownloaderCultures.Localize(Pritarix.AtomDownloader.Resources.AppResources.ExitingApplicationNegativeAnswer));
 
                 if (result)
                 {
@@ -345,11 +345,11 @@ namespace Pritarix.AtomDownloader.Views
             base.OnAppearing();
             if (MainViewModelXF != null)
             {
-                MainViewModelXF.ViewTitle = Title = AtomDownloaderCultures.Localize(Resources.AppResources.SetupPageTitle);
+                MainViewModelXF.ViewTitle = Title = AtomDownloaderCultures.Localize(Pritarix.AtomDownloader.Resources.AppResources.SetupPageTitle);
             }
             else
             {
-                Title = AtomDownloaderCultures.Localize(Resources.AppResources.SetupPageTitle);
+                Title = AtomDownloaderCultures.Localize(Pritarix.AtomDownloader.Resources.AppResources.SetupPageTitle);
             }
         }
 

@@ -2,7 +2,6 @@
  * Reads an HTML document embedded in the assembly into HtmlString, then builds the page from XAML,
  * where a web view binds its HTML source to that property.
  */
-using Pritarix.XF.UI.Helpers;
 using System;
 using System.Text;
 using Xamarin.Forms;

@@ -19,8 +19,6 @@ using Xamarin.Essentials;
 
 using Pritarix.XF.Models.App;
 using Pritarix.XF.Models.Storage;
-using Pritarix.XF.Models.Logging;
-using Pritarix.XF.Models.Settings;
 
 using Pritarix.XF.UI.Controls;
 using Pritarix.XF.Models.Hardware;
@@ -519,31 +517,31 @@ namespace Pritarix.AtomDownloader.Views
 
                 // The text log takes information, warning and error messages. XOR takes the
                 // ShortDataInsteadOfFullData bit out of the All attribute mask.
-                LogManager.CreateAndConfigureTextLogFile(creationPath:              App.UserLogDirectory,
-                                                         fileNamePrefix:            "AtomDownloader",
-                                                         fileNamePostfix:           "log",
-                                                         maxLogFiles:               50,
-                                                         initialMessageTypes:       LogMessageType.Information | LogMessageType.Warning | LogMessageType.Error,
-                                                         initialMessageAttributes:  LogMessageAttributes.All ^ LogMessageAttributes.ShortDataInsteadOfFullData,
+                LogManager.CreateAndConfigureTextLogFile(directory:              App.UserLogDirectory,
+                                                         baseFileName:            "AtomDownloader",
+                                                         extension:           "log",
+                                                         maxNumberOfFilesToKeep:               50,
+                                                         messageType:       LogMessageType.Information | LogMessageType.Warning | LogMessageType.Error,
+                                                         messageAttributes:  LogMessageAttributes.All ^ LogMessageAttributes.ShortDataInsteadOfFullData,
 
-                                                         initialOptionalLimitSize:  Int32.MaxValue,
-                                                         startOfLogCaption:         (""),
-                                                         endOfLogCaption:           (""),
-                                                         fileNamePostfixSeparator:  "_");
+                                                         maxFileSizeInMb:  Int32.MaxValue,
+                                                         prefix:         (""),
+                                                         suffix:           (""),
+                                                         separator:  "_");
 
                 // The XML debug log exists only when DebuggableObservableObject.DebugEnable is
                 // set. It takes every message type with all attributes.
                 if (Pritarix.Standard.MVVM.DebuggableObservableObject.DebugEnable)
-                    LogManager.CreateAndConfigureXmlLogFile(creationPath:                App.DebugLogDirectory,
-                                                            fileNamePrefix:              "AtomDownloader",
-                                                            fileNamePostfix:             "xml",
-                                                            maxLogFiles:                 20,
-                                                            initialMessageTypes:         LogMessageType.All,
-                                                            initialMessageAttributes:    LogMessageAttributes.All,
-                                                            initialOptionalLimitSize:    Int32.MaxValue,
-                                                            startOfLogCaption:           (""),
-                                                            endOfLogCaption:             (""),
-                                                            fileNamePostfixSeparator:    "_");
+                    LogManager.CreateAndConfigureXmlLogFile(directory:                App.DebugLogDirectory,
+                                                            baseFileName:              "AtomDownloader",
+                                                            extension:             "xml",
+                                                            maxNumberOfFilesToKeep:                 20,
+                                                            messageType:         LogMessageType.All,
+                                                            messageAttributes:    LogMessageAttributes.All,
+                                                            maxFileSizeInMb:    Int32.MaxValue,
+                                                            prefix:           (""),
+                                                            suffix:             (""),
+                                                            separator:    "_");
 
                 LogManager.WriteAll("Application Started", "", LogMessageType.Information);
 
