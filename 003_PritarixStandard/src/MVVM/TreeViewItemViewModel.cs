@@ -7,7 +7,7 @@ using System.Collections.ObjectModel;
 
 namespace Pritarix.Standard.MVVM
 {
-    public class TreeViewItemViewModel : ObservableObject
+    public class TreeViewItemViewModel : BaseViewModel
     {
         private static readonly TreeViewItemViewModel DummyChild = new TreeViewItemViewModel();
 

@@ -46,9 +46,9 @@ public static class AtomDownloaderAndLibrariesCultures {
 	/// Helper function to make the ChangeCulture call easier.
 	/// </summary>
 	public static void ChangeCulture(String cultureName) {
-		// CulturesOperation.All sends the change to every manager registered above, not only the
-		// app's own.
-		CulturesAssembliesManager.ChangeCulture(cultureName, CulturesAssembliesManager.CulturesOperation.All);
+		// CulturesOperation.INTERSECT keeps the cultures that every manager registered above lists,
+		// and sends the change to each of them, not only the app's own.
+		CulturesAssembliesManager.ChangeCulture(cultureName, CulturesAssembliesManager.CulturesOperation.INTERSECT);
 	}
 
 }

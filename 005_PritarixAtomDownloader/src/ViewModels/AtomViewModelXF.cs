@@ -281,7 +281,7 @@ namespace Pritarix.AtomDownloader.ViewModels
                         // slot, so the newest sample always lands at the right edge.
                         if (NumberOfComponents == 1)
                         {
-                            foreach (DataSample dataSample in realTimeMonitor.DataSamples.DataSampleList.Reverse())
+                            foreach (DataSample dataSample in realTimeMonitor.DataSamples.DataSampleList.AsEnumerable().Reverse())
                             {
                                 // The first sample visited, which is the newest, becomes
                                 // LastDataSample for the next change check.
@@ -330,7 +330,7 @@ namespace Pritarix.AtomDownloader.ViewModels
                         }
                         else
                         {
-                            foreach (DataSample dataSample in realTimeMonitor.DataSamples.DataSampleList.Reverse())
+                            foreach (DataSample dataSample in realTimeMonitor.DataSamples.DataSampleList.AsEnumerable().Reverse())
                             {
                                 if (dataIndex == (_totalDataPoints - 1))
                                 {

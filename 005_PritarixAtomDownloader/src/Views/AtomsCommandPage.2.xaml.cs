@@ -358,7 +358,7 @@ namespace Pritarix.AtomDownloader.Views
       var sampleRate = SampleRatesViewModel.SelectedSampleRate.SampleRatesChoice;
 
       // An Unknown choice is ignored, and the status text stays unchanged.
-      if (sampleRate == Pritarix.Standard.Atoms.Models.SampleRatesChoice.Unknown)
+      if (sampleRate == Pritarix.Standard.Atoms.Models.SampleRatesChoice.UNDEFINED)
       {
         return;
       }
@@ -415,7 +415,7 @@ namespace Pritarix.AtomDownloader.Views
 
       var gains = GainsViewModel.SelectedGain.GainsChoice;
 
-      if (gains == Pritarix.Standard.Atoms.Models.GainsChoice.Unknown)
+      if (gains == Pritarix.Standard.Atoms.Models.GainsChoice.UNDEFINED)
       {
         return;
       }
@@ -718,14 +718,14 @@ namespace Pritarix.AtomDownloader.Views
     {
       switch (e.Status)
       {
-        case ExpanderStatus.CollapseEnded:
+        case ExpanderStatus.Collapsed:
           helpExpander.IsExpanded = false;
           helpExpander.IsVisible = false;
           break;
-        case ExpanderStatus.ExpandEnded:
+        case ExpanderStatus.Expanded:
           listViewHeaderStackLayout.ForceLayout();
           break;
-        case ExpanderStatus.ExpandStarted:
+        case ExpanderStatus.Expanding:
           listViewHeaderStackLayout.ForceLayout();
           break;
       }
@@ -741,7 +741,7 @@ namespace Pritarix.AtomDownloader.Views
     {
       switch (e.Status)
       {
-        case ExpanderStatus.ExpandEnded:
+        case ExpanderStatus.Expanded:
           sampleRateStatusLabel = VisualTreeHelper.GetTemplateChild<Label>(acquisitionParametersExpander.SecondaryView, "sampleRateStatusLabel");
           gainStatusLabel = VisualTreeHelper.GetTemplateChild<Label>(acquisitionParametersExpander.SecondaryView, "gainStatusLabel");
           break;

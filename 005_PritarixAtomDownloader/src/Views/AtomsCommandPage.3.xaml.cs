@@ -25,7 +25,6 @@ using Pritarix.Standard.Atoms.Models;
 using Pritarix.Standard.Atoms.Services;
 using Pritarix.Standard.MVVM;
 using Pritarix.Standard.ExtensionsUtils;
-using static Pritarix.Standard.Atoms.Constants.AtomGainConstants;
 
 namespace Pritarix.AtomDownloader.Views
 {
@@ -209,7 +208,7 @@ namespace Pritarix.AtomDownloader.Views
                     {
                         if (avm.Atom != null)
                         {
-                            if ((await AtomsCommand.QuickFormat(avm.Atom, BaseAtomObject.SelectionType.Specific)) == false)
+                            if ((await AtomsCommand.QuickFormat(avm.Atom, BaseAtomObject.SelectionType.None)) == false)
                             {
                                 success = false;
                             }
@@ -262,7 +261,7 @@ namespace Pritarix.AtomDownloader.Views
                     {
                         if (avm.Atom != null)
                         {
-                            if ((await AtomsCommand.PowerOff(avm.Atom, BaseAtomObject.SelectionType.Specific)) == false)
+                            if ((await AtomsCommand.PowerOff(avm.Atom, BaseAtomObject.SelectionType.None)) == false)
                             {
                                 success = false;
                             }

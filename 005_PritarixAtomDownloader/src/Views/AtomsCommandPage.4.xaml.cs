@@ -8,7 +8,6 @@ using Expander = Pritarix.XF.UI.Controls.Expander;
 
 namespace Pritarix.AtomDownloader.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AtomsCommandPage : AtomContentPageExtended
     {
         #region Private Methods

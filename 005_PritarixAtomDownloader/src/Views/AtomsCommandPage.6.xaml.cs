@@ -9,7 +9,6 @@ using Pritarix.XF;
 
 namespace Pritarix.AtomDownloader.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AtomsCommandPage : AtomContentPageExtended
     {
         /// Builds the help panel describing the readings, settings and commands.

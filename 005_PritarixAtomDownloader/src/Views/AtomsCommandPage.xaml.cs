@@ -438,9 +438,9 @@ namespace Pritarix.AtomDownloader.Views
 
                     if (atom != null)
                     {
-                        DefaultGainsChoice = atom?.Gain?.GainsChoice ?? Pritarix.Standard.Atoms.Models.GainsChoice.Gain8;
+                        DefaultGainsChoice = atom?.Gain?.GainsChoice ?? Pritarix.Standard.Atoms.Models.GainsChoice._18db;
 
-                        DefaultSampleRatesChoice = atom?.SampleRate?.SampleRatesChoice ?? Pritarix.Standard.Atoms.Models.SampleRatesChoice.Rate64;
+                        DefaultSampleRatesChoice = atom?.SampleRate?.SampleRatesChoice ?? Pritarix.Standard.Atoms.Models.SampleRatesChoice._4ms;
 
                         return;
                     }
@@ -505,7 +505,7 @@ namespace Pritarix.AtomDownloader.Views
 
                     // dirTask becomes non-null only here, so the await and the "sent" log below
                     // happen only when a request was actually issued.
-                    dirTask = Pritarix.Standard.Atoms.Services.AtomsCommand.DirectoriesList(atom, BaseAtomObject.SelectionType.Request, false);
+                    dirTask = Pritarix.Standard.Atoms.Services.AtomsCommand.DirectoriesList(atom, BaseAtomObject.SelectionType.None, false);
 
 
                 }

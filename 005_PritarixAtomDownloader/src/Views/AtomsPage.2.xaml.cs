@@ -11,7 +11,6 @@ using Pritarix.AtomDownloader.Resources;
 
 namespace Pritarix.AtomDownloader.Views
 {
-   [XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class AtomsPage : AtomContentPageExtended
 	{
       private AtomsPage atomsPage;

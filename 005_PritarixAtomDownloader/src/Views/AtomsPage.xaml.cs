@@ -222,7 +222,7 @@ namespace Pritarix.AtomDownloader.Views
 
                             var message = "Wifi is now enabled or no Adapter connected. Calling AdapterAddressChanged";
                             Trace.WriteLine(message);
-                            LogManager.WriteAll(message, category: LogMessageType.Verbose);
+                            LogManager.WriteAll(message, messageType: LogMessageType.Verbose);
 
                             MainViewModel.PcGroup?.PcCollection[0]?.NetworkInterfacesGroup.AdapterAddressChanged();
 

@@ -184,7 +184,7 @@ namespace Pritarix.AtomDownloader.Views
         {
             switch (e.Status)
             {
-                case ExpanderStatus.Retracted:
+                case ExpanderStatus.Collapsed:
                     helpExpander.IsExpanded = false;
                     helpExpander.IsVisible = false;
                     break;
@@ -210,7 +210,7 @@ namespace Pritarix.AtomDownloader.Views
         {
             switch (e.Status)
             {
-                case ExpanderStatus.Retracted:
+                case ExpanderStatus.Collapsed:
                     parametersExpander.IsExpanded = false;
                     parametersExpander.IsVisible = false;
                     break;

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Pritarix.AtomDownloader.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AtomsRealTimeDataPlotPage : AtomContentPageExtended
     {
         public AtomsRealTimeDataPlotPage()

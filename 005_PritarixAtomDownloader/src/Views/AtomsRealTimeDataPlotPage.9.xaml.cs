@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Pritarix.AtomDownloader.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AtomsRealTimeDataPlotPage : AtomContentPageExtended
     {
 #if false // another design (AtomsManager, TimerHelper, dataCanvas); the constructor is in .7, OnAppearing and OnDisappearing in .2

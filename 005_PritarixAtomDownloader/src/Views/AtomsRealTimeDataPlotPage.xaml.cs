@@ -32,6 +32,7 @@ using Pritarix.Standard.Models;
 using Pritarix.Standard.Atoms.Models;
 using Pritarix.Standard.Atoms.ViewModels;
 using Pritarix.Standard.Atoms.Services;
+using static Pritarix.Standard.Atoms.Services.AtomSocket;
 using Pritarix.AtomDownloader.Internal;
 using Pritarix.AtomDownloader.ViewModels;
 

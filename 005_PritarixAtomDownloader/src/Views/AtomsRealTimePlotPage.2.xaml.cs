@@ -8,7 +8,6 @@ using Pritarix.AtomDownloader.Resources;
 
 namespace Pritarix.AtomDownloader.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AtomsRealTimePlotPage : AtomContentPageExtended
     {
         private AtomsRealTimePlotPage atomsPage;

@@ -5,7 +5,6 @@ using Xamarin.Forms.Shapes;
 using Xamarin.Forms.Xaml;
 
 namespace Pritarix.AtomDownloader.Views {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AtomsRealTimePlotPage : AtomContentPageExtended {
 #if false // repeats the constructor of AtomsRealTimePlotPage.2, kept out of the build
         public AtomsRealTimePlotPage() {

@@ -218,7 +218,7 @@ namespace Pritarix.AtomDownloader.Views
 
                                 Debug.WriteLine(message);
 
-                                LogManager.WriteLine(message);
+                                LogManager.WriteAll(message);
 
                                 MainViewModel.PcGroup?.PcCollection[0]?.NetworkInterfacesGroup.AdapterAddressChanged();
 

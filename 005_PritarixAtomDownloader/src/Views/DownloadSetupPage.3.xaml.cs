@@ -16,7 +16,6 @@ namespace Pritarix.AtomDownloader.Views
     /// <summary>
     /// Defines the <see cref="DownloadSetupPage" />.
     /// </summary>
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DownloadSetupPage : AtomContentPageExtended
     {
         private static string Translate(string key)

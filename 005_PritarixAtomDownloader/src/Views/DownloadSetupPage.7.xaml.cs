@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Pritarix.AtomDownloader.Views {
 
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class DownloadSetupPage: AtomContentPageExtended {
 
 		internal object LoadDataTemplate() {
