@@ -181,7 +181,7 @@ namespace Pritarix.AtomDownloader.Views
         private object FindStaticResource(string key)
         {
             if (Resources != null && Resources.TryGetValue(key, out var value))
-                return value;
+                return value is OnPlatform<double> onPlatform ? (double)onPlatform : value; // as a XAML StaticResource, an OnPlatform gives its value
             return Application.Current.Resources[key];
         }
 

@@ -263,7 +263,7 @@ namespace Pritarix.AtomDownloader.Views
         private object GetStaticResource(string key)
         {
             if (this.Resources != null && this.Resources.TryGetValue(key, out object value))
-                return value;
+                return value is OnPlatform<double> onPlatform ? (double)onPlatform : value; // as a XAML StaticResource, an OnPlatform gives its value
 
             return Application.Current.Resources[key];
         }
