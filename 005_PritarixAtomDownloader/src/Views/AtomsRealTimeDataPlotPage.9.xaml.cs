@@ -1,5 +1,3 @@
-using Pritarix.Atom;
-using Pritarix.Atom.AtomLoggers;
 using Pritarix.AtomDownloader.Internal;
 using Pritarix.XF.UI.Controls;
 using SkiaSharp;
@@ -10,9 +8,9 @@ using Xamarin.Forms.Xaml;
 
 namespace Pritarix.AtomDownloader.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AtomsRealTimeDataPlotPage : AtomContentPageExtended
     {
+#if false // another design (AtomsManager, TimerHelper, dataCanvas); the constructor is in .7, OnAppearing and OnDisappearing in .2
         public AtomsRealTimeDataPlotPage()
         {
             InitializeComponent();
@@ -59,6 +57,7 @@ namespace Pritarix.AtomDownloader.Views
 
             TimerHelper.StopTimerIfExist(TimerHelper.XF613_DRAWING_TIMER_NAME);
         }
+#endif
 
         private View CreateAtomItemView()
         {
@@ -264,7 +263,7 @@ namespace Pritarix.AtomDownloader.Views
         private object GetStaticResource(string key)
         {
             if (this.Resources != null && this.Resources.TryGetValue(key, out object value))
-                return value;
+                return value is OnPlatform<double> onPlatform ? (double)onPlatform : value; // as a XAML StaticResource, an OnPlatform gives its value
 
             return Application.Current.Resources[key];
         }
