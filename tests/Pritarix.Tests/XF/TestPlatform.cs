@@ -18,7 +18,7 @@ namespace Pritarix.Tests.XF
 
         public static void Init()
         {
-            Device.PlatformServices = _instance;
+            Xamarin.Forms.Device.PlatformServices = _instance;
         }
 
         public bool IsInvokeRequired => false;
