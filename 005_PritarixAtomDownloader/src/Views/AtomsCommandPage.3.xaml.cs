@@ -12,24 +12,19 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
-using Pritarix.XF.Models.Abstract;
 using Pritarix.XF.Models.Hardware;
 using Pritarix.Standard.Atoms.ViewModels;
-using Pritarix.XF.Views.Abstract;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Plugin.Permissions.Abstractions;
 using Device = Xamarin.Forms.Device;
 using Pritarix.AtomDownloader.Internal;
 using Pritarix.AtomDownloader.Resources;
-using Pritarix.XF.Constants;
-using Pritarix.XF.UI.Abstract;
 using Pritarix.XF.UI.Controls;
 using Pritarix.Standard.Atoms.Models;
 using Pritarix.Standard.Atoms.Services;
 using Pritarix.Standard.MVVM;
 using Pritarix.Standard.ExtensionsUtils;
-using static Pritarix.Standard.Atoms.Constants.AtomGainConstants;
 
 namespace Pritarix.AtomDownloader.Views
 {
@@ -213,7 +208,7 @@ namespace Pritarix.AtomDownloader.Views
                     {
                         if (avm.Atom != null)
                         {
-                            if ((await AtomsCommand.QuickFormat(avm.Atom, BaseAtomObject.SelectionType.Specific)) == false)
+                            if ((await AtomsCommand.QuickFormat(avm.Atom, BaseAtomObject.SelectionType.None)) == false)
                             {
                                 success = false;
                             }
@@ -266,7 +261,7 @@ namespace Pritarix.AtomDownloader.Views
                     {
                         if (avm.Atom != null)
                         {
-                            if ((await AtomsCommand.PowerOff(avm.Atom, BaseAtomObject.SelectionType.Specific)) == false)
+                            if ((await AtomsCommand.PowerOff(avm.Atom, BaseAtomObject.SelectionType.None)) == false)
                             {
                                 success = false;
                             }

@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Pritarix.AtomDownloader.Views {
 
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class DownloadSetupPage: AtomContentPageExtended {
 
 		internal object LoadDataTemplate() {
@@ -136,8 +135,10 @@ namespace Pritarix.AtomDownloader.Views {
 			return grid;
 		}
 
+#if false // repeats Translate of DownloadSetupPage.3, kept out of the build
 		static string Translate(string key) {
 			return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
 		}
+#endif
 	}
 }
