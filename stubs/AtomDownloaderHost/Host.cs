@@ -63,6 +63,7 @@ namespace Pritarix.AtomDownloaderHost
                 // Pritarix.XF.Droid.Helper.Init
                 Pritarix.XF.Helper.Init();
                 DesktopFileHelper.Folder = host.Folder;
+                Plugin.Settings.CrossSettings.SettingsDirectory = host.Folder;
                 DesktopNativeAppHelper.Close = host.Close;
                 DependencyService.Register<ITextSize, DesktopTextSize>();
                 DependencyService.Register<ILocale, DesktopLocale>();

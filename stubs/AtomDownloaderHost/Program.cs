@@ -7,10 +7,13 @@
  * (see Screen.cs): tap X, type X TEXT, pick X ITEM, toggle X, back, show, wait TEXT.
  */
 using System;
+using System.Collections.Specialized;
 using System.IO;
 using System.Threading;
 
 using Xamarin.Forms;
+
+using Pritarix.AtomDownloader;
 
 namespace Pritarix.AtomDownloaderHost
 {
@@ -21,7 +24,11 @@ namespace Pritarix.AtomDownloaderHost
         /// <summary>The app as the host starts it.</summary>
         public static Application CreateApp()
         {
-            return new Application { MainPage = new ContentPage { Title = "The app (005) is not in the build yet" } };
+            var app = new App();
+            // Points the app at this machine before the main view model is built (StartupPage
+            // builds it later, on this UI thread): the loopback adapter's broadcast address.
+            App.Settings.CommonNetworkInterfacesGroupSettings.SelectedNetworkAdaptersIP = new StringCollection { "127.0.0.255" };
+            return app;
         }
 
         public static int Main(string[] args)

@@ -402,8 +402,7 @@ namespace Pritarix.AtomDownloaderHost
             line = (line ?? "").Trim();
             if (line.Length == 0)
                 return null;
-            if (Text.Length == 0 || _shown != FindShownPage(Application.Current?.MainPage))
-                Refresh(false);
+            Refresh(false);
 
             if (_dialogs.Count > 0)
                 return AnswerDialog(line);
@@ -554,9 +553,10 @@ namespace Pritarix.AtomDownloaderHost
             if (target != null)
             {
                 var picker = (Picker)target.Element;
+                var part = picker.Items.Where(i => i.IndexOf(item, StringComparison.OrdinalIgnoreCase) >= 0).ToList();
                 int index = int.TryParse(item, out int n) && n >= 1 && n <= picker.Items.Count && !picker.Items.Contains(item)
                     ? n - 1
-                    : picker.Items.IndexOf(picker.Items.FirstOrDefault(i => string.Equals(i, item, StringComparison.OrdinalIgnoreCase)));
+                    : picker.Items.IndexOf(picker.Items.FirstOrDefault(i => string.Equals(i, item, StringComparison.OrdinalIgnoreCase)) ?? (part.Count == 1 ? part[0] : null));
                 if (index < 0)
                     return "no item \"" + item + "\" in that picker";
                 picker.SelectedIndex = index;

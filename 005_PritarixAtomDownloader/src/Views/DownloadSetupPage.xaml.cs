@@ -171,7 +171,7 @@ namespace Pritarix.AtomDownloader.Views
             HtmlString = "<html><body>Welcome to WebView.</body></html>";
             // Keeps the device display from sleeping while the data is being set up and
             // downloaded.
-            DeviceDisplay.KeepScreenOn = true;
+            try { DeviceDisplay.KeepScreenOn = true; } catch (NotImplementedInReferenceAssemblyException) { } // no platform behind Essentials on the desktop host
 
             MainViewModelXF = mainViewModelXF;
             NavigationPage.SetHasNavigationBar( this, true );

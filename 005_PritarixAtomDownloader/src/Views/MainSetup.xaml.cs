@@ -67,7 +67,7 @@ namespace Pritarix.AtomDownloader.Views
         public MainSetupPage(MainViewModelXF mainViewModelXF)
         {
             _mainSetupPageInstance = this;
-            DeviceDisplay.KeepScreenOn = true;
+            try { DeviceDisplay.KeepScreenOn = true; } catch (NotImplementedInReferenceAssemblyException) { } // no platform behind Essentials on the desktop host
             this.MainViewModelXF = mainViewModelXF;
             NavigationPage.SetHasNavigationBar(this, true);
             NavigationPage.SetHasBackButton(this, false);
