@@ -26,6 +26,8 @@ using System.Threading;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
+using Pritarix.XF.UI.Controls;
+
 namespace Pritarix.AtomDownloaderHost
 {
     public class Screen
@@ -216,16 +218,16 @@ namespace Pritarix.AtomDownloaderHost
                     sb.AppendLine(indent + Add(button.Text, button) + "<" + button.Text + ">" + disabled);
                     return;
                 case Entry entry:
-                    sb.AppendLine(indent + Add(entry.Placeholder ?? besideLabel, entry) + "Entry " + Quote(entry.Placeholder) + ": " + (entry.IsPassword ? new string('*', (entry.Text ?? "").Length) : entry.Text) + disabled);
+                    sb.AppendLine(indent + Add(Or(entry.Placeholder, besideLabel), entry) + "Entry " + Quote(entry.Placeholder) + ": " + (entry.IsPassword ? new string('*', (entry.Text ?? "").Length) : entry.Text) + disabled);
                     return;
                 case Editor editor:
-                    sb.AppendLine(indent + Add(editor.Placeholder ?? besideLabel, editor) + "Editor " + Quote(editor.Placeholder) + ": " + editor.Text + disabled);
+                    sb.AppendLine(indent + Add(Or(editor.Placeholder, besideLabel), editor) + "Editor " + Quote(editor.Placeholder) + ": " + editor.Text + disabled);
                     return;
                 case SearchBar search:
-                    sb.AppendLine(indent + Add(search.Placeholder ?? besideLabel, search) + "Search " + Quote(search.Placeholder) + ": " + search.Text + disabled);
+                    sb.AppendLine(indent + Add(Or(search.Placeholder, besideLabel), search) + "Search " + Quote(search.Placeholder) + ": " + search.Text + disabled);
                     return;
                 case Picker picker:
-                    sb.AppendLine(indent + Add(picker.Title ?? besideLabel, picker) + "Picker " + Quote(picker.Title) + ": " + (picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "") + "  {" + string.Join(" | ", picker.Items) + "}" + disabled);
+                    sb.AppendLine(indent + Add(Or(picker.Title, besideLabel), picker) + "Picker " + Quote(picker.Title) + ": " + (picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "") + "  {" + string.Join(" | ", picker.Items) + "}" + disabled);
                     return;
                 case CheckBox check:
                     sb.AppendLine(indent + Add(besideLabel, check) + (check.IsChecked ? "[x]" : "[ ]") + " " + besideLabel + disabled);
@@ -273,21 +275,26 @@ namespace Pritarix.AtomDownloaderHost
                 RenderElement(child, sb, depth);
         }
 
-        /// <summary>The text of the label beside a control in its layout: the nearest one before it, else after it.</summary>
+        /// <summary>The text of the label beside a control in its layout: the nearest one before it, else after it (looking up to two layouts out).</summary>
         static string NeighbourLabel(Element element)
         {
-            if (element.Parent == null)
-                return null;
-            var siblings = ((IElementController)element.Parent).LogicalChildren.ToList();
-            int index = siblings.IndexOf(element);
-            var label = siblings.Take(index).Reverse().Concat(siblings.Skip(index + 1)).OfType<Label>().FirstOrDefault(l => l.IsVisible && !string.IsNullOrWhiteSpace(l.Text));
-            return label?.Text.Trim();
+            for (int level = 0; level < 3 && element.Parent != null && !(element.Parent is Page); level++, element = element.Parent)
+            {
+                var siblings = ((IElementController)element.Parent).LogicalChildren.ToList();
+                int index = siblings.IndexOf(element);
+                var label = siblings.Take(index).Reverse().Concat(siblings.Skip(index + 1)).OfType<Label>().FirstOrDefault(l => l.IsVisible && !string.IsNullOrWhiteSpace(l.Text));
+                if (label != null)
+                    return label.Text.Trim();
+            }
+            return null;
         }
 
         void RenderList(ListView list, StringBuilder sb, int depth)
         {
             string indent = new string(' ', 2 * depth);
             var items = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
+            if (list.HeaderElement != null)
+                RenderElement(list.HeaderElement, sb, depth);
             if (list.IsGroupingEnabled)
             {
                 for (int g = 0; g < items.Count; g++)
@@ -303,6 +310,8 @@ namespace Pritarix.AtomDownloaderHost
                 for (int i = 0; i < items.Count; i++)
                     RenderCell(list, -1, i, items[i], sb, depth + 1);
             }
+            if (list.FooterElement != null)
+                RenderElement(list.FooterElement, sb, depth);
         }
 
         void RenderCell(ListView list, int group, int index, Cell cell, StringBuilder sb, int depth)
@@ -355,22 +364,37 @@ namespace Pritarix.AtomDownloaderHost
         {
             if (!_itemViews.TryGetValue(itemsView, out var views))
                 _itemViews[itemsView] = views = new Dictionary<object, View>();
+            var structured = itemsView as StructuredItemsView;
+            if (structured?.Header != null)
+                RenderElement(ItemView(itemsView, views, structured.Header, structured.HeaderTemplate), sb, depth);
             foreach (var item in itemsView.ItemsSource ?? new object[0])
             {
-                if (!views.TryGetValue(item, out var view))
-                {
-                    var template = itemsView.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, itemsView) : itemsView.ItemTemplate;
-                    view = template?.CreateContent() as View ?? new Label { Text = item?.ToString() };
-                    view.BindingContext = item;
-                    view.Parent = itemsView;
-                    views[item] = view;
-                }
+                var view = ItemView(itemsView, views, item, itemsView.ItemTemplate);
                 var controls = new StringBuilder();
                 _targets.Add(new Target { Name = ViewText(view, null), Element = itemsView, Item = item });
                 string number = "[" + _targets.Count + "] ";
                 sb.AppendLine(new string(' ', 2 * depth + 2) + number + ViewText(view, controls, depth + 1) + (Equals((itemsView as SelectableItemsView)?.SelectedItem, item) ? "  (selected)" : ""));
                 sb.Append(controls);
             }
+            if (structured?.Footer != null)
+                RenderElement(ItemView(itemsView, views, structured.Footer, structured.FooterTemplate), sb, depth);
+        }
+
+        /// <summary>The view of an item (or header / footer), made once from its template as a renderer does.</summary>
+        static View ItemView(ItemsView itemsView, Dictionary<object, View> views, object item, DataTemplate template)
+        {
+            if (!views.TryGetValue(item, out var view))
+            {
+                if (template is DataTemplateSelector selector)
+                    template = selector.SelectTemplate(item, itemsView);
+                view = item as View ?? template?.CreateContent() as View ?? new Label { Text = item?.ToString() };
+                if (!(item is View))
+                    view.BindingContext = item;
+                if (view.Parent == null)
+                    itemsView.AddLogicalChild(view);
+                views[item] = view;
+            }
+            return view;
         }
 
         static void CollectTexts(Element element, List<string> texts)
@@ -392,7 +416,9 @@ namespace Pritarix.AtomDownloaderHost
 
         static bool IsTappable(View view) => view != null && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
 
-        static string Quote(string text) => text == null ? "" : "\"" + text + "\"";
+        static string Quote(string text) => string.IsNullOrEmpty(text) ? "" : "\"" + text + "\"";
+
+        static string Or(string text, string otherwise) => string.IsNullOrEmpty(text) ? otherwise : text;
         #endregion
 
         #region The finger
@@ -519,10 +545,10 @@ namespace Pritarix.AtomDownloaderHost
             switch (target.Element)
             {
                 case Entry entry:
-                    entry.Focus();
+                    SetFocus(entry, true);
                     entry.Text = text;
                     entry.SendCompleted();
-                    entry.Unfocus();
+                    SetFocus(entry, false);
                     break;
                 case SearchBar search:
                     search.Text = text;
@@ -547,6 +573,8 @@ namespace Pritarix.AtomDownloaderHost
             return null;
         }
 
+        static void SetFocus(VisualElement element, bool focused) => ((IVisualElementController)element).SetValueFromRenderer(VisualElement.IsFocusedProperty, focused);
+
         string Pick(string rest)
         {
             var (target, item) = FindWithRest(rest, t => t.Element is Picker);
@@ -559,7 +587,12 @@ namespace Pritarix.AtomDownloaderHost
                     : picker.Items.IndexOf(picker.Items.FirstOrDefault(i => string.Equals(i, item, StringComparison.OrdinalIgnoreCase)) ?? (part.Count == 1 ? part[0] : null));
                 if (index < 0)
                     return "no item \"" + item + "\" in that picker";
+                // As the pickers' dialogs do: focus, the choice, OK (011's picker tells it to the page), unfocus.
+                SetFocus(picker, true);
                 picker.SelectedIndex = index;
+                if (picker is CustomExtentedPicker)
+                    MessagingCenter.Send<object>(picker, "OnOkClicked");
+                SetFocus(picker, false);
                 return null;
             }
             var listItem = Find(rest, t => t.List != null || t.Item != null);

@@ -271,9 +271,9 @@ namespace Pritarix.AtomDownloader.Views
             sampleRatePicker.SelectedItem = SampleRatesViewModel.SelectedSampleRate;
 
 
-            // On OK, a setting is sent only when its picker holds an item of the right type that
-            // differs, by the != operator, from the last applied value. Gain is checked and
-            // applied before sample rate.
+            // On OK, a setting is stored and sent only when its picker holds an item of the right
+            // type that differs, by the != operator, from the last applied value. Gain is checked
+            // and applied before sample rate.
             MessagingCenter.Subscribe<Object>
                 (this, // Subscriber
                 "OnOkClicked", // MessageName
@@ -281,12 +281,12 @@ namespace Pritarix.AtomDownloader.Views
                 {
                     if (gainPicker.SelectedItem != null && GainsViewModel.SelectedGain != gainPicker.SelectedItem as Pritarix.Standard.Atoms.Models.Gain && gainPicker.SelectedItem as Pritarix.Standard.Atoms.Models.Gain != null )
                     {
-                        SetGain();
+                        ApplyPickerSelection(gainPicker);
                     }
 
                     if (sampleRatePicker.SelectedItem != null && SampleRatesViewModel.SelectedSampleRate != sampleRatePicker.SelectedItem as Pritarix.Standard.Atoms.Models.SampleRate && sampleRatePicker.SelectedItem as Pritarix.Standard.Atoms.Models.SampleRate != null )
                     {
-                        SetSampleRate();
+                        ApplyPickerSelection(sampleRatePicker);
                     }
                 });
 
