@@ -28,6 +28,8 @@ using Xamarin.Forms.Internals;
 
 using Pritarix.XF.UI.Controls;
 
+using SkiaSharp.Views.Forms;
+
 namespace Pritarix.AtomDownloaderHost
 {
     public class Screen
@@ -268,8 +270,8 @@ namespace Pritarix.AtomDownloaderHost
                 sb.AppendLine(indent + Add(name, element) + "<<" + name + ">>");
                 return;
             }
-            if (element.GetType().Name == "SKCanvasView")
-                sb.AppendLine(indent + "(drawing " + ((VisualElement)element).Width + " x " + ((VisualElement)element).Height + ")");
+            if (element is SKCanvasView canvas)
+                sb.AppendLine(indent + Drawing(canvas));
 
             foreach (var child in ((IElementController)element).LogicalChildren)
                 RenderElement(child, sb, depth);
@@ -316,6 +318,8 @@ namespace Pritarix.AtomDownloaderHost
 
         void RenderCell(ListView list, int group, int index, Cell cell, StringBuilder sb, int depth)
         {
+            if (cell is ViewCell viewCell && viewCell.View != null)
+                LayOut(viewCell.View, list.Width, 0, cell.Height > 0 ? cell.Height : list.RowHeight);
             var target = new Target { Name = CellText(cell, null), List = list, Group = group, Index = index, Cell = cell };
             _targets.Add(target);
             string number = "[" + _targets.Count + "] ";
@@ -367,9 +371,11 @@ namespace Pritarix.AtomDownloaderHost
             var structured = itemsView as StructuredItemsView;
             if (structured?.Header != null)
                 RenderElement(ItemView(itemsView, views, structured.Header, structured.HeaderTemplate), sb, depth);
+            double y = 0;
             foreach (var item in itemsView.ItemsSource ?? new object[0])
             {
                 var view = ItemView(itemsView, views, item, itemsView.ItemTemplate);
+                y = LayOut(view, itemsView.Width, y, -1);
                 var controls = new StringBuilder();
                 _targets.Add(new Target { Name = ViewText(view, null), Element = itemsView, Item = item });
                 string number = "[" + _targets.Count + "] ";
@@ -378,6 +384,17 @@ namespace Pritarix.AtomDownloaderHost
             }
             if (structured?.Footer != null)
                 RenderElement(ItemView(itemsView, views, structured.Footer, structured.FooterTemplate), sb, depth);
+        }
+
+        /// <summary>Lays an item's view out in its list as the list's renderer does: full width, its own height (or the row's) below the previous one.</summary>
+        static double LayOut(View view, double width, double y, double height)
+        {
+            if (width <= 0)
+                return y;
+            if (height <= 0)
+                height = view.Measure(width, double.PositiveInfinity, MeasureFlags.IncludeMargins).Request.Height;
+            view.Layout(new Rectangle(0, y, width, height));
+            return y + height;
         }
 
         /// <summary>The view of an item (or header / footer), made once from its template as a renderer does.</summary>
@@ -403,6 +420,8 @@ namespace Pritarix.AtomDownloaderHost
                 return;
             if (element is Label label && !string.IsNullOrWhiteSpace(label.FormattedText?.ToString() ?? label.Text))
                 texts.Add((label.FormattedText?.ToString() ?? label.Text).Trim());
+            if (element is SKCanvasView canvas)
+                texts.Add(Drawing(canvas));
             foreach (var child in ((IElementController)element).LogicalChildren)
                 CollectTexts(child, texts);
         }
@@ -413,6 +432,8 @@ namespace Pritarix.AtomDownloaderHost
             CollectTexts(element, texts);
             return texts.FirstOrDefault() ?? element.GetType().Name;
         }
+
+        static string Drawing(SKCanvasView canvas) => "(drawing " + canvas.Width + " x " + canvas.Height + ")";
 
         static bool IsTappable(View view) => view != null && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
 
