@@ -89,21 +89,23 @@ namespace Pritarix.AtomDownloaderHost
                 _output.WriteLine(text);
         }
 
-        /// <summary>Carries out a typed line on the UI thread; prints what went wrong.</summary>
-        public void Do(string line)
+        /// <summary>Carries out a typed line on the UI thread; prints and returns what went wrong (null: nothing).</summary>
+        public string Do(string line)
         {
             if (IsClosed)
-                return;
+                return "the app is closed";
+            string error = null;
             if (line.StartsWith("wait ", StringComparison.OrdinalIgnoreCase))
             {
                 string text = line.Substring(5).Trim();
                 if (!WaitFor(text, TimeSpan.FromSeconds(60)))
-                    Print("? gave up waiting for \"" + text + "\"");
-                return;
+                    error = "gave up waiting for \"" + text + "\"";
             }
-            string error = Ui.Invoke(() => Screen.Execute(line));
+            else
+                error = Ui.Invoke(() => Screen.Execute(line));
             if (error != null)
                 Print("? " + error);
+            return error;
         }
 
         /// <summary>Waits until the screen shows the text; false when the time is up or the app closed.</summary>
@@ -143,6 +145,8 @@ namespace Pritarix.AtomDownloaderHost
             Print("=== (closed)");
             Screen?.Detach();
             Ui.Stop();
+            if (Application.Current == App)
+                Application.Current = null;
         }
     }
 }

@@ -2,9 +2,10 @@
  * The screen and the finger of the desktop stand-in host. On the UI thread it follows the page
  * shown (sending Appearing / Disappearing as the Android renderers do, enabling the page's views
  * and laying it out on a phone-sized screen), prints it as text when it changes (title, labels,
- * buttons, entries, pickers, check boxes / switches and the items of lists through their
- * templates; controls get numbers), shows alerts and action sheets sent through MessagingCenter
- * and takes their answers, and carries out typed lines:
+ * buttons, entries, pickers, check boxes / switches, the items of lists through their
+ * templates, the text of web views and the size of drawings; controls get numbers), shows
+ * alerts and action sheets sent through MessagingCenter and takes their answers, and carries out
+ * typed lines:
  *   tap X            press button / toolbar item / list item / tappable view X
  *   type X TEXT      type TEXT into entry X (also sets a date, time, slider or stepper)
  *   pick X ITEM      choose ITEM in picker X (or tap ITEM of list X)
@@ -20,7 +21,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Net;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 
 using Xamarin.Forms;
@@ -255,6 +258,13 @@ namespace Pritarix.AtomDownloaderHost
                     return;
                 case ProgressBar progress:
                     sb.AppendLine(indent + "Progress " + Math.Round(progress.Progress * 100) + "%");
+                    return;
+                case WebView web:
+                    // A web view shows its page's text (HTML without its tags), or the address it opens.
+                    if (web.Source is HtmlWebViewSource html)
+                        sb.AppendLine(indent + "| " + Regex.Replace(WebUtility.HtmlDecode(Regex.Replace(html.Html ?? "", "<[^>]*>", " ")), @"\s+", " ").Trim());
+                    else if (web.Source is UrlWebViewSource url)
+                        sb.AppendLine(indent + "(web page " + url.Url + ")");
                     return;
                 case ListView list:
                     RenderList(list, sb, depth);
