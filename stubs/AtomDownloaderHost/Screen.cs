@@ -12,9 +12,9 @@
  *   toggle X         flip check box or switch X
  *   back             the back button
  *   show             print the page again
- * X is a control's number as printed or its text (button text, placeholder, title, or the label
- * before it). While an alert or action sheet is open, a typed line is its answer (a button's
- * text or number).
+ * X is a control's number as printed, its text (button text, placeholder, title, or the label
+ * beside it) or the id the page gives it (StyleId / x:Name, AutomationId). While an alert or
+ * action sheet is open, a typed line is its answer (a button's text or number).
  */
 using System;
 using System.Collections;
@@ -506,12 +506,16 @@ namespace Pritarix.AtomDownloaderHost
             var candidates = _targets.Where(t => kind == null || kind(t)).ToList();
             if (int.TryParse(key, out int n) && n >= 1 && n <= _targets.Count && (kind == null || kind(_targets[n - 1])))
                 return _targets[n - 1];
-            var exact = candidates.Where(t => string.Equals(t.Name?.Trim(), key, StringComparison.OrdinalIgnoreCase)).ToList();
+            var exact = candidates.Where(t => Names(t).Any(name => string.Equals(name.Trim(), key, StringComparison.OrdinalIgnoreCase))).ToList();
             if (exact.Count > 0)
                 return exact[0];
             var part = candidates.Where(t => t.Name != null && t.Name.IndexOf(key, StringComparison.OrdinalIgnoreCase) >= 0).ToList();
             return part.Count == 1 ? part[0] : null;
         }
+
+        /// <summary>A target answers to its text, and to the id the page gives it (StyleId, AutomationId).</summary>
+        static IEnumerable<string> Names(Target target) =>
+            new[] { target.Name, target.Element?.StyleId, target.Element?.AutomationId }.Where(name => !string.IsNullOrEmpty(name));
 
         /// <summary>Splits "X REST": X is the longest leading part of the line that names a target.</summary>
         (Target, string) FindWithRest(string line, Func<Target, bool> kind)

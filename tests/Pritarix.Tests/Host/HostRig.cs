@@ -1,0 +1,76 @@
+/*
+ * Test rig: the app (005) started from new App() through the desktop stand-in host, as its start
+ * command does, against stand-in Atom devices on loopback, with ports of the test's own. Tests
+ * drive it with the host's typed lines and read its screen.
+ */
+using System;
+using System.IO;
+using System.Threading;
+using AtomDevice;
+using Pritarix.AtomDownloader;
+using Pritarix.AtomDownloaderHost;
+using Xunit;
+
+namespace Pritarix.Tests.HostJobs
+{
+    internal sealed class HostRig : IDisposable
+    {
+        private static int _nextPort = 18000;
+
+        public HostRig(int devices = 2, DateTime? filesStart = null, Action afterNewApp = null)
+        {
+            int port = Interlocked.Add(ref _nextPort, 10);
+            Folder = Path.Combine(Path.GetTempPath(), "AtomHost", Guid.NewGuid().ToString("N"));
+            var options = new AtomDeviceOptions { Count = devices, DiscoveryPort = port + 1, WifiResetPort = port + 3, PcTcpPort = port + 4 };
+            if (filesStart != null)
+                options.GeneratedStart = filesStart.Value;
+            if (devices > 0)
+                Devices = new AtomDeviceSimulator(options).Start();
+            Host = AtomDownloaderHost.Host.Start(Folder, () =>
+            {
+                var app = AtomDownloaderHost.Program.CreateApp();
+                var network = App.Settings.CommonNetworkInterfacesGroupSettings;
+                network.UdpLocalPort = port;
+                network.UdpRemotePort = port + 1;
+                network.UdpResetLocalPort = port + 2;
+                network.UdpResetRemotePort = port + 3;
+                network.TcpLocalPort = port + 4;
+                network.TcpRemotePort = port + 5;
+                afterNewApp?.Invoke();
+                return app;
+            }, TextWriter.Null);
+        }
+
+        public AtomDownloaderHost.Host Host { get; }
+        public AtomDeviceSimulator Devices { get; }
+        public string Folder { get; }
+        public string Screen => Host.Screen.Text;
+
+        /// <summary>A typed line; it must be understood.</summary>
+        public void Do(string line) => Assert.Null(Host.Do(line));
+
+        /// <summary>Waits until the screen shows the text.</summary>
+        public void See(string text, int seconds = 30) => Assert.True(Host.WaitFor(text, TimeSpan.FromSeconds(seconds)), "not on the screen: " + text + "\n" + Screen);
+
+        public T OnUi<T>(Func<T> func) => Host.Ui.Invoke(func);
+
+        public static bool WaitUntil(Func<bool> condition, int milliseconds = 30000)
+        {
+            var end = DateTime.UtcNow.AddMilliseconds(milliseconds);
+            while (!condition())
+            {
+                if (DateTime.UtcNow > end)
+                    return false;
+                Thread.Sleep(100);
+            }
+            return true;
+        }
+
+        public void Dispose()
+        {
+            Host.Close();
+            Devices?.Dispose();
+            try { Directory.Delete(Folder, true); } catch (IOException) { }
+        }
+    }
+}
