@@ -539,6 +539,9 @@ namespace Pritarix.AtomDownloaderHost
             switch (target.Element)
             {
                 case Button button:
+                    // A tap, as the platforms' buttons report it: pressed, released, clicked.
+                    button.SendPressed();
+                    button.SendReleased();
                     button.SendClicked();
                     return null;
                 case MenuItem menu:

@@ -5,6 +5,8 @@
  */
 using System;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using AtomDevice;
 using Pritarix.AtomDownloader;
@@ -51,6 +53,14 @@ namespace Pritarix.Tests.HostJobs
 
         /// <summary>Waits until the screen shows the text.</summary>
         public void See(string text, int seconds = 30) => Assert.True(Host.WaitFor(text, TimeSpan.FromSeconds(seconds)), "not on the screen: " + text + "\n" + Screen);
+
+        /// <summary>The number the screen gives the first control of that text printed below a line.</summary>
+        public string NumberBelow(string line, string control)
+        {
+            var lines = Screen.Split('\n').ToList();
+            int start = lines.FindIndex(l => l.Contains(line));
+            return Regex.Match(lines.Skip(start).First(l => l.Contains("<" + control + ">")), @"\[(\d+)\]").Groups[1].Value;
+        }
 
         public T OnUi<T>(Func<T> func) => Host.Ui.Invoke(func);
 

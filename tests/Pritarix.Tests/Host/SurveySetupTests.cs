@@ -1,6 +1,4 @@
 using System.IO;
-using System.Linq;
-using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Pritarix.Tests.HostJobs
@@ -8,14 +6,6 @@ namespace Pritarix.Tests.HostJobs
     [Collection("App host")]
     public class SurveySetupTests
     {
-        /// <summary>The number the screen gives a control printed below a list row.</summary>
-        private static string NumberBelow(string screen, string row, string control)
-        {
-            var lines = screen.Split('\n').ToList();
-            int rowLine = lines.FindIndex(l => l.Contains(row));
-            return Regex.Match(lines.Skip(rowLine).First(l => l.Contains("<" + control + ">")), @"\[(\d+)\]").Groups[1].Value;
-        }
-
         [Fact]
         public void SampleRateAndGainForAllThenBeepAndDeleteOneThenDeleteAllAndPowerOffAll()
         {
@@ -33,11 +23,11 @@ namespace Pritarix.Tests.HostJobs
                 rig.See("100002 | 2 ms | 12 db");
                 Assert.All(rig.Devices.Devices, device => Assert.Equal((1, 2), (device.SampleRateCode, device.GainCode)));
 
-                rig.Do("tap " + NumberBelow(rig.Screen, "100001 |", "Ping"));
+                rig.Do("tap " + rig.NumberBelow( "100001 |", "Ping"));
                 Assert.True(HostRig.WaitUntil(() => one.BeepCount == 1));
                 Assert.Equal(0, two.BeepCount);
 
-                rig.Do("tap " + NumberBelow(rig.Screen, "100002 |", "Destroy Data"));
+                rig.Do("tap " + rig.NumberBelow( "100002 |", "Destroy Data"));
                 rig.See("--- ALERT");
                 rig.Do("Yes");
                 rig.See("--- ACTION SHEET");
