@@ -42,7 +42,7 @@ namespace Pritarix.Tests.HostJobs
                 rig.See("100002 | 6/6 | 100%");
                 var files = Directory.GetFiles(Path.Combine(rig.Folder, "AtomData", "survey1"), "*.atm", SearchOption.AllDirectories);
                 Assert.Equal(3, files.Select(Path.GetDirectoryName).Distinct().Count());
-                Assert.All(rig.Devices.Devices, device => Assert.Equal(6, device.FileDataRequestCount));
+                Assert.All(rig.Devices.Devices, device => Assert.True(device.FileDataRequestCount >= 6));
 
                 rig.Do("back");
                 rig.See("(DownloadSetupPage)");

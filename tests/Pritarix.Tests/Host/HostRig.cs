@@ -11,6 +11,7 @@ using System.Threading;
 using AtomDevice;
 using Pritarix.AtomDownloader;
 using Pritarix.AtomDownloaderHost;
+using Pritarix.Standard.Helpers;
 using Xunit;
 
 namespace Pritarix.Tests.HostJobs
@@ -21,6 +22,7 @@ namespace Pritarix.Tests.HostJobs
 
         public HostRig(int devices = 2, DateTime? filesStart = null, Action afterNewApp = null)
         {
+            _restore = SaveProcessWideState();
             int port = Interlocked.Add(ref _nextPort, 10);
             Folder = Path.Combine(Path.GetTempPath(), "AtomHost", Guid.NewGuid().ToString("N"));
             var options = new AtomDeviceOptions { Count = devices, DiscoveryPort = port + 1, WifiResetPort = port + 3, PcTcpPort = port + 4 };
@@ -76,11 +78,29 @@ namespace Pritarix.Tests.HostJobs
             return true;
         }
 
+        private readonly Action _restore;
+
+        /// <summary>
+        /// The app hooks the process-wide UI helpers to its UI thread, which ends with the host: they are put
+        /// back for the tests that follow. The folder stays: the process's log files may be in it.
+        /// </summary>
+        private static Action SaveProcessWideState()
+        {
+            Xamarin.Forms.Internals.IPlatformServices platform = null;
+            try { platform = Xamarin.Forms.Device.PlatformServices; } catch (InvalidOperationException) { } // none yet
+            var (invoker, isOnUiThread, uiThreadId, displayAlert) = (Invoker.ActionInvoker, Invoker.IsOnUIThread, Invoker.UIThreadId, Invoker.DisplayAlert);
+            return () =>
+            {
+                Xamarin.Forms.Device.PlatformServices = platform;
+                (Invoker.ActionInvoker, Invoker.IsOnUIThread, Invoker.UIThreadId, Invoker.DisplayAlert) = (invoker, isOnUiThread, uiThreadId, displayAlert);
+            };
+        }
+
         public void Dispose()
         {
             Host.Close();
             Devices?.Dispose();
-            try { Directory.Delete(Folder, true); } catch (IOException) { }
+            _restore();
         }
     }
 }

@@ -1,8 +1,8 @@
 using System.IO;
-using System.Linq;
 using Pritarix.AtomDownloader;
 using Pritarix.AtomDownloader.Internal;
 using Pritarix.AtomDownloader.Views;
+using Pritarix.Standard.Models.Diagnostics;
 using Xunit;
 
 namespace Pritarix.Tests.HostJobs
@@ -18,9 +18,13 @@ namespace Pritarix.Tests.HostJobs
                 rig.See("(StartupPage)", 5);
                 rig.See("Data Survey Setup");
 
-                var log = Directory.GetFiles(Path.Combine(rig.Folder, "UserLogs"), "AtomDownloader*.log").Single();
-                using (var reader = new StreamReader(new FileStream(log, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
-                    Assert.Contains("Application Started", reader.ReadToEnd());
+                // The text log is the process's first (in this test run, maybe another test's).
+                Assert.Equal(Path.Combine(rig.Folder, "UserLogs"), App.UserLogDirectory);
+                Assert.True(HostRig.WaitUntil(() =>
+                {
+                    using (var reader = new StreamReader(new FileStream(LogManager.TextLogFileFullPathName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                        return reader.ReadToEnd().Contains("Application Started");
+                }));
 
                 var first = rig.OnUi(() => rig.Host.Screen.Shown);
                 rig.Do("pick Select Language French");
