@@ -1,5 +1,5 @@
 /*
- * The charts of a tree node in the WPF program (taken from the obsolete
+ * The charts of a tree node in the WPF program (formerly the obsolete
  * AtomTreeViewItemViewModelWPF): pie series of the files and bytes downloaded or not, and gauges
  * of the real-time and average network speed, refreshed from the owning node on each tick of its
  * update timer.
