@@ -406,7 +406,7 @@ namespace AtomDevice
                 for (int f = 0; f < _options.GeneratedFilesPerDirectory; f++)
                 {
                     int minute = (f * 10) % 60;
-                    string name = $"REC{f:000}{minute:00}";
+                    string name = $"{SerialNumber.Substring(SerialNumber.Length - 3)}{f:000}{minute:00}";
                     string path = Path.Combine(directory, name + ".atm");
                     byte[] data = new byte[512 + 256 * ((d + f) % 4)];
                     for (int i = 0; i < data.Length; i++)

@@ -80,7 +80,7 @@ namespace Pritarix.Tests.Device
         {
             using var rig = new DeviceRig();
             SimulatedAtom device = rig.Devices.Devices[0];
-            string[] window = { "24030110/REC00000.atm", "24030110/REC00110.atm", "24030111/REC00000.atm", "24030111/REC00110.atm" };
+            string[] window = { "24030110/00100000.atm", "24030110/00100110.atm", "24030111/00100000.atm", "24030111/00100110.atm" };
             Directory.CreateDirectory(Path.Combine(rig.MirrorFolder, "24030110"));
             File.Copy(Path.Combine(device.DataFolder, window[0]), Path.Combine(rig.MirrorFolder, window[0]));
             Atom atom = rig.WaitForAtoms()[0];

@@ -91,7 +91,7 @@ namespace Pritarix.Tests.HostJobs
             var (invoker, isOnUiThread, uiThreadId, displayAlert) = (Invoker.ActionInvoker, Invoker.IsOnUIThread, Invoker.UIThreadId, Invoker.DisplayAlert);
             return () =>
             {
-                Xamarin.Forms.Device.PlatformServices = platform;
+                if (platform != null) Xamarin.Forms.Device.PlatformServices = platform; else XF.TestPlatform.Init(); // late callbacks of the closed app still find a platform
                 (Invoker.ActionInvoker, Invoker.IsOnUIThread, Invoker.UIThreadId, Invoker.DisplayAlert) = (invoker, isOnUiThread, uiThreadId, displayAlert);
             };
         }
