@@ -54,7 +54,11 @@ namespace Pritarix.AtomDownloaderHost
         public void Enqueue(Action action)
         {
             try { _queue.Add(action); }
-            catch (InvalidOperationException) { } // stopped
+            catch (InvalidOperationException) // stopped: run in place, so that no caller waits for it forever
+            {
+                try { action(); }
+                catch (Exception ex) { Console.Error.WriteLine("UI thread (stopped): " + ex); }
+            }
         }
 
         /// <summary>Runs the action on the UI thread and waits for it; its exception is thrown here.</summary>
