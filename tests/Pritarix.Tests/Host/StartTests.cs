@@ -31,6 +31,8 @@ namespace Pritarix.Tests.HostJobs
                 Assert.True(HostRig.WaitUntil(() => rig.OnUi(() => rig.Host.Screen.Shown) is MainSetupPage page && page != first), rig.Screen);
                 Assert.Equal("fr", App.Settings.WindowsSettings.UserCultureName);
                 Assert.Equal("fr", AtomDownloaderAndLibrariesCultures.CulturesAssembliesManager.SelectedCulturesName);
+                rig.See("Configuration du téléchargement");
+                rig.OnUi(() => { AtomDownloaderAndLibrariesCultures.ChangeCulture("en"); return 0; }); // the culture is process-wide
             }
         }
     }
