@@ -23,7 +23,6 @@ using Pritarix.Standard.Azure.Mag.Models.Hardware.Events;
 using Pritarix.Standard.Azure.Mag.Models.Survey;
 using Pritarix.Standard.Azure.Mag.Pin;
 using Pritarix.Standard.Azure.Services;
-using Pritarix.Tests.XF;
 using Pritarix.XF.ViewModels;
 using RestServer;
 
@@ -214,8 +213,9 @@ namespace LibrariesExample
         static void FieldViewModels()
         {
             Section("Simulated GPS track, station, acquisition and update modes (Pritarix.XF view models)");
-            // The simulator's timer hands its ticks to the Xamarin.Forms main thread: the tests' minimal platform stands in.
-            TestPlatform.Init();
+            // The simulator's timer hands its ticks to the Xamarin.Forms main thread: the desktop host's platform stands in.
+            Xamarin.Forms.Device.PlatformServices = new Pritarix.AtomDownloaderHost.DesktopPlatformServices(
+                new Pritarix.AtomDownloaderHost.UiThread(), Path.GetTempPath(), _ => { }, () => { });
             GPSSimulatorViewModel._position = new TimedPosition(45.0, 5.0);
             var simulator = new GPSSimulatorViewModel(5, 10, 100, 45);
             var track = new List<TimedPosition>();
