@@ -266,7 +266,7 @@ namespace Pritarix.Standard.Atoms.Services
                 CloseSocket("Aborting brutally TCP receiver");
                 _clientTCPReceiverTaskExitEvent?.Set();
             }
-            ClientTCPReceiverTask = Task.Factory.StartNew(socket => TcpClientPacketReceiver(socket as Socket), clientTcpSocket);
+            ClientTCPReceiverTask = Task.Factory.StartNew(socket => TcpClientPacketReceiver(socket as Socket), clientTcpSocket).Unwrap();
             return ClientTCPReceiverTask;
         }
 

@@ -115,7 +115,7 @@ namespace Pritarix.Standard.Atoms.Services
             }
         }
 
-        private async void TcpClientPacketReceiver(Socket clientTcpSocket)
+        private async Task TcpClientPacketReceiver(Socket clientTcpSocket)
         {
             string logString;
 

@@ -182,16 +182,34 @@ namespace Pritarix.Tests.Device
         }
 
         [Fact]
-        public void ResetAtomWifi_DropsTheConnection_AndTheAtomComesBack()
+        public void ResetAtomWifi_DropsTheConnection_AndTheAtomComesBackWithOneReceiver()
         {
-            using var rig = new DeviceRig();
-            Atom atom = rig.WaitForAtoms()[0];
-            SimulatedAtom device = rig.Devices.Devices[0];
+            string data = Path.Combine(Path.GetTempPath(), "AtomRigData", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(data, "24030110"));
+            for (int i = 0; i < 3; i++)
+            {
+                File.WriteAllBytes(Path.Combine(data, "24030110", $"REC00{i}00.atm"), "Atom"u8.ToArray().Concat(Enumerable.Range(0, 200000).Select(b => (byte)(b * 7 + i))).ToArray());
+            }
+            try
+            {
+                using var rig = new DeviceRig(dataFolder: data);
+                Atom atom = rig.WaitForAtoms()[0];
+                SimulatedAtom device = rig.Devices.Devices[0];
 
-            DeviceRig.Run(async () => { await AtomsCommand.ResetAtomWifi(atom); return true; });
+                DeviceRig.Run(async () => { await AtomsCommand.ResetAtomWifi(atom); return true; });
 
-            Assert.True(DeviceRig.WaitUntil(() => device.WifiResetCount == 1));
-            Assert.True(DeviceRig.WaitUntil(() => device.IsConnected && atom.IsConnected, 15000));
+                Assert.True(DeviceRig.WaitUntil(() => device.WifiResetCount == 1));
+                Assert.True(DeviceRig.WaitUntil(() => device.IsConnected && atom.IsConnected, 15000));
+
+                // Files of many packets each: a second receiver on the socket takes some of them.
+                Assert.True(DeviceRig.Run(() => AtomsCommand.DownloadFilesData(atom)));
+                Assert.Equal(3, Directory.GetFiles(rig.MirrorFolder, "*.atm", SearchOption.AllDirectories).Length);
+                Assert.Equal(3, device.FileDataRequestCount);
+            }
+            finally
+            {
+                Directory.Delete(data, true);
+            }
         }
 
         [Fact]
