@@ -25,6 +25,11 @@ namespace Pritarix.AtomDownloader.WPF.UserControls
             InitializeComponent();
         }
 
+        private void OnSettingButtonClick(object sender, RoutedEventArgs e)
+        {
+            setupGrid.Visibility = setupGrid.Visibility == Visibility.Visible ? Visibility.Collapsed : Visibility.Visible;
+        }
+
         private void OnDataGridLoadingRow(object sender, DataGridRowEventArgs e)
         {
         }
