@@ -4,6 +4,7 @@ namespace Pritarix.AtomDownloader.WPF.UserControls
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Controls.Primitives;
+    using System.Windows.Input;
     using Pritarix.Standard.ExtensionsUtils;
     using Pritarix.Standard.MVVM;
 
@@ -41,6 +42,15 @@ namespace Pritarix.AtomDownloader.WPF.UserControls
             {
                 this.atomsTreeView.Tag = e.OriginalSource;
             }
+        }
+
+        /// <summary>
+        /// A choice of a menu item's list (a sample rate, a gain) runs the command held in the menu item's Tag with that choice.
+        /// </summary>
+        private void OnChoiceMenuItemClick(object sender, RoutedEventArgs e)
+        {
+            if (e.OriginalSource != sender && e.OriginalSource is MenuItem choice)
+                ((sender as MenuItem)?.Tag as ICommand)?.Execute(choice.DataContext);
         }
 
         private void OnAtomsTreeSplitControlSizeChanged(object sender, SizeChangedEventArgs e)
