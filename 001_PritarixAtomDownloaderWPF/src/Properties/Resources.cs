@@ -107,6 +107,12 @@ namespace Pritarix.AtomDownloader.WPF.Properties {
             }
         }
         
+        public static string BeepCommandMenutItem {
+            get {
+                return ResourceManager.GetString("BeepCommandMenutItem", resourceCulture);
+            }
+        }
+        
         public static string BetaVersionTitle {
             get {
                 return ResourceManager.GetString("BetaVersionTitle", resourceCulture);
@@ -191,6 +197,24 @@ namespace Pritarix.AtomDownloader.WPF.Properties {
             }
         }
         
+        public static string CommandsDataGridHeader {
+            get {
+                return ResourceManager.GetString("CommandsDataGridHeader", resourceCulture);
+            }
+        }
+        
+        public static string CommonTimesLabel {
+            get {
+                return ResourceManager.GetString("CommonTimesLabel", resourceCulture);
+            }
+        }
+        
+        public static string ComputeTimeWindowButton {
+            get {
+                return ResourceManager.GetString("ComputeTimeWindowButton", resourceCulture);
+            }
+        }
+        
         public static string ConnectionDataGridHeader {
             get {
                 return ResourceManager.GetString("ConnectionDataGridHeader", resourceCulture);
@@ -203,9 +227,33 @@ namespace Pritarix.AtomDownloader.WPF.Properties {
             }
         }
         
+        public static string DeleteDirectoriesCommandMenutItem {
+            get {
+                return ResourceManager.GetString("DeleteDirectoriesCommandMenutItem", resourceCulture);
+            }
+        }
+        
+        public static string DeleteSelectedDirectoriesCommandButton {
+            get {
+                return ResourceManager.GetString("DeleteSelectedDirectoriesCommandButton", resourceCulture);
+            }
+        }
+        
+        public static string DirectoriesListButton {
+            get {
+                return ResourceManager.GetString("DirectoriesListButton", resourceCulture);
+            }
+        }
+        
         public static string DownloadFilesCommandDataFilesMenutItem {
             get {
                 return ResourceManager.GetString("DownloadFilesCommandDataFilesMenutItem", resourceCulture);
+            }
+        }
+        
+        public static string DownloadSelectedFilesCommandButton {
+            get {
+                return ResourceManager.GetString("DownloadSelectedFilesCommandButton", resourceCulture);
             }
         }
         
@@ -239,6 +287,12 @@ namespace Pritarix.AtomDownloader.WPF.Properties {
             }
         }
         
+        public static string FilesListButton {
+            get {
+                return ResourceManager.GetString("FilesListButton", resourceCulture);
+            }
+        }
+        
         public static string FullRangeButton {
             get {
                 return ResourceManager.GetString("FullRangeButton", resourceCulture);
@@ -266,6 +320,24 @@ namespace Pritarix.AtomDownloader.WPF.Properties {
         public static string HelpMainMenu {
             get {
                 return ResourceManager.GetString("HelpMainMenu", resourceCulture);
+            }
+        }
+        
+        public static string IgnoreDataGridHeader {
+            get {
+                return ResourceManager.GetString("IgnoreDataGridHeader", resourceCulture);
+            }
+        }
+        
+        public static string ImportPeriodsButton {
+            get {
+                return ResourceManager.GetString("ImportPeriodsButton", resourceCulture);
+            }
+        }
+        
+        public static string ImportPeriodsDialogBoxMessage {
+            get {
+                return ResourceManager.GetString("ImportPeriodsDialogBoxMessage", resourceCulture);
             }
         }
         
@@ -389,6 +461,12 @@ namespace Pritarix.AtomDownloader.WPF.Properties {
             }
         }
         
+        public static string ResetWifiCommandMenutItem {
+            get {
+                return ResourceManager.GetString("ResetWifiCommandMenutItem", resourceCulture);
+            }
+        }
+        
         public static string SelectDataFolderButton {
             get {
                 return ResourceManager.GetString("SelectDataFolderButton", resourceCulture);
@@ -404,6 +482,12 @@ namespace Pritarix.AtomDownloader.WPF.Properties {
         public static string SelectDataFolderDialogBoxDescription {
             get {
                 return ResourceManager.GetString("SelectDataFolderDialogBoxDescription", resourceCulture);
+            }
+        }
+        
+        public static string SelectPeriodButton {
+            get {
+                return ResourceManager.GetString("SelectPeriodButton", resourceCulture);
             }
         }
         
@@ -446,6 +530,18 @@ namespace Pritarix.AtomDownloader.WPF.Properties {
         public static string SimpleModeMenuItem {
             get {
                 return ResourceManager.GetString("SimpleModeMenuItem", resourceCulture);
+            }
+        }
+        
+        public static string StartRecordingCommandMenutItem {
+            get {
+                return ResourceManager.GetString("StartRecordingCommandMenutItem", resourceCulture);
+            }
+        }
+        
+        public static string StopRecordingCommandMenutItem {
+            get {
+                return ResourceManager.GetString("StopRecordingCommandMenutItem", resourceCulture);
             }
         }
         

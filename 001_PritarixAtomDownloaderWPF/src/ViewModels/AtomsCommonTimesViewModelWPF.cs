@@ -1,9 +1,10 @@
 /*
  * The common-times view model of the WPF program: its rows are CommonTimesViewModelWPF, the data
- * folder is chosen through the main window's SelectDataFolderCommand, and deletions are confirmed
- * by the user in two message boxes.
+ * folder is chosen through the main window's SelectDataFolderCommand, deletions are confirmed
+ * by the user in two message boxes, and time ranges are imported from a file the user picks.
  */
 using System.Windows;
+using Microsoft.Win32;
 using Pritarix.Standard.Atoms.Models;
 using Pritarix.Standard.Atoms.ViewModels;
 
@@ -43,6 +44,18 @@ namespace Pritarix.AtomDownloader.WPF.ViewModels
         protected override void ExecuteSelectDataFolder(object window)
         {
             (Application.Current?.MainWindow?.DataContext as MainViewModelWPF)?.SelectDataFolderCommand.Execute(window);
+        }
+
+        protected override void ExecuteImportTimeRangesAsync()
+        {
+            OpenFileDialog openFileDialog = new OpenFileDialog
+            {
+                Filter = "Time ranges (*.csv;*.txt)|*.csv;*.txt|All files (*.*)|*.*"
+            };
+            if (openFileDialog.ShowDialog() != true) return;
+
+            ImportAndSetTimeRanges(openFileDialog.FileName, out int totalTimeRangeImported, out int totalErrors);
+            MessageBox.Show(string.Format(Properties.Resources.ImportPeriodsDialogBoxMessage, totalTimeRangeImported, totalErrors));
         }
 
         protected override bool CanDeleteWarning()
