@@ -1055,7 +1055,7 @@ namespace Pritarix.AtomDownloader.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to 1C Atoms Detected.
+        ///   Looks up a localized string similar to {0} Atoms Detected.
         /// </summary>
         public static string TotalAtomsDetected {
             get {
