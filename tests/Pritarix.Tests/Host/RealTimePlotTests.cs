@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Pritarix.AtomDownloader;
 using Pritarix.AtomDownloader.ViewModels;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
@@ -40,9 +41,21 @@ namespace Pritarix.Tests.HostJobs
                 });
                 Assert.True(HostRig.WaitUntil(() => tracePoints > 1 && drawnPixels > 0), "no trace drawn");
 
+                // The steppers reach the view models, the plot and the saved settings, not only their labels.
+                rig.See("1 Atoms Detected");
+                var settings = App.Settings.RealTimeMonitorSettings;
+                var viewModel = rig.OnUi(() => (AtomViewModelXF)Tree(rig.Host.Screen.Shown).OfType<SKCanvasView>().Single(c => c.BindingContext is AtomViewModelXF).BindingContext);
+                double plotHeight = rig.OnUi(() => viewModel.SKCanvasView.Height);
                 rig.See("5 s");
                 rig.Do("tap " + rig.NumberBelow("Data Width", "+"));
                 rig.See("6 s");
+                Assert.True(HostRig.WaitUntil(() => viewModel.AmountOfDataToDisplayInSeconds == 6 && settings.AmountOfDataToDisplayInSeconds == 6), "data width not taken");
+                rig.Do("tap " + rig.NumberBelow("Amplitude Scale", "+"));
+                rig.See("0.6 mV");
+                Assert.True(HostRig.WaitUntil(() => viewModel.HalfScaleValueInMilliVolt == 0.6 && settings.HalfScaleValueInMilliVolt == 0.6), "amplitude scale not taken");
+                rig.Do("tap " + rig.NumberBelow("Rows height", "+"));
+                rig.See("90");
+                Assert.True(HostRig.WaitUntil(() => rig.OnUi(() => viewModel.SKCanvasView.Height) == plotHeight + 10 && settings.GraphHeight == 90), "rows height not taken");
 
                 rig.Do("back");
                 rig.See("Data Survey Setup");

@@ -41,7 +41,7 @@ namespace Pritarix.XF.UI.Controls
             BindableProperty.Create("ButtonCornerRadius", typeof(double), typeof(CustomStepper), DefaultButtonCornerRadius);
 
         public static readonly BindableProperty ValueProperty =
-            BindableProperty.Create("Value", typeof(double), typeof(CustomStepper), 1.0);
+            BindableProperty.Create("Value", typeof(double), typeof(CustomStepper), 1.0, BindingMode.TwoWay);
 
         public static readonly BindableProperty UnitProperty =
             BindableProperty.Create("Unit", typeof(string), typeof(CustomStepper), null);
