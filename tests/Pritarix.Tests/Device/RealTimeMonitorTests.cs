@@ -2,6 +2,8 @@
  * The real-time monitor run from AtomsCommand against a stand-in Atom device.
  */
 using System;
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -45,6 +47,46 @@ namespace Pritarix.Tests.Device
             Thread.Sleep(1500);
             Assert.Empty(monitor.DataSamples.DataSampleList);
             Assert.False(rig.Devices.Devices[0].RealTimeMonitor);
+        }
+
+        [Fact]
+        public void RealTimeMonitor_WithSaveRealTimeDataOn_WritesTheStreamedSamplesToTheAtomsFile()
+        {
+            using var rig = new DeviceRig(components: 3);
+            Atom atom = rig.WaitForAtoms()[0];
+            string folder = Directory.CreateDirectory(Path.Combine(rig.MirrorFolder, "AtomRealTimeData")).FullName;
+            string appFolder = PC.AtomRealTimeDataDirectoryInPC;
+            PC.AtomRealTimeDataDirectoryInPC = folder;
+            try
+            {
+                atom.SaveRealTimeData = true;
+                Assert.True(DeviceRig.Run(() => AtomsCommand.StartRealTimeMonitor(atom)));
+                Assert.True(DeviceRig.WaitUntil(() => atom.AtomSocket.AtomRealTimeMonitor?.DataSamples.DataSampleList.Count >= 200));
+                Assert.True(DeviceRig.Run(() => AtomsCommand.StopRealTimeMonitor(atom)));
+            }
+            finally
+            {
+                PC.AtomRealTimeDataDirectoryInPC = appFolder;
+            }
+
+            string file = Assert.Single(Directory.GetFiles(folder));
+            Assert.StartsWith(atom.SerialNumber + "_", Path.GetFileName(file));
+            string[] lines = File.ReadAllLines(file);
+            Assert.True(lines.Length >= 200, lines.Length + " lines");
+            long previousMicroSeconds = 0;
+            foreach (string line in lines)
+            {
+                string[] fields = line.Split('\t');
+                DateTime time = DateTime.ParseExact(fields[0], "yyyy-MM-dd HH:mm:ss.ffffff", CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);
+                long microSeconds = (time - DateTime.UnixEpoch).Ticks / 10;
+                Assert.True(previousMicroSeconds == 0 || microSeconds == previousMicroSeconds + 4000, line);
+                previousMicroSeconds = microSeconds;
+                Assert.Equal(4, fields.Length);
+                for (int channel = 0; channel < 3; channel++)
+                {
+                    Assert.Equal(SimulatedAtom.SignalInMicroVolts(microSeconds, channel) / 1000.0, double.Parse(fields[channel + 1], CultureInfo.InvariantCulture));
+                }
+            }
         }
     }
 }

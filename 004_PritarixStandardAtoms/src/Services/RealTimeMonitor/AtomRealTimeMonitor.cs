@@ -12,10 +12,19 @@
  *   16-543 the samples, signed 32 bits in microvolts, the channels of one sample side by side
  *          (ch1, or ch1 ch2 ch3): at most 132 one-channel or 44 three-channel samples, zero after.
  * Sample n was taken at the first time + n x the period; its values are stored as microvolts / 1000.
+ *
+ * While the Atom's SaveRealTimeData is on, the samples received are also written to a text file in
+ * PC.AtomRealTimeDataDirectoryInPC, one per monitoring session, named <serial>_<yyyy-MM-dd__HH-mm-ss>.txt
+ * after the Atom and the local time of its first saved frame; one line per sample: the UTC time
+ * (yyyy-MM-dd HH:mm:ss.ffffff) and the channel values in mV, tab-separated. Stopping the monitor or
+ * the end of the stream closes the file.
  */
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using Pritarix.Standard.Atoms.Models;
+using Pritarix.Standard.Models.Diagnostics;
 
 namespace Pritarix.Standard.Atoms.Services.RealTimeMonitor
 {
@@ -27,9 +36,12 @@ namespace Pritarix.Standard.Atoms.Services.RealTimeMonitor
 
         private readonly byte[] _frame = new byte[FrameSize];
         private int _frameLength;
+        private readonly Atom _atom;
+        private StreamWriter _realTimeDataWriter;
 
         public AtomRealTimeMonitor(AtomSocket atomSocket)
         {
+            _atom = atomSocket?.Atom;
             DataSamples = new DataSamples(2048 * 2);
 
             float sampleRateInMilliSeconds = atomSocket?.Atom?.SampleRate?.InMilliSeconds ?? 0;
@@ -106,6 +118,7 @@ namespace Pritarix.Standard.Atoms.Services.RealTimeMonitor
                     }
 
                     DataSamples.AddSamples(samples);
+                    SaveSamples(samples, components);
                 }
             }
         }
@@ -122,19 +135,56 @@ namespace Pritarix.Standard.Atoms.Services.RealTimeMonitor
             return valueInMv;
         }
 
+        private void SaveSamples(List<DataSample> samples, int components)
+        {
+            if (_atom?.SaveRealTimeData != true || PC.AtomRealTimeDataDirectoryInPC == null)
+            {
+                return;
+            }
+
+            try
+            {
+                _realTimeDataWriter ??= File.AppendText(LogFileCreator.BuildLogFullFileName(PC.AtomRealTimeDataDirectoryInPC, _atom.SerialNumber, "txt"));
+                foreach (DataSample sample in samples)
+                {
+                    string line = sample.DateTime.ToString("yyyy-MM-dd HH:mm:ss.ffffff", CultureInfo.InvariantCulture) + "\t" + sample.Channel1.ToString(CultureInfo.InvariantCulture);
+                    if (components == 3)
+                    {
+                        line += "\t" + sample.Channel2.ToString(CultureInfo.InvariantCulture) + "\t" + sample.Channel3.ToString(CultureInfo.InvariantCulture);
+                    }
+                    _realTimeDataWriter.WriteLine(line);
+                }
+            }
+            catch (Exception e)
+            {
+                LogManager.WriteAll(e.Message, e.StackTrace, LogMessageType.Error);
+            }
+        }
+
+        private void CloseRealTimeDataFile()
+        {
+            lock (DataSamples.LockBuffer)
+            {
+                _realTimeDataWriter?.Dispose();
+                _realTimeDataWriter = null;
+            }
+        }
+
         public void EmptyDataBuffer()
         {
             _frameLength = 0;
             DataSamples.EmptyDataSamples();
+            CloseRealTimeDataFile();
         }
 
         /// <summary>
         /// Called when the TCP receiver exits: the stream has ended, so a partly received frame is
-        /// dropped (nothing in this tree uploads the samples anywhere).
+        /// dropped and the session's file closed (nothing in this tree uploads the samples anywhere).
         /// </summary>
         public void StopUploadToServer()
         {
             _frameLength = 0;
+            CloseRealTimeDataFile();
         }
     }
 }
