@@ -27,52 +27,19 @@ namespace Pritarix.AtomDownloader.WPF.Settings
 
         public bool DebugEnable
         {
-            get
-            {
-                var enable = false;
-                try
-                {
-                    enable = PasswordManager.VerifyPassword(Properties.SpecialConfigurationSettings.Default.DebugEnable, DebugHash);
-                }
-                catch
-                {
-                }
-                return enable;
-            }
+            get => IsModeEnabled(nameof(Properties.SpecialConfigurationSettings.DebugEnable), DebugHash);
             set { SaveSettings(); }
         }
 
         public bool DemoEnable
         {
-            get
-            {
-                var enable = false;
-                try
-                {
-                    enable = PasswordManager.VerifyPassword(Properties.SpecialConfigurationSettings.Default.DemoEnable, DemoHash);
-                }
-                catch
-                {
-                }
-                return enable;
-            }
+            get => IsModeEnabled(nameof(Properties.SpecialConfigurationSettings.DemoEnable), DemoHash);
             set { SaveSettings(); }
         }
 
         public bool UserDiagnosticsEnable
         {
-            get
-            {
-                var enable = false;
-                try
-                {
-                    enable = PasswordManager.VerifyPassword(Properties.SpecialConfigurationSettings.Default.UserDiagnosticsEnable, UserDiagnosticHash);
-                }
-                catch
-                {
-                }
-                return enable;
-            }
+            get => IsModeEnabled(nameof(Properties.SpecialConfigurationSettings.UserDiagnosticsEnable), UserDiagnosticHash);
             set { SaveSettings(); }
         }
 
@@ -83,6 +50,18 @@ namespace Pritarix.AtomDownloader.WPF.Settings
             {
                 Properties.SpecialConfigurationSettings.Default.FakeDelete = value;
                 SaveSettings();
+            }
+        }
+
+        private static bool IsModeEnabled(string settingName, string hash)
+        {
+            try
+            {
+                return PasswordManager.VerifyPassword((string)Properties.SpecialConfigurationSettings.Default[settingName], hash);
+            }
+            catch
+            {
+                return false;
             }
         }
     }
