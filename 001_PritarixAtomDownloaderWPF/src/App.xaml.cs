@@ -30,6 +30,7 @@ namespace Pritarix.AtomDownloader.WPF
         public static void SetCulture(string cultureName)
         {
             WPF.Properties.ResourceService.Current.ChangeCulture(cultureName);
+            Standard.Atoms.Services.ResourceService.Current.ChangeCulture(cultureName);
         }
 
         public void ChangeSkin(Skin newSkin)
