@@ -3,10 +3,11 @@
  * registry here serves. It holds only the members 007 (Pritarix.Standard.Azure) calls and talks to no
  * server: the "cloud" tables of a mobile app live in memory, one set per app URL, so every client made
  * for the same URL sees the same items. Items are kept as JSON copies, as a server would keep them.
- * Sign-in is left to the caller (AzureService.LoginAction); the HTTP handlers given to a client are kept
- * but no request is sent. The offline store (MobileServiceSQLiteStore) keeps its tables in memory too;
- * sync-table changes wait in the sync context's queue until PushAsync sends them to the cloud tables,
- * and PullAsync copies the cloud tables into the store, keeping items with changes still queued.
+ * Sign-in is left to the caller (AzureService.LoginAction); the HTTP handlers given to a client go
+ * unused, as no request is sent. The offline store (MobileServiceSQLiteStore) keeps its tables in
+ * memory too; sync-table changes wait in the sync context's queue until PushAsync sends them to the
+ * cloud tables, and PullAsync copies the cloud tables into the store, keeping items with changes still
+ * queued.
  */
 using System;
 using System.Collections;
@@ -41,8 +42,6 @@ namespace Microsoft.WindowsAzure.MobileServices
 
         public MobileServiceClient(string mobileAppUri, params HttpMessageHandler[] handlers)
         {
-            MobileAppUri = mobileAppUri;
-            Handlers = handlers;
             lock (clouds)
             {
                 if (!clouds.TryGetValue(mobileAppUri, out _cloud))
@@ -53,8 +52,6 @@ namespace Microsoft.WindowsAzure.MobileServices
 
         public static string DefaultDatabasePath => System.IO.Path.GetTempPath();
 
-        public string MobileAppUri { get; }
-        public HttpMessageHandler[] Handlers { get; }
         public MobileServiceUser CurrentUser { get; set; }
         public MobileServiceSyncContext SyncContext { get; }
 
@@ -431,10 +428,8 @@ namespace Microsoft.WindowsAzure.MobileServices.SQLiteStore
     {
         private readonly Dictionary<string, Dictionary<string, JObject>> _tables = new Dictionary<string, Dictionary<string, JObject>>();
 
-        // The file name is kept; the tables stay in memory.
-        public MobileServiceSQLiteStore(string fileName) { FileName = fileName; }
-
-        public string FileName { get; }
+        // The file name goes unused; the tables stay in memory.
+        public MobileServiceSQLiteStore(string fileName) { }
 
         internal Dictionary<string, JObject> Table(string name)
         {
