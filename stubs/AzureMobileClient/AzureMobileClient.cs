@@ -257,17 +257,10 @@ namespace Microsoft.WindowsAzure.MobileServices.Sync
         Delete
     }
 
-    public interface IMobileServiceSyncTable<T>
+    // The calls of a cloud table, on the local store, plus its name and the pull from the cloud.
+    public interface IMobileServiceSyncTable<T> : IMobileServiceTable<T>
     {
         string TableName { get; }
-        Task InsertAsync(T instance);
-        Task UpdateAsync(T instance);
-        Task DeleteAsync(T instance);
-        Task<T> LookupAsync(string id);
-        Task<List<T>> ToListAsync();
-        Task<IEnumerable<T>> ToEnumerableAsync();
-        IMobileServiceTableQuery<T> Take(int count);
-        IMobileServiceTableQuery<T> CreateQuery();
         Task PullAsync(string queryId, IMobileServiceTableQuery<T> query, PullOptions pullOptions);
     }
 
