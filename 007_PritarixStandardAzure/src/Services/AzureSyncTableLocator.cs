@@ -30,15 +30,7 @@ namespace Pritarix.Standard.Azure.Services
 
         public void GetSyncTable(MobileServiceClient client)
         {
-            // Hands each registered table the sync table of the client whose sync context was just initialized.
-            foreach (var registered in registeredAzureSyncTable)
-            {
-                var azureSyncTable = registered.Value.Value;
-                var syncTable = typeof(MobileServiceClient).GetMethod(nameof(MobileServiceClient.GetSyncTable), Type.EmptyTypes)
-                    .MakeGenericMethod(registered.Key).Invoke(client, null);
-                azureSyncTable.GetType().GetProperty("MobileClient").SetValue(azureSyncTable, client);
-                azureSyncTable.GetType().GetProperty("AzureMobileServiceSyncTable").SetValue(azureSyncTable, syncTable);
-            }
+            
         }
     }
 }
