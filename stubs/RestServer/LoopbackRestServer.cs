@@ -73,7 +73,7 @@ namespace RestServer
             catch (Exception exc)
             {
                 status = 500;
-                body = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(exc.Message));
+                body = Json(exc.Message);
             }
             context.Response.StatusCode = status;
             context.Response.ContentType = file ? "application/octet-stream" : "application/json";
