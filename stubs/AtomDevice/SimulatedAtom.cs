@@ -76,7 +76,6 @@ namespace AtomDevice
         public bool PoweredOff { get; private set; }
         public int BeepCount { get; private set; }
         public int WifiResetCount { get; private set; }
-        public int DiscoveryReplyCount { get; private set; }
         public int FileDataRequestCount { get; private set; }
         public bool IsConnected => _stream != null;
 
@@ -120,7 +119,6 @@ namespace AtomDevice
 
             byte[] reply = DiscoveryReply();
             _discoveryClient.Send(reply, reply.Length, pc);
-            DiscoveryReplyCount++;
 
             lock (_stateLock)
             {

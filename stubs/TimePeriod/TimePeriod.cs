@@ -19,28 +19,19 @@ namespace Itenso.TimePeriod
         bool HasEnd { get; }
     }
 
-    public interface ITimeRange : ITimePeriod
-    {
-        new DateTime Start { get; set; }
-        new DateTime End { get; set; }
-        bool IsSamePeriod(ITimePeriod test);
-    }
-
     public interface ITimePeriodCollection : IList<ITimePeriod>
     {
         /// <summary>The earliest start and the latest end of the periods (DateTime.MinValue / MaxValue when empty).</summary>
         DateTime Start { get; }
         DateTime End { get; }
-        bool HasIntersectionPeriods(ITimePeriod test);
     }
 
-    public class TimeRange : ITimeRange
+    public class TimeRange : ITimePeriod
     {
         public TimeRange(DateTime start, DateTime end, bool isReadOnly = false)
         {
             Start = start <= end ? start : end;
             End = start <= end ? end : start;
-            IsReadOnly = isReadOnly;
         }
 
         public TimeRange(DateTime start, TimeSpan duration, bool isReadOnly = false)
@@ -50,7 +41,6 @@ namespace Itenso.TimePeriod
 
         public DateTime Start { get; set; }
         public DateTime End { get; set; }
-        public bool IsReadOnly { get; }
 
         /// <summary>DateTime.MinValue stands for an open start, DateTime.MaxValue for an open end.</summary>
         public bool HasStart => Start != DateTime.MinValue;
@@ -59,7 +49,7 @@ namespace Itenso.TimePeriod
         public bool IntersectsWith(ITimePeriod test) => test != null && test.Start <= End && test.End >= Start;
 
         /// <summary>The common part of both periods, or null when they do not meet.</summary>
-        public ITimeRange GetIntersection(ITimePeriod period)
+        public TimeRange GetIntersection(ITimePeriod period)
         {
             if (!IntersectsWith(period)) return null;
             return new TimeRange(period.Start > Start ? period.Start : Start, period.End < End ? period.End : End);

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -7,9 +6,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Pritarix.Standard.Atoms.Models;
-using Pritarix.Standard.Atoms.Settings;
 using Pritarix.Standard.Helpers;
-using Pritarix.Standard.Settings;
 using Xunit;
 
 namespace Pritarix.Tests.Atoms

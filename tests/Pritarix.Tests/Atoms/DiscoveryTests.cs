@@ -1,4 +1,3 @@
-using System.Threading;
 using Pritarix.Standard.Atoms.Models;
 using Xunit;
 

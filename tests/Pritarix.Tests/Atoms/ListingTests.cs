@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using Pritarix.Standard.Atoms.Models;
 using Pritarix.Standard.Atoms.Services;
 using Xunit;
 

@@ -6,7 +6,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using System.Threading.Tasks;
 using AtomDevice;
 using Itenso.TimePeriod;
 using Pritarix.Standard.Atoms.Models;

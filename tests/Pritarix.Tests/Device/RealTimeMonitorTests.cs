@@ -4,9 +4,7 @@
 using System;
 using System.Globalization;
 using System.IO;
-using System.Linq;
 using System.Threading;
-using System.Threading.Tasks;
 using AtomDevice;
 using Pritarix.Standard.Atoms.Models;
 using Pritarix.Standard.Atoms.Services;
