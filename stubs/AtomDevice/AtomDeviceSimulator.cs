@@ -13,7 +13,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
-using System.Threading.Tasks;
 
 namespace AtomDevice
 {
@@ -34,8 +33,8 @@ namespace AtomDevice
         public AtomDeviceSimulator Start()
         {
             IPAddress broadcast = IPAddress.Parse(_options.BroadcastAddress);
-            _ = Receive(Bind(broadcast, _options.DiscoveryPort), r => Devices.ToList().ForEach(d => d.OnDiscovery(r.Buffer, r.RemoteEndPoint)));
-            _ = Receive(Bind(broadcast, _options.WifiResetPort), r => Devices.ToList().ForEach(d => d.OnWifiReset(r.Buffer)));
+            _ = SimulatedAtom.ReceiveDatagrams(Bind(broadcast, _options.DiscoveryPort), r => Devices.ToList().ForEach(d => d.OnDiscovery(r.Buffer, r.RemoteEndPoint)), _cancel.Token);
+            _ = SimulatedAtom.ReceiveDatagrams(Bind(broadcast, _options.WifiResetPort), r => Devices.ToList().ForEach(d => d.OnWifiReset(r.Buffer)), _cancel.Token);
             foreach (SimulatedAtom device in Devices)
             {
                 device.Start();
@@ -48,20 +47,6 @@ namespace AtomDevice
             UdpClient client = new UdpClient(new IPEndPoint(address, port));
             _broadcastClients.Add(client);
             return client;
-        }
-
-        private async Task Receive(UdpClient client, Action<UdpReceiveResult> handler)
-        {
-            try
-            {
-                while (!_cancel.IsCancellationRequested)
-                {
-                    handler(await client.ReceiveAsync(_cancel.Token));
-                }
-            }
-            catch (Exception) when (_cancel.IsCancellationRequested)
-            {
-            }
         }
 
         public void Dispose()

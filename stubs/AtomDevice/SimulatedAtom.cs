@@ -90,21 +90,21 @@ namespace AtomDevice
         {
             _discoveryClient = new UdpClient(new IPEndPoint(Address, _options.DiscoveryPort));
             _wifiResetClient = new UdpClient(new IPEndPoint(Address, _options.WifiResetPort));
-            _ = ReceiveDatagrams(_discoveryClient, r => OnDiscovery(r.Buffer, r.RemoteEndPoint));
-            _ = ReceiveDatagrams(_wifiResetClient, r => OnWifiReset(r.Buffer));
+            _ = ReceiveDatagrams(_discoveryClient, r => OnDiscovery(r.Buffer, r.RemoteEndPoint), _cancel.Token);
+            _ = ReceiveDatagrams(_wifiResetClient, r => OnWifiReset(r.Buffer), _cancel.Token);
             Log($"listening on {Address}:{_options.DiscoveryPort}, data folder {DataFolder}");
         }
 
-        private async Task ReceiveDatagrams(UdpClient client, Action<UdpReceiveResult> handler)
+        internal static async Task ReceiveDatagrams(UdpClient client, Action<UdpReceiveResult> handler, CancellationToken cancel)
         {
             try
             {
-                while (!_cancel.IsCancellationRequested)
+                while (!cancel.IsCancellationRequested)
                 {
-                    handler(await client.ReceiveAsync(_cancel.Token));
+                    handler(await client.ReceiveAsync(cancel));
                 }
             }
-            catch (Exception) when (_cancel.IsCancellationRequested)
+            catch (Exception) when (cancel.IsCancellationRequested)
             {
             }
         }

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 using Pritarix.Standard.Atoms.Models;
 using Pritarix.Standard.Helpers;
 using Xunit;
@@ -35,8 +34,7 @@ namespace Pritarix.Tests.Atoms
 
         public static void WaitFor(Func<bool> condition)
         {
-            for (int i = 0; i < 100 && !condition(); i++) Thread.Sleep(50);
-            Assert.True(condition());
+            Assert.True(Pritarix.Tests.Device.DeviceRig.WaitUntil(condition, 5000));
         }
 
         /// <summary>A discovery reply laid out as an Atom sends it (Latin-1 text, fixed offsets).</summary>

@@ -3,28 +3,17 @@ using System.Collections.ObjectModel;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Pritarix.Standard.Models.Cultures;
 using Pritarix.Standard.Models.Diagnostics;
 using Pritarix.Standard.MVVM;
 using Pritarix.Standard.Network;
+using Pritarix.Tests.Device;
 using Xunit;
 
 namespace Pritarix.Tests.Standard
 {
     public class StandardTests
     {
-        private static bool WaitFor(Func<bool> condition, int timeoutMs = 10000)
-        {
-            var end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
-            while (DateTime.UtcNow < end)
-            {
-                if (condition()) return true;
-                Thread.Sleep(50);
-            }
-            return condition();
-        }
-
         [Fact]
         public void LogManagerWritesMessagesToItsListAndLogFiles()
         {
@@ -37,9 +26,9 @@ namespace Pritarix.Tests.Standard
 
             LogManager.WriteAll(text, "details", LogMessageType.Information);
 
-            Assert.True(WaitFor(() => LogManager.LogMessages.ToList().Any(m => m.BasicMessage == text)));
-            Assert.True(WaitFor(() => ReadShared(LogManager.XmlLogFileFullPathName).Contains(text)));
-            Assert.True(WaitFor(() => ReadShared(LogManager.TextLogFileFullPathName).Contains(text)));
+            Assert.True(DeviceRig.WaitUntil(() => LogManager.LogMessages.ToList().Any(m => m.BasicMessage == text)));
+            Assert.True(DeviceRig.WaitUntil(() => ReadShared(LogManager.XmlLogFileFullPathName).Contains(text)));
+            Assert.True(DeviceRig.WaitUntil(() => ReadShared(LogManager.TextLogFileFullPathName).Contains(text)));
         }
 
         private static string ReadShared(string path)
