@@ -120,7 +120,7 @@ namespace Pritarix.Standard.Atoms.Services
         }
 
 #if false // another design of AtomsCommand.7 NetworkInterfacesGroupCommand, kept out of the build
-        public static async Task<bool> GroupCommand(NetworkInterfacesGroup networkInterfacesGroup, Delegate atomCommand, bool IsParentCommand = true, BaseAtomObject.SelectionType selectionType = BaseAtomObject.SelectionType.Atoms, params object[] args)
+        public static async Task<bool> GroupCommand(NetworkInterfacesGroup networkInterfacesGroup, Delegate atomCommand, bool IsParentCommand = true, BaseAtomObject.SelectionType selectionType = BaseAtomObject.SelectionType.Atoms, object[] args = null)
         {
             try
             {
@@ -142,7 +142,7 @@ namespace Pritarix.Standard.Atoms.Services
                     networkInterfacesGroup.IsCommandCanceled = false;
                     LogManager.WriteAll(
                                         $"Sending high level generic network interface command {atomCommand?.Method?.Name}",
-                                        $"Delegate Method: {atomCommand?.Method}", messageType: (LogMessageType.Verbose | LogMessageType.Information));
+                                        $"Delegate Method: {atomCommand?.Method}", logType: (LogMessageType.Internal | LogMessageType.Info));
                     networkInterfacesGroup.IsCommandInProgress = true;
                     networkInterfacesGroup.PC.IsCommandInProgress = true;
                     pc?.RestartAverageNetworkSpeedMeasurement();
@@ -159,11 +159,11 @@ namespace Pritarix.Standard.Atoms.Services
                         if (networkInterface is not null)
                             LogManager.WriteAll(
                                 $"Started sending high level generic Network interface Group command {count1 + 1} of {networkInterfacesGroupCount} to Network interface {networkInterface.Interface?.IndexInfo}", "",
-                                messageType: (LogMessageType.Verbose | LogMessageType.Information));
+                                logType: (LogMessageType.Internal | LogMessageType.Info));
                         tasks[count1++] = Task.Run(() => NetworkInterfaceCommand(networkInterface, atomCommand, false, selectionType, args));
                     }
                     LogManager.WriteAll(string.Format("High level generic group command has been sent to {0} Network interface", networkInterfacesGroupCount), "",
-                                        messageType: (LogMessageType.Verbose | LogMessageType.Information));
+                                        logType: (LogMessageType.Internal | LogMessageType.Info));
                     var results = await Task.WhenAll(tasks);
                     foreach (var res in results)
                     {
@@ -181,7 +181,7 @@ namespace Pritarix.Standard.Atoms.Services
                         LogManager.WriteAll(
                             $"High level generic network interface command {atomCommand?.Method?.Name} succeed",
                             $"Delegate Method: {atomCommand?.Method}",
-                            messageType: (LogMessageType.Verbose | LogMessageType.Information));
+                            logType: (LogMessageType.Internal | LogMessageType.Info));
                     }
                     else
                     {
@@ -191,7 +191,7 @@ namespace Pritarix.Standard.Atoms.Services
                             LogManager.WriteAll(
                                 $"High level generic network interface command {atomCommand?.Method?.Name} was canceled by user",
                                 $"Delegate Method: {atomCommand?.Method}",
-                                messageType: (LogMessageType.Verbose | LogMessageType.Information));
+                                logType: (LogMessageType.Internal | LogMessageType.Info));
                             if (networkInterfacesGroup != null)
                                 networkInterfacesGroup.IsCommandCanceled = true;
                         }
@@ -200,7 +200,7 @@ namespace Pritarix.Standard.Atoms.Services
                             LogManager.WriteAll(
                                 $"High level generic network interface  command {atomCommand?.Method?.Name} failed",
                                 $"Delegate Method: {atomCommand?.Method}",
-                                messageType: (LogMessageType.Verbose | LogMessageType.Error));
+                                logType: (LogMessageType.Internal | LogMessageType.Error));
                         }
                     }
                 }
@@ -223,7 +223,7 @@ namespace Pritarix.Standard.Atoms.Services
             {
                 LogManager.WriteAll(
                     $"Exception for generic network interface command: {ex.Message}",
-                    $"{ex.StackTrace}", messageType: (LogMessageType.Verbose | LogMessageType.Error));
+                    $"{ex.StackTrace}", logType: (LogMessageType.Internal | LogMessageType.Error));
                 return false;
             }
         }

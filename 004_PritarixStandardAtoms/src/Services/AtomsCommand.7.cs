@@ -179,7 +179,7 @@ namespace Pritarix.Standard.Atoms.Services
         {
             try
             {
-                LogManager.WriteAll($"Downloading Files from Atoms in Atom Group {atoms?.Index + 1}", "", LogMessageType.Verbose, LogMessageEncoding.ASCII);
+                LogManager.WriteAll($"Downloading Files from Atoms in Atom Group {atoms?.Index + 1}", "", LogMessageType.COMMAND, LogMessageEncoding.ASCII);
 
                 // Delegate Method to be called by GroupCommand
                 Func<Atom, BaseAtomObject.SelectionType, TimePeriodCollection, Task<bool>> atomCommand = (x, selection, timePeriod) =>
@@ -194,7 +194,7 @@ namespace Pritarix.Standard.Atoms.Services
             }
             catch (Exception exception)
             {
-                LogManager.WriteAll("Exception For Download Files Data Command", exception.StackTrace ?? "", LogMessageType.Error, LogMessageEncoding.ASCII);
+                LogManager.WriteAll("Exception For Download Files Data Command", exception.StackTrace ?? "", LogMessageType.ERROR, LogMessageEncoding.ASCII);
                 return false;
             }
         }
@@ -205,7 +205,7 @@ namespace Pritarix.Standard.Atoms.Services
         {
             try
             {
-                LogManager.WriteAll($"Deleting Directories in all Atoms in Atom Group {atoms?.Index + 1}", "", LogMessageType.Verbose, LogMessageEncoding.ASCII);
+                LogManager.WriteAll($"Deleting Directories in all Atoms in Atom Group {atoms?.Index + 1}", "", LogMessageType.COMMAND, LogMessageEncoding.ASCII);
 
                 // Delegate Method to be called by GroupCommand
                 Func<Atom, BaseAtomObject.SelectionType, TimePeriodCollection, Task<bool>> atomCommand = (x, selection, timePeriod) =>
@@ -219,7 +219,7 @@ namespace Pritarix.Standard.Atoms.Services
             }
             catch (Exception exception)
             {
-                LogManager.WriteAll("Exception For Delete Directories Command", exception.StackTrace ?? "", LogMessageType.Error, LogMessageEncoding.ASCII);
+                LogManager.WriteAll("Exception For Delete Directories Command", exception.StackTrace ?? "", LogMessageType.ERROR, LogMessageEncoding.ASCII);
                 return false;
             }
         }
@@ -230,7 +230,7 @@ namespace Pritarix.Standard.Atoms.Services
         {
             try
             {
-                LogManager.WriteAll($"Start Recording in all Atoms in Atom Group {atoms?.Index + 1}", "", LogMessageType.Verbose, LogMessageEncoding.ASCII);
+                LogManager.WriteAll($"Start Recording in all Atoms in Atom Group {atoms?.Index + 1}", "", LogMessageType.COMMAND, LogMessageEncoding.ASCII);
 
                 // Delegate Method to be called by GroupCommand
                 Func<Atom, BaseAtomObject.SelectionType, Task<bool>> atomCommand = (x, selection) =>
@@ -244,7 +244,7 @@ namespace Pritarix.Standard.Atoms.Services
             }
             catch (Exception exception)
             {
-                LogManager.WriteAll("Exception For Start Recording Command", exception.StackTrace ?? "", LogMessageType.Error, LogMessageEncoding.ASCII);
+                LogManager.WriteAll("Exception For Start Recording Command", exception.StackTrace ?? "", LogMessageType.ERROR, LogMessageEncoding.ASCII);
                 return false;
             }
         }
@@ -256,7 +256,7 @@ namespace Pritarix.Standard.Atoms.Services
         {
             try
             {
-                LogManager.WriteAll($"Stop Recording in all Atoms in Atom Group {atoms?.Index + 1}", "", LogMessageType.Verbose, LogMessageEncoding.ASCII);
+                LogManager.WriteAll($"Stop Recording in all Atoms in Atom Group {atoms?.Index + 1}", "", LogMessageType.COMMAND, LogMessageEncoding.ASCII);
 
                 // Delegate Method to be called by GroupCommand
                 Func<Atom, BaseAtomObject.SelectionType, Task<bool>> atomCommand = (x, selection) =>
@@ -270,7 +270,7 @@ namespace Pritarix.Standard.Atoms.Services
             }
             catch (Exception exception)
             {
-                LogManager.WriteAll("Exception For Stop Recording Command", exception.StackTrace ?? "", LogMessageType.Error, LogMessageEncoding.ASCII);
+                LogManager.WriteAll("Exception For Stop Recording Command", exception.StackTrace ?? "", LogMessageType.ERROR, LogMessageEncoding.ASCII);
                 return false;
             }
         }
@@ -281,7 +281,7 @@ namespace Pritarix.Standard.Atoms.Services
         {
             try
             {
-                LogManager.WriteAll($"Quick Format of all Atoms in Atom Group {atoms?.Index + 1}", "", LogMessageType.Verbose, LogMessageEncoding.ASCII);
+                LogManager.WriteAll($"Quick Format of all Atoms in Atom Group {atoms?.Index + 1}", "", LogMessageType.COMMAND, LogMessageEncoding.ASCII);
 
                 // Delegate Method to be called by GroupCommand
                 Func<Atom, BaseAtomObject.SelectionType, Task<bool>> atomCommand = (x, selection) =>
@@ -295,7 +295,7 @@ namespace Pritarix.Standard.Atoms.Services
             }
             catch (Exception exception)
             {
-                LogManager.WriteAll("Exception For QuickFormat Command", exception.StackTrace ?? "", LogMessageType.Error, LogMessageEncoding.ASCII);
+                LogManager.WriteAll("Exception For QuickFormat Command", exception.StackTrace ?? "", LogMessageType.ERROR, LogMessageEncoding.ASCII);
                 return false;
             }
         }
@@ -306,7 +306,7 @@ namespace Pritarix.Standard.Atoms.Services
         {
             try
             {
-                LogManager.WriteAll($"Setting Sampling Rate in all Atoms in Atom Group {atoms?.Index + 1}", "", LogMessageType.Verbose, LogMessageEncoding.ASCII);
+                LogManager.WriteAll($"Setting Sampling Rate in all Atoms in Atom Group {atoms?.Index + 1}", "", LogMessageType.COMMAND, LogMessageEncoding.ASCII);
 
                 // Delegate Method to be called by GroupCommand
                 Func<Atom, BaseAtomObject.SelectionType, SampleRatesChoice, Task<bool>> atomCommand = (x, selection, sampleRate) =>
@@ -321,7 +321,7 @@ namespace Pritarix.Standard.Atoms.Services
             }
             catch (Exception exception)
             {
-                LogManager.WriteAll("Exception For Setting Sample Rate Command", exception.StackTrace ?? "", LogMessageType.Error, LogMessageEncoding.ASCII);
+                LogManager.WriteAll("Exception For Setting Sample Rate Command", exception.StackTrace ?? "", LogMessageType.ERROR, LogMessageEncoding.ASCII);
                 return false;
             }
         }
