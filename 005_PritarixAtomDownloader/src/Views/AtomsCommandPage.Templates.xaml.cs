@@ -5,9 +5,7 @@
  * AtomViewModel (serial number, sample rate, gain, firmware, battery, files, command status) with
  * the erase and beep commands as swipe items and, where there is no touch screen, as buttons.
  */
-using Pritarix.AtomDownloader.Internal;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using Expander = Pritarix.XF.UI.Controls.Expander;
 
 namespace Pritarix.AtomDownloader.Views
@@ -53,7 +51,6 @@ namespace Pritarix.AtomDownloader.Views
 
         private View CreateAtomItemView()
         {
-            string T(string key) => (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
             double smallFontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
 
             Label BoundLabel(string path, string stringFormat = null)
@@ -88,10 +85,10 @@ namespace Pritarix.AtomDownloader.Views
             var filesNumberLabel = BoundLabel("FormattedFilesNumberStatus");
             filesNumberLabel.SizeChanged += OnFilesNumberLabelSizeChanged;
 
-            var deleteButton = new Button { Text = T("Delete") };
+            var deleteButton = new Button { Text = Translate("Delete") };
             deleteButton.SetDynamicResource(StyleProperty, "buttonStyle");
             deleteButton.Clicked += OnDeleteOneAtomSeismicDataFilesButtonClicked;
-            var beepButton = new Button { Text = T("Ping") };
+            var beepButton = new Button { Text = Translate("Ping") };
             beepButton.SetDynamicResource(StyleProperty, "buttonStyle");
             beepButton.Clicked += OnBeepOneAtomButtonClicked;
             var buttons = new StackLayout { Orientation = StackOrientation.Horizontal, Children = { deleteButton, beepButton } };
@@ -113,9 +110,9 @@ namespace Pritarix.AtomDownloader.Views
                 }
             };
 
-            var deleteSwipeItem = new SwipeItem { Text = T("Delete"), BackgroundColor = Color.Red };
+            var deleteSwipeItem = new SwipeItem { Text = Translate("Delete"), BackgroundColor = Color.Red };
             deleteSwipeItem.Invoked += OnDeleteOneAtomSeismicDataFilesSwiped;
-            var beepSwipeItem = new SwipeItem { Text = T("Ping"), BackgroundColor = Color.LightGreen };
+            var beepSwipeItem = new SwipeItem { Text = Translate("Ping"), BackgroundColor = Color.LightGreen };
             beepSwipeItem.Invoked += OnBeepOneAtomSwiped;
 
             return new SwipeView
