@@ -17,7 +17,6 @@
  * action sheet is open, a typed line is its answer (a button's text or number).
  */
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;

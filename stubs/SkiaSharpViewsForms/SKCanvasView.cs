@@ -6,7 +6,6 @@
  * is done by SkiaSharp. A view that has no size yet (not laid out) is not painted.
  */
 using System;
-using SkiaSharp;
 using Xamarin.Forms;
 
 namespace SkiaSharp.Views.Forms

@@ -2,8 +2,6 @@
  * Added: the template loader that AtomsRealTimePlotPage's InitializeComponent piece (.2) uses for
  * its list; each cell comes from the CreateAtomCell builder of the .4 piece.
  */
-using Xamarin.Forms;
-
 namespace Pritarix.AtomDownloader.Views
 {
     public partial class AtomsRealTimePlotPage : AtomContentPageExtended

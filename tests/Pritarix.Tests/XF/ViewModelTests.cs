@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading;
 using Pritarix.Interface;
 using Pritarix.Standard.Azure.Location;
-using Pritarix.Standard.Azure.Location.Events;
 using Pritarix.Standard.Azure.Mag.Models.Hardware.Events;
 using Pritarix.Standard.Models.Cultures;
 using Pritarix.XF.Internal;
