@@ -1,9 +1,9 @@
 /*
  * The platform services that 011 (Pritarix.XF.Droid.Helper.Init) registers on Android, in their
  * plainest desktop form: files in one local folder, text measured on a character grid, the
- * process culture as the locale, CloseApp ending the host, Wi-Fi control answered as not
- * supported, location on and permissions granted. 011's keyboard, battery, input-device and
- * app-settings services are left out: the app's callers go on without them.
+ * process culture as the locale, CloseApp ending the host and permissions granted. 011's Wi-Fi,
+ * platform-hardware, keyboard, battery, input-device and app-settings services are left out:
+ * without them 010's models answer "not supported", and the app's callers go on without them.
  */
 using System;
 using System.Globalization;
@@ -72,34 +72,11 @@ namespace Pritarix.AtomDownloaderHost
         public bool? IsAppInstalled(string packageName) => null;
     }
 
-    /// <summary>The desktop has no Wi-Fi control: every question is answered "not supported".</summary>
-    public class DesktopWifiConnection : IWifiConnection
-    {
-        public bool IsWifiCodeImplementedOrSupported() => false;
-        public bool? IsWifiEnable() => null;
-        public bool? EnableWifi(bool enable) => null;
-        public bool IsLocationPermissionNeededForSSID() => false;
-        public bool IsLocationServiceNeededForSSID() => false;
-        public bool? Disconnect() => null;
-        public bool? Reconnect() => null;
-        public bool CanGetLocation() => false;
-        public string GetConnectedWifiSSID() => "";
-        public Task ConnectToOpenWifi(string ssid, string password = null) => throw new NotSupportedException("Wi-Fi control is not supported on the desktop.");
-    }
-
     /// <summary>A desktop program asks for no permission: each one is granted.</summary>
     public class DesktopPermissions : IPermissions
     {
         public Task<bool?> IsPermissionGranted(Permission permission) => Task.FromResult<bool?>(true);
 
         public Task<bool?> RequestPermission(Permission permission) => Task.FromResult<bool?>(true);
-    }
-
-    /// <summary>No location settings on the desktop: location counts as enabled, a request as answered.</summary>
-    public class DesktopPlatformHardwareServices : IPlatformHardwareServices
-    {
-        public bool IsLocationEnabled() => true;
-
-        public Task<bool> RequestLocationSettings() => Task.FromResult(true);
     }
 }

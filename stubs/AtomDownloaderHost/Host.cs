@@ -70,8 +70,6 @@ namespace Pritarix.AtomDownloaderHost
                 DependencyService.Register<IFileHelper, DesktopFileHelper>();
                 DependencyService.Register<INativeAppHelper, DesktopNativeAppHelper>();
                 DependencyService.Register<IPermissions, DesktopPermissions>();
-                DependencyService.Register<IPlatformHardwareServices, DesktopPlatformHardwareServices>();
-                DependencyService.Register<IWifiConnection, DesktopWifiConnection>();
 
                 // LoadApplication(new App())
                 host.Screen = new Screen(host.Ui, host.Print);
