@@ -215,7 +215,7 @@ namespace LibrariesExample
             Section("Simulated GPS track, station, acquisition and update modes (Pritarix.XF view models)");
             // The simulator's timer hands its ticks to the Xamarin.Forms main thread: the desktop host's platform stands in.
             Xamarin.Forms.Device.PlatformServices = new Pritarix.AtomDownloaderHost.DesktopPlatformServices(
-                new Pritarix.AtomDownloaderHost.UiThread(), Path.GetTempPath(), _ => { }, () => { });
+                new Pritarix.AtomDownloaderHost.UiThread(), _ => { }, () => { });
             GPSSimulatorViewModel._position = new TimedPosition(45.0, 5.0);
             var simulator = new GPSSimulatorViewModel(5, 10, 100, 45);
             var track = new List<TimedPosition>();

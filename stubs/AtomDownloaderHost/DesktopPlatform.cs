@@ -8,10 +8,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
-using System.Net.Http;
 using System.Reflection;
-using System.Security.Cryptography;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -103,14 +100,12 @@ namespace Pritarix.AtomDownloaderHost
     public class DesktopPlatformServices : IPlatformServices
     {
         readonly UiThread _ui;
-        readonly string _storageFolder;
         readonly Action<string> _show;
         readonly Action _quit;
 
-        public DesktopPlatformServices(UiThread ui, string storageFolder, Action<string> show, Action quit)
+        public DesktopPlatformServices(UiThread ui, Action<string> show, Action quit)
         {
             _ui = ui;
-            _storageFolder = storageFolder;
             _show = show;
             _quit = quit;
         }
@@ -127,13 +122,11 @@ namespace Pritarix.AtomDownloaderHost
 
         public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
 
-        public string GetHash(string input)
-        {
-            using (var md5 = MD5.Create())
-                return Convert.ToHexString(md5.ComputeHash(Encoding.UTF8.GetBytes(input))).ToLowerInvariant();
-        }
+        // Only UriImageSource (its download and cache) asks for the hashes, GetStreamAsync and
+        // GetUserStoreForApplication: the app shows no image from a URI.
+        public string GetHash(string input) => throw new NotSupportedException();
 
-        public string GetMD5Hash(string input) => GetHash(input);
+        public string GetMD5Hash(string input) => throw new NotSupportedException();
 
         // The sizes Android gives the named sizes.
         public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes)
@@ -154,14 +147,9 @@ namespace Pritarix.AtomDownloaderHost
 
         public Color GetNamedColor(string name) => Color.Default;
 
-        public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken)
-        {
-            if (uri.IsFile)
-                return Task.FromResult<Stream>(File.OpenRead(uri.LocalPath));
-            return new HttpClient().GetStreamAsync(uri, cancellationToken);
-        }
+        public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => throw new NotSupportedException();
 
-        public IIsolatedStorageFile GetUserStoreForApplication() => new FolderStorage(_storageFolder);
+        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
 
         public void OpenUriAction(Uri uri) => _show("[opens " + uri + "]");
 
@@ -226,22 +214,5 @@ namespace Pritarix.AtomDownloaderHost
     public class DesktopSystemResources : ISystemResourcesProvider
     {
         public IResourceDictionary GetSystemResources() => new ResourceDictionary();
-    }
-
-    /// <summary>The application's store: a folder on disk.</summary>
-    public class FolderStorage : IIsolatedStorageFile
-    {
-        readonly string _root;
-
-        public FolderStorage(string root) { _root = root; Directory.CreateDirectory(root); }
-
-        string Full(string path) => Path.Combine(_root, path);
-
-        public Task CreateDirectoryAsync(string path) { Directory.CreateDirectory(Full(path)); return Task.CompletedTask; }
-        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
-        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
-        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTime(Full(path))));
-        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => Task.FromResult<Stream>(new FileStream(Full(path), mode, access));
-        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
     }
 }

@@ -54,7 +54,7 @@ namespace Pritarix.AtomDownloaderHost
             host.Ui.Invoke(() =>
             {
                 // Xamarin.Essentials.Platform.Init and Forms.Init
-                Device.PlatformServices = new DesktopPlatformServices(host.Ui, Path.Combine(host.Folder, "Store"), host.Print, host.Close);
+                Device.PlatformServices = new DesktopPlatformServices(host.Ui, host.Print, host.Close);
                 Device.Info = new DesktopDeviceInfo();
                 Device.SetIdiom(TargetIdiom.Phone);
                 Ticker.SetDefault(null);

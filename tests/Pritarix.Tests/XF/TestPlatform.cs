@@ -1,4 +1,3 @@
-using System.IO;
 using Pritarix.AtomDownloaderHost;
 
 namespace Pritarix.Tests.XF
@@ -11,7 +10,7 @@ namespace Pritarix.Tests.XF
     {
         public static void Init()
         {
-            Xamarin.Forms.Device.PlatformServices = new DesktopPlatformServices(new UiThread(), Path.GetTempPath(), _ => { }, () => { });
+            Xamarin.Forms.Device.PlatformServices = new DesktopPlatformServices(new UiThread(), _ => { }, () => { });
         }
     }
 }
