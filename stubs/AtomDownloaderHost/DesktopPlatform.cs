@@ -173,8 +173,8 @@ namespace Pritarix.AtomDownloaderHost
         /// <summary>A character grid: 8 units a character of text, 20 a line; other views take no room of their own.</summary>
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint)
         {
-            string text = (view as Label)?.Text ?? (view as Button)?.Text ?? (view as Entry)?.Text ?? (view as Editor)?.Text ?? (view as Picker)?.Title;
-            if (text == null && !(view is InputView) && !(view is Picker) && !(view is CheckBox) && !(view is Switch))
+            string text = (view as Label)?.Text ?? (view as Button)?.Text ?? (view as Entry)?.Text ?? (view as Picker)?.Title;
+            if (text == null && !(view is InputView) && !(view is Picker) && !(view is CheckBox))
                 return new SizeRequest(new Size(0, 0));
             double width = Math.Max(40, 8 * (text ?? "").Length);
             if (!double.IsInfinity(widthConstraint))

@@ -2,14 +2,14 @@
  * The screen and the finger of the desktop stand-in host. On the UI thread it follows the page
  * shown (sending Appearing / Disappearing as the Android renderers do, enabling the page's views
  * and laying it out on a phone-sized screen), prints it as text when it changes (title, labels,
- * buttons, entries, pickers, check boxes / switches, the items of lists through their
+ * buttons, entries, pickers, check boxes, the items of lists through their
  * templates, the text of web views and the size of drawings; controls get numbers), shows
  * alerts and action sheets sent through MessagingCenter and takes their answers, and carries out
  * typed lines:
  *   tap X            press button / toolbar item / list item / tappable view X
- *   type X TEXT      type TEXT into entry X (also sets a date, time, slider or stepper)
+ *   type X TEXT      type TEXT into entry X (also sets a date or time)
  *   pick X ITEM      choose ITEM in picker X (or tap ITEM of list X)
- *   toggle X         flip check box or switch X
+ *   toggle X         flip check box X
  *   back             the back button
  *   show             print the page again
  * X is a control's number as printed, its text (button text, placeholder, title, or the label
@@ -41,7 +41,7 @@ namespace Pritarix.AtomDownloaderHost
             public string Name;
             public Element Element;
             public ListView List;
-            public int Group, Index;
+            public int Index;
             public Cell Cell;
             public object Item;
         }
@@ -148,15 +148,8 @@ namespace Pritarix.AtomDownloaderHost
 
         static Page FindShownPage(Page page)
         {
-            if (page == null)
-                return null;
-            var modal = page.Navigation.ModalStack.LastOrDefault();
-            if (modal != null)
-                return FindShownPage(modal);
             if (page is IPageContainer<Page> container && container.CurrentPage != null)
                 return FindShownPage(container.CurrentPage);
-            if (page is FlyoutPage flyout && flyout.Detail != null)
-                return FindShownPage(flyout.Detail);
             return page;
         }
 
@@ -224,32 +217,17 @@ namespace Pritarix.AtomDownloaderHost
                 case Entry entry:
                     sb.AppendLine(indent + Add(Or(entry.Placeholder, besideLabel), entry) + "Entry " + Quote(entry.Placeholder) + ": " + (entry.IsPassword ? new string('*', (entry.Text ?? "").Length) : entry.Text) + disabled);
                     return;
-                case Editor editor:
-                    sb.AppendLine(indent + Add(Or(editor.Placeholder, besideLabel), editor) + "Editor " + Quote(editor.Placeholder) + ": " + editor.Text + disabled);
-                    return;
-                case SearchBar search:
-                    sb.AppendLine(indent + Add(Or(search.Placeholder, besideLabel), search) + "Search " + Quote(search.Placeholder) + ": " + search.Text + disabled);
-                    return;
                 case Picker picker:
                     sb.AppendLine(indent + Add(Or(picker.Title, besideLabel), picker) + "Picker " + Quote(picker.Title) + ": " + (picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "") + "  {" + string.Join(" | ", picker.Items) + "}" + disabled);
                     return;
                 case CheckBox check:
                     sb.AppendLine(indent + Add(besideLabel, check) + (check.IsChecked ? "[x]" : "[ ]") + " " + besideLabel + disabled);
                     return;
-                case Switch sw:
-                    sb.AppendLine(indent + Add(besideLabel, sw) + "Switch " + (sw.IsToggled ? "on" : "off") + " " + besideLabel + disabled);
-                    return;
                 case DatePicker date:
                     sb.AppendLine(indent + Add(besideLabel, date) + "Date: " + date.Date.ToString(date.Format) + disabled);
                     return;
                 case TimePicker time:
                     sb.AppendLine(indent + Add(besideLabel, time) + "Time: " + DateTime.Today.Add(time.Time).ToString(time.Format) + disabled);
-                    return;
-                case Slider slider:
-                    sb.AppendLine(indent + Add(besideLabel, slider) + "Slider " + slider.Value.ToString(CultureInfo.InvariantCulture) + " (" + slider.Minimum + ".." + slider.Maximum + ")" + disabled);
-                    return;
-                case Stepper stepper:
-                    sb.AppendLine(indent + Add(besideLabel, stepper) + "Stepper " + stepper.Value.ToString(CultureInfo.InvariantCulture) + disabled);
                     return;
                 case ActivityIndicator busy:
                     if (busy.IsRunning)
@@ -259,11 +237,9 @@ namespace Pritarix.AtomDownloaderHost
                     sb.AppendLine(indent + "Progress " + Math.Round(progress.Progress * 100) + "%");
                     return;
                 case WebView web:
-                    // A web view shows its page's text (HTML without its tags), or the address it opens.
+                    // A web view shows its page's text (HTML without its tags).
                     if (web.Source is HtmlWebViewSource html)
                         sb.AppendLine(indent + "| " + Regex.Replace(WebUtility.HtmlDecode(Regex.Replace(html.Html ?? "", "<[^>]*>", " ")), @"\s+", " ").Trim());
-                    else if (web.Source is UrlWebViewSource url)
-                        sb.AppendLine(indent + "(web page " + url.Url + ")");
                     return;
                 case ListView list:
                     RenderList(list, sb, depth);
@@ -302,58 +278,29 @@ namespace Pritarix.AtomDownloaderHost
 
         void RenderList(ListView list, StringBuilder sb, int depth)
         {
-            string indent = new string(' ', 2 * depth);
             var items = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
-            if (list.HeaderElement != null)
-                RenderElement(list.HeaderElement, sb, depth);
-            if (list.IsGroupingEnabled)
-            {
-                for (int g = 0; g < items.Count; g++)
-                {
-                    var group = items.GetGroup(g);
-                    sb.AppendLine(indent + "# " + CellText(group.HeaderContent, null));
-                    for (int i = 0; i < group.Count; i++)
-                        RenderCell(list, g, i, group[i], sb, depth + 1);
-                }
-            }
-            else
-            {
-                for (int i = 0; i < items.Count; i++)
-                    RenderCell(list, -1, i, items[i], sb, depth + 1);
-            }
-            if (list.FooterElement != null)
-                RenderElement(list.FooterElement, sb, depth);
+            for (int i = 0; i < items.Count; i++)
+                RenderCell(list, i, items[i], sb, depth + 1);
         }
 
-        void RenderCell(ListView list, int group, int index, Cell cell, StringBuilder sb, int depth)
+        void RenderCell(ListView list, int index, Cell cell, StringBuilder sb, int depth)
         {
             if (cell is ViewCell viewCell && viewCell.View != null)
                 LayOut(viewCell.View, list.Width, 0, cell.Height > 0 ? cell.Height : list.RowHeight);
-            var target = new Target { Name = CellText(cell, null), List = list, Group = group, Index = index, Cell = cell };
+            var target = new Target { Name = CellText(cell, null), List = list, Index = index, Cell = cell };
             _targets.Add(target);
             string number = "[" + _targets.Count + "] ";
             var inner = new StringBuilder();
             string text = CellText(cell, inner, depth);
             sb.AppendLine(new string(' ', 2 * depth) + number + text + (list.SelectedItem != null && list.SelectedItem == cell.BindingContext ? "  (selected)" : ""));
             sb.Append(inner);
-            foreach (var menu in cell.ContextActions)
-                sb.AppendLine(new string(' ', 2 * depth + 2) + Add(menu.Text, menu) + "<" + menu.Text + ">");
         }
 
         /// <summary>A cell's texts on one line; the controls inside a view cell are printed below it, numbered.</summary>
         string CellText(Cell cell, StringBuilder controls, int depth = 0)
         {
-            switch (cell)
-            {
-                case TextCell textCell:
-                    return textCell.Text + (string.IsNullOrEmpty(textCell.Detail) ? "" : " | " + textCell.Detail);
-                case SwitchCell switchCell:
-                    return switchCell.Text + ": " + (switchCell.On ? "on" : "off");
-                case EntryCell entryCell:
-                    return entryCell.Label + ": " + entryCell.Text;
-                case ViewCell viewCell when viewCell.View != null:
-                    return ViewText(viewCell.View, controls, depth);
-            }
+            if (cell is ViewCell viewCell && viewCell.View != null)
+                return ViewText(viewCell.View, controls, depth);
             return cell?.BindingContext?.ToString() ?? "";
         }
 
@@ -391,8 +338,6 @@ namespace Pritarix.AtomDownloaderHost
                 sb.AppendLine(new string(' ', 2 * depth + 2) + number + ViewText(view, controls, depth + 1) + (Equals((itemsView as SelectableItemsView)?.SelectedItem, item) ? "  (selected)" : ""));
                 sb.Append(controls);
             }
-            if (structured?.Footer != null)
-                RenderElement(ItemView(itemsView, views, structured.Footer, structured.FooterTemplate), sb, depth);
         }
 
         /// <summary>Lays an item's view out in its list as the list's renderer does: full width, its own height (or the row's) below the previous one.</summary>
@@ -476,7 +421,7 @@ namespace Pritarix.AtomDownloaderHost
                 case "tap":
                     return Tap(Find(rest, null));
                 case "toggle":
-                    return Toggle(Find(rest, t => t.Element is CheckBox || t.Element is Switch));
+                    return Toggle(Find(rest, t => t.Element is CheckBox));
                 case "type":
                     return TypeInto(rest);
                 case "pick":
@@ -547,7 +492,6 @@ namespace Pritarix.AtomDownloaderHost
                     ((IMenuItemController)menu).Activate();
                     return null;
                 case CheckBox _:
-                case Switch _:
                     return Toggle(target);
                 case ItemsView _:
                     return PickItem(target);
@@ -564,19 +508,17 @@ namespace Pritarix.AtomDownloaderHost
         string Toggle(Target target)
         {
             if (target == null)
-                return "no check box or switch by that name";
+                return "no check box by that name";
             if (target.Element is CheckBox check)
                 check.IsChecked = !check.IsChecked;
-            else if (target.Element is Switch sw)
-                sw.IsToggled = !sw.IsToggled;
             else
-                return "that is not a check box or switch";
+                return "that is not a check box";
             return null;
         }
 
         string TypeInto(string rest)
         {
-            var (target, text) = FindWithRest(rest, t => t.Element is InputView || t.Element is DatePicker || t.Element is TimePicker || t.Element is Slider || t.Element is Stepper);
+            var (target, text) = FindWithRest(rest, t => t.Element is Entry || t.Element is DatePicker || t.Element is TimePicker);
             if (target == null)
                 return "no entry by that name";
             switch (target.Element)
@@ -587,24 +529,11 @@ namespace Pritarix.AtomDownloaderHost
                     entry.SendCompleted();
                     SetFocus(entry, false);
                     break;
-                case SearchBar search:
-                    search.Text = text;
-                    search.OnSearchButtonPressed();
-                    break;
-                case InputView input:
-                    input.Text = text;
-                    break;
                 case DatePicker date:
                     date.Date = DateTime.Parse(text, CultureInfo.CurrentCulture);
                     break;
                 case TimePicker time:
                     time.Time = TimeSpan.Parse(text, CultureInfo.CurrentCulture);
-                    break;
-                case Slider slider:
-                    slider.Value = double.Parse(text, CultureInfo.InvariantCulture);
-                    break;
-                case Stepper stepper:
-                    stepper.Value = double.Parse(text, CultureInfo.InvariantCulture);
                     break;
             }
             return null;
@@ -642,18 +571,12 @@ namespace Pritarix.AtomDownloaderHost
         {
             if (target.List != null)
             {
-                if (target.Group >= 0)
-                    target.List.NotifyRowTapped(target.Group, target.Index, target.Cell);
-                else
-                    target.List.NotifyRowTapped(target.Index, target.Cell);
+                target.List.NotifyRowTapped(target.Index, target.Cell);
                 return null;
             }
             if (target.Element is SelectableItemsView selectable && target.Item != null)
             {
-                if (selectable.SelectionMode == SelectionMode.Multiple)
-                    selectable.SelectedItems.Add(target.Item);
-                else
-                    selectable.SelectedItem = target.Item;
+                selectable.SelectedItem = target.Item;
                 return null;
             }
             return "that list cannot be picked from";
