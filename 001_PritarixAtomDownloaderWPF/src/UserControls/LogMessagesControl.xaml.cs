@@ -32,17 +32,37 @@ namespace Pritarix.AtomDownloader.WPF.UserControls
         {
             InitializeComponent();
 
-            try
-            {
-                UpdateTimer = new System.Threading.Timer(OnUpdateTimer, this, 0, _updateIntervalInMS);
-            }
-            catch (Exception x)
-            {
-                LogManager.Write(x.Message, x.StackTrace, LogMessageType.Error);
-            }
+            Loaded += OnControlLoaded;
+            Unloaded += OnControlUnloaded;
+        }
 
+        private void OnControlLoaded(object sender, RoutedEventArgs e)
+        {
+            DebuggableObservableObject.DebugEnableChanged -= OnDebugEnableChanged;
             DebuggableObservableObject.DebugEnableChanged += OnDebugEnableChanged;
+            DebuggableObservableObject.UserDiagnosticsEnableChanged -= OnUserDiagnosticsEnableChanged;
             DebuggableObservableObject.UserDiagnosticsEnableChanged += OnUserDiagnosticsEnableChanged;
+
+            if (UpdateTimer == null)
+            {
+                try
+                {
+                    UpdateTimer = new System.Threading.Timer(OnUpdateTimer, this, 0, _updateIntervalInMS);
+                }
+                catch (Exception x)
+                {
+                    LogManager.Write(x.Message, x.StackTrace, LogMessageType.Error);
+                }
+            }
+        }
+
+        private void OnControlUnloaded(object sender, RoutedEventArgs e)
+        {
+            DebuggableObservableObject.DebugEnableChanged -= OnDebugEnableChanged;
+            DebuggableObservableObject.UserDiagnosticsEnableChanged -= OnUserDiagnosticsEnableChanged;
+
+            UpdateTimer?.Dispose();
+            UpdateTimer = null;
         }
 
         public System.Threading.Timer UpdateTimer
@@ -451,7 +471,9 @@ namespace Pritarix.AtomDownloader.WPF.UserControls
                     lgWin.Show();
                 }
                 catch(Exception x)
-                { }
+                {
+                    LogManager.Write(x.Message, x.StackTrace, LogMessageType.Error);
+                }
             }
         }
 
@@ -468,7 +490,9 @@ namespace Pritarix.AtomDownloader.WPF.UserControls
                 lgWin.Show();
             }
             catch(Exception x)
-            { }
+            {
+                LogManager.Write(x.Message, x.StackTrace, LogMessageType.Error);
+            }
         }
 
         private void OnHideLogMessages(object sender, RoutedEventArgs e)
@@ -491,7 +515,9 @@ namespace Pritarix.AtomDownloader.WPF.UserControls
                 }
             }
             catch(Exception x)
-            { }
+            {
+                LogManager.Write(x.Message, x.StackTrace, LogMessageType.Error);
+            }
         }
 
         private void OnUnhideLogMessages(object sender, RoutedEventArgs e)
