@@ -547,7 +547,7 @@ namespace Pritarix.AtomDownloader.WPF.ViewModels
             }
             catch (Exception ex)
             {
-
+                LogManager.WriteAll("Could not open network settings: " + ex.Message, ex.StackTrace, LogMessageType.Error);
             }
         }
 
