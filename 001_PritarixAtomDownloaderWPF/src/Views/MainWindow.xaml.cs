@@ -93,9 +93,10 @@ namespace Pritarix.AtomDownloader.WPF.Views
             {
                 InitializeComponent();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 //dont know why, but the initialization causes an exception, but window seems works ok
+                LogManager.Write("Exception while initializing Main Window: " + ex.Message, ex.StackTrace, LogMessageType.Error);
             }
 
             if (MainViewModelWPF.AdvancedModeEnable)
@@ -159,8 +160,9 @@ namespace Pritarix.AtomDownloader.WPF.Views
                 Grid.SetRow(control, 0);
                 Grid.SetColumn(control, 0);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                LogManager.Write("Exception while creating All Atom Common Times grid: " + ex.Message, ex.StackTrace, LogMessageType.Error);
             }
         }
 
