@@ -20,6 +20,11 @@ namespace Pritarix.DotNetFX.AttachedProperties
             typeof(ListViewFilterExtension),
             new FrameworkPropertyMetadata(null, OnTextBoxSet));
 
+        private static readonly DependencyProperty FilterHandlerProperty =
+            DependencyProperty.RegisterAttached("FilterHandler", typeof(TextChangedEventHandler),
+            typeof(ListViewFilterExtension),
+            new PropertyMetadata(null));
+
         public static TextBox GetFilterSource(DependencyObject obj)
         {
             return (TextBox)obj.GetValue(FilterSourceProperty);
@@ -34,15 +39,24 @@ namespace Pritarix.DotNetFX.AttachedProperties
         {
             var source = e.NewValue as TextBox;
             var target = obj as ListView;
+            var oldSource = e.OldValue as TextBox;
+            if (target != null && oldSource != null)
+            {
+                var oldHandler = (TextChangedEventHandler)target.GetValue(FilterHandlerProperty);
+                if (oldHandler != null)
+                    oldSource.TextChanged -= oldHandler;
+                target.ClearValue(FilterHandlerProperty);
+            }
             // Nothing happens unless the property is set on a ListView with a non-null TextBox.
             if (target != null && source != null)
             {
-                source.TextChanged += (sender, tcea) =>
+                TextChangedEventHandler handler = (sender, tcea) =>
                                     {
-                                        // ItemsSource must already be set when the text first
-                                        // changes, because its default view is the one that gets
-                                        // filtered.
+                                        // The default view of ItemsSource is the one that gets
+                                        // filtered; before ItemsSource is set there is none.
                                         var view = CollectionViewSource.GetDefaultView(target.ItemsSource);
+                                        if (view == null)
+                                            return;
                                         view.Filter = null;
                                         // Clearing the predicate and then assigning a new one
                                         // makes the view run it again over every item with the
@@ -65,6 +79,8 @@ namespace Pritarix.DotNetFX.AttachedProperties
                                                             return filteredData.Filter(filterString.Trim());
                                                         };
                                     };
+                source.TextChanged += handler;
+                target.SetValue(FilterHandlerProperty, handler);
             }
         }
     }
