@@ -6,6 +6,7 @@
  * recorded element is focused again. The recorded element is held in a variable shared by those
  * handlers, with one such variable per enabling call.
  */
+using System;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
@@ -25,6 +26,9 @@ namespace Pritarix.DotNetFX.AttachedProperties
         public static readonly DependencyProperty IsEnabledProperty =
             DependencyProperty.RegisterAttached("IsEnabled", typeof(bool), typeof(PopupWithKeyboardInput),
                 new PropertyMetadata(false, IsEnabledChanged));
+
+        private static readonly DependencyProperty UnhookProperty =
+            DependencyProperty.RegisterAttached("Unhook", typeof(Action), typeof(PopupWithKeyboardInput));
 
         /// <summary>
         /// Gets the value of the <see cref="IsEnabled"/> attached property
@@ -62,13 +66,35 @@ namespace Pritarix.DotNetFX.AttachedProperties
         /// <param name="enable">Whether to enable keyboard input</param>
         private static void EnableKeyboardInput(Popup popup, bool enable)
         {
-            // Setting the flag to false does nothing, and handlers added by an earlier true stay
-            // attached.
+            // Setting the flag to false removes the handlers added by an earlier true.
+            if (!enable && popup != null)
+            {
+                var unhook = (Action)popup.GetValue(UnhookProperty);
+                popup.ClearValue(UnhookProperty);
+                if (unhook != null)
+                {
+                    unhook();
+                }
+            }
+
             if (enable && popup != null)
             {
                 IInputElement elementWithFocus = null;
+                UIElement hookedChild = null;
 
-                popup.Loaded += (sender, args) =>
+                DependencyPropertyChangedEventHandler visibleChanged = (o, ea) =>
+                                                                    {
+                                                                        // Only the change to visible acts here; returning
+                                                                        // focus is left to the Closed handler.
+                                                                        if (popup.Child.IsVisible)
+                                                                        {
+                                                                            // child visible, remember who has focus and move focus to popup child
+                                                                            elementWithFocus = Keyboard.FocusedElement;
+                                                                            Keyboard.Focus(popup.Child);
+                                                                        }
+                                                                    };
+
+                RoutedEventHandler loaded = (sender, args) =>
                                     {
                                         // The child is looked up when the popup loads; a popup
                                         // with no child at that point gets no focus handling,
@@ -80,21 +106,17 @@ namespace Pritarix.DotNetFX.AttachedProperties
                                             // focus.
                                             popup.Child.Focusable = true;
 
-                                            popup.Child.IsVisibleChanged += (o, ea) =>
-                                                                                {
-                                                                                    // Only the change to visible acts here; returning
-                                                                                    // focus is left to the Closed handler.
-                                                                                    if (popup.Child.IsVisible)
-                                                                                    {
-                                                                                        // child visible, remember who has focus and move focus to popup child
-                                                                                        elementWithFocus = Keyboard.FocusedElement;
-                                                                                        Keyboard.Focus(popup.Child);
-                                                                                    }
-                                                                                };
+                                            // Loaded comes again after each unload; hook the child once.
+                                            if (hookedChild != null)
+                                            {
+                                                hookedChild.IsVisibleChanged -= visibleChanged;
+                                            }
+                                            hookedChild = popup.Child;
+                                            popup.Child.IsVisibleChanged += visibleChanged;
                                         }
                                     };
 
-                popup.Closed += (sender, args) =>
+                EventHandler closed = (sender, args) =>
                                     {
                                         // If the child never became visible, no element was
                                         // recorded and focus is left where it is.
@@ -104,6 +126,19 @@ namespace Pritarix.DotNetFX.AttachedProperties
                                             Keyboard.Focus(elementWithFocus);
                                         }
                                     };
+
+                popup.Loaded += loaded;
+                popup.Closed += closed;
+
+                popup.SetValue(UnhookProperty, (Action)(() =>
+                                    {
+                                        popup.Loaded -= loaded;
+                                        popup.Closed -= closed;
+                                        if (hookedChild != null)
+                                        {
+                                            hookedChild.IsVisibleChanged -= visibleChanged;
+                                        }
+                                    }));
             }
         }
 
