@@ -26,7 +26,7 @@ namespace Pritarix.DotNetFX.Converters {
         #region Public Methods and Operators
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture) {
-            ulong val = (ulong)value;
+            ulong val = System.Convert.GetTypeCode(value) == TypeCode.UInt64 ? (ulong)value : unchecked((ulong)System.Convert.ToInt64(value, culture));
             ulong operand = this.Operand;
             return (val & operand) != val;
         }
