@@ -169,22 +169,23 @@ namespace Pritarix.DotNetFX.Converters {
                     isEnum = true;
                 }
 
+                bool isChecked = value is bool && (bool)value;
                 if (targetVal is ulong) {
-                    this._targetValue = (ulong)this._targetValue ^ (ulong)operand;
+                    this._targetValue = isChecked ? (ulong)this._targetValue | (ulong)operand : (ulong)this._targetValue & ~(ulong)operand;
                 } else if (targetVal is long) {
-                    this._targetValue = (long)this._targetValue ^ (long)operand;
+                    this._targetValue = isChecked ? (long)this._targetValue | (long)operand : (long)this._targetValue & ~(long)operand;
                 } else if (targetVal is uint) {
-                    this._targetValue = (uint)this._targetValue ^ (uint)operand;
+                    this._targetValue = isChecked ? (uint)this._targetValue | (uint)operand : (uint)this._targetValue & ~(uint)operand;
                 } else if (targetVal is int) {
-                    this._targetValue = (int)this._targetValue ^ (int)operand;
+                    this._targetValue = isChecked ? (int)this._targetValue | (int)operand : (int)this._targetValue & ~(int)operand;
                 } else if (targetVal is short) {
-                    this._targetValue = (short)this._targetValue ^ (short)operand;
+                    this._targetValue = isChecked ? (short)this._targetValue | (short)operand : (short)this._targetValue & ~(short)operand;
                 } else if (targetVal is ushort) {
-                    this._targetValue = (ushort)this._targetValue ^ (ushort)operand;
+                    this._targetValue = isChecked ? (ushort)this._targetValue | (ushort)operand : (ushort)this._targetValue & ~(ushort)operand;
                 } else if (targetVal is byte) {
-                    this._targetValue = (byte)this._targetValue ^ (byte)operand;
+                    this._targetValue = isChecked ? (byte)this._targetValue | (byte)operand : (byte)this._targetValue & ~(byte)operand;
                 } else if (targetVal is sbyte) {
-                    this._targetValue = (sbyte)this._targetValue ^ (sbyte)operand;
+                    this._targetValue = isChecked ? (sbyte)this._targetValue | (sbyte)operand : (sbyte)this._targetValue & ~(sbyte)operand;
                 } else {
                     return Binding.DoNothing;
                 }
