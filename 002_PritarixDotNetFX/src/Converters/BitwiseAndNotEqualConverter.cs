@@ -51,7 +51,7 @@ namespace Pritarix.DotNetFX.Converters {
                     throw new Exception("BitwiseAndNotEqualConverter only support operands of same type");
                 }
             } catch (Exception e) {
-                throw;
+                return false;
             }
 
             if (val1 is ulong) {
