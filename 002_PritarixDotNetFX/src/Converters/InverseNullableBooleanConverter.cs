@@ -19,9 +19,9 @@ namespace Pritarix.DotNetFX.Converters
         public object Convert(object value, Type targetType,
             object parameter, CultureInfo culture)
         {
-            // Only a bool? target is accepted; any other target type throws before the value is
+            // Only a bool or bool? target is accepted; any other target type throws before the value is
             // read.
-            if (targetType != typeof(bool?))
+            if (targetType != typeof(bool?) && targetType != typeof(bool))
                 throw new InvalidOperationException("The target must be a nullable boolean");
 
             bool? val = (bool?)value;
