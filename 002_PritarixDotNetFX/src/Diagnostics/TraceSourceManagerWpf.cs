@@ -150,7 +150,7 @@ namespace Pritarix.DotNetFX.Diagnostics
                                 sb.Append(logMessage.BasicMessage).Append(": ").Append(Environment.NewLine);
                                 sb.Append("\t(File: ").Append(logMessage.CallingFilePath).Append(" Method: ").Append(logMessage.CallingMethod).Append(" Line: ")
                                            .Append(logMessage.CallingFileLineNumber).Append(")");
-                                traceEventType = TraceEventType.Information;
+                                traceEventType = TraceEventType.Error;
                                 TraceSource.Listeners["XmlWriterTraceListener"].TraceOutputOptions = TraceOptions.DateTime;
                                 break;
 
@@ -185,7 +185,7 @@ namespace Pritarix.DotNetFX.Diagnostics
                         }
 
                         if (TraceSource.Switch.ShouldTrace(traceEventType)) {
-                            if (logMessage.AdditionnalMessageInfo.Length > 0) {
+                            if (!string.IsNullOrEmpty(logMessage.AdditionnalMessageInfo)) {
                                 sb.Append(":").Append(Environment.NewLine);
                                 TraceSource.TraceEvent(traceEventType, 2, "{0}\t{1}", sb.ToString(), logMessage.AdditionnalMessageInfo);
                             } else {
