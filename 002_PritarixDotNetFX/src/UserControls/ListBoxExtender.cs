@@ -13,6 +13,7 @@ using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using Pritarix.Standard.Helpers;
 using System.Threading;
+using System.Runtime.CompilerServices;
 
 namespace Pritarix.DotNetFX.UserControls
 {
@@ -36,6 +37,7 @@ namespace Pritarix.DotNetFX.UserControls
 		/// </summary>
 		private static int _updateIntervalInMS = 300;
 		private static Timer _updateTimer;
+		private static readonly ConditionalWeakTable<ListBox, EventHandler> _currentItemHandlers = new ConditionalWeakTable<ListBox, EventHandler>();
 
 		public bool AutoScrollToCurrentItem
 		{
@@ -82,11 +84,19 @@ namespace Pritarix.DotNetFX.UserControls
 				if (items != null)
 				{
 					bool newValue = (bool)e.NewValue;
-					EventHandler handler = (s1, e2) => OnAutoScrollToCurrentItem(listBox, listBox.Items.CurrentPosition);
+					EventHandler handler;
 					if (newValue)
+					{
+						handler = (s1, e2) => OnAutoScrollToCurrentItem(listBox, listBox.Items.CurrentPosition);
+						_currentItemHandlers.Remove(listBox);
+						_currentItemHandlers.Add(listBox, handler);
 						items.CurrentChanged += handler;
-					else
+					}
+					else if (_currentItemHandlers.TryGetValue(listBox, out handler))
+					{
 						items.CurrentChanged -= handler;
+						_currentItemHandlers.Remove(listBox);
+					}
 				}
 			}
 		}
