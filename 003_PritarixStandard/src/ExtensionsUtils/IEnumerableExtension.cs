@@ -632,7 +632,15 @@ namespace Pritarix.Standard.ExtensionsUtils
                 {
                     if (item != null)
                     {
-                        item.Dispose();
+                        try
+                        {
+                            item.Dispose();
+                        }
+                        catch (Exception ex)
+                        {
+                            string message = "Exception when disposing element: " + ex.Message + " ";
+                            LogManager.WriteAll(message, ex.StackTrace);
+                        }
                     }
                 }
             }
