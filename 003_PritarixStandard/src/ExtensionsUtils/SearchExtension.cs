@@ -21,7 +21,7 @@ namespace Pritarix.Standard.ExtensionsUtils
 
         public static bool IsObjectExit<T>(IEnumerable<T> list, T item)
         {
-            return GetObject(list, item) != null;
+            return list.Any(x => x != null && x.Equals(item));
         }
 
         public static T GetObject<T>(IEnumerable<T> list, T item)
