@@ -353,8 +353,8 @@ namespace Pritarix.Standard.ExtensionsUtils
             int chunkSize = sizeLeft;
             do
             {
-                var count = Receive(socket, buffer, bufferIndex, 1, SocketFlags.None, out errorMessage, out stackTrace);
-                if (count >= 0)
+                var count = Receive(socket, buffer, bufferIndex, 1, socketFlags, out errorMessage, out stackTrace);
+                if (count > 0)
                 {
                     data += $"Read {count} bytes at buffer[{bufferIndex}],  ";
                     bufferIndex += count;
@@ -371,7 +371,7 @@ namespace Pritarix.Standard.ExtensionsUtils
             } while (sizeLeft > 0);
 
             if (sizeLeft == 0)
-                errorMessage = data;
+                errorMessage = "";
 
             return bufferIndex;
         }
