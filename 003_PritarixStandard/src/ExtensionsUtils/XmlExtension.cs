@@ -53,6 +53,12 @@ namespace Pritarix.Standard.ExtensionsUtils
             for (int i = 0; i < text.Length; i++)
             {
                 var c = text[i];
+                if (i + 1 < text.Length && XmlConvert.IsXmlSurrogatePair(text[i + 1], c))
+                {
+                    builder?.Append(c).Append(text[i + 1]);
+                    i++;
+                    continue;
+                }
                 if (XmlConvert.IsXmlChar(c))
                 {
                     builder?.Append(c);
