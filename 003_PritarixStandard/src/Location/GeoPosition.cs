@@ -150,7 +150,7 @@ namespace Pritarix.Standard.Location
             if (latitude > 90)
             {
                 latitude = 180 - latitude;
-                longitude = 180;
+                longitude += 180;
                 WrapAroundLongitude(ref longitude);
                 return true;
             }
@@ -198,7 +198,7 @@ namespace Pritarix.Standard.Location
             // Shifts by π, takes the remainder over a full turn and shifts back, so a positive
             // overshoot past π wraps to the negative side. Example: a result of 190° comes out as
             // -170°.
-            double lon = ((lonA + dlon + Math.PI) % (Math.PI * 2)) - Math.PI;
+            double lon = Mod(lonA + dlon + Math.PI, Math.PI * 2) - Math.PI;
 
             latitudeDestination = lat * RADIANS_TO_DEGREES;
             longitudeDestination = lon * RADIANS_TO_DEGREES;
@@ -248,8 +248,8 @@ namespace Pritarix.Standard.Location
             double y = Math.Cos(lat2) * Math.Sin(dlng);
             double x = Math.Cos(lat1) * Math.Sin(lat2) - Math.Sin(lat1) * Math.Cos(lat2) * Math.Cos(dlng);
 
-            // A north component of exactly 0 returns 0 directly instead of being passed to Atan2.
-            if (x != 0)
+            // When both components are exactly 0, 0 is returned directly instead of being passed to Atan2.
+            if (x != 0 || y != 0)
             {
                 double bearing = RADIANS_TO_DEGREES * Math.Atan2(y, x);
                 // Atan2 already gives -180 to 180, so Wrap only turns exactly 180 into -180.
