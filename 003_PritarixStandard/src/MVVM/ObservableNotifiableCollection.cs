@@ -36,10 +36,20 @@ namespace Pritarix.Standard.MVVM
 
         public ObservableNotifiableCollection(List<T> list): base(list)
         {
+            foreach (T item in Items)
+            {
+                if (item != null)
+                    item.PropertyChanged += OnItemPropertyChanged;
+            }
         }
 
         public ObservableNotifiableCollection(IEnumerable<T> collection): base(collection)
         {
+            foreach (T item in Items)
+            {
+                if (item != null)
+                    item.PropertyChanged += OnItemPropertyChanged;
+            }
         }
 
         public ObservableNotifiableCollection()
