@@ -19,6 +19,8 @@ namespace Pritarix.Standard.MVVM
         public ItemPropertyChangedEventHandler ItemPropertyChanged;
         public EventHandler CollectionCleared;
 
+        private List<T> hookedItems = new List<T>();
+
         public ObservableNotifiableRangeCollection(List<T> list): base(list)
         {
         }
@@ -37,6 +39,15 @@ namespace Pritarix.Standard.MVVM
 
             // A Reset with items, such as the one ReplaceRange asks AddRange to raise, hooks every
             // item present. An empty Reset, as after ClearItems, skips the loop.
+            if (args.Action == NotifyCollectionChangedAction.Reset)
+            {
+                foreach (T item in hookedItems)
+                {
+                    var inotify = (INotifyPropertyChanged)item;
+                    if (inotify != null)
+                        inotify.PropertyChanged -= OnItemPropertyChanged;
+                }
+            }
             if (args.Action == NotifyCollectionChangedAction.Reset && Items.Count > 0)
             {
                 foreach (T item in Items)
@@ -66,6 +77,8 @@ namespace Pritarix.Standard.MVVM
                         item.PropertyChanged -= OnItemPropertyChanged;
                 }
             }
+
+            hookedItems = new List<T>(Items);
         }
 
         void OnItemPropertyChanged(object sender, PropertyChangedEventArgs args)
