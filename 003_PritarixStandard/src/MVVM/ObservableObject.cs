@@ -48,7 +48,10 @@ namespace Pritarix.Standard.MVVM
                 return;
 
             if (isDisposing)
+            {
+                propertiesUpdateTimer?.Dispose();
                 FreeManagedResources();
+            }
             FreeUnmanagedRessources();
 
             _isDisposed = true;
@@ -132,6 +135,7 @@ namespace Pritarix.Standard.MVVM
             // Unlike SetProperty, no PropertyChanged is raised here; notification is left to the
             // timer.
             storage = value;
+            OnDelayPropertyChanged(propertyName);
 
             onChanged?.Invoke();
 
@@ -145,8 +149,11 @@ namespace Pritarix.Standard.MVVM
         /// </summary>
         private void OnDelayPropertyChanged(string propertyName)
         {
-            if (propertiesChanged.Find(x => x == propertyName) == null)
-                propertiesChanged.Add(propertyName);
+            lock (propertiesChanged)
+            {
+                if (propertiesChanged.Find(x => x == propertyName) == null)
+                    propertiesChanged.Add(propertyName);
+            }
         }
         public void OnPropertiesUpdateTimer(object state)
         {
@@ -154,7 +161,10 @@ namespace Pritarix.Standard.MVVM
             // in the list is raised again on every tick.
             if (PropertyChanged != null)
             {
-                foreach (var property in propertiesChanged)
+                string[] properties;
+                lock (propertiesChanged)
+                    properties = propertiesChanged.ToArray();
+                foreach (var property in properties)
                 {
                     if (property != null)
                         OnPropertyChanged(property);
