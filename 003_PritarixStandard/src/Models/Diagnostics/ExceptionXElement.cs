@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Linq;
+using System.Xml;
 using System.Xml.Linq;
 
 namespace Pritarix.Standard.Models.Diagnostics {
@@ -11,7 +12,7 @@ namespace Pritarix.Standard.Models.Diagnostics {
             if (exception == null) throw new ArgumentNullException("exception");
             var ex = exception.GetType().IsGenericType
                 ? new XElement(exception.GetType().GetGenericArguments()[0].Name)
-                : new XElement(exception.GetType().ToString().Replace("`", string.Empty));
+                : new XElement(XmlConvert.EncodeLocalName(exception.GetType().ToString().Replace("`", string.Empty)));
             if (exception.Message != null)
                 ex.Add(new XElement("Message", exception.Message));
             if (!omitStackTrace && exception.StackTrace != null)
@@ -20,7 +21,7 @@ namespace Pritarix.Standard.Models.Diagnostics {
                     .Select(a => new XElement("Frame", a.prettierFrame))));
             if (exception.Data.Count > 0)
                 ex.Add(new XElement("Data", exception.Data.Cast<DictionaryEntry>()
-                    .Select(entry => new { entry, key = entry.Key.ToString() })
+                    .Select(entry => new { entry, key = XmlConvert.EncodeLocalName(entry.Key.ToString()) })
                     .Select(a => new { a, value = a.entry.Value == null ? "null" : a.entry.Value.ToString() })
                     .Select(a => new XElement(a.a.key, a.value))));
             if (exception.InnerException != null)
