@@ -9,6 +9,7 @@ namespace Pritarix.Standard.Models.Diagnostics {
 
     public class LogListManager : LogQueueManager {
         protected static bool isLastMessageReplace = false;
+        private readonly bool useCollectionChangedEventsRange;
         #region Constructor(s)
         public LogListManager(IList<LogMessage> logMessages, bool supportCollectionChangedEventsRange = false, int listMaxMessages = int.MaxValue, LogMessageType messageType = LogMessageType.All) : base(messageType) {
             if (logMessages == null) {
@@ -19,6 +20,7 @@ namespace Pritarix.Standard.Models.Diagnostics {
             }
             ListMaxMessages = listMaxMessages;
             SupportCollectionChangedEventsRange = supportCollectionChangedEventsRange;
+            useCollectionChangedEventsRange = supportCollectionChangedEventsRange;
             Create(ProcessMessagesForLogList);
         }
         #endregion Constructor(s)
@@ -86,7 +88,7 @@ namespace Pritarix.Standard.Models.Diagnostics {
                         //We use Invoke insted of BeginInvoke in order to respect the order of messages.
                         Invoker.Invoke(() => {
                             try {
-                                if (SupportCollectionChangedEventsRange) {
+                                if (useCollectionChangedEventsRange) {
                                     ((ObservableRangeCollection<LogMessage>)LogMessages)?.AddRange(logMessageTmpList, NotifyCollectionChangedAction.Add);
                                 }
                                 else {
@@ -100,6 +102,7 @@ namespace Pritarix.Standard.Models.Diagnostics {
                                 logMessageTmpList.Clear();
                             }
                             catch (Exception) {
+                                logMessageTmpList.Clear();
                             }
                             return;
                         }, true);
