@@ -45,7 +45,7 @@ namespace Pritarix.Standard.Models.Diagnostics
                         {
                             case XmlNodeType.Element:
                                 {
-                                    if (reader.Name == ElementName)
+                                    while (reader.NodeType == XmlNodeType.Element && reader.Name == ElementName)
                                     {
                                         var sOuterXml = reader.ReadOuterXml();
                                         Console.WriteLine(sOuterXml);
