@@ -15,6 +15,9 @@ namespace Pritarix.Standard.Models.Diagnostics
         {
             System.OperatingSystem osInfo = System.Environment.OSVersion;
 
+            if (!isWindows())
+                return "Unknown";
+
             // With the operating system info we can create the os name!
             switch (osInfo.Version.Major.ToString() + "." + osInfo.Version.Minor.ToString())
             {
