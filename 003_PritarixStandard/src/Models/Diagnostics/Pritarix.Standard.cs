@@ -504,7 +504,7 @@ namespace Pritarix.Standard.Models.Diagnostics
         {
             try
             {
-                if (fullFileName == TextLogFileFullPathName)
+                if (fullFileName == XmlLogFileFullPathName)
                 {
                     logMessageCollection = null;
                     return false; //We do not load the Xml while it is running. It could create some locks issues and since the text and Xml are two different files logging may flood
@@ -542,7 +542,7 @@ namespace Pritarix.Standard.Models.Diagnostics
                         switch (xmlReader.NodeType)
                         {
                             case System.Xml.XmlNodeType.Element:
-                                if (xmlReader.Name == "LogMessage")
+                                while (xmlReader.NodeType == System.Xml.XmlNodeType.Element && xmlReader.Name == "LogMessage")
                                 {
                                     System.String outerXml = xmlReader.ReadOuterXml();
                                     System.Console.WriteLine(outerXml);
