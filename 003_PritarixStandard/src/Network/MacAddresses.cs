@@ -111,8 +111,10 @@ namespace Pritarix.Standard.Network
             pProcess.StartInfo.CreateNoWindow = true;
             pProcess.Start();
             var strOutput = pProcess.StandardOutput.ReadToEnd();
+            pProcess.WaitForExit();
+            pProcess.Dispose();
             var substrings = strOutput.Split('-');
-            if (substrings.Length >= 8)
+            if (substrings.Length > 8)
             {
                 // Takes the last two characters of piece 3 and the first two of piece 8, then
                 // joins all six pairs with colons, giving for example "aa:bb:cc:dd:ee:ff".
