@@ -60,7 +60,8 @@ namespace Pritarix.Standard.Atoms.Models
 
             TotalAtoms       = 1;
 
-            PC.MirrorRootDirectoryChanged += OnMirrorRootDirectoryChanged;
+            if (PC != null)
+              PC.MirrorRootDirectoryChanged += OnMirrorRootDirectoryChanged;
     }
 
     #region Public Property
@@ -831,7 +832,8 @@ namespace Pritarix.Standard.Atoms.Models
 
     #region Public Methods
     public void RemoveHandlers() {
-      PC.MirrorRootDirectoryChanged -= OnMirrorRootDirectoryChanged;
+      if (PC != null)
+        PC.MirrorRootDirectoryChanged -= OnMirrorRootDirectoryChanged;
     }
 
     /// <summary>
