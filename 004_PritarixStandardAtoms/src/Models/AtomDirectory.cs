@@ -162,6 +162,7 @@ namespace Pritarix.Standard.Atoms.Models
 
                 ResetDataDownloadFailure();
 
+                var hadFiles = AtomFiles != null && AtomFiles.Count > 0;
                 if (AtomFiles != null && AtomFiles.Count > 0)
                 {
                     if (Atom != null)
@@ -234,8 +235,6 @@ namespace Pritarix.Standard.Atoms.Models
                         PC.TotalFilesNotDownloaded   -= TotalFilesNotDownloaded;
                         PC.TotalBytesNotDownloaded   -= TotalBytesNotDownloaded;
                     }
-
-                    UpdateStartEndDateUsingValidFilesTime();
                 }
 
                 TotalFilesDownloaded           = 0;
@@ -251,6 +250,8 @@ namespace Pritarix.Standard.Atoms.Models
 
                 if (AtomFiles == null) AtomFiles = new ObservableRangeCollection<AtomFile>();
                 else {AtomFiles.Clear();}
+
+                if (hadFiles) UpdateStartEndDateUsingValidFilesTime();
             });
         }
         public void ResetDataDownloadFailure(bool alreadyResetByParent = false)
@@ -818,7 +819,7 @@ namespace Pritarix.Standard.Atoms.Models
                     Atom.TotalFilesNotDownloaded    -= file.TotalFilesNotDownloaded;
                     Atom.TotalBytesNotDownloaded    -= file.TotalBytesNotDownloaded;
 
-                    if (Selected == true)
+                    if (Selected != false)
                     {
                         Atom.SelectedFilesDownloadedCount       -= file.SelectedFilesDownloadedCount;
                         Atom.SelectedFilesNotDownloadedCount    -= file.SelectedFilesNotDownloadedCount;
@@ -843,7 +844,7 @@ namespace Pritarix.Standard.Atoms.Models
                     AtomsGroup.TotalFilesNotDownloaded -= file.TotalFilesNotDownloaded;
                     AtomsGroup.TotalBytesNotDownloaded -= file.TotalBytesNotDownloaded;
 
-                    if (Selected == true)
+                    if (Selected != false)
                     {
                         AtomsGroup.SelectedFilesDownloadedCount -= file.SelectedFilesDownloadedCount;
                         AtomsGroup.SelectedFilesNotDownloadedCount -= file.SelectedFilesNotDownloadedCount;
@@ -869,7 +870,7 @@ namespace Pritarix.Standard.Atoms.Models
                     NetworkInterface.TotalFilesNotDownloaded -= file.TotalFilesNotDownloaded;
                     NetworkInterface.TotalBytesNotDownloaded -= file.TotalBytesNotDownloaded;
 
-                    if (Selected == true)
+                    if (Selected != false)
                     {
                         NetworkInterface.SelectedFilesDownloadedCount -= file.SelectedFilesDownloadedCount;
                         NetworkInterface.SelectedFilesNotDownloadedCount -= file.SelectedFilesNotDownloadedCount;
@@ -895,7 +896,7 @@ namespace Pritarix.Standard.Atoms.Models
                     NetworkInterfacesGroup.TotalFilesNotDownloaded -= file.TotalFilesNotDownloaded;
                     NetworkInterfacesGroup.TotalBytesNotDownloaded -= file.TotalBytesNotDownloaded;
 
-                    if (Selected == true)
+                    if (Selected != false)
                     {
                         NetworkInterfacesGroup.SelectedFilesDownloadedCount -= file.SelectedFilesDownloadedCount;
                         NetworkInterfacesGroup.SelectedFilesNotDownloadedCount -= file.SelectedFilesNotDownloadedCount;
@@ -921,7 +922,7 @@ namespace Pritarix.Standard.Atoms.Models
                     PC.TotalFilesNotDownloaded -= file.TotalFilesNotDownloaded;
                     PC.TotalBytesNotDownloaded -= file.TotalBytesNotDownloaded;
 
-                    if (Selected == true)
+                    if (Selected != false)
                     {
                         PC.SelectedFilesDownloadedCount -= file.SelectedFilesDownloadedCount;
                         PC.SelectedFilesNotDownloadedCount -= file.SelectedFilesNotDownloadedCount;
@@ -937,7 +938,7 @@ namespace Pritarix.Standard.Atoms.Models
                     }
                 }
 
-                if (Selected == true)
+                if (Selected != false)
                 {
                     SelectedFilesDownloadedCount -= file.SelectedFilesDownloadedCount;
                     SelectedFilesNotDownloadedCount -= file.SelectedFilesNotDownloadedCount;
@@ -1087,7 +1088,11 @@ namespace Pritarix.Standard.Atoms.Models
 
                     if (dirOnly)
                     {
-                        foreach (var period in timePeriodCollection)
+                        if (timePeriodCollection == null)
+                        {
+                            Selected = true;
+                        }
+                        else foreach (var period in timePeriodCollection)
                         {
                             var intersection = TimeRange.GetIntersection(period);
                             if (intersection != null && intersection.IsSamePeriod(TimeRange))
