@@ -10,7 +10,7 @@ namespace Pritarix.Standard.Atoms.Models
     {
         #region Property Fields
 
-        private float _inDB;
+        private float _inDB = -1.0f;
         private bool _pendingUpdate;
         private GainsChoice _gainsChoice = GainsChoice.UNDEFINED;
 
@@ -81,7 +81,7 @@ namespace Pritarix.Standard.Atoms.Models
             get => _gainsChoice;
             set
             {
-                _gainsChoice = value;
+                SetProperty(ref _gainsChoice, value, nameof(GainsChoice));
 
                 if (PendingUpdate)
                     Name = $"{EnglishName}{_pendingSymbol}";
@@ -90,21 +90,21 @@ namespace Pritarix.Standard.Atoms.Models
                 switch (_gainsChoice)
                 {
                     case GainsChoice._0db:
-                        SetProperty(ref _inDB, 0f, nameof(GainsChoice)); break;
+                        SetProperty(ref _inDB, 0f, nameof(InDB)); break;
                     case GainsChoice._6db:
-                        SetProperty(ref _inDB, 6f, nameof(GainsChoice));  break;
+                        SetProperty(ref _inDB, 6f, nameof(InDB));  break;
                     case GainsChoice._12db:
-                        SetProperty(ref _inDB, 12f, nameof(GainsChoice)); break;
+                        SetProperty(ref _inDB, 12f, nameof(InDB)); break;
                     case GainsChoice._18db:
-                        SetProperty(ref _inDB, 18f, nameof(GainsChoice)); break;
+                        SetProperty(ref _inDB, 18f, nameof(InDB)); break;
                     case GainsChoice._24db:
-                        SetProperty(ref _inDB, 24f, nameof(GainsChoice)); break;
+                        SetProperty(ref _inDB, 24f, nameof(InDB)); break;
                     case GainsChoice._30db:
-                        SetProperty(ref _inDB, 30f, nameof(GainsChoice)); break;
+                        SetProperty(ref _inDB, 30f, nameof(InDB)); break;
                     case GainsChoice._36db:
-                        SetProperty(ref _inDB, 36f, nameof(GainsChoice)); break;
+                        SetProperty(ref _inDB, 36f, nameof(InDB)); break;
                     default:
-                        SetProperty(ref _inDB, -1.0f, nameof(GainsChoice)); // indicating not set
+                        SetProperty(ref _inDB, -1.0f, nameof(InDB)); // indicating not set
                         break;
                 }
             }
