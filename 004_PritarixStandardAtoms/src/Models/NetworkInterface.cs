@@ -266,7 +266,7 @@ public class NetworkInterface : BaseAtomObject
         var totalDirectories = 0;
         foreach (var atomsGroup in AtomsGroupsCollection.GetList())
             if (atomsGroup is not null)
-                totalDirectories += atomsGroup.AtomsCollection.Count;
+                totalDirectories += atomsGroup.TotalDirectories;
 
         TotalDirectories = totalDirectories;
     }
