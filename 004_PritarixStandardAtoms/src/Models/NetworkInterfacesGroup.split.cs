@@ -503,7 +503,7 @@ namespace Pritarix.Standard.Atoms.Models
 							atomsGroup.IsCommandScheduled = foundAtomSchedule;
 
 							if (atomsGroup.IsCommandScheduled)
-							{ foundGroupSchedule = true; break; }
+								foundGroupSchedule = true;
 						}
 
 					networkInterface.IsCommandScheduled = foundGroupSchedule;
@@ -511,7 +511,6 @@ namespace Pritarix.Standard.Atoms.Models
 					if (networkInterface.IsCommandScheduled)
 					{
 						foundAdapterSchedule = true;
-						break;
 					}
 				}
 			IsCommandScheduled = foundAdapterSchedule;
@@ -710,8 +709,8 @@ namespace Pritarix.Standard.Atoms.Models
 				LogManager.WriteAll(ex.Message, ex.StackTrace, LogMessageType.Error);
 			}
 
-			if (NetworkInterfacesCollection.Count == totalTasks)
-				await Task.WhenAll(tasks);
+			if (totalTasks > 0)
+				await Task.WhenAll(tasks.Take(totalTasks));
 
 			LogManager.WriteAll($"-------------ShutdownAllSockets on all adapters finished--------------", "", LogMessageType.Information);
 		}
