@@ -185,7 +185,7 @@ namespace Pritarix.Standard.Atoms.Models {
                 if (selectedCount == UsbInterfacesCollection.Count) {
                     Selected = true;
                 }
-                else if (newStatePotentialyIndeterminated) {
+                else if (newStatePotentialyIndeterminated || selectedCount > 0) {
                     Selected = null;
                 }
                 else {
