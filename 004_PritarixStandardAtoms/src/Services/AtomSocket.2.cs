@@ -449,7 +449,7 @@ namespace Pritarix.Standard.Atoms.Services
             if (UseFileSelection)
             {
                 Atom?.Unselect(BaseAtomObject.SelectionType.Download);
-                Atom.SelectFile(atomFile, selectionType | BaseAtomObject.SelectionType.All_Download);
+                Atom?.SelectFile(atomFile, selectionType | BaseAtomObject.SelectionType.All_Download);
             }
 
             return (await GetFileDataWithCommandResult(atomFile, selectionType)).IsCompleted == true;
@@ -749,6 +749,7 @@ namespace Pritarix.Standard.Atoms.Services
                     if (dataCommandStartIndex >= 0)
                     {
                         result.Response = result.Response.Substring(dataCommandStartIndex);
+                        dataCommandStartIndex = 0;
                         int dataClusterWithEOLStartIndex = result.Response.IndexOf(Commands.File.StartOfDataCluster);
                         if (dataClusterWithEOLStartIndex >= 0)
                         {
@@ -766,7 +767,7 @@ namespace Pritarix.Standard.Atoms.Services
 
                                     if (dataClusterEndIndex >= 0)
                                     {
-                                        int dataStartIndex = dataClusterWithEOLStartIndex + dataClusterEndIndex;
+                                        int dataStartIndex = dataClusterEndIndex + Commands.File.EndOfDataCluster.Length;
 
                                         atomFile.ResponseBuilder.Remove(0, (dataStartIndex));
                                         result.Response = atomFile.ResponseBuilder.ToString();
@@ -1015,6 +1016,8 @@ namespace Pritarix.Standard.Atoms.Services
                     }
                 }
                 while (result.IsCompleted == false);
+
+                watchgDog.Stop();
 
                 if (readCompleted == false && result.IsCriticalFailure == true)
                 {
