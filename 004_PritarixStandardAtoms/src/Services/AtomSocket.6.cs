@@ -251,6 +251,8 @@ namespace Pritarix.Standard.Atoms.Services
                     returnValue.ErrorType = ErrorType.PCError;
                     returnValue.ErrorCode = 3;
                     returnValue.ErrorMessage = string.Format("Invalid directory name. Could not convert Atom directory name {0} to a string", atomFile.AtomDirectory.OriginalName);
+                    LastSingleTCPCommandSent = AtomCommand.None;
+                    atomFile.DownloadedSucceed = false;
                     return returnValue;
                 }
                 
@@ -262,6 +264,8 @@ namespace Pritarix.Standard.Atoms.Services
                     returnValue.ErrorType = ErrorType.PCError;
                     returnValue.ErrorCode = 4;
                     returnValue.ErrorMessage = "Invalid file name. Could not convert Atom file name " + fileName + " to a string";
+                    LastSingleTCPCommandSent = AtomCommand.None;
+                    atomFile.DownloadedSucceed = false;
                     return returnValue;
                 }
 
@@ -274,6 +278,8 @@ namespace Pritarix.Standard.Atoms.Services
                 returnValue.ErrorType = ErrorType.PCError;
                 returnValue.ErrorCode = 3;
                 returnValue.ErrorMessage = string.Format("Invalid directory name. Could not convert Atom directory name {0} to a string", atomFile.OriginalRootName);
+                LastSingleTCPCommandSent = AtomCommand.None;
+                atomFile.DownloadedSucceed = false;
                 return returnValue;
             }
 
