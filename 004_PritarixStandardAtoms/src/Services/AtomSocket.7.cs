@@ -143,6 +143,8 @@ namespace Pritarix.Standard.Atoms.Services
                     l_oCommandResult.ErrorType = ErrorType.PCError;
                     l_oCommandResult.ErrorCode = CommandResult.InvalidAtomDirectoryName;
                     l_oCommandResult.ErrorMessage = "Invalid directory name";
+                    this.LastSingleTCPCommandSent = AtomCommand.None;
+                    CommandCompletedTask?.TrySetResult(l_oCommandResult);
                     return l_oCommandResult;
                 }
 
@@ -154,6 +156,8 @@ namespace Pritarix.Standard.Atoms.Services
                     l_oCommandResult.ErrorType = ErrorType.PCError;
                     l_oCommandResult.ErrorCode = CommandResult.InvalidAtomFileName;
                     l_oCommandResult.ErrorMessage = "Invalid file name";
+                    this.LastSingleTCPCommandSent = AtomCommand.None;
+                    CommandCompletedTask?.TrySetResult(l_oCommandResult);
                     return l_oCommandResult;
                 }
 
@@ -171,6 +175,8 @@ namespace Pritarix.Standard.Atoms.Services
                 l_oCommandResult.ErrorType = ErrorType.PCError;
                 l_oCommandResult.ErrorCode = CommandResult.InvalidAtomDirectoryName;
                 l_oCommandResult.ErrorMessage = $"Invalid directory name. Could not convert Atom directory name {atomFile?.OriginalRootName} to a string";
+                this.LastSingleTCPCommandSent = AtomCommand.None;
+                CommandCompletedTask?.TrySetResult(l_oCommandResult);
                 return l_oCommandResult;
             }
 
@@ -354,6 +360,7 @@ namespace Pritarix.Standard.Atoms.Services
                     l_oCommandResult.ErrorType = ErrorType.PCError;
                     l_oCommandResult.ErrorCode = CommandResult.InvalidAtomDirectoryName;
                     l_oCommandResult.ErrorMessage = "Invalid directory name";
+                    this.LastSingleTCPCommandSent = AtomCommand.None;
                     return l_oCommandResult;
                 }
 
@@ -368,6 +375,7 @@ namespace Pritarix.Standard.Atoms.Services
                 l_oCommandResult.ErrorType = ErrorType.PCError;
                 l_oCommandResult.ErrorCode = CommandResult.InvalidAtomDirectoryName;
                 l_oCommandResult.ErrorMessage = "Invalid directory name";
+                this.LastSingleTCPCommandSent = AtomCommand.None;
                 return l_oCommandResult;
             }
 
