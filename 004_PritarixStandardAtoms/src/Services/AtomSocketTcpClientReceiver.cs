@@ -54,7 +54,7 @@ namespace Pritarix.Standard.Atoms.Services
                         {
                             error = null;
                             errorStackTrace = "";
-                            await udpClient.SendAsync(responseBytes, responseBytes.Length, receiveResult.ReceiveResult.RemoteEndPoint);
+                            await udpClient.SendAsync(responseBytes, responseBytes.Length, remoteEndPoint);
 
                             if (!tcpThreadCreated)
                             {
