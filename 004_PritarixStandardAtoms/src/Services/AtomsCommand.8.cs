@@ -13,7 +13,7 @@ public static partial class AtomsCommand
     public static async Task<bool> SetSampleRate(AtomsGroup atoms, SampleRatesChoice atomSampleRate, SelectionType selectionType = SelectionType.Selected)
     {
         SampleRate sampleRate = new(atomSampleRate);
-        LogManager.WriteAll($"Setting sample rate of {sampleRate?.EnglishName} to all Atoms in Atom Group {atoms?.Index + 1}", "", LogMessageType.Command & LogMessageType.Info, methodName: "SetSampleRate");
+        LogManager.WriteAll($"Setting sample rate of {sampleRate?.EnglishName} to all Atoms in Atom Group {atoms?.Index + 1}", "", LogMessageType.Command | LogMessageType.Info, methodName: "SetSampleRate");
         Func<Atom, SampleRatesChoice, SelectionType, Task<bool>> command = (x, sampleRate, selection) =>
         {
             x.LastAtomCommandSent = AtomSocket.AtomCommand.SetSampleRate;
@@ -26,7 +26,7 @@ public static partial class AtomsCommand
     public static async Task<bool> SetGain(AtomsGroup atoms, GainsChoice atomGain, SelectionType selectionType = SelectionType.Selected)
     {
         Gain gain = new(atomGain);
-        LogManager.WriteAll($"Setting gain of {gain?.EnglishName} to all Atoms in Atom Group {atoms?.Index + 1}", "", LogMessageType.Command & LogMessageType.Info, methodName: "SetGain");
+        LogManager.WriteAll($"Setting gain of {gain?.EnglishName} to all Atoms in Atom Group {atoms?.Index + 1}", "", LogMessageType.Command | LogMessageType.Info, methodName: "SetGain");
         Func<Atom, GainsChoice, SelectionType, Task<bool>> command = (x, gain, selection) =>
         {
             x.LastAtomCommandSent = AtomSocket.AtomCommand.SetGain;
