@@ -25,6 +25,7 @@ namespace Pritarix.Standard.Atoms.Services
     public string lastIpBroadcasted = "";
     private readonly object packetListLock;
     private static CancellationTokenSource _cancelListenerToken;
+    private CancellationTokenSource _listenerCancelTokenSource;
     private NetworkInterface _networkInterface;
     private Socket _listener;
     private ManualResetEvent[] _discoveryThreadsExitHandle;
@@ -44,7 +45,7 @@ namespace Pritarix.Standard.Atoms.Services
       _listenerSocketClosed = true;
       _listenerSocketClosingLock = new object();
 
-      _cancelListenerToken = new CancellationTokenSource();
+      _listenerCancelTokenSource = new CancellationTokenSource();
       packetListLock = new object();
       _networkInterface = networkInterface;
     }
@@ -63,7 +64,7 @@ namespace Pritarix.Standard.Atoms.Services
 
     public void CancelListener()
     {
-      CancelListenerToken?.Cancel();
+      _listenerCancelTokenSource?.Cancel();
     }
 
     public bool BindPC(out bool abort, UdpClient udpClientPC, IPEndPoint localEndPoint)
@@ -1140,7 +1141,8 @@ namespace Pritarix.Standard.Atoms.Services
         return false;
       }
 
-      CancelListenerToken = new CancellationTokenSource();
+      _listenerCancelTokenSource = new CancellationTokenSource();
+      CancelListenerToken = _listenerCancelTokenSource;
 
       IPEndPoint localEndPoint = null;
       if (pcAddress == null)
@@ -1234,7 +1236,7 @@ namespace Pritarix.Standard.Atoms.Services
             }
 
             // Check for cancellation by the user
-            if (AtomsDiscoveryService.CancelListenerToken?.Token.IsCancellationRequested == true)
+            if (_listenerCancelTokenSource?.Token.IsCancellationRequested == true)
             {
               displayInfo = "Cancellation requested on Listener for network adapter with IP " + listenerIP;
               LogManager.WriteAll(displayInfo, "");
@@ -1525,7 +1527,7 @@ namespace Pritarix.Standard.Atoms.Services
           _tcpListenerTaskExitEvent?.Set();
           Trace.WriteLine("StartListener() exited on network adapter with IP " + listenerIP);
           NetworkInterface.IsConnected = false;
-        }, CancelListenerToken.Token);
+        }, _listenerCancelTokenSource.Token);
       }
       catch (Exception ex)
       {
