@@ -133,21 +133,27 @@ namespace Pritarix.Standard.Atoms.Services.RealTimeMonitor
 
         private void ShiftSamples(DataSample[] dataSamples, int totalSamples)
         {
+            if (DataSampleList.Count < MaxSamples)
+            {
+                DataSampleList.InsertRange(0, new DataSample[MaxSamples - DataSampleList.Count]);
+            }
+
             for (int i = totalSamples; i < DataSampleList.Count; i++)
             {
                 DataSampleList[i - totalSamples] = DataSampleList[i];
             }
 
             int ii = DataSampleList.Count - totalSamples;
-            if (ii >= 0)
+            int skip = Math.Max(0, -ii);
+            if (DataSampleList.Count > 0)
             {
-                FirstDataSample = DataSampleList[0];
-                LastDataSample = dataSamples[totalSamples - 1];
-
-                for (int i = 0; i < totalSamples; i++)
+                for (int i = skip; i < totalSamples; i++)
                 {
                     DataSampleList[ii + i] = dataSamples[i];
                 }
+
+                FirstDataSample = DataSampleList[0];
+                LastDataSample = dataSamples[totalSamples - 1];
             }
         }
 
@@ -186,21 +192,27 @@ namespace Pritarix.Standard.Atoms.Services.RealTimeMonitor
 
         private void ShiftSamples(List<DataSample> dataSamples)
         {
+            if (DataSampleList.Count < MaxSamples)
+            {
+                DataSampleList.InsertRange(0, new DataSample[MaxSamples - DataSampleList.Count]);
+            }
+
             for (var i = dataSamples.Count; i < DataSampleList.Count; i++)
             {
                 DataSampleList[i - dataSamples.Count] = DataSampleList[i];
             }
 
             var ii = DataSampleList.Count - dataSamples.Count;
-            if (ii >= 0)
+            var skip = Math.Max(0, -ii);
+            if (DataSampleList.Count > 0)
             {
-                FirstDataSample = DataSampleList[0];
-                LastDataSample = dataSamples[dataSamples.Count - 1];
-
-                for (var i = 0; i < dataSamples.Count; i++)
+                for (var i = skip; i < dataSamples.Count; i++)
                 {
                     DataSampleList[ii + i] = dataSamples[i];
                 }
+
+                FirstDataSample = DataSampleList[0];
+                LastDataSample = dataSamples[dataSamples.Count - 1];
             }
         }
 
