@@ -1355,6 +1355,11 @@ namespace Pritarix.Standard.Atoms.ViewModels
             AtomsGroup.AtomAdded -= OnAtomAdded;
             AtomsGroup.AtomRemoved -= OnAtomRemoved;
 
+            DebuggableObservableObject.DebugEnableChanged -= OnDebugEnableChanged;
+            DebuggableObservableObject.UserDiagnosticsEnableChanged -= OnUserDiagnosticsEnableChanged;
+            DebuggableObservableObject.DemoEnableChanged -= OnDemoEnableChanged;
+            ObservableObject.StaticPropertyChanged -= OnHandlerPropertyChanged;
+
             KillTimer();
             CleanAtomsViewModelsCollection();
         }
@@ -1675,8 +1680,10 @@ namespace Pritarix.Standard.Atoms.ViewModels
 
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                var message = $"Exception when setting sample rate in AllAtomsDescendantViewModel: {ex.Message}";
+                LogManager.WriteAll(message, ex.StackTrace, LogMessageType.Error);
             }
             DisableUpdateSampleRate = false;
         }
@@ -1769,8 +1776,10 @@ namespace Pritarix.Standard.Atoms.ViewModels
 
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                var message = $"Exception when setting gain in AllAtomsDescendantViewModel: {ex.Message}";
+                LogManager.WriteAll(message, ex.StackTrace, LogMessageType.Error);
             }
             DisableUpdateGain = false;
         }
