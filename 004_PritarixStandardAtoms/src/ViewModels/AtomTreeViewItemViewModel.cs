@@ -1118,6 +1118,11 @@ namespace Pritarix.Standard.Atoms.ViewModels
 
                 TotalBytesNotDownloaded = AtomObject.TotalBytesNotDownloaded;
                 TotalFilesNotDownloaded = AtomObject.TotalFilesNotDownloaded;
+                if (NumberOfFiles?.Count > 1)
+                {
+                    NumberOfFiles[0].Size = TotalFilesDownloaded;
+                    NumberOfFiles[1].Size = TotalFilesNotDownloaded;
+                }
                 AverageBytesReceived = AtomObject.AverageBytesReceived;
                 RealTimeBytesReceived = AtomObject.RealTimeBytesReceived;
 
