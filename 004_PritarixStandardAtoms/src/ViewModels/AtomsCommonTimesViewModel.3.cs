@@ -941,11 +941,15 @@ namespace Pritarix.Standard.Atoms.ViewModels
 					{
 						WaitHandle directoryChangeEvent = new AutoResetEvent(initialState: false);
 						// The timer signals the handle when disposal completes. The wait below
-						// gives up after iTimeoutInMilliseconds, and its result is not checked, so
-						// UpdateTimer is cleared whether or not the signal came.
+						// gives up after iTimeoutInMilliseconds, and UpdateTimer is cleared whether
+						// or not the signal came. The handle is disposed only once signaled: after a
+						// timeout the timer may still signal it.
 						UpdateTimer.Dispose(directoryChangeEvent);
 						// wait for one comand asynchronously 
-						await directoryChangeEvent.WaitOneAsync(iTimeoutInMilliseconds);
+						if (await directoryChangeEvent.WaitOneAsync(iTimeoutInMilliseconds))
+						{
+							directoryChangeEvent.Dispose();
+						}
 					}
 					else
 					{
