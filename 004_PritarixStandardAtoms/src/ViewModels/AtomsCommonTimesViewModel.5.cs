@@ -419,7 +419,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
                         {
                             intersectEndDateTime = MaxDate;
                         }
-                        tp?.Add(new TimeRange(dir.StartDate, dir.EndDate));
+                        tp?.Add(new TimeRange(intersectStartDateTime, intersectEndDateTime));
                     }
                 }
             }
