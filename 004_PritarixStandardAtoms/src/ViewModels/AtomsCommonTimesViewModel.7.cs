@@ -386,12 +386,14 @@ namespace Pritarix.Standard.Atoms.ViewModels
             }
           }
         }
-        catch
+        catch (Exception ex)
         {
+          LogManager.WriteAll($"Updating atoms or views with sample rate failed: {ex.Message}", ex.StackTrace, LogMessageType.Error);
         }
       }
-      catch
+      catch (Exception ex)
       {
+        LogManager.WriteAll($"Setting sample rate failed: {ex.Message}", ex.StackTrace, LogMessageType.Error);
       }
 
       DisableUpdateSampleRate = false;
@@ -491,12 +493,14 @@ namespace Pritarix.Standard.Atoms.ViewModels
             }
           }
         }
-        catch
+        catch (Exception ex)
         {
+          LogManager.WriteAll($"Updating atoms or views with gain failed: {ex.Message}", ex.StackTrace, LogMessageType.Error);
         }
       }
-      catch
+      catch (Exception ex)
       {
+        LogManager.WriteAll($"Setting gain failed: {ex.Message}", ex.StackTrace, LogMessageType.Error);
       }
 
       DisableUpdateGain = false;
