@@ -377,7 +377,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
 
             AtomObjectNode = usbInterfacesGroup;
 
-            UsbInterfacesGroup = usbInterfacesGroup;
+            UsbInterfacesGroupMode = usbInterfacesGroup;
             NetworkInterfacesGroupNode = null;
             NetworkInterfaceNode = null;
             AtomsGroupNode = null;
