@@ -47,7 +47,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
             {
                 try
                 {
-                    Gain selectedGain = GainList.Where(a => a.GainsChoice == value.GainsChoice).First();
+                    Gain selectedGain = GainList.Where(a => a.GainsChoice == value?.GainsChoice).FirstOrDefault() ?? GainList[0];
 
                     SetProperty(ref _selectedGain, selectedGain);
                     UpdateDisplayedGain();
