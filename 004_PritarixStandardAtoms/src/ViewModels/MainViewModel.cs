@@ -240,6 +240,11 @@ namespace Pritarix.Standard.Atoms.ViewModels
         {
             NetworkInterfacesGroup networkInterfacesGroup = MainViewModel.PcGroup?.GetFirstPC()?.NetworkInterfacesGroup;
 
+            if (networkInterfacesGroup == null)
+            {
+                return;
+            }
+
             networkInterfacesGroup.DiscoverAtoms = !networkInterfacesGroup.DiscoverAtoms;
 
             if (networkInterfacesGroup.DiscoverAtoms)
