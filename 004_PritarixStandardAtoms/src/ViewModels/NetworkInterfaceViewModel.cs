@@ -170,7 +170,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
             {
                 if (bitsPerSecond < 1000000)
                 {
-                    result = (bitsPerSecond / 1000).ToString("N0", new CultureInfo("en-US")) + " Kbps/s";
+                    result = (bitsPerSecond / 1000).ToString("N0", new CultureInfo("en-US")) + " Kbps";
                 }
                 else
                 {
