@@ -67,7 +67,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 {
                     var childrenCollection = Children;
 
-                    return childrenCollection?.Cast<NetworkInterfacesGroupViewModel>();
+                    return childrenCollection?.OfType<NetworkInterfacesGroupViewModel>();
                 }
                 catch (Exception ex)
                 {
