@@ -95,6 +95,11 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 }
                 catch
                 { 
+                    SetProperty(ref _selectedSampleRate, SampleRateList[0],
+                        nameof(SelectedSampleRate));
+
+                    UpdateDisplayedSampleRate();
+
                     IsUndefinedSampleRate = true;
                     DisplayUndefinedSampleRate = true;
                 }
