@@ -42,6 +42,11 @@ namespace Pritarix.AtomDownloader.Views
     /// </summary>
     public async void UpdateStatus()
     {
+      await UpdateStatusCore();
+    }
+
+    private async Task UpdateStatusCore()
+    {
       // The set flags mean at least one atom, not awaiting an update, holds a value other than the
       // selected one. The updating flags mean at least one atom has PendingUpdate set. When both
       // are set, the updating text wins below.
@@ -620,11 +625,11 @@ namespace Pritarix.AtomDownloader.Views
       // The timer is re-armed with period -1, so it fires once per Change. Re-arming happens only
       // after the UI work, and never once IsBusy is set by back navigation, which ends the loop.
       // Errors from UpdateStatus and SortAtoms are swallowed so the flag is always cleared.
-      Invoker.Invoke(() =>
+      Invoker.Invoke(async () =>
       {
         try
         {
-          UpdateStatus();
+          await UpdateStatusCore();
           SortAtoms();
         }
         catch { }
@@ -651,6 +656,8 @@ namespace Pritarix.AtomDownloader.Views
     }
 
 
+    private bool _backNavigationStarted;
+
     /// <summary>
     /// Setting IsBusy on the page and the view model stops the next tick from re-arming the timer.
     /// The lambda runs synchronously up to its first await, so this method returns while cleanup
@@ -658,6 +665,12 @@ namespace Pritarix.AtomDownloader.Views
     /// </summary>
     void OnBackButtonClicked()
     {
+      if (_backNavigationStarted)
+      {
+        return;
+      }
+      _backNavigationStarted = true;
+
       ToolbarItems.Clear();
 
       Trace.WriteLine("OnBackButtonClicked called");
