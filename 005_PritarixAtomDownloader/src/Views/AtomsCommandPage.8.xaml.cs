@@ -92,7 +92,7 @@ namespace Pritarix.AtomDownloader.Views
                 VerticalOptions = LayoutOptions.CenterAndExpand
             };
 
-            for (int row = 0; row < 7; row++)
+            for (int row = 0; row < 8; row++)
             {
                 grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
             }
