@@ -344,6 +344,10 @@ namespace Pritarix.AtomDownloader.Views
 
             Pritarix.Standard.Atoms.Models.AtomsGroup.AtomAdded -= OnAtomAdded;
             Pritarix.Standard.Atoms.Models.AtomsGroup.AtomRemoved -= OnAtomRemoved;
+
+            UpdateStatusTimer?.Dispose();
+            MessagingCenter.Unsubscribe<Object>(this, "OnOkClicked");
+            MessagingCenter.Unsubscribe<Object>(this, "OnCancelClicked");
         }
 
 
