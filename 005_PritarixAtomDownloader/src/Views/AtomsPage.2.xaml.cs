@@ -165,7 +165,15 @@ namespace Pritarix.AtomDownloader.Views
       {
          base.OnAppearing();
 
-         AtomStatusUpdate(new AtomMessageBase() { Message = AtomStatuses.DISCONNECT });
+         try
+         {
+            await AtomStatusUpdate(new AtomMessageBase() { Message = AtomStatuses.DISCONNECT });
+         }
+         catch (Exception ex)
+         {
+            global::System.Diagnostics.Debug.WriteLine(ex);
+            statusLabel.Text = ex.Message;
+         }
       }
 
       protected override async Task AtomStatusUpdate(AtomMessageBase atomMessageBase)
@@ -290,7 +298,7 @@ namespace Pritarix.AtomDownloader.Views
                var __objectBoxView1 = new global::Pritarix.XF.UI.Controls.StackLayout();
                __objectBoxView1.SetValue(global::Xamarin.Forms.View.BackgroundColorProperty, new global::Pritarix.XF.UI.Controls.ReactiveBindingExpression(converter: ((global::Pritarix.XF.UI.Controls.IValueConverter)(((global::Pritarix.AtomDownloader.App)(global::Xamarin.Forms.Application.Current)).AtomCellBackgroundColorConverter)), targetObject: __objectBoxView1, currentPropertyName: "AtomStatus", fallback: ((global::Xamarin.Forms.Color)((global::Xamarin.Forms.ResourceDictionary)__parentContentPage.Resources)["AtomConnectionPendingBackgroundColor"]), resourceProviders: new global::System.Func<global::System.Object>[] { () => ((global::Xamarin.Forms.ResourceDictionary)root.Resources), }));
 
-               __objectBoxView1.SetValue(global::Xamarin.Forms.BindableObject.BindingContextProperty, atomViewCell);
+               __objectBoxView1.SetBinding(global::Xamarin.Forms.BindableObject.BindingContextProperty, new global::Xamarin.Forms.Binding("BindingContext", source: atomViewCell));
                __objectBoxView1.SetValue(global::Xamarin.Forms.View.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
                __objectBoxView1.SetValue(global::Xamarin.Forms.View.VerticalOptionsProperty, LayoutOptions.FillAndExpand);
 
@@ -299,7 +307,7 @@ namespace Pritarix.AtomDownloader.Views
                // 3rd element in two
                //
                var button2 = new global::Xamarin.Forms.Button();
-               button2.SetValue(global::Xamarin.Forms.BindableObject.BindingContextProperty, atomViewCell);
+               button2.SetBinding(global::Xamarin.Forms.BindableObject.BindingContextProperty, new global::Xamarin.Forms.Binding("BindingContext", source: atomViewCell));
                button2.SetDynamicResource(global::Xamarin.Forms.VisualElement.StyleProperty, "buttonStyle");
                button2.SetValue(global::Xamarin.Forms.Layout.PaddingProperty, new global::Xamarin.Forms.Thickness(0d, 0d, 0d, 0d));
                
@@ -313,7 +321,7 @@ namespace Pritarix.AtomDownloader.Views
                __objectGrid1.Children.Add(button2);
 
                Button button3 = new global::Xamarin.Forms.Button();
-               button3.SetValue(global::Xamarin.Forms.BindableObject.BindingContextProperty, atomViewCell);
+               button3.SetBinding(global::Xamarin.Forms.BindableObject.BindingContextProperty, new global::Xamarin.Forms.Binding("BindingContext", source: atomViewCell));
                button3.SetDynamicResource(global::Xamarin.Forms.VisualElement.StyleProperty, "buttonStyle");
                ((global::Xamarin.Forms.View)button3).SetValue(global::Xamarin.Forms.Label.HorizontalOptionsProperty, (global::Xamarin.Forms.LayoutOptions)new global::Xamarin.Forms.LayoutOptionsTypeConverter().ConvertFromInvariantString("FillAndExpand"));
                ((global::Xamarin.Forms.View)button3).SetValue(global::Xamarin.Forms.Label.VerticalOptionsProperty, (global::Xamarin.Forms.LayoutOptions)new global::Xamarin.Forms.LayoutOptionsTypeConverter().ConvertFromInvariantString("FillAndExpand"));
