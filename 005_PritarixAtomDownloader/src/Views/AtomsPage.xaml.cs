@@ -224,9 +224,14 @@ namespace Pritarix.AtomDownloader.Views
                             Trace.WriteLine(message);
                             LogManager.WriteAll(message, messageType: LogMessageType.Verbose);
 
-                            MainViewModel.PcGroup?.PcCollection[0]?.NetworkInterfacesGroup.AdapterAddressChanged();
-
-                            _adapterAddressChanging = false;
+                            try
+                            {
+                                MainViewModel.PcGroup?.PcCollection[0]?.NetworkInterfacesGroup.AdapterAddressChanged();
+                            }
+                            finally
+                            {
+                                _adapterAddressChanging = false;
+                            }
                         }
                     }
                     else
