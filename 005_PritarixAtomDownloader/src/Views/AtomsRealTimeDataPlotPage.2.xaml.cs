@@ -420,6 +420,11 @@ namespace Pritarix.AtomDownloader.Views
                     DrawOneMinuteMarker(canvas, viewModel.DataPointsFirstMinuteSamples, imageInfo.Height, pr);
                     s.Stop();
                     var t = s.Elapsed;
+
+                    pt.Dispose();
+                    ps.Dispose();
+                    pg.Dispose();
+                    pr.Dispose();
                 }
             }
         }
