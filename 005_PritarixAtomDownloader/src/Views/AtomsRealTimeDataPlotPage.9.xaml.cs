@@ -11,6 +11,8 @@ namespace Pritarix.AtomDownloader.Views
     public partial class AtomsRealTimeDataPlotPage : AtomContentPageExtended
     {
 #if false // another design (AtomsManager, TimerHelper, dataCanvas); the constructor is in .7, OnAppearing and OnDisappearing in .2
+        private bool handlersAttached;
+
         public AtomsRealTimeDataPlotPage()
         {
             InitializeComponent();
@@ -27,9 +29,14 @@ namespace Pritarix.AtomDownloader.Views
 
                 await UpdateConnectionIndicator();
 
-                atomsManager.ConnectionChanged += async (s, isConnected) => await UpdateConnectionIndicator();
+                if (!handlersAttached)
+                {
+                    handlersAttached = true;
 
-                atomsManager.DataCaptured += async (s, e) => await atomsManager.OnDataCaptured(s, e);
+                    atomsManager.ConnectionChanged += async (s, isConnected) => await UpdateConnectionIndicator();
+
+                    atomsManager.DataCaptured += async (s, e) => await atomsManager.OnDataCaptured(s, e);
+                }
 
                 dataCanvas.EnableTouchEvents = !Helper.AutomationTestsEnabled;
                 dataCanvas.HasRenderLoop = true;
@@ -75,7 +82,7 @@ namespace Pritarix.AtomDownloader.Views
             busyStyle.Triggers.Add(new MultiTrigger(typeof(VisualElement))
             {
                 Conditions = { new BindingCondition { Binding = new Binding("BindingContext.IsBusy", source: this), Value = true } },
-                Setters = { new Setter { Property = VisualElement.IsVisibleProperty, Value = false } }
+                Setters = { new Setter { Property = VisualElement.IsVisibleProperty, Value = true } }
             });
             busyStyle.Setters.Add(new Setter { Property = VisualElement.IsVisibleProperty, Value = false });
             frameResources.Add("busyStyle", busyStyle);
