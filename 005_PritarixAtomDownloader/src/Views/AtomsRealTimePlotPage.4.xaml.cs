@@ -38,7 +38,7 @@ namespace Pritarix.AtomDownloader.Views {
                     },
                     new MultiTrigger(typeof(VisualElement)) {
                         Conditions = { new BindingCondition { Binding = CreateIsBusyBinding(), Value = true } },
-                        Setters = { new Setter { Property = VisualElement.IsVisibleProperty, Value = false } }
+                        Setters = { new Setter { Property = VisualElement.IsVisibleProperty, Value = true } }
                     }
                 },
                 Setters = { new Setter { Property = VisualElement.IsVisibleProperty, Value = false } }
