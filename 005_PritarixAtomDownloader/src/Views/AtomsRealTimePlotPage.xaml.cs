@@ -513,7 +513,9 @@ namespace Pritarix.AtomDownloader.Views
                         AutoResetEvent autoResetEvent = new AutoResetEvent(false);
                         UpdateStatusTimer.Dispose(autoResetEvent);
                         // If the cleanup throws, it is ignored and navigation still goes ahead.
-                        await autoResetEvent.WaitOneAsync(5000);
+                        // After a timeout the timer may still signal the handle: it stays undisposed.
+                        if (await autoResetEvent.WaitOneAsync(5000))
+                            autoResetEvent.Dispose();
                         UpdateStatusTimer = null;
                         Trace.WriteLine("Status Timer cleaned");
                     }
