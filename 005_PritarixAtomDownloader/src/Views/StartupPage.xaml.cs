@@ -121,9 +121,9 @@ namespace Pritarix.AtomDownloader.Views
 
             // Shows the connecting label and spinner only while an automatic connection attempt is
             // still due.
-            if (AskWifiOnceOnly)
+            if (AskWifiOnceOnly && wifiConnectStackLayout != null)
                 wifiConnectStackLayout.IsVisible = true;
-            else
+            else if (wifiConnectStackLayout != null)
                 wifiConnectStackLayout.IsVisible = false;
             
             // Hide title bar (Useless on Mobiles)
