@@ -167,7 +167,7 @@ namespace Pritarix.Standard.Azure.Services
         {
             if (IsLoggedIn) return await Task.FromResult(true);
 
-            await LoginAction?.Invoke();
+            await (LoginAction?.Invoke() ?? Task.CompletedTask);
 
             return await Task.FromResult(IsLoggedIn);
         }
