@@ -82,13 +82,15 @@ namespace Pritarix.Standard.Azure.Services
             }
             catch (MobileServiceLocalStoreException)
             {
+                throw;
             }
             catch (MobileServiceInvalidOperationException)
             {
-
+                throw;
             }
             catch (Exception)
             {
+                throw;
             }
 
             if (OffLineSyncEnable)
@@ -228,13 +230,15 @@ namespace Pritarix.Standard.Azure.Services
             }
             catch (MobileServiceLocalStoreException)
             {
+                throw;
             }
             catch (MobileServiceInvalidOperationException)
             {
-
+                throw;
             }
             catch (Exception)
             {
+                throw;
             }
             return null;
         }
@@ -272,13 +276,15 @@ namespace Pritarix.Standard.Azure.Services
             }
             catch (MobileServiceLocalStoreException)
             {
+                throw;
             }
             catch (MobileServiceInvalidOperationException)
             {
-
+                throw;
             }
             catch (Exception)
             {
+                throw;
             }
             return count;
         }
@@ -318,13 +324,15 @@ namespace Pritarix.Standard.Azure.Services
             }
             catch (MobileServiceLocalStoreException)
             {
+                throw;
             }
             catch (MobileServiceInvalidOperationException)
             {
-
+                throw;
             }
             catch (Exception)
             {
+                throw;
             }
             return count;
         }
@@ -356,13 +364,15 @@ namespace Pritarix.Standard.Azure.Services
             }
             catch (MobileServiceLocalStoreException)
             {
+                throw;
             }
             catch (MobileServiceInvalidOperationException)
             {
-
+                throw;
             }
             catch (Exception)
             {
+                throw;
             }
             return null;
         }
@@ -410,7 +420,7 @@ namespace Pritarix.Standard.Azure.Services
                             //Use a different query name for each unique query in your program
                             $"queryPullAll{this.AzureMobileServiceSyncTable.TableName}",
                             this.AzureMobileServiceSyncTable.CreateQuery(), pullOptions);
-                        await Pritarix.Standard.Azure.Services.AzureService.DefaultService.MobileClient.SyncContext.PushAsync();
+                        await this.AzureService.MobileClient.SyncContext.PushAsync();
                     }
                 }
             }
