@@ -32,7 +32,7 @@ namespace Pritarix.Standard.Azure.Services
 
         public IMobileServiceTable<T> AzureMobileServiceTable
         {
-            get => _azureMobileServiceTable;
+            get => _azureMobileServiceTable ?? (_azureMobileServiceTable = CurrentMobileClient?.GetTable<T>());
             set => _azureMobileServiceTable = value;
         }
 
