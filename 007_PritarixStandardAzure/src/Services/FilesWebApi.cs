@@ -37,6 +37,7 @@ namespace Pritarix.Standard.Azure.Services
                         httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue(@"Bearer", token);
                 }
                 
+                using (httpClient)
                 using (MultipartFormDataContent content = new MultipartFormDataContent())
                 {
                     int count = 0;
@@ -61,9 +62,10 @@ namespace Pritarix.Standard.Azure.Services
                     }
 
                     // Post the content to the API url.
-                    var result = httpClient.PostAsync(url, content).Result;
+                    var result = await httpClient.PostAsync(url, content);
 
                     success = result.StatusCode == HttpStatusCode.OK;                        
+                    result.Dispose();
                 }
             }
             catch (System.Exception)
@@ -88,6 +90,7 @@ namespace Pritarix.Standard.Azure.Services
                         httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue(@"Bearer", token);
                 }
 
+                using (httpClient)
                 using (MultipartFormDataContent content = new MultipartFormDataContent())
                 {
                     var media = new ByteArrayContent(System.IO.File.ReadAllBytes(fileFullPath));
@@ -108,9 +111,10 @@ namespace Pritarix.Standard.Azure.Services
                     content.Add(media);
 
                     // Post the content to the API url.
-                    var result = httpClient.PostAsync(url, content).Result;
+                    var result = await httpClient.PostAsync(url, content);
 
                     success = result.StatusCode == HttpStatusCode.OK;
+                    result.Dispose();
                 }
             }
             catch (System.Exception)
