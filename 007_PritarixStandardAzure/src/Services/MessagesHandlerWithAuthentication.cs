@@ -32,7 +32,7 @@ namespace Pritarix.Standard.Azure.Services
                 response = await base.SendAsync(clonedRequest, cancellationToken);
             }
             catch (Exception)
-            { }
+            { throw; }
             
             if (response?.StatusCode == HttpStatusCode.Unauthorized) // Need refreshing of auth_token.
             {
@@ -47,6 +47,7 @@ namespace Pritarix.Standard.Azure.Services
                 if (currentToken != mobileClient?.CurrentUser?.MobileServiceAuthenticationToken)
                 {
                     semaphore.Release();
+                    response.Dispose();
                     return await ResendRequest(mobileClient, request, cancellationToken);
                 }
 
@@ -73,6 +74,7 @@ namespace Pritarix.Standard.Azure.Services
                 {
                     // The provided authenticated authenticationService will now have
                     // refreshed auth item, so we can send the message again.
+                    response.Dispose();
                     return await ResendRequest(mobileClient, request, cancellationToken);
                 }
 
