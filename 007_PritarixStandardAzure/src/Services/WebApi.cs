@@ -29,17 +29,21 @@ namespace Pritarix.Standard.Azure.Services
         {
             try
             {
-                var httpClient = new HttpClient();
-                var request = new HttpRequestMessage(HttpMethod.Get, url);
-                if (AuthenticationService != null)
+                using (var httpClient = new HttpClient())
+                using (var request = new HttpRequestMessage(HttpMethod.Get, url))
                 {
-                    var authToken = await AuthenticationService.GetAccessToken();
-                    if (authToken != null)
-                        request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", authToken);
+                    if (AuthenticationService != null)
+                    {
+                        var authToken = await AuthenticationService.GetAccessToken();
+                        if (authToken != null)
+                            request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", authToken);
+                    }
+                    using (var response = await httpClient.SendAsync(request))
+                    {
+                        var responseString = await response.Content.ReadAsStringAsync();
+                        return responseString;
+                    }
                 }
-                var response = await httpClient.SendAsync(request);
-                var responseString = await response.Content.ReadAsStringAsync();
-                return responseString;
             }
             catch (Exception exc)
             {
@@ -52,18 +56,22 @@ namespace Pritarix.Standard.Azure.Services
         {
             try
             {
-                var httpClient = new HttpClient();
-                if (AuthenticationService != null)
+                using (var httpClient = new HttpClient())
                 {
-                    var authToken = await AuthenticationService.GetAccessToken();
-                    if (authToken != null)
-                        httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", authToken);
+                    if (AuthenticationService != null)
+                    {
+                        var authToken = await AuthenticationService.GetAccessToken();
+                        if (authToken != null)
+                            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", authToken);
+                    }
+                    using (var httpResult = await httpClient.GetAsync(url, cancellationToken))
+                    {
+                        httpResult.EnsureSuccessStatusCode();
+                        string responseString = await httpResult.Content.ReadAsStringAsync();
+                        var returned = JsonConvert.DeserializeObject<R>(responseString);
+                        return returned;
+                    }
                 }
-                var httpResult = await httpClient.GetAsync(url, cancellationToken);
-                httpResult.EnsureSuccessStatusCode();
-                string responseString = await httpResult.Content.ReadAsStringAsync();
-                var returned = JsonConvert.DeserializeObject<R>(responseString);
-                return returned;
             }
             catch (Exception exc)
             {
@@ -91,6 +99,7 @@ namespace Pritarix.Standard.Azure.Services
                         request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", authToken);
                 }
                 var response = await httpClient.SendAsync(request);
+                response.EnsureSuccessStatusCode();
                 var content = await response.Content.ReadAsByteArrayAsync();
                 return content;
             }
@@ -127,34 +136,39 @@ namespace Pritarix.Standard.Azure.Services
         {
             try
             {
-                var httpClient = new HttpClient();
+                using (var httpClient = new HttpClient())
+                {
 
-                if (AuthenticationService != null)
-                {
-                    var authToken = await AuthenticationService.GetAccessToken();
-                    if (authToken != null)
-                        httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", authToken);
+                    if (AuthenticationService != null)
+                    {
+                        var authToken = await AuthenticationService.GetAccessToken();
+                        if (authToken != null)
+                            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", authToken);
+                    }
+                    HttpResponseMessage httpresult = null;
+                    if (instance == null)
+                    {
+                        var httpContent = new StringContent("");
+                        httpresult = await httpClient.PostAsync(url, httpContent);
+                    }
+                    else
+                    {
+                        var convertedContent = JsonConvert.SerializeObject(instance);
+                        var httpContent = new StringContent(convertedContent, Encoding.UTF8, "application/json");
+                        httpresult = await httpClient.PostAsync(url, httpContent);
+                    }
+                    using (httpresult)
+                    {
+                        if (httpresult.IsSuccessStatusCode)
+                        {
+                            string responseString = await httpresult.Content.ReadAsStringAsync();
+                            var returned = JsonConvert.DeserializeObject<R>(responseString);
+                            return returned;
+                        }
+                        else
+                            return default(R);
+                    }
                 }
-                HttpResponseMessage httpresult = null;
-                if (instance == null)
-                {
-                    var httpContent = new StringContent("");
-                    httpresult = await httpClient.PostAsync(url, httpContent);
-                }
-                else
-                {
-                    var convertedContent = JsonConvert.SerializeObject(instance);
-                    var httpContent = new StringContent(convertedContent, Encoding.UTF8, "application/json");
-                    httpresult = await httpClient.PostAsync(url, httpContent);
-                }
-                if (httpresult.IsSuccessStatusCode)
-                {
-                    string responseString = await httpresult.Content.ReadAsStringAsync();
-                    var returned = JsonConvert.DeserializeObject<R>(responseString);
-                    return returned;
-                }
-                else
-                    return default(R);
             }
             catch (Exception exc)
             {
