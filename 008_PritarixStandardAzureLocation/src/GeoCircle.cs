@@ -14,6 +14,8 @@ namespace Pritarix.Standard.Azure.Location
 
         public GeoCircle(BasicPosition center, double radiusInMeter)
         {
+            Center = new BasicPosition(center);
+            RadiusInMeter = radiusInMeter;
             CirconferencePositions = new List<BasicPosition>();
             CirconferencePositions = GenerateCircleCoordinates(center, radiusInMeter);
         }
@@ -29,7 +31,8 @@ namespace Pritarix.Standard.Azure.Location
             if (Center == null) Center = new BasicPosition(center);
             else if (Center.Latitude == center.Latitude && Center.Longitude == center.Longitude &&
                      RadiusInMeter == radiusInMeter) return false;
-            else Center = center;
+            else Center = new BasicPosition(center);
+            RadiusInMeter = radiusInMeter;
 
             CirconferencePositions = GenerateCircleCoordinates(center, radiusInMeter);
             return true;

@@ -32,7 +32,7 @@ namespace Pritarix.Tests.Azure
         [Fact]
         public void CircleIsRedrawnOnlyWhenItMoves()
         {
-            // Callers set the radius first, as CircleUserPosition does: UpdateCircle does not store it.
+            // Callers set the radius first, as CircleUserPosition does.
             var circle = new GeoCircle { RadiusInMeter = 100 };
             Assert.True(circle.UpdateCircle(new BasicPosition(45.0, 5.0), circle.RadiusInMeter));
             Assert.Equal(361, circle.CirconferencePositions.Count);
