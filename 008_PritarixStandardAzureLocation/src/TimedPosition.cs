@@ -69,7 +69,8 @@ namespace Pritarix.Standard.Azure.Location
         public override int GetHashCode()
         {
             int hashCode = UtcTime.GetHashCode();
-            hashCode = (hashCode * 397) ^ base.GetHashCode();
+            hashCode = (hashCode * 397) ^ Latitude.GetHashCode();
+            hashCode = (hashCode * 397) ^ Longitude.GetHashCode();
             return hashCode;
         }
 
