@@ -25,6 +25,7 @@ namespace Pritarix.Standard.Azure.Location.UserPositions
         public UserPosition()
         {
             ShowUserLocation = true;
+            LastUserShown = _bShowUserLocation;
         }
 
         public bool ShowUserLocation
