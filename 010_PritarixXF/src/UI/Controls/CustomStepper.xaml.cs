@@ -327,7 +327,8 @@ namespace Pritarix.XF.UI.Controls
                 }
                 catch (Exception)
                 {
-
+                    Values = null;
+                    UpdateLabelSize();
                 }
             }
             else if (propertyName == ButtonDiameterProperty.PropertyName)
