@@ -163,7 +163,7 @@ namespace Pritarix.XF.UI.Controls
             if (grid == null) return null;
             var column = Grid.GetColumn(this);
             var count = grid.ColumnDefinitions.Count();
-            if (count <= 1 || column == 0 || column == count - 1 || (column + Grid.GetColumnSpan(this) >= count)) return null;
+            if (count <= 1 || column == count - 1 || (column + Grid.GetColumnSpan(this) >= count)) return null;
             if (grid.Width == 0) return null;
             return grid.ColumnDefinitions[column + 1];
         }
