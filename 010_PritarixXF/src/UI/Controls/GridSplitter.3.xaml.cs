@@ -213,6 +213,7 @@ namespace Pritarix.XF.UI.Controls
                     }
 
                     gsChild.SplitterSize = splitterSize;
+                    gsChild.IsEnabled = true;
                     gsChild.IsVisible = gsChild.LastSplitterVisible;
 
                 }
