@@ -136,7 +136,7 @@ namespace Pritarix.XF.UI.Controls
             var verticalTrigger = new Trigger(typeof(GridSplitter)) { Property = VerticalOrientationProperty, Value = true };
             var verticalTemplateSetter = new Setter { Property = ControlTemplateProperty };
             var verticalLoader = new VerticalTemplateLoader { root = this };
-            var verticalTemplate = new DataTemplate(verticalLoader.LoadDataTemplate);
+            var verticalTemplate = new ControlTemplate(verticalLoader.LoadDataTemplate);
             verticalLoader.parentValues = new object[] { verticalTemplate, verticalTemplateSetter, verticalTrigger, splitterStyle, resources, this };
             verticalTemplateSetter.Value = verticalTemplate;
             verticalTrigger.Setters.Add(verticalTemplateSetter);
@@ -144,7 +144,7 @@ namespace Pritarix.XF.UI.Controls
 
             var horizontalTemplateSetter = new Setter { Property = ControlTemplateProperty };
             var horizontalLoader = new HorizontalTemplateLoader { root = this };
-            var horizontalTemplate = new DataTemplate(horizontalLoader.LoadDataTemplate);
+            var horizontalTemplate = new ControlTemplate(horizontalLoader.LoadDataTemplate);
             horizontalLoader.parentValues = new object[] { horizontalTemplate, horizontalTemplateSetter, splitterStyle, resources, this };
             horizontalTemplateSetter.Value = horizontalTemplate;
             splitterStyle.Setters.Add(horizontalTemplateSetter);
