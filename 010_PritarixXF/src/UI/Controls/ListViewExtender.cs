@@ -45,10 +45,11 @@ namespace Pritarix.XF.UI.Controls
             var listView = bindableObject as ListView;
 
             // Check subscription status
-            if (listView != null && !AutoScrollSubscribed)
+            if (listView != null)
             {
                 // Subscribe to event
                 AutoScrollSubscribed = true;
+                listView.ItemAppearing -= ListBoxItemAppearing;
                 listView.ItemAppearing += ListBoxItemAppearing;
             }
         }
@@ -117,6 +118,7 @@ namespace Pritarix.XF.UI.Controls
             lock (_lockObject)
             {
                 _isReleased = false;
+                _timer?.Dispose();
                 _timer = new Timer(OnTimerElapsed, null, Interval, -1);
             }
         }
@@ -258,6 +260,7 @@ namespace Pritarix.XF.UI.Controls
             lock (_lockObject)
             {
                 _isReleased = false;
+                _timer?.Dispose();
                 _timer = new Timer(OnTimerElapsed, null, Interval, -1);
             }
         }
