@@ -23,7 +23,7 @@ namespace Pritarix.XF.UI.Styles
                 return null;
             }
 
-            var style = Application.Current.Resources[type.FullName] as Style;
+            var style = Application.Current.Resources.TryGetValue(type.FullName, out var value) ? value as Style : null;
             
             return style;
         }
