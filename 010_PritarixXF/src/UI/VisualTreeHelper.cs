@@ -77,8 +77,11 @@ namespace Pritarix.XF.UI
                 {
                     if (contentProperty != null)
                     {
-                        if ((contentProperty.GetValue(whereSearch) is Element somewhereGoodSearch))
+                        var content = contentProperty.GetValue(whereSearch);
+                        if ((content is Element somewhereGoodSearch))
                             FindChildren(parentElement, somewhereGoodSearch, containsStringName, result);
+                        if (content is T && (string.IsNullOrEmpty(containsStringName) || parentElement.GetType().GetRuntimeFields().Any(f => f.Name.ToLower().Contains(containsStringName.ToLower()) && f.GetValue(parentElement) == content)))
+                            result.Add((T)content);
                     }
                     return result;
                 }
@@ -145,8 +148,11 @@ namespace Pritarix.XF.UI
                 {
                     if (contentProperty != null)
                     {
-                        if ((contentProperty.GetValue(whereSearch) is VisualElement somewhereGoodSearch))
+                        var content = contentProperty.GetValue(whereSearch);
+                        if ((content is VisualElement somewhereGoodSearch))
                             FindVisualChildren(parentElement, somewhereGoodSearch, containsStringName, result);
+                        if (content is T && (string.IsNullOrEmpty(containsStringName) || parentElement.GetType().GetRuntimeFields().Any(f => f.Name.ToLower().Contains(containsStringName.ToLower()) && f.GetValue(parentElement) == content)))
+                            result.Add((T)content);
                     }
                     return result;
                 }
