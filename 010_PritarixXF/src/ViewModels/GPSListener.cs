@@ -80,6 +80,7 @@ namespace Pritarix.XF.ViewModels
         {
             if (_gpsSimulator != null)
             {
+                _gpsSimulator.Stop();
                 _gpsSimulator.GPSPositionAdded -= OnGpsPositionAdded;
             }
         }
