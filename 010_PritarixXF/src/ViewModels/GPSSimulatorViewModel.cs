@@ -272,6 +272,8 @@ namespace Pritarix.XF.ViewModels
         public void Stop()
         {
             _started = false;
+            timer?.Dispose();
+            timer = null;
         }
         public static TimedPosition pritarixPosition = new TimedPosition(37.4001539, -121.8916261);
         public static TimedPosition _position = pritarixPosition;
