@@ -181,7 +181,7 @@ namespace Pritarix.XF.Droid.Models.Hardware
             // set bit acording to: KeyMgmt interface for key management
             // for open wifi set only bit 0
             config.AllowedKeyManagement.Clear();
-            config.AllowedKeyManagement.Set(0);  // (enabled:WPA_PSK=bit1, WPA_EAP=bit2) (diabled:NONE=bit0, IEEE8021X=bit3)
+            config.AllowedKeyManagement.Set(password != null ? 1 : 0);  // (enabled:WPA_PSK=bit1, WPA_EAP=bit2) (diabled:NONE=bit0, IEEE8021X=bit3)
 
             // set acording to: Protocols
             config.AllowedProtocols.Clear();
@@ -244,7 +244,7 @@ namespace Pritarix.XF.Droid.Models.Hardware
         {
             var formattedSsid = "\"" + ssid + "\"";
 
-            var wifiConfiguration = _wifiManager?.ConfiguredNetworks.FirstOrDefault(n => n.Ssid == formattedSsid);
+            var wifiConfiguration = _wifiManager?.ConfiguredNetworks?.FirstOrDefault(n => n.Ssid == formattedSsid);
             if (wifiConfiguration == null)
             {
                 throw new System.Exception(string.Format(Internal.PritarixLibraryCultures.Localize(Resources.LibResources.ConnectToOpenWifiError2), ssid));
@@ -333,7 +333,7 @@ namespace Pritarix.XF.Droid.Models.Hardware
             {
 
             }
-            if (!isGpsEnabled || !isNetworkEnabled)
+            if (!isGpsEnabled && !isNetworkEnabled)
             {
                 canGetLocation = false;
             }
