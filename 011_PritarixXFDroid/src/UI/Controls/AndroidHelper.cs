@@ -25,7 +25,7 @@ namespace Pritarix.XF.Droid.UI.Controls
             {
                 if(CurrentApp != null)
                 { 
-                    if(CurrentApp.MainPage.Navigation.NavigationStack.Count > 0)
+                    if(CurrentApp.MainPage.Navigation.ModalStack.Count == 0 && CurrentApp.MainPage.Navigation.NavigationStack.Count > 0)
                     {
                         ContentPageExtended contentPageExtended = Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.LastOrDefault() as ContentPageExtended;
 
