@@ -42,7 +42,14 @@ namespace Pritarix.XF.Droid.UI.Controls
 
         protected override void Dispose(bool disposing)
         {
-            Control.Click -= OnControlClicked;
+            if (Control != null)
+                Control.Click -= OnControlClicked;
+
+            if (disposing && _dialog != null)
+            {
+                _dialog.Dismiss();
+                _dialog = null;
+            }
 
             base.Dispose(disposing);
         }
