@@ -48,8 +48,18 @@ namespace Pritarix.XF.Droid.UI.Controls
         {
             if (IsDefaultColor(color))
             {
+                if (defaultColor.ToArgb() == 0)
+                {
+                    return;
+                }
+
                 setCurrentColor(defaultColor);
                 return;
+            }
+
+            if (defaultColor.ToArgb() == 0)
+            {
+                defaultColor = getCurrentColor();
             }
 
             setCurrentColor(color.ToAndroid());
@@ -171,6 +181,12 @@ namespace Pritarix.XF.Droid.UI.Controls
                 UpdateVerticalTextAlignment();
             }
 
+            if (e.PropertyName == VisualElement.IsFocusedProperty.PropertyName)
+            {
+                UpdateTextFocusColor();
+
+                UpdateBackgroundFocusColor();
+            }
             if (e.PropertyName == Entry.PlaceholderColorProperty.PropertyName)
             {
                 UpdatePlaceholderTextColor();
@@ -212,13 +228,29 @@ namespace Pritarix.XF.Droid.UI.Controls
         {
             ExtendedEntry model = (ExtendedEntry)Element;
 
-            Color backgroundFocusColor = Element.BackgroundColor;
+            if (model.BackgroundFocusColor.IsDefault)
+            {
+                return;
+            }
+
+            Color backgroundFocusColor = Element.IsFocused ? model.BackgroundFocusColor : Element.BackgroundColor;
 
             Control.SetBackgroundColor(backgroundFocusColor.ToAndroid());
         }
 
         private void UpdateTextFocusColor()
         {
+            if (!Element.IsFocused)
+            {
+                if (_textFocusDefaultColor != null)
+                {
+                    Control.SetTextColor(_textFocusDefaultColor);
+                }
+
+                UpdateTextColor();
+                return;
+            }
+
             GraphicResourceHelpers.UpdateColor(((ExtendedEntry)Element).TextFocusColor, ref _textFocusDefaultColor, () => Control.TextColors, (ColorStateList color) => Control.SetTextColor(color));
         }
 
@@ -283,7 +315,7 @@ namespace Pritarix.XF.Droid.UI.Controls
         {
             ExtendedEntry model = (ExtendedEntry)Element;
 
-            this.SetPadding((int)(model.Padding.Left + 0.5), (int)(model.Padding.Top + 0.5), (int)(model.Padding.Right + 0.5), (int)(model.Padding.Bottom + 0.5));
+            Control.SetPadding((int)(model.Padding.Left + 0.5), (int)(model.Padding.Top + 0.5), (int)(model.Padding.Right + 0.5), (int)(model.Padding.Bottom + 0.5));
         }
 
         private void UpdateVerticalTextAlignment()
