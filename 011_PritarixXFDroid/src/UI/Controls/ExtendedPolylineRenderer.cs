@@ -28,6 +28,11 @@ namespace Pritarix.XF.Droid.UI.Controls
 
             base.OnElementChanged(args);
 
+            if (args.OldElement != null)
+            {
+                args.OldElement.Points.CollectionChanged -= OnCollectionChanged;
+            }
+
             if (args.NewElement != null)
             {
                 args.NewElement.Points.CollectionChanged += OnCollectionChanged;
