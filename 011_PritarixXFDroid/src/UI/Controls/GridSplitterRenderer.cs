@@ -18,7 +18,7 @@ namespace Pritarix.XF.Droid.UI.Controls
         /************************************************************************************
         * Constructeurs, Destructeurs                                                       *
         ************************************************************************************/
-        protected GridSplitterRenderer(Context context)
+        public GridSplitterRenderer(Context context)
             : base(context)
         {
 
