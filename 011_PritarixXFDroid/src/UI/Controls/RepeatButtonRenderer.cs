@@ -22,8 +22,10 @@ namespace Pritarix.XF.Droid.UI.Controls
 
             if (Control != null && e.NewElement != null)
             {
+                this.Control.Touch -= OnTouch;
                 this.Control.Touch += OnTouch;
 
+                this.Control.Drag -= OnControlDrag;
                 this.Control.Drag += OnControlDrag;
             }
         }
@@ -57,6 +59,7 @@ namespace Pritarix.XF.Droid.UI.Controls
             if (Control != null)
             {
                 this.Control.Drag -= OnControlDrag;
+                this.Control.Touch -= OnTouch;
             }
 
             (this.Element as RepeatButton)?.Dispose();
