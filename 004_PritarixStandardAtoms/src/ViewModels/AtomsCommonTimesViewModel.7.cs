@@ -746,6 +746,9 @@ namespace Pritarix.Standard.Atoms.ViewModels
       AtomsGroup.AtomAdded -= OnAtomAdded;
       AtomsGroup.AtomRemoved -= OnAtomRemoved;
       BaseViewModel.StaticPropertyChanged -= OnHandlerPropertyChanged;
+      DebuggableObservableObject.DebugEnableChanged -= OnDebugEnableChanged;
+      DebuggableObservableObject.DemoEnableChanged -= OnDemoEnableChanged;
+      DebuggableObservableObject.UserDiagnosticsEnableChanged -= OnUserDiagnosticsEnableChanged;
       KillTimer(false, 4000);
       CleanCommonTimesViewModelCollection();
     }
