@@ -805,7 +805,10 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 {
                     var handle = new AutoResetEvent(false);
                     UpdateTimer.Dispose(handle);
-                    _ = await handle.WaitOneAsync(iTimeoutInMilliseconds);
+                    if (await handle.WaitOneAsync(iTimeoutInMilliseconds))
+                    {
+                        handle.Dispose();
+                    }
                 }
                 else
                 {
