@@ -414,12 +414,12 @@ namespace Pritarix.Standard.Atoms.ViewModels
                         }
                     }
                 }
-                catch { }
+                catch (Exception ex) { LogManager.WriteAll("Exception when setting sample rate in NetworkInterfaceViewModel: " + ex.Message, ex.StackTrace, LogMessageType.Error); }
 
             }
-            catch
+            catch (Exception ex)
             {
-
+                LogManager.WriteAll("Exception when setting sample rate in NetworkInterfaceViewModel: " + ex.Message, ex.StackTrace, LogMessageType.Error);
             }
 
             DisableUpdateSampleRate = false;
@@ -485,11 +485,11 @@ namespace Pritarix.Standard.Atoms.ViewModels
                         }
                     }
                 }
-                catch { }
+                catch (Exception ex) { LogManager.WriteAll("Exception when setting gain in NetworkInterfaceViewModel: " + ex.Message, ex.StackTrace, LogMessageType.Error); }
             }
-            catch
+            catch (Exception ex)
             {
-
+                LogManager.WriteAll("Exception when setting gain in NetworkInterfaceViewModel: " + ex.Message, ex.StackTrace, LogMessageType.Error);
             }
 
             DisableUpdateGain = false;
