@@ -1,7 +1,9 @@
 using Pritarix.Standard.Atoms.Models;
 using Pritarix.Standard.Atoms.Services;
 using Pritarix.Standard.ExtensionsUtils;
+using Pritarix.Standard.Models.Diagnostics;
 using Pritarix.Standard.MVVM;
+using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -294,9 +296,9 @@ namespace Pritarix.Standard.Atoms.ViewModels
                         }
                     }
                 }
-                catch { }
+                catch (Exception ex) { LogManager.WriteAll("Exception when setting sample rate in NetworkInterfacesGroupViewModel: " + ex.Message, ex.StackTrace, LogMessageType.Error); }
             }
-            catch { }
+            catch (Exception ex) { LogManager.WriteAll("Exception when setting sample rate in NetworkInterfacesGroupViewModel: " + ex.Message, ex.StackTrace, LogMessageType.Error); }
 
             DisableUpdateSampleRate = false;
         }
@@ -371,9 +373,9 @@ namespace Pritarix.Standard.Atoms.ViewModels
                         }
                     }
                 }
-                catch { }
+                catch (Exception ex) { LogManager.WriteAll("Exception when setting gain in NetworkInterfacesGroupViewModel: " + ex.Message, ex.StackTrace, LogMessageType.Error); }
             }
-            catch { }
+            catch (Exception ex) { LogManager.WriteAll("Exception when setting gain in NetworkInterfacesGroupViewModel: " + ex.Message, ex.StackTrace, LogMessageType.Error); }
 
             DisableUpdateGain = false;
         }
