@@ -4,6 +4,7 @@ using System.Linq;
 using Pritarix.Standard.ExtensionsUtils;
 using Pritarix.Standard.Atoms.Models;
 using Pritarix.Standard.Atoms.Services;
+using Pritarix.Standard.Models.Diagnostics;
 using Pritarix.Standard.MVVM;
 
 namespace Pritarix.Standard.Atoms.ViewModels
@@ -308,12 +309,14 @@ namespace Pritarix.Standard.Atoms.ViewModels
 						atomViewModel.SampleRatesViewModel.PendingUpdate = true;
 					}
 				}
-				catch
+				catch (Exception ex)
 				{
+					LogManager.WriteAll("Exception when setting sample rate in AtomsGroupViewModel: " + ex.Message, ex.StackTrace, LogMessageType.Error);
 				}
 			}
-			catch
+			catch (Exception ex)
 			{
+				LogManager.WriteAll("Exception when setting sample rate in AtomsGroupViewModel: " + ex.Message, ex.StackTrace, LogMessageType.Error);
 			}
 
 			DisableUpdateSampleRate = false;
@@ -381,12 +384,14 @@ namespace Pritarix.Standard.Atoms.ViewModels
 						atomViewModel.GainsViewModel.PendingUpdate = true;
 					}
 				}
-				catch
+				catch (Exception ex)
 				{
+					LogManager.WriteAll("Exception when setting gain in AtomsGroupViewModel: " + ex.Message, ex.StackTrace, LogMessageType.Error);
 				}
 			}
-			catch
+			catch (Exception ex)
 			{
+				LogManager.WriteAll("Exception when setting gain in AtomsGroupViewModel: " + ex.Message, ex.StackTrace, LogMessageType.Error);
 			}
 
 			DisableUpdateGain = false;
