@@ -1131,8 +1131,9 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 }
 
             }
-            catch
+            catch (Exception ex)
             {
+                LogManager.WriteAll("Exception when setting sample rate in AtomViewModel: " + ex.Message, ex.StackTrace, LogMessageType.Error);
             }
 
             DisableUpdateSampleRate = false;
@@ -1163,8 +1164,9 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 }
 
             }
-            catch
+            catch (Exception ex)
             {
+                LogManager.WriteAll("Exception when setting gain in AtomViewModel: " + ex.Message, ex.StackTrace, LogMessageType.Error);
             }
 
             DisableUpdateGain = false;
