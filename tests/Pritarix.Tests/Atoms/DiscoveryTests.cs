@@ -1,4 +1,6 @@
+using System.Linq;
 using Pritarix.Standard.Atoms.Models;
+using Pritarix.Standard.Atoms.ViewModels;
 using Xunit;
 
 namespace Pritarix.Tests.Atoms
@@ -36,6 +38,17 @@ namespace Pritarix.Tests.Atoms
 
             AtomsOnLoopback.WaitFor(() => _net.Adapter.GetAtomByIP("127.0.0.4") != null);
             Assert.Null(_net.Adapter.GetAtomByIP("127.0.0.3"));
+        }
+
+        [Fact]
+        public void PC_view_model_lists_its_network_interfaces_groups_beside_the_usb_group()
+        {
+            using (var pcViewModel = new PCViewModel(_net.Adapter.PC, null))
+            {
+                // The PC always holds a USB interfaces group, so its view model sits in Children too.
+                var groups = pcViewModel.ChildrenViewModel.ToList();
+                Assert.Same(_net.Adapter.NetworkInterfacesGroup, Assert.Single(groups).NetworkInterfacesGroup);
+            }
         }
     }
 }
