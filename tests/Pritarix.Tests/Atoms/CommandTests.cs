@@ -58,5 +58,21 @@ namespace Pritarix.Tests.Atoms
             var window = Assert.Single(AtomsCommonTimesViewModel.MarkersRangeCollection.Markers);
             Assert.Equal((new DateTime(2024, 3, 15, 12, 0, 0), new DateTime(2024, 3, 15, 13, 0, 0)), (window.StartDate, window.EndDate));
         }
+
+        [Fact]
+        public void Gain_or_sample_rate_set_to_none_shows_undefined()
+        {
+            var gains = new GainsViewModel();
+            gains.SelectedGain = gains.GainList.First(g => g.GainsChoice == GainsChoice._12db);
+            gains.SelectedGain = null;
+            Assert.Equal((GainsChoice.UNDEFINED, true), (gains.SelectedGain.GainsChoice, gains.IsUndefinedGain));
+            Assert.Equal(gains.GainList[0].Name ?? "", gains.DisplayedGain);
+
+            var rates = new SampleRatesViewModel();
+            rates.SelectedSampleRate = rates.SampleRateList.First(r => r.SampleRatesChoice == SampleRatesChoice._2ms);
+            rates.SelectedSampleRate = null;
+            Assert.Equal((SampleRatesChoice.UNDEFINED, true), (rates.SelectedSampleRate.SampleRatesChoice, rates.IsUndefinedSampleRate));
+            Assert.Equal(rates.SampleRateList[0].Name ?? "", rates.DisplayedSampleRate);
+        }
     }
 }
