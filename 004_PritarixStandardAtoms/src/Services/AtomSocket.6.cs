@@ -56,11 +56,13 @@ namespace Pritarix.Standard.Atoms.Services
                 }
                 else
                 {
+                    LastSingleTCPCommandSent = AtomCommand.None;
                     return null;
                 }
             }
             catch (Exception)
             {
+                LastSingleTCPCommandSent = AtomCommand.None;
                 return null;
             }
 
