@@ -2,8 +2,10 @@
  * The real-time monitor run from AtomsCommand against a stand-in Atom device.
  */
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using AtomDevice;
 using Pritarix.Standard.Atoms.Models;
@@ -86,5 +88,32 @@ namespace Pritarix.Tests.Device
                 }
             }
         }
+
+        [Fact]
+        public void DataSamples_BatchReachingTheMaximum_FillsTheBufferWithTheNewestSamples()
+        {
+            var buffer = new DataSamples(10);
+            buffer.AddSamples(Samples(0, 6));
+            buffer.AddSamples(Samples(6, 6));
+
+            Assert.Equal(Enumerable.Range(2, 10), buffer.DataSampleList.Select(sample => (int)sample.Channel1));
+            Assert.Equal(2, buffer.FirstDataSample.Channel1);
+            Assert.Equal(11, buffer.LastDataSample.Channel1);
+        }
+
+        [Fact]
+        public void DataSamples_FirstBatchLargerThanTheMaximum_KeepsItsNewestSamples()
+        {
+            var buffer = new DataSamples(10);
+            buffer.AddSamples(Samples(0, 12));
+            var arrayBuffer = new DataSamples(10);
+            arrayBuffer.AddSamples(Samples(0, 12).ToArray(), 12);
+
+            Assert.Equal(Enumerable.Range(2, 10), buffer.DataSampleList.Select(sample => (int)sample.Channel1));
+            Assert.Equal(Enumerable.Range(2, 10), arrayBuffer.DataSampleList.Select(sample => (int)sample.Channel1));
+        }
+
+        private static List<DataSample> Samples(int first, int count) =>
+            Enumerable.Range(first, count).Select(n => new DataSample { Channel1 = n }).ToList();
     }
 }
