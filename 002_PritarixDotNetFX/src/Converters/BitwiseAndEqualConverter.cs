@@ -48,7 +48,7 @@ namespace Pritarix.DotNetFX.Converters {
                     throw new Exception("BitwiseAndEqualConverter only support operands of same type");
                 }
             } catch (Exception e) {
-                throw;
+                return false;
             }
 
             if (val1 is ulong) {
