@@ -560,7 +560,7 @@ namespace Pritarix.AtomDownloader.WPF.ViewModels
             }
             catch (Exception e1)
             {
-
+                LogManager.WriteAll("Could not open log window: " + e1.Message, e1.StackTrace, LogMessageType.Error);
             }
         }
 
