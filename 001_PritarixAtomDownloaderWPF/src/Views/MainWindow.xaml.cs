@@ -205,8 +205,9 @@ namespace Pritarix.AtomDownloader.WPF.Views
                     AtomsTabControl.SelectedIndex = index.Value;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                LogManager.Write("Exception while creating Atom Tree tab: " + ex.Message, ex.StackTrace, LogMessageType.Error);
             }
             MainViewModelWPF.ShowAtomTreeTabWithoutSave = AtomTreeTab != null;
         }
@@ -299,8 +300,9 @@ namespace Pritarix.AtomDownloader.WPF.Views
                     AtomsTabControl.SelectedIndex = index.Value;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                LogManager.Write("Exception while creating All Atom Common Times tab: " + ex.Message, ex.StackTrace, LogMessageType.Error);
             }
             MainViewModelWPF.ShowCommonTimesTabWithoutSave = AllAtomCommonTimesTab != null;
         }
@@ -384,8 +386,9 @@ namespace Pritarix.AtomDownloader.WPF.Views
                     AtomsTabControl.SelectedIndex = index.Value;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                LogManager.Write("Exception while creating All Atom Data Grid tab: " + ex.Message, ex.StackTrace, LogMessageType.Error);
             }
             MainViewModelWPF.ShowAtomDataGridTabWithoutSave = AllAtomDataGridTab != null;
         }
