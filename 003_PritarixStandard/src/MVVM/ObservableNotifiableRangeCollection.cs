@@ -23,10 +23,22 @@ namespace Pritarix.Standard.MVVM
 
         public ObservableNotifiableRangeCollection(List<T> list): base(list)
         {
+            foreach (T item in Items)
+            {
+                if (item != null)
+                    item.PropertyChanged += OnItemPropertyChanged;
+            }
+            hookedItems = new List<T>(Items);
         }
 
         public ObservableNotifiableRangeCollection(IEnumerable<T> collection): base(collection)
         {
+            foreach (T item in Items)
+            {
+                if (item != null)
+                    item.PropertyChanged += OnItemPropertyChanged;
+            }
+            hookedItems = new List<T>(Items);
         }
 
         public ObservableNotifiableRangeCollection() : base()
