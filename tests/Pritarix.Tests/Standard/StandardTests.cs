@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using Pritarix.Standard.Location;
 using Pritarix.Standard.Models.Cultures;
 using Pritarix.Standard.Models.Diagnostics;
 using Pritarix.Standard.MVVM;
@@ -80,6 +81,21 @@ namespace Pritarix.Tests.Standard
             Assert.True(IpAddresses.IsAddressOnSubnet("127.0.0.1", "127.0.0.255"));
             Assert.False(IpAddresses.IsAddressOnSubnet("127.0.1.1", "127.0.0.255"));
             Assert.False(IpAddresses.IsAddressOnSubnet("not an address", "127.0.0.255"));
+        }
+
+        [Fact]
+        public void BearingDueEastOnTheEquatorIsNinety()
+        {
+            Assert.Equal(90, GeoPosition.CalculateBearing(0, 0, 0, 1), 6);
+        }
+
+        [Fact]
+        public void DerivedPositionWestwardAcrossTheDateLineWraps()
+        {
+            GeoPosition.CalculateDerivedPosition(0, -179.999, 1000, -90, out double latitude, out double longitude);
+
+            Assert.Equal(0, latitude, 6);
+            Assert.InRange(longitude, 179.99, 180);
         }
 
         private class Node : TreeViewItemViewModel
