@@ -170,11 +170,11 @@ namespace Pritarix.AtomDownloader.Views
             // The status text, the sort, re-arming the timer and clearing the guard all happen
             // inside this one delegate. The next tick is therefore scheduled only from within this
             // pass.
-            Invoker.Invoke(() =>
+            Invoker.Invoke(async () =>
             {
                 try
                 {
-                    UpdateStatus();
+                    await UpdateStatusCore();
                     SortAtoms();
                 }
                 catch
@@ -257,6 +257,11 @@ namespace Pritarix.AtomDownloader.Views
         /// unsupported, the banner is hidden.
         /// </summary>
         public async void UpdateStatus()
+        {
+            await UpdateStatusCore();
+        }
+
+        private async System.Threading.Tasks.Task UpdateStatusCore()
         {
             // For Android or iOS only for now
             if (Device.RuntimePlatform == Device.Android || Device.RuntimePlatform == Device.iOS)
