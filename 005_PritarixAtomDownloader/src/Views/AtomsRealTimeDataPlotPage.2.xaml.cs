@@ -456,11 +456,11 @@ namespace Pritarix.AtomDownloader.Views
             // period of -1 arms a single further run, so the next tick is scheduled only after
             // this one completes. Once IsBusy is set on leaving the page, the timer is no longer
             // re-armed.
-            Invoker.Invoke(() =>
+            Invoker.Invoke(async () =>
             {
                 try
                 {
-                    UpdateStatus();
+                    await UpdateStatusCore();
                 }
                 catch
                 {

@@ -360,6 +360,11 @@ namespace Pritarix.AtomDownloader.Views
         }
         public async void UpdateStatus()
         {
+            await UpdateStatusCore();
+        }
+
+        private async Task UpdateStatusCore()
+        {
             // Asks every AtomViewModel child to start monitoring; the checks in
             // StartRealTimeMonitor skip atoms that are already streaming, disconnected or busy, so
             // repeated passes do not send duplicate commands.
