@@ -163,9 +163,9 @@ namespace Pritarix.AtomDownloader.Views
             try { AdapterAddressChanged(); }
             catch (Exception ex) { Trace.WriteLine("AdapterAddressChanged() exception: " + ex.Message); }
 
-            Invoker.Invoke(() =>
+            Invoker.Invoke(async () =>
             {
-                try { UpdateStatus(); }
+                try { await UpdateStatusCore(); }
                 catch { }
 
                 // Setting IsBusy on back navigation is what ends the cycle: once busy, the timer
@@ -251,6 +251,11 @@ namespace Pritarix.AtomDownloader.Views
         /// other than Android and iOS, or where Wi-Fi code is unsupported, the banner is hidden.
         /// </summary>
         public async void UpdateStatus()
+        {
+            await UpdateStatusCore();
+        }
+
+        private async System.Threading.Tasks.Task UpdateStatusCore()
         {
             var list = AllAtomsDescendantViewModel.Children;
 
