@@ -530,7 +530,8 @@ namespace Pritarix.AtomDownloader.Views
                         // exception is swallowed, so teardown always goes on to the pop.
                         AutoResetEvent autoResetEvent = new AutoResetEvent(false);
                         UpdateStatusTimer.Dispose(autoResetEvent);
-                        await autoResetEvent.WaitOneAsync(5000);
+                        if (await autoResetEvent.WaitOneAsync(5000))
+                            autoResetEvent.Dispose();
                         UpdateStatusTimer = null;
                         Trace.WriteLine("Status Timer cleaned");
                     }
