@@ -691,7 +691,8 @@ namespace Pritarix.AtomDownloader.Views
             var waitHandle = new AutoResetEvent(false);
             UpdateStatusTimer.Dispose(waitHandle);
 
-            await waitHandle.WaitOneAsync(5 * 1000);
+            if (await waitHandle.WaitOneAsync(5 * 1000))
+              waitHandle.Dispose();
 
             UpdateStatusTimer = null;
             Trace.WriteLine("Status Timer cleaned");
