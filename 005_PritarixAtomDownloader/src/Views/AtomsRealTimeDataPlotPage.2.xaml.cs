@@ -525,7 +525,8 @@ namespace Pritarix.AtomDownloader.Views
                         Trace.WriteLine("Cleaning Status Timer");
                         var waitEvent = new AutoResetEvent(false);
                         UpdateStatusTimer.Dispose(waitEvent);
-                        await waitEvent.WaitOneAsync(5000);
+                        if (await waitEvent.WaitOneAsync(5000))
+                            waitEvent.Dispose();
 
                         UpdateStatusTimer = null;
                         Trace.WriteLine("Status Timer cleaned");
