@@ -394,9 +394,14 @@ namespace Pritarix.AtomDownloader.Views
 
                         // The call is synchronous, so the flag guards only against re-entry during
                         // this call.
-                        MainViewModel.PcGroup?.PcCollection[0]?.NetworkInterfacesGroup.AdapterAddressChanged();
-
-                        _adapterAddressChanging = false;
+                        try
+                        {
+                            MainViewModel.PcGroup?.PcCollection[0]?.NetworkInterfacesGroup.AdapterAddressChanged();
+                        }
+                        finally
+                        {
+                            _adapterAddressChanging = false;
+                        }
                     }
                     else
                     {
