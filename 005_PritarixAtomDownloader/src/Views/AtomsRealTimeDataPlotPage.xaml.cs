@@ -334,8 +334,14 @@ namespace Pritarix.AtomDownloader.Views
 							Trace.WriteLine(message);
 							Standard.Models.Diagnostics.LogManager.WriteAll(message);
 
-							Pritarix.Standard.Atoms.ViewModels.MainViewModel.PcGroup?.PcCollection[0]?.NetworkInterfacesGroup.AdapterAddressChanged();
-							_adapterAddressChanging = false;
+							try
+							{
+								Pritarix.Standard.Atoms.ViewModels.MainViewModel.PcGroup?.PcCollection[0]?.NetworkInterfacesGroup.AdapterAddressChanged();
+							}
+							finally
+							{
+								_adapterAddressChanging = false;
+							}
 						}
 					}
 					else
