@@ -220,9 +220,14 @@ namespace Pritarix.AtomDownloader.Views
 
                                 LogManager.WriteAll(message);
 
-                                MainViewModel.PcGroup?.PcCollection[0]?.NetworkInterfacesGroup.AdapterAddressChanged();
-
-                                _adapterAddressChanging = false;
+                                try
+                                {
+                                    MainViewModel.PcGroup?.PcCollection[0]?.NetworkInterfacesGroup.AdapterAddressChanged();
+                                }
+                                finally
+                                {
+                                    _adapterAddressChanging = false;
+                                }
                             }
                         }
                         else
