@@ -193,13 +193,15 @@ namespace Pritarix.Standard.Azure.Services
             }
             catch (MobileServiceLocalStoreException)
             {
+                throw;
             }
             catch (MobileServiceInvalidOperationException)
             {
-
+                throw;
             }
             catch (Exception)
             {
+                throw;
             }
             return null;
         }
