@@ -40,6 +40,7 @@ namespace Pritarix.Standard.Azure.Services
                     }
                     using (var response = await httpClient.SendAsync(request))
                     {
+                        response.EnsureSuccessStatusCode();
                         var responseString = await response.Content.ReadAsStringAsync();
                         return responseString;
                     }
@@ -122,6 +123,7 @@ namespace Pritarix.Standard.Azure.Services
                         request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", authToken);
                 }
                 var response = await httpClient.SendAsync(request);
+                response.EnsureSuccessStatusCode();
                 var stream = await response.Content.ReadAsStreamAsync();
                 return stream;
             }
