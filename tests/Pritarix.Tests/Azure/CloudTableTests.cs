@@ -47,5 +47,38 @@ namespace Pritarix.Tests.Azure
             Assert.Empty(await cloud.ToListAsync());
             Assert.True(service.IsLoggedIn);
         }
+
+        [Fact]
+        public async Task TableBuiltOnAServiceReachesItsCloudTable()
+        {
+            var service = new AzureService(null, new Connected(), "http://127.0.0.1/service-table-test", null, useAuthentication: false);
+            await service.Initialize();
+            var table = new AzureTable<StationInfo>(service);
+
+            var station = await table.CreateAsync(new StationInfo { Line = 5, Station = 1 });
+
+            Assert.Equal(5, (await table.ReadAsync(station.Id)).Line);
+        }
+
+        [Fact]
+        public async Task LoginWithoutALoginActionAnswersNotLoggedIn()
+        {
+            var service = new AzureService(null, new Connected(), "http://127.0.0.1/no-login-test", null);
+
+            Assert.False(await service.LoginAsync());
+        }
+
+        [Fact]
+        public async Task SyncTablePushesThroughItsOwnServiceWhenAnotherIsTheDefault()
+        {
+            var service = new AzureService(null, new Connected(), "http://127.0.0.1/own-service-test", "own-service-test.db");
+            service.LoginAction = () => { service.AzureUserId = "user-2"; return Task.CompletedTask; };
+            var table = new AzureSyncTable<StationInfo>(service);
+            new AzureService(null, new Connected(), "http://127.0.0.1/other-service-test", "other-service-test.db");
+
+            var station = await table.CreateAsync(new StationInfo { Line = 6, Station = 1 });
+
+            Assert.Equal(6, (await service.MobileClient.GetTable<StationInfo>().LookupAsync(station.Id)).Line);
+        }
     }
 }
