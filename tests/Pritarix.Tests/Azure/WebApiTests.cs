@@ -45,6 +45,16 @@ namespace Pritarix.Tests.Azure
         }
 
         [Fact]
+        public async Task ReadingBytesThatAreNotThereIsRefused()
+        {
+            using var server = new LoopbackRestServer();
+            var notes = new WebApiTable<Note>(server.Url + "Notes", null);
+            await notes.CreateAsync(new Note { Text = "a" });
+
+            await Assert.ThrowsAsync<HttpRequestException>(() => new WebApi().GetHttpByteArrayContent(server.Url + "Notes/42"));
+        }
+
+        [Fact]
         public async Task UploadedFileReachesTheServer()
         {
             using var server = new LoopbackRestServer();
