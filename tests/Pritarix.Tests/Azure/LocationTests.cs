@@ -41,6 +41,27 @@ namespace Pritarix.Tests.Azure
         }
 
         [Fact]
+        public void CircleBuiltAroundACenterIsNotRedrawnThere()
+        {
+            var circle = new GeoCircle(new BasicPosition(45.0, 5.0), 100);
+
+            Assert.Equal(100, circle.RadiusInMeter);
+            Assert.False(circle.UpdateCircle(new BasicPosition(45.0, 5.0), 100));
+        }
+
+        [Fact]
+        public void NewUserPositionReportsTheUserShown()
+        {
+            var user = new UserPosition();
+            var shown = false;
+            user.UserLocationUpdated += (s, e) => shown = e.ShowUserLocation;
+
+            user.UpdateUserLocation(new TimedPosition(45.0, 5.0), 10, 5, UpdateOperationType.BY_TIME);
+
+            Assert.True(shown);
+        }
+
+        [Fact]
         public void UserPositionSkipsFixesTooSoonAndTooNear()
         {
             var user = new CircleUserPosition();
