@@ -351,7 +351,7 @@ namespace Pritarix.Standard.Atoms.Services
             return null;
         }
 
-#if false // repeats AtomSocket.6 GetFilesListOnce, kept out of the build
+#if false // repeats AtomSocket.FilesListAndDataOnce GetFilesListOnce, kept out of the build
         protected async Task<bool?> GetFilesListOnce(AtomDirectory atomDirectory)
         {
             if (Atom == null || atomDirectory == null) return null;

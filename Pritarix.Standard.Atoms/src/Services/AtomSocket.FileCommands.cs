@@ -84,7 +84,7 @@ namespace Pritarix.Standard.Atoms.Services
             return atomDirectory.FilesListCommandCompleted;
         }
 
-#if false // piece of another protocol stack, kept out of the build (AtomSocket.6/.7 hold the member)
+#if false // piece of another protocol stack, kept out of the build (AtomSocket.FilesListAndDataOnce / .CommandEnumAndDeleteOnce hold the member)
         public async Task<bool?> GetFilesListOnce(AtomDirectory atomDirectory)
         {
             if (Atom == null || atomDirectory == null)
@@ -700,7 +700,7 @@ namespace Pritarix.Standard.Atoms.Services
             return commandResult;
         }
 
-#if false // piece of another protocol stack, kept out of the build (AtomSocket.6/.7 hold the member)
+#if false // piece of another protocol stack, kept out of the build (AtomSocket.FilesListAndDataOnce / .CommandEnumAndDeleteOnce hold the member)
         async Task<CommandResult> GetFileDataOnceWithCommandResult(AtomFile atomFile, BaseAtomObject.SelectionType selectionType)
         {
             atomFile.DownloadedSucceed = false;
@@ -932,7 +932,7 @@ namespace Pritarix.Standard.Atoms.Services
             return commandResult;
         }
 
-#if false // piece of another protocol stack, kept out of the build (AtomSocket.6/.7 hold the member)
+#if false // piece of another protocol stack, kept out of the build (AtomSocket.FilesListAndDataOnce / .CommandEnumAndDeleteOnce hold the member)
         async Task<CommandResult> DeleteFileOnceWithCommandResult(AtomFile atomFile, BaseAtomObject.SelectionType selectionType)
         {
             string request = Commands.General.CreateFileDeleteRequest(atomFile.AtomParentDirectoryIndex, atomFile.AtomIndex);
