@@ -174,7 +174,7 @@ namespace Pritarix.Standard.Atoms.Services
             }
         }
 
-#if false // repeats the AtomsGroup overload in AtomsCommand.2/.3/.4 with swapped parameters, kept out of the build
+#if false // repeats the AtomsGroup overload in AtomsCommand.DownloadDeleteBeepPowerOff with swapped parameters, kept out of the build
         public static async Task<bool> DownloadFilesData(BaseAtomObject.SelectionType selectionType, AtomsGroup atoms, TimePeriodCollection timePeriodCollection)
         {
             try
@@ -200,7 +200,7 @@ namespace Pritarix.Standard.Atoms.Services
         }
 #endif
 
-#if false // repeats the AtomsGroup overload in AtomsCommand.2/.3/.4 with swapped parameters, kept out of the build
+#if false // repeats the AtomsGroup overload in AtomsCommand.DownloadDeleteBeepPowerOff with swapped parameters, kept out of the build
         public static async Task<bool> DeleteDirectories(BaseAtomObject.SelectionType selectionType, AtomsGroup atoms, TimePeriodCollection timePeriodCollection)
         {
             try
@@ -225,7 +225,7 @@ namespace Pritarix.Standard.Atoms.Services
         }
 #endif
 
-#if false // repeats the AtomsGroup overload in AtomsCommand.2/.3/.4 with swapped parameters, kept out of the build
+#if false // repeats the AtomsGroup overload in AtomsCommand.RecordingAndFormat with swapped parameters, kept out of the build
         public static async Task<bool> StartRecordingData(BaseAtomObject.SelectionType selectionType, AtomsGroup atoms)
         {
             try
@@ -251,7 +251,7 @@ namespace Pritarix.Standard.Atoms.Services
 #endif
 
 
-#if false // repeats the AtomsGroup overload in AtomsCommand.2/.3/.4 with swapped parameters, kept out of the build
+#if false // repeats the AtomsGroup overload in AtomsCommand.RecordingAndFormat with swapped parameters, kept out of the build
         public static async Task<bool> StopRecordingData(BaseAtomObject.SelectionType selectionType, AtomsGroup atoms)
         {
             try
@@ -276,7 +276,7 @@ namespace Pritarix.Standard.Atoms.Services
         }
 #endif
 
-#if false // repeats the AtomsGroup overload in AtomsCommand.2/.3/.4 with swapped parameters, kept out of the build
+#if false // repeats the AtomsGroup overload in AtomsCommand.RecordingAndFormat with swapped parameters, kept out of the build
         public static async Task<bool> QuickFormat(BaseAtomObject.SelectionType selectionType, AtomsGroup atoms)
         {
             try
@@ -301,7 +301,7 @@ namespace Pritarix.Standard.Atoms.Services
         }
 #endif
 
-#if false // repeats the AtomsGroup overload in AtomsCommand.2/.3/.4 with swapped parameters, kept out of the build
+#if false // repeats the AtomsGroup overload in AtomsCommand.AcquisitionAndWifi with swapped parameters, kept out of the build
         public static async Task<bool> SetSampleRate(BaseAtomObject.SelectionType selectionType, SampleRatesChoice atomSampleRate, AtomsGroup atoms)
         {
             try

@@ -119,7 +119,7 @@ namespace Pritarix.Standard.Atoms.Services
             }
         }
 
-#if false // another design of AtomsCommand.7 NetworkInterfacesGroupCommand, kept out of the build
+#if false // another design of AtomsCommand.NetworkInterfacesGroupDispatch NetworkInterfacesGroupCommand, kept out of the build
         public static async Task<bool> GroupCommand(NetworkInterfacesGroup networkInterfacesGroup, Delegate atomCommand, bool IsParentCommand = true, BaseAtomObject.SelectionType selectionType = BaseAtomObject.SelectionType.Atoms, object[] args = null)
         {
             try
