@@ -1,32 +1,23 @@
+/*
+ * XAML markup extension that replaces its Text key with the app's translated string when the page
+ * loads, passing the key as both key and comment; a null Text gives null.
+ */
+using Pritarix.AtomDownloader.Resources;
 using System;
-using System.Linq;
-
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using Plugin.Settings;
-using Plugin.Settings.Abstractions;
+namespace Pritarix.AtomDownloader.Internal {
+	[ContentProperty("Text")]
+	internal class TranslateExtension : IMarkupExtension {
+		public string Text { get; set; }
 
-using Pritarix.XF;
-using Pritarix.Standard;
-
-namespace Pritarix.AtomDownloader.Internal
-{
-    /// Translates a text key into the current language. To be referenced from Xaml.
-    [ContentProperty("Text")]
-    public class TranslateExtension : IMarkupExtension
-    {
-        #region Inputs
-        /// The text key to translate, to be specified in Xaml.
-        public string Text { get; set; }
-        #endregion Inputs
-
-        #region Public Methods
-        /// Required by Xamarin.Forms notation language.
-        public object ProvideValue(IServiceProvider serviceProvider)
-        {
-            return Text.Translate();
-        }
-        #endregion Public Methods
-    }
+		public object ProvideValue(IServiceProvider serviceProvider) {
+			if (Text == null) {
+				return null;
+			}
+			string text = AtomDownloaderCultures.Localize(Text, Text);
+			return (text);
+		}
+	}
 }
