@@ -9,7 +9,7 @@ namespace Pritarix.AtomDownloader.Views
 {
     public partial class AtomsCommandPage : AtomContentPageExtended
     {
-#if false // another design of the two handlers (AtomSampleRate, SeismicDataSampleResourceId, CommandList); AtomsCommandPage.3 holds the ones this page uses
+#if false // another design of the two handlers (AtomSampleRate, SeismicDataSampleResourceId, CommandList); AtomsCommandPage.EventHandlers holds the ones this page uses
         public void OnDeleteAllAtomsSeismicDataFilesButtonClicked(object sender, EventArgs e)
         {
             string commandName = "DeleteAllAtomsSeismicDataFiles";
