@@ -1,5 +1,5 @@
 /*
- * Added: the per-atom cell template that AtomsPage's InitializeComponent piece (.2) loads for its
+ * Added: the per-atom cell template that AtomsPage's InitializeComponent piece loads for its
  * list (nothing in the first commit fills it). Each cell shows one AtomViewModel: serial number,
  * the download status of its files, the download progress and time left, and the last command's
  * status.
