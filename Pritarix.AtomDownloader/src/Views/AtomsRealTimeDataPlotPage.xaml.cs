@@ -216,7 +216,7 @@ namespace Pritarix.AtomDownloader.Views
             {
                 InitializeComponent();
                 // The three DataTemplates of the XAML are empty: their content comes from the
-                // builders of the .5, .7 and .9 pieces.
+                // builders of the .HelpTemplate, .PlotSettingsView and .AtomItemView pieces.
                 helpExpander.SecondaryViewTemplate = new DataTemplate(new HelpTemplateLoader().LoadDataTemplate);
                 parametersExpander.SecondaryViewTemplate = new DataTemplate(CreatePlotSettingsView);
                 atomsListView.ItemTemplate = new DataTemplate(CreateAtomItemView);

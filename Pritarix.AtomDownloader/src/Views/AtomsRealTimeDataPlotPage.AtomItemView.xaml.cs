@@ -10,7 +10,7 @@ namespace Pritarix.AtomDownloader.Views
 {
     public partial class AtomsRealTimeDataPlotPage : AtomContentPageExtended
     {
-#if false // another design (AtomsManager, TimerHelper, dataCanvas); the constructor is in .7, OnAppearing and OnDisappearing in .2
+#if false // another design (AtomsManager, TimerHelper, dataCanvas); the constructor is in .PlotSettingsView, OnAppearing and OnDisappearing in .EventHandlers
         private bool handlersAttached;
 
         public AtomsRealTimeDataPlotPage()
