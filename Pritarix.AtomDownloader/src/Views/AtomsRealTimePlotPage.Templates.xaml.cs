@@ -1,6 +1,6 @@
 /*
- * Added: the template loader that AtomsRealTimePlotPage's InitializeComponent piece (.2) uses for
- * its list; each cell comes from the CreateAtomCell builder of the .4 piece.
+ * Added: the template loader that AtomsRealTimePlotPage's InitializeComponent piece uses for
+ * its list; each cell comes from the CreateAtomCell builder of the .AtomCell piece.
  */
 namespace Pritarix.AtomDownloader.Views
 {

@@ -6,7 +6,7 @@ using Xamarin.Forms.Xaml;
 
 namespace Pritarix.AtomDownloader.Views {
     public partial class AtomsRealTimePlotPage : AtomContentPageExtended {
-#if false // repeats the constructor of AtomsRealTimePlotPage.2, kept out of the build
+#if false // repeats the constructor in AtomsRealTimePlotPage.InitializeComponent.xaml.cs, kept out of the build
         public AtomsRealTimePlotPage() {
             InitializeComponent();
         }

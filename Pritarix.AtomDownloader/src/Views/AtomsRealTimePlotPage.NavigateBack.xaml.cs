@@ -9,7 +9,7 @@ namespace Pritarix.AtomDownloader.Views
 {
     public partial class AtomsRealTimePlotPage : AtomContentPageExtended
     {
-#if false // repeats the constructor of AtomsRealTimePlotPage.2, kept out of the build
+#if false // repeats the constructor in AtomsRealTimePlotPage.InitializeComponent.xaml.cs, kept out of the build
         public AtomsRealTimePlotPage()
         {
             // Creates the controls declared in the XAML, so any code that touches them must come
