@@ -1,7 +1,7 @@
 /*
  * Added: the named fields and the template loaders that DownloadSetupPage's InitializeComponent
- * piece (.3) uses. Each expander's content comes from a builder of the pieces: the preset buttons
- * (.5), the custom range (.7) and the data path (.8). The data path label is registered under its
+ * piece uses. Each expander's content comes from a builder of the pieces: the preset buttons
+ * (.PredefinedDownloadTemplate), the custom range (.CustomDownloadTemplate) and the data path (.DownloadRangeAndPathTemplate). The data path label is registered under its
  * name, as XAML would, so UpdateAtomDataFullPathName finds it.
  */
 using System.Linq;

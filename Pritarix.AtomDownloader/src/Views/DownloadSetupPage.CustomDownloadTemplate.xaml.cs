@@ -135,7 +135,7 @@ namespace Pritarix.AtomDownloader.Views {
 			return grid;
 		}
 
-#if false // repeats Translate of DownloadSetupPage.3, kept out of the build
+#if false // repeats Translate in DownloadSetupPage.InitializeComponent.xaml.cs, kept out of the build
 		static string Translate(string key) {
 			return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
 		}
