@@ -3,7 +3,7 @@ using Xamarin.Forms;
 namespace Pritarix.XF.UI.Controls
 {
     /// <summary>
-    /// What InitializeComponent (GridSplitter.5) sets and the two template loaders (GridSplitter.cs, .7) read:
+    /// What InitializeComponent (GridSplitter.InitializeComponent.xaml.cs) sets and the two template loaders (GridSplitter.cs, .HorizontalTemplate.xaml.cs) read:
     /// the named elements of the splitter and, per loader, the splitter and the chain of parents of its template.
     /// </summary>
     public partial class GridSplitter : ContentView
