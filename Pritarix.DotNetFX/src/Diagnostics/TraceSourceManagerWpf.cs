@@ -252,8 +252,7 @@ namespace Pritarix.DotNetFX.Diagnostics
                     using (TextReader stream = new StringReader(s))
                     {
                         XPathDocument doc = new XPathDocument(stream);
-                        var navigator = doc.CreateNavigator();
-                        return navigator;
+                        return doc.CreateNavigator();
                     }
                 }
                 

@@ -26,9 +26,7 @@ namespace Pritarix.Standard.ExtensionsUtils
 
         public static T GetObject<T>(IEnumerable<T> list, T item)
         {
-            T result = list.FirstOrDefault(x => x != null && x.Equals(item));
-
-            return result;
+            return list.FirstOrDefault(x => x != null && x.Equals(item));
         }
     }
 }

@@ -144,8 +144,7 @@ namespace Pritarix.Standard.ExtensionsUtils
                         // Passing the empty namespace set keeps xsi and xsd declarations out of
                         // the output.
                         xmlSerializer.Serialize(xmlWriter, value, _noXmlNamespaces);
-                        string result = strWriter.ToString();
-                        return result;
+                        return strWriter.ToString();
                     }
                 }
             }
@@ -175,8 +174,7 @@ namespace Pritarix.Standard.ExtensionsUtils
                             xmlSerializer.Serialize(xmlWriter, value);
                         else
                             xmlSerializer.Serialize(xmlWriter, value, xmlSerializerNamespaces);
-                        string result = strWriter.ToString();
-                        return result;
+                        return strWriter.ToString();
                     }
                 }
             }
@@ -201,8 +199,7 @@ namespace Pritarix.Standard.ExtensionsUtils
                 {
                     using (XmlReader xmlReader = XmlReader.Create(strReader, _xmlReaderSettingsWithNoCheck))
                     {
-                        var deserialized = (T) xmlSerializer.Deserialize(xmlReader);
-                        return deserialized;
+                        return (T) xmlSerializer.Deserialize(xmlReader);
                     }
                 }
             }
@@ -226,8 +223,7 @@ namespace Pritarix.Standard.ExtensionsUtils
                 {
                     using (XmlReader xmlReader = XmlReader.Create(strReader, xmlReaderSettings))
                     {
-                        var deserialized = (T) xmlSerializer.Deserialize(xmlReader);
-                        return deserialized;
+                        return (T) xmlSerializer.Deserialize(xmlReader);
                     }
                 }
             }
@@ -248,8 +244,7 @@ namespace Pritarix.Standard.ExtensionsUtils
                 using (MemoryStream memoryStream = new MemoryStream(Encoding.UTF8.GetBytes(xmlString)))
                 {
                     XmlSerializer xmlSerialize = new XmlSerializer(typeof(T));
-                    var deserialized = (T) xmlSerialize.Deserialize(memoryStream);
-                    return deserialized;
+                    return (T) xmlSerialize.Deserialize(memoryStream);
                 }
             }
             catch (Exception)

@@ -175,8 +175,7 @@ namespace Pritarix.Standard.Helpers
                         var taskPropertyValue = taskPropertyInfo?.GetValue(task);
                         if (taskPropertyValue != null && taskPropertyValue is Task)
                         {
-                            var beginInvokeTask = taskPropertyValue as Task;
-                            return beginInvokeTask;
+                            return taskPropertyValue as Task;
                         }
                         else
                         {

@@ -139,8 +139,7 @@ namespace Pritarix.Standard.Network
             // Moves the blocking SendARP call off the caller's thread. An exception from
             // GetMacAddress, such as the one for a null address, surfaces when the task is
             // awaited.
-            var result = await Task.Run(() => GetMacAddress(address));
-            return result;
+            return await Task.Run(() => GetMacAddress(address));
         }
 
         /// <summary>
@@ -185,8 +184,7 @@ namespace Pritarix.Standard.Network
         {
             // Same thread-pool offload; because GetMacAddressString catches its exceptions, this
             // task ends with a string rather than a fault.
-            var result = await Task.Run(() => GetMacAddressString(address));
-            return result;
+            return await Task.Run(() => GetMacAddressString(address));
         }
 
         /// <summary>

@@ -173,9 +173,7 @@ namespace Pritarix.Standard.Models.Diagnostics
             // Blocking call as it will wait until a new logMessage is added to the queue
             // But the wait can be interupt by calling the canceltoken
             //
-            LogMessage logMessageRead = MessageQueue.Take(DequeuingCancellationTokenSource.Token);
-
-            return logMessageRead;
+            return MessageQueue.Take(DequeuingCancellationTokenSource.Token);
         }
 
         public static string FormatToText(LogMessage logMessage, LogMessageAttributes messageAttributesFilter)
@@ -359,8 +357,7 @@ namespace Pritarix.Standard.Models.Diagnostics
                         // Create a navigator to traverse the document with
                         XPathNavigator navigator = doc.CreateNavigator();
 
-                        string strNavigatorXml = navigator.InnerXml;
-                        return strNavigatorXml;
+                        return navigator.InnerXml;
                     }
                 }
                 else
