@@ -123,8 +123,7 @@ namespace Pritarix.Standard.Atoms.Models
             NetworkInterface networkInterface = GetFirstNetworkInterface();
             if (networkInterface != null && networkInterface.AtomsGroupsCollection.Count >= 1)
             {
-                AtomsGroup atomsGroup = networkInterface.AtomsGroupsCollection[0];
-                return (atomsGroup);
+                return (networkInterface.AtomsGroupsCollection[0]);
             }
 
             return (null);
@@ -136,8 +135,7 @@ namespace Pritarix.Standard.Atoms.Models
                 NetworkInterfacesGroup?.NetworkInterfacesCollection;
             if (networkInterfacesCollection != null && networkInterfacesCollection.Count >= 1)
             {
-                NetworkInterface networkInterface = networkInterfacesCollection[0];
-                return (networkInterface);
+                return (networkInterfacesCollection[0]);
             }
 
             return (null);

@@ -35,8 +35,7 @@ namespace Pritarix.Standard.Atoms.Models
         {
             if (PcCollection != null && PcCollection.Count >= 1)
             {
-                PC pc = PcCollection[0];
-                return (pc);
+                return (PcCollection[0]);
             }
 
             return (null);

@@ -102,8 +102,7 @@ namespace Pritarix.Standard.Atoms.Services
                 return false;
             }
 
-            bool result = await SendSimpleCommand($"Atom v1.00 Cmd:0100{controlCommandValueChar}0\0", AtomCommand.SetSampleRate, Resources.SettingSampleRate, 0, selectionType);
-            return result;
+            return await SendSimpleCommand($"Atom v1.00 Cmd:0100{controlCommandValueChar}0\0", AtomCommand.SetSampleRate, Resources.SettingSampleRate, 0, selectionType);
         }
 
         public byte ConvertGainToAtomCommandParameter(GainsChoice gain)
@@ -142,8 +141,7 @@ namespace Pritarix.Standard.Atoms.Services
                 return false;
             }
 
-            bool result = await SendSimpleCommand($"Atom v1.00 Cmd:0100" + controlCommandString + "0\0", AtomCommand.SetGain, Resources.SettingGain, 0, selectionType);
-            return result;
+            return await SendSimpleCommand($"Atom v1.00 Cmd:0100" + controlCommandString + "0\0", AtomCommand.SetGain, Resources.SettingGain, 0, selectionType);
         }
 
         /// <summary>
@@ -189,8 +187,7 @@ namespace Pritarix.Standard.Atoms.Services
                 return false;
             }
 
-            bool result = await SendSimpleCommand($"Atom v1.00 Cmd:0100{controlCommandValueChar}0\0", AtomCommand.SetAcquisitionParameters, Resources.SettingAcquisitionParameters, 14, selectionType);
-            return result;
+            return await SendSimpleCommand($"Atom v1.00 Cmd:0100{controlCommandValueChar}0\0", AtomCommand.SetAcquisitionParameters, Resources.SettingAcquisitionParameters, 14, selectionType);
         }
 
         public async Task<bool> PowerOff(BaseAtomObject.SelectionType selectionType)
@@ -215,14 +212,12 @@ namespace Pritarix.Standard.Atoms.Services
 
         public async Task<bool> StopRecordingData(BaseAtomObject.SelectionType selectionType)
         {
-            bool result = await SendSimpleCommand("Atom v1.00 Cmd:027000\0", AtomCommand.StopRecording, Resources.StopRecording, 0, selectionType);
-            return result;
+            return await SendSimpleCommand("Atom v1.00 Cmd:027000\0", AtomCommand.StopRecording, Resources.StopRecording, 0, selectionType);
         }
 
         public async Task<bool> StartRecordingData(BaseAtomObject.SelectionType selectionType)
         {
-            bool result = await SendSimpleCommand("Atom v1.00 Cmd:028000\0", AtomCommand.StartRecording, Resources.StartRecording, 0, selectionType);
-            return result;
+            return await SendSimpleCommand("Atom v1.00 Cmd:028000\0", AtomCommand.StartRecording, Resources.StartRecording, 0, selectionType);
         }
 
         public async Task<bool> StartRealTimeMonitor(BaseAtomObject.SelectionType selectionType)
@@ -258,8 +253,7 @@ namespace Pritarix.Standard.Atoms.Services
 
         public async Task<bool> Beep(BaseAtomObject.SelectionType selectionType)
         {
-            bool result = await SendSimpleCommand("Atom v1.00 Cmd:029000\0", AtomCommand.Beep, Resources.BeepAtom, 0, selectionType);
-            return result;
+            return await SendSimpleCommand("Atom v1.00 Cmd:029000\0", AtomCommand.Beep, Resources.BeepAtom, 0, selectionType);
         }
 
         private CommandResult GetResponseData(byte[] buffer, int bytesReceived, string responseMagicHeader, string responseErrorHeader)

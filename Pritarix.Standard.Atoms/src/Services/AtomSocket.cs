@@ -313,8 +313,7 @@ namespace Pritarix.Standard.Atoms.Services
 
 
             var buffer = stringBuffer.StringToBytes();
-            var returnValue = await SendTcpPacketAsync(buffer, waitForResponse, timeoutInMs);
-            return returnValue;
+            return await SendTcpPacketAsync(buffer, waitForResponse, timeoutInMs);
         }
 
         public void CloseSocket(string functionName = "")

@@ -24,8 +24,7 @@ namespace Pritarix.Standard.Atoms.Services
                 return Atom.AtomSocket.SetAcquisitionParameters(selection, sampleRate, gain);
             });
 
-            var retValue = await GroupCommand(atoms, commandHandler, true, selectionType, atomSampleRate, atomGain, selectionType);
-            return retValue;
+            return await GroupCommand(atoms, commandHandler, true, selectionType, atomSampleRate, atomGain, selectionType);
         }
 
         /// <summary>
@@ -45,8 +44,7 @@ namespace Pritarix.Standard.Atoms.Services
                 return Atom.AtomSocket.SetAcquisitionParameters(selection, sampleRate, gain);
             });
 
-            var retValue = await NetworkInterfaceCommand(networkInterface, commandHandler, true, selectionType, atomSampleRate, atomGain, selectionType);
-            return retValue;
+            return await NetworkInterfaceCommand(networkInterface, commandHandler, true, selectionType, atomSampleRate, atomGain, selectionType);
         }
 
         /// <summary>
@@ -66,8 +64,7 @@ namespace Pritarix.Standard.Atoms.Services
                 return Atom.AtomSocket.SetAcquisitionParameters(selection, sampleRate, gain);
             });
 
-            var retValue = await NetworkInterfacesGroupCommand(networkInterfacesGroup, commandHandler, true, selectionType, atomSampleRate, atomGain, selectionType);
-            return retValue;
+            return await NetworkInterfacesGroupCommand(networkInterfacesGroup, commandHandler, true, selectionType, atomSampleRate, atomGain, selectionType);
         }
 
         /// <summary>
@@ -87,8 +84,7 @@ namespace Pritarix.Standard.Atoms.Services
                 return Atom.AtomSocket.SetAcquisitionParameters(selection, sampleRate, gain);
             });
 
-            var retValue = await NetworkInterfacesGroupCommand(pc.NetworkInterfacesGroup, commandHandler, true, selectionType, atomSampleRate, atomGain, selectionType);
-            return retValue;
+            return await NetworkInterfacesGroupCommand(pc.NetworkInterfacesGroup, commandHandler, true, selectionType, atomSampleRate, atomGain, selectionType);
         }
 
         /// <summary>
@@ -132,8 +128,7 @@ namespace Pritarix.Standard.Atoms.Services
                 return Atom.AtomSocket.SetSampleRate(selection, sampleRate);
             });
 
-            var retValue = await GroupCommand(atoms, commandHandler, true, selectionType, atomSampleRate, selectionType);
-            return retValue;
+            return await GroupCommand(atoms, commandHandler, true, selectionType, atomSampleRate, selectionType);
         }
 
         /// <summary>
@@ -156,8 +151,7 @@ namespace Pritarix.Standard.Atoms.Services
                 return Atom.AtomSocket.SetSampleRate(selection, sampleRate);
             });
 
-            var retValue = await NetworkInterfaceCommand(networkInterface, commandHandler, true, selectionType, atomSampleRate, selectionType);
-            return retValue;
+            return await NetworkInterfaceCommand(networkInterface, commandHandler, true, selectionType, atomSampleRate, selectionType);
         }
 
         /// <summary>
@@ -180,8 +174,7 @@ namespace Pritarix.Standard.Atoms.Services
                 return Atom.AtomSocket.SetSampleRate(selection, sampleRate);
             });
 
-            var retValue = await NetworkInterfacesGroupCommand(networkInterfacesGroup, commandHandler, true, selectionType, atomSampleRate, selectionType);
-            return retValue;
+            return await NetworkInterfacesGroupCommand(networkInterfacesGroup, commandHandler, true, selectionType, atomSampleRate, selectionType);
         }
 
         /// <summary>
@@ -204,8 +197,7 @@ namespace Pritarix.Standard.Atoms.Services
                 return Atom.AtomSocket.SetSampleRate(selection, sampleRate);
             });
 
-            var retValue = await NetworkInterfacesGroupCommand(pc.NetworkInterfacesGroup, commandHandler, true, selectionType, atomSampleRate, selectionType);
-            return retValue;
+            return await NetworkInterfacesGroupCommand(pc.NetworkInterfacesGroup, commandHandler, true, selectionType, atomSampleRate, selectionType);
         }
 
         /// <summary>
@@ -248,8 +240,7 @@ namespace Pritarix.Standard.Atoms.Services
                 return Atom.AtomSocket.SetGain(selection, gain);
             });
 
-            var retValue = await GroupCommand(atoms, commandHandler, true, selectionType, atomGain, selectionType);
-            return retValue;
+            return await GroupCommand(atoms, commandHandler, true, selectionType, atomGain, selectionType);
         }
 
         /// <summary>
@@ -272,8 +263,7 @@ namespace Pritarix.Standard.Atoms.Services
                 return Atom.AtomSocket.SetGain(selection, gain);
             });
 
-            var retValue = await NetworkInterfaceCommand(networkInterface, commandHandler, true, selectionType, atomGain, selectionType);
-            return retValue;
+            return await NetworkInterfaceCommand(networkInterface, commandHandler, true, selectionType, atomGain, selectionType);
         }
 
         /// <summary>
@@ -296,8 +286,7 @@ namespace Pritarix.Standard.Atoms.Services
                 return Atom.AtomSocket.SetGain(selection, gain);
             });
 
-            var retValue = await NetworkInterfacesGroupCommand(networkInterfacesGroup, commandHandler, true, selectionType, atomGain, selectionType);
-            return retValue;
+            return await NetworkInterfacesGroupCommand(networkInterfacesGroup, commandHandler, true, selectionType, atomGain, selectionType);
         }
 
         /// <summary>
@@ -320,8 +309,7 @@ namespace Pritarix.Standard.Atoms.Services
                 return Atom.AtomSocket.SetGain(selection, gain);
             });
 
-            var retValue = await NetworkInterfacesGroupCommand(pc.NetworkInterfacesGroup, commandHandler, true, selectionType, atomGain, selectionType);
-            return retValue;
+            return await NetworkInterfacesGroupCommand(pc.NetworkInterfacesGroup, commandHandler, true, selectionType, atomGain, selectionType);
         }
 
         /// <summary>

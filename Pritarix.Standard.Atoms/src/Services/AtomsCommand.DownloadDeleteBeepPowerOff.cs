@@ -37,8 +37,7 @@ namespace Pritarix.Standard.Atoms.Services
 				return await x.AtomSocket.GetFilesData(selection, timePeriod);
 			}
 
-			bool value = await GroupCommand(atoms, func, true, selectionType, selectionType, timePeriodCollection);
-			return value;
+			return await GroupCommand(atoms, func, true, selectionType, selectionType, timePeriodCollection);
 		}
 
 		public async static Task<bool> DownloadFilesData(NetworkInterface networkInterface, SelectionType selectionType = SelectionType.None,
@@ -52,8 +51,7 @@ namespace Pritarix.Standard.Atoms.Services
 				return await x.AtomSocket.GetFilesData(selection, timePeriod);
 			}
 
-			bool value = await NetworkInterfaceCommand(networkInterface, func, true, selectionType, selectionType, timePeriodCollection);
-			return value;
+			return await NetworkInterfaceCommand(networkInterface, func, true, selectionType, selectionType, timePeriodCollection);
 		}
 
 		public async static Task<bool> DownloadFilesData(NetworkInterfacesGroup networkInterfacesGroup, SelectionType selectionType = SelectionType.None,
@@ -67,8 +65,7 @@ namespace Pritarix.Standard.Atoms.Services
 				return await x.AtomSocket.GetFilesData(selection, timePeriod);
 			}
 
-			bool value = await NetworkInterfacesGroupCommand(networkInterfacesGroup, func, true, selectionType, selectionType, timePeriodCollection);
-			return value;
+			return await NetworkInterfacesGroupCommand(networkInterfacesGroup, func, true, selectionType, selectionType, timePeriodCollection);
 		}
 
 		public async static Task<bool> DownloadFilesData(PC pc, SelectionType selectionType = SelectionType.None,
@@ -82,8 +79,7 @@ namespace Pritarix.Standard.Atoms.Services
 				return await x.AtomSocket.GetFilesData(selection, timePeriod);
 			}
 
-			bool value = await NetworkInterfacesGroupCommand(pc.NetworkInterfacesGroup, func, true, selectionType, selectionType, timePeriodCollection);
-			return value;
+			return await NetworkInterfacesGroupCommand(pc.NetworkInterfacesGroup, func, true, selectionType, selectionType, timePeriodCollection);
 		}
 
 		public async static Task<bool> DeleteFile(Atom atom, AtomFile atomFile, SelectionType selectionType = SelectionType.None)
@@ -143,8 +139,7 @@ namespace Pritarix.Standard.Atoms.Services
 				return await x.AtomSocket.DeleteDirectories(selection, timePeriod);
 			}
 
-			bool value = await GroupCommand(atoms, func, true, selectionType, selectionType, timePeriodCollection);
-			return value;
+			return await GroupCommand(atoms, func, true, selectionType, selectionType, timePeriodCollection);
 		}
 
 		public async static Task<bool> DeleteDirectories(NetworkInterface networkInterface, SelectionType selectionType = SelectionType.None,
@@ -158,8 +153,7 @@ namespace Pritarix.Standard.Atoms.Services
 				return await x.AtomSocket.DeleteDirectories(selection, timePeriod);
 			}
 
-			bool value = await NetworkInterfaceCommand(networkInterface, func, true, selectionType, selectionType, timePeriodCollection);
-			return value;
+			return await NetworkInterfaceCommand(networkInterface, func, true, selectionType, selectionType, timePeriodCollection);
 		}
 
 		public async static Task<bool> DeleteDirectories(NetworkInterfacesGroup networkInterfacesGroup, SelectionType selectionType = SelectionType.None,
@@ -173,8 +167,7 @@ namespace Pritarix.Standard.Atoms.Services
 				return await x.AtomSocket.DeleteDirectories(selection, timePeriod);
 			}
 
-			bool value = await NetworkInterfacesGroupCommand(networkInterfacesGroup, func, true, selectionType, selectionType, timePeriodCollection);
-			return value;
+			return await NetworkInterfacesGroupCommand(networkInterfacesGroup, func, true, selectionType, selectionType, timePeriodCollection);
 		}
 
 		public async static Task<bool> DeleteDirectories(PC pc, SelectionType selectionType = SelectionType.None,
@@ -187,8 +180,7 @@ namespace Pritarix.Standard.Atoms.Services
 				return await x.AtomSocket.DeleteDirectories(selection, timePeriod);
 			}
 
-			bool value = await NetworkInterfacesGroupCommand(pc.NetworkInterfacesGroup, func, true, selectionType, selectionType, timePeriodCollection);
-			return value;
+			return await NetworkInterfacesGroupCommand(pc.NetworkInterfacesGroup, func, true, selectionType, selectionType, timePeriodCollection);
 		}
 
 		public async static Task<bool> Beep(Atom atom, SelectionType selectionType = SelectionType.None)
@@ -212,8 +204,7 @@ namespace Pritarix.Standard.Atoms.Services
 				return await x.AtomSocket.Beep(selection);
 			}
 
-			bool value = await GroupCommand(atoms, func, true, selectionType, selectionType);
-			return value;
+			return await GroupCommand(atoms, func, true, selectionType, selectionType);
 		}
 
 		public async static Task<bool> Beep(NetworkInterface networkInterface, SelectionType selectionType = SelectionType.None)
@@ -224,8 +215,7 @@ namespace Pritarix.Standard.Atoms.Services
 				return await x.AtomSocket.Beep(selection);
 			}
 
-			bool value = await NetworkInterfaceCommand(networkInterface, func, true, selectionType, selectionType);
-			return value;
+			return await NetworkInterfaceCommand(networkInterface, func, true, selectionType, selectionType);
 		}
 
 		public async static Task<bool> Beep(NetworkInterfacesGroup networkInterfacesGroup, SelectionType selectionType = SelectionType.None)
@@ -236,8 +226,7 @@ namespace Pritarix.Standard.Atoms.Services
 				return await x.AtomSocket.Beep(selection);
 			}
 
-			bool value = await NetworkInterfacesGroupCommand(networkInterfacesGroup, func, true, selectionType, selectionType);
-			return value;
+			return await NetworkInterfacesGroupCommand(networkInterfacesGroup, func, true, selectionType, selectionType);
 		}
 
 		public async static Task<bool> Beep(PC pc, SelectionType selectionType = SelectionType.None)
@@ -248,8 +237,7 @@ namespace Pritarix.Standard.Atoms.Services
 				return await x.AtomSocket.Beep(selection);
 			}
 
-			bool value = await NetworkInterfacesGroupCommand(pc.NetworkInterfacesGroup, func, true, selectionType, selectionType);
-			return value;
+			return await NetworkInterfacesGroupCommand(pc.NetworkInterfacesGroup, func, true, selectionType, selectionType);
 		}
 
 		public async static Task<bool> PowerOff(Atom atom, SelectionType selectionType = SelectionType.None)

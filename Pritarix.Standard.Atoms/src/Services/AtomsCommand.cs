@@ -280,8 +280,7 @@ namespace Pritarix.Standard.Atoms.Services
         public async static Task<bool> DirectoriesList(AtomsGroup atoms, SelectionType selectionType = SelectionType.None, bool forceDirectoriesList = false)
         {
             Func<Atom, bool, Task<bool>> atomCommand = (x, force) => { x.LastAtomCommandSent = AtomSocket.AtomCommand.DirectoriesList; return x.AtomSocket.GetDirectoriesList(force); };
-            var result = await GroupCommand(atoms, atomCommand, true, selectionType, forceDirectoriesList).ConfigureAwait(true);
-            return result;
+            return await GroupCommand(atoms, atomCommand, true, selectionType, forceDirectoriesList).ConfigureAwait(true);
         }
 
         #endregion
@@ -290,8 +289,7 @@ namespace Pritarix.Standard.Atoms.Services
         public async static Task<bool> DirectoriesList(NetworkInterface networkInterface, SelectionType selectionType = SelectionType.None, bool forceDirectoriesList = false)
         {
             Func<Atom, bool, Task<bool>> atomCommand = (x, force) => { x.LastAtomCommandSent = AtomSocket.AtomCommand.DirectoriesList; return x.AtomSocket.GetDirectoriesList(force); };
-            var result = await NetworkInterfaceCommand(networkInterface, atomCommand, true, selectionType, forceDirectoriesList).ConfigureAwait(true);
-            return result;
+            return await NetworkInterfaceCommand(networkInterface, atomCommand, true, selectionType, forceDirectoriesList).ConfigureAwait(true);
         }
         #endregion
 
@@ -299,8 +297,7 @@ namespace Pritarix.Standard.Atoms.Services
         public async static Task<bool> DirectoriesList(NetworkInterfacesGroup networkInterfacesGroup, SelectionType selectionType = SelectionType.None, bool forceDirectoriesList = false)
         {
             Func<Atom, bool, Task<bool>> atomCommand = (x, force) => { x.LastAtomCommandSent = AtomSocket.AtomCommand.DirectoriesList; return x.AtomSocket.GetDirectoriesList(force); };
-            var result = await NetworkInterfacesGroupCommand(networkInterfacesGroup, atomCommand, true, selectionType, forceDirectoriesList).ConfigureAwait(true);
-            return result;
+            return await NetworkInterfacesGroupCommand(networkInterfacesGroup, atomCommand, true, selectionType, forceDirectoriesList).ConfigureAwait(true);
         }
         #endregion
 
@@ -308,8 +305,7 @@ namespace Pritarix.Standard.Atoms.Services
         public async static Task<bool> DirectoriesList(PC pc, SelectionType selectionType = SelectionType.None, bool forceDirectoriesList = false)
         {
             Func<Atom, bool, Task<bool>> atomCommand = (x, force) => { x.LastAtomCommandSent = AtomSocket.AtomCommand.DirectoriesList; return x.AtomSocket.GetDirectoriesList(force); };
-            var result = await NetworkInterfacesGroupCommand(pc.NetworkInterfacesGroup, atomCommand, true, selectionType, forceDirectoriesList).ConfigureAwait(true);
-            return result;
+            return await NetworkInterfacesGroupCommand(pc.NetworkInterfacesGroup, atomCommand, true, selectionType, forceDirectoriesList).ConfigureAwait(true);
         }
         #endregion
 
@@ -331,26 +327,22 @@ namespace Pritarix.Standard.Atoms.Services
         public async static Task<bool> FilesList(AtomsGroup atoms, SelectionType selectionType = SelectionType.None, bool forceFilesList = false, TimePeriodCollection timePeriodCollection = null)
         {
             Func<Atom, bool, TimePeriodCollection, Task<bool>> atomCommand = (x, force, timePeriod) => { x.LastAtomCommandSent = AtomSocket.AtomCommand.FilesList; return x.AtomSocket.GetFilesList(force, timePeriod); };
-            var result = await GroupCommand(atoms, atomCommand, true, selectionType, forceFilesList, timePeriodCollection).ConfigureAwait(true);
-            return result;
+            return await GroupCommand(atoms, atomCommand, true, selectionType, forceFilesList, timePeriodCollection).ConfigureAwait(true);
         }
         public async static Task<bool> FilesList(NetworkInterface networkInterface, SelectionType selectionType = SelectionType.None, bool forceFilesList = false, TimePeriodCollection timePeriodCollection = null)
         {
             Func<Atom, bool, TimePeriodCollection, Task<bool>> atomCommand = (x, force, timePeriod) => { x.LastAtomCommandSent = AtomSocket.AtomCommand.FilesList; return x.AtomSocket.GetFilesList(force, timePeriod); };
-            var result = await NetworkInterfaceCommand(networkInterface, atomCommand, true, selectionType, forceFilesList, timePeriodCollection).ConfigureAwait(true);
-            return result;
+            return await NetworkInterfaceCommand(networkInterface, atomCommand, true, selectionType, forceFilesList, timePeriodCollection).ConfigureAwait(true);
         }
         public async static Task<bool> FilesList(NetworkInterfacesGroup networkInterfacesGroup, SelectionType selectionType = SelectionType.None, bool forceFilesList = false, TimePeriodCollection timePeriodCollection = null)
         {
             Func<Atom, bool, TimePeriodCollection, Task<bool>> atomCommand = (x, force, timePeriod) => { x.LastAtomCommandSent = AtomSocket.AtomCommand.FilesList; return x.AtomSocket.GetFilesList(force, timePeriod); };
-            var result = await NetworkInterfacesGroupCommand(networkInterfacesGroup, atomCommand, true, selectionType, forceFilesList, timePeriodCollection).ConfigureAwait(true);
-            return result;
+            return await NetworkInterfacesGroupCommand(networkInterfacesGroup, atomCommand, true, selectionType, forceFilesList, timePeriodCollection).ConfigureAwait(true);
         }
         public async static Task<bool> FilesList(PC pc, SelectionType selectionType = SelectionType.None, bool forceFilesList = false, TimePeriodCollection timePeriodCollection = null)
         {
             Func<Atom, bool, TimePeriodCollection, Task<bool>> atomCommand = (x, force, timePeriod) => { x.LastAtomCommandSent = AtomSocket.AtomCommand.FilesList; return x.AtomSocket.GetFilesList(force, timePeriod); };
-            var result = await NetworkInterfacesGroupCommand(pc.NetworkInterfacesGroup, atomCommand, true, selectionType, forceFilesList, timePeriodCollection).ConfigureAwait(true);
-            return result;
+            return await NetworkInterfacesGroupCommand(pc.NetworkInterfacesGroup, atomCommand, true, selectionType, forceFilesList, timePeriodCollection).ConfigureAwait(true);
         }
 
         public async static Task<bool> DownloadFileData(Atom atom, AtomFile atomFile, SelectionType selectionType = SelectionType.None)

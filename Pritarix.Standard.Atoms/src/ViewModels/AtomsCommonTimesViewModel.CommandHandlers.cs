@@ -655,8 +655,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
       }
 
       var selectionType = BaseAtomObject.SelectionType.None;
-      var result = await AtomsCommand.DownloadFilesData(atom,  selectionType, range);
-      return result;
+      return await AtomsCommand.DownloadFilesData(atom,  selectionType, range);
     }
 
     public async Task<bool> DeleteSelectedDirectories(Atom atom)
@@ -671,8 +670,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
         return true;
       }
 
-      var result = await AtomsCommand.DeleteDirectories(atom, BaseAtomObject.SelectionType.None, range);
-      return result;
+      return await AtomsCommand.DeleteDirectories(atom, BaseAtomObject.SelectionType.None, range);
     }
 
 

@@ -803,9 +803,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
             BaseAtomObject.SelectionType.NetworkInterfaceGroups;
         }
 
-        bool mergeAll = await AtomsCommand.DeleteDirectories(NetworkInterfacesGroupNode, selectionType, timePeriodCollectionMarkers);
-
-        return mergeAll;
+        return await AtomsCommand.DeleteDirectories(NetworkInterfacesGroupNode, selectionType, timePeriodCollectionMarkers);
       }
       else if (NetworkInterfaceNode != null)
       {
@@ -818,8 +816,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
             BaseAtomObject.SelectionType.NetworkInterfaces;
         }
 
-        bool mergeAll = await AtomsCommand.DeleteDirectories(NetworkInterfaceNode, selectionType, timePeriodCollectionMarkers);
-        return mergeAll;
+        return await AtomsCommand.DeleteDirectories(NetworkInterfaceNode, selectionType, timePeriodCollectionMarkers);
       }
       else if (AtomsGroupNode != null)
       {
@@ -831,8 +828,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
             BaseAtomObject.SelectionType.AtomsGroups;
         }
 
-        bool mergeAll = await AtomsCommand.DeleteDirectories(AtomsGroupNode, selectionType, timePeriodCollectionMarkers);
-        return mergeAll;
+        return await AtomsCommand.DeleteDirectories(AtomsGroupNode, selectionType, timePeriodCollectionMarkers);
       }
       else if (AtomNode != null)
       {
@@ -843,8 +839,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
                         BaseAtomObject.SelectionType.Atoms;
         }
 
-        bool mergeAll = await AtomsCommand.DeleteDirectories(AtomNode, selectionType, timePeriodCollectionMarkers);
-        return mergeAll;
+        return await AtomsCommand.DeleteDirectories(AtomNode, selectionType, timePeriodCollectionMarkers);
       }
 
       return false;
