@@ -19,8 +19,7 @@ namespace Pritarix.AtomDownloader.Extensions {
 			}
 			// Source must be the full embedded resource name within this assembly; images embedded
 			// in other assemblies are not found this way.
-			var imageSource = ImageSource.FromResource(Source, typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-			return imageSource;
+			return ImageSource.FromResource(Source, typeof(ImageResourceExtension).GetTypeInfo().Assembly);
 		}
 	}
 }

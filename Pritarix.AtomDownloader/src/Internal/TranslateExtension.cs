@@ -16,8 +16,7 @@ namespace Pritarix.AtomDownloader.Internal {
 			if (Text == null) {
 				return null;
 			}
-			string text = AtomDownloaderCultures.Localize(Text, Text);
-			return (text);
+			return AtomDownloaderCultures.Localize(Text, Text);
 		}
 	}
 }
