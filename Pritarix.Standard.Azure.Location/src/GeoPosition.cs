@@ -54,9 +54,7 @@ namespace Pritarix.Standard.Azure.Location
                 return (0.0);
 
             // On transforme le résultat en unité par heure
-            double finalSpeed = (distance * 3600000) / totalMilliseconds;
-
-            return (finalSpeed);
+            return ((distance * 3600000) / totalMilliseconds);
         }
 
 

@@ -160,9 +160,7 @@ namespace Pritarix.Standard.Azure.Services
             }
             else
             {
-                var result = await this.AzureMobileServiceTable.LookupAsync(id);
-
-                return result;
+                return await this.AzureMobileServiceTable.LookupAsync(id);
             }
         }
 
@@ -221,13 +219,11 @@ namespace Pritarix.Standard.Azure.Services
                 if (OffLineSyncEnable)
                 {
                     await Sync();
-                    var azureListSync = await this.AzureMobileServiceSyncTable.ToEnumerableAsync();
-                    return azureListSync;
+                    return await this.AzureMobileServiceSyncTable.ToEnumerableAsync();
                 }
                 else
                 {
-                    var azureList = await this.AzureMobileServiceTable.ToEnumerableAsync();
-                    return azureList;
+                    return await this.AzureMobileServiceTable.ToEnumerableAsync();
                 }
             }
             catch (MobileServiceLocalStoreException)
@@ -355,13 +351,11 @@ namespace Pritarix.Standard.Azure.Services
                 if (OffLineSyncEnable)
                 {
                     await Sync();
-                    var azureListSync = await query.ToEnumerableAsync();
-                    return azureListSync;
+                    return await query.ToEnumerableAsync();
                 }
                 else
                 {
-                    var azureList = await query.ToEnumerableAsync();
-                    return azureList;
+                    return await query.ToEnumerableAsync();
                 }
             }
             catch (MobileServiceLocalStoreException)

@@ -56,14 +56,12 @@ namespace Pritarix.Standard.Azure.Services
 
         public async Task<T> ReadAsync(string id)
         {
-            var instance = await AzureMobileServiceTable.LookupAsync(id);
-            return instance;
+            return await AzureMobileServiceTable.LookupAsync(id);
         }
 
         public async Task<ICollection<T>> ReadAllAsync()
         {
-            var instances = await AzureMobileServiceTable.ToListAsync();
-            return instances;
+            return await AzureMobileServiceTable.ToListAsync();
         }
 
         public async Task DeleteAsync(T instance)

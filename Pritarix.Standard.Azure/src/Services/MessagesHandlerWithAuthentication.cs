@@ -91,8 +91,7 @@ namespace Pritarix.Standard.Azure.Services
             var clonedRequest = await CloneRequest(request);
             clonedRequest.Headers.Remove("X-ZUMO-AUTH");
             clonedRequest.Headers.Add("X-ZUMO-AUTH", client.CurrentUser.MobileServiceAuthenticationToken);
-            var response = await base.SendAsync(clonedRequest, cancellationToken);
-            return response;
+            return await base.SendAsync(clonedRequest, cancellationToken);
         }
 
         private async Task<bool> RefreshToken(IMobileServiceClient client)
@@ -102,9 +101,7 @@ namespace Pritarix.Standard.Azure.Services
 
             try
             {
-                var success = await AuthenticationService?.RefreshUser(client);
-
-                return success;
+                return await AuthenticationService?.RefreshUser(client);
             }
             catch (Exception)
             { }

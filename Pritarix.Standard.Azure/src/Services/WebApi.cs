@@ -21,8 +21,7 @@ namespace Pritarix.Standard.Azure.Services
 
         public async Task<string> CallStringApi(string url)
         {
-            var s = await GetHttpStringContent(url);
-            return s;
+            return await GetHttpStringContent(url);
         }
 
         public async Task<string> GetHttpStringContent(string url)
@@ -41,8 +40,7 @@ namespace Pritarix.Standard.Azure.Services
                     using (var response = await httpClient.SendAsync(request))
                     {
                         response.EnsureSuccessStatusCode();
-                        var responseString = await response.Content.ReadAsStringAsync();
-                        return responseString;
+                        return await response.Content.ReadAsStringAsync();
                     }
                 }
             }
@@ -69,8 +67,7 @@ namespace Pritarix.Standard.Azure.Services
                     {
                         httpResult.EnsureSuccessStatusCode();
                         string responseString = await httpResult.Content.ReadAsStringAsync();
-                        var returned = JsonConvert.DeserializeObject<R>(responseString);
-                        return returned;
+                        return JsonConvert.DeserializeObject<R>(responseString);
                     }
                 }
             }
@@ -83,8 +80,7 @@ namespace Pritarix.Standard.Azure.Services
 
         public async Task<R> GetHttpStringContent<R>(string url)
         {
-            var result = await GetHttpStringContent<R>(url, CancellationToken.None);
-            return result;
+            return await GetHttpStringContent<R>(url, CancellationToken.None);
         }
 
         public async Task<byte[]> GetHttpByteArrayContent(string url)
@@ -101,8 +97,7 @@ namespace Pritarix.Standard.Azure.Services
                 }
                 var response = await httpClient.SendAsync(request);
                 response.EnsureSuccessStatusCode();
-                var content = await response.Content.ReadAsByteArrayAsync();
-                return content;
+                return await response.Content.ReadAsByteArrayAsync();
             }
             catch (Exception exc)
             {
@@ -124,8 +119,7 @@ namespace Pritarix.Standard.Azure.Services
                 }
                 var response = await httpClient.SendAsync(request);
                 response.EnsureSuccessStatusCode();
-                var stream = await response.Content.ReadAsStreamAsync();
-                return stream;
+                return await response.Content.ReadAsStreamAsync();
             }
             catch (Exception exc)
             {
@@ -164,8 +158,7 @@ namespace Pritarix.Standard.Azure.Services
                         if (httpresult.IsSuccessStatusCode)
                         {
                             string responseString = await httpresult.Content.ReadAsStringAsync();
-                            var returned = JsonConvert.DeserializeObject<R>(responseString);
-                            return returned;
+                            return JsonConvert.DeserializeObject<R>(responseString);
                         }
                         else
                             return default(R);
@@ -196,8 +189,7 @@ namespace Pritarix.Standard.Azure.Services
                 if (httpresult.IsSuccessStatusCode)
                 {
                     string responseString = await httpresult.Content.ReadAsStringAsync();
-                    var returned = JsonConvert.DeserializeObject<R>(responseString);
-                    return returned;
+                    return JsonConvert.DeserializeObject<R>(responseString);
                 }
                 else
                     return default(R);
@@ -224,8 +216,7 @@ namespace Pritarix.Standard.Azure.Services
                 if (httpresult.IsSuccessStatusCode)
                 {
                     string responseString = await httpresult.Content.ReadAsStringAsync();
-                    var returned = JsonConvert.DeserializeObject<R>(responseString);
-                    return returned;
+                    return JsonConvert.DeserializeObject<R>(responseString);
                 }
                 else
                     return default(R);

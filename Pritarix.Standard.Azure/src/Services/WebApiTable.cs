@@ -214,8 +214,7 @@ namespace Pritarix.Standard.Azure.Services
             {
                 var result = await ReadAllAsyncAsIEnumerable();
                 var queryable = result.AsQueryable();
-                var returned = queryable.Count(predicate);
-                return returned;
+                return queryable.Count(predicate);
             }
             catch (Exception exc)
             {

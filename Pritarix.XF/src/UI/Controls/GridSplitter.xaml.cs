@@ -130,8 +130,7 @@ namespace Pritarix.XF.UI.Controls
         {
             get
             {
-                Grid gridSplitterControl = this.Content as Grid;
-                return gridSplitterControl;
+                return this.Content as Grid;
             }
         }
 

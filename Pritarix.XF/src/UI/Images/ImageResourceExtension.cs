@@ -17,9 +17,7 @@ namespace Pritarix.XF.UI.Images
                 return null;
             }
 
-            var imageSource = ImageSource.FromResource(Source, Assembly.GetCallingAssembly());
-
-            return imageSource;
+            return ImageSource.FromResource(Source, Assembly.GetCallingAssembly());
         }
     }
 }

@@ -23,9 +23,7 @@ namespace Pritarix.XF.UI.Styles
                 return null;
             }
 
-            var style = Application.Current.Resources.TryGetValue(type.FullName, out var value) ? value as Style : null;
-            
-            return style;
+            return Application.Current.Resources.TryGetValue(type.FullName, out var value) ? value as Style : null;
         }
     }
 }
