@@ -148,7 +148,7 @@ namespace Pritarix.AtomDownloader.Views
 
             helpExpander.SetValue(Expander.PrimaryViewProperty, helpStackLayout);
 
-            var helpTemplateLoader = new an { root = this };
+            var helpTemplateLoader = new HelpTemplateLoader { root = this };
             var helpTemplate       = new DataTemplate(helpTemplateLoader.LoadDataTemplate);
             helpTemplateLoader.parentValues = new object[] { helpTemplate, helpExpander, listViewHeaderStackLayout, atomsListView, grid, this };
             helpExpander.SetValue(Expander.SecondaryViewTemplateProperty, helpTemplate);
@@ -183,7 +183,7 @@ namespace Pritarix.AtomDownloader.Views
 
             acquisitionParametersExpander.SetValue(Expander.PrimaryViewProperty, acquisitionParametersStackLayout);
 
-            var acquisitionParametersTemplateLoader = new ao { root = this };
+            var acquisitionParametersTemplateLoader = new AcquisitionParametersTemplateLoader { root = this };
             var acquisitionParametersTemplate       = new DataTemplate(acquisitionParametersTemplateLoader.LoadDataTemplate);
             acquisitionParametersTemplateLoader.parentValues = new object[] { acquisitionParametersTemplate, acquisitionParametersExpander, listViewHeaderStackLayout, atomsListView, grid, this };
             acquisitionParametersExpander.SetValue(Expander.SecondaryViewTemplateProperty, acquisitionParametersTemplate);
@@ -191,7 +191,7 @@ namespace Pritarix.AtomDownloader.Views
 
             atomsListView.Header = listViewHeaderStackLayout;
 
-            var atomTemplateLoader = new ap { root = this };
+            var atomTemplateLoader = new AtomItemTemplateLoader { root = this };
             var atomTemplate       = new DataTemplate(atomTemplateLoader.LoadDataTemplate);
             atomTemplateLoader.parentValues = new object[] { atomTemplate, atomsListView, grid, this };
             atomsListView.ItemTemplate = atomTemplate;

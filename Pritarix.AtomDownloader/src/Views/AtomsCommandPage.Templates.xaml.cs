@@ -26,7 +26,7 @@ namespace Pritarix.AtomDownloader.Views
         private Button wifiConnectButton;
 
         /// <summary>Help expander content.</summary>
-        private sealed class an
+        private sealed class HelpTemplateLoader
         {
             internal AtomsCommandPage root;
             internal object[] parentValues;
@@ -34,7 +34,7 @@ namespace Pritarix.AtomDownloader.Views
         }
 
         /// <summary>Acquisition parameters expander content: pickers, status labels and commands.</summary>
-        private sealed class ao
+        private sealed class AcquisitionParametersTemplateLoader
         {
             internal AtomsCommandPage root;
             internal object[] parentValues;
@@ -42,7 +42,7 @@ namespace Pritarix.AtomDownloader.Views
         }
 
         /// <summary>One atom of the list.</summary>
-        private sealed class ap
+        private sealed class AtomItemTemplateLoader
         {
             internal AtomsCommandPage root;
             internal object[] parentValues;
