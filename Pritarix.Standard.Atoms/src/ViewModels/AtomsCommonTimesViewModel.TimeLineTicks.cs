@@ -22,9 +22,9 @@ namespace Pritarix.Standard.Atoms.ViewModels
 
             TimeSpan   dSpan;
             double     diff;       // in Days
-            DateTime   minsitepblDate;
-            DateTime   incrsitepblDate;
-            DateTime   nextsitepblDate;
+            DateTime   minTickDate;
+            DateTime   tickDate;
+            DateTime   nextTickDate;
 
             MajorTimeLineTicksCollection.Markers.Clear();
             MinorTimeLineTicksCollection.Markers.Clear();
@@ -71,40 +71,40 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 ScrollLeftFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageLeftToolTips, diffsSpec);
                 ScrollRightFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageRightToolTips, diffsSpec);
 
-                minsitepblDate = new DateTime(MinDate.Year, 1, 1, 0, 0, 0);
-                incrsitepblDate = minsitepblDate;
+                minTickDate = new DateTime(MinDate.Year, 1, 1, 0, 0, 0);
+                tickDate = minTickDate;
                 try
                 {
-                    while (incrsitepblDate <= MaxDate)
+                    while (tickDate <= MaxDate)
                     {
-                        nextsitepblDate = incrsitepblDate.AddYears(incres);
+                        nextTickDate = tickDate.AddYears(incres);
                         if (MajorTimeLineTicksCollection != null)
-                            MajorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("yyyy")));
-                        incrsitepblDate = nextsitepblDate;
+                            MajorTimeLineTicksCollection.AddMarker(new Marker(tickDate, nextTickDate, tickDate.ToString("yyyy")));
+                        tickDate = nextTickDate;
                     }
-                    nextsitepblDate = incrsitepblDate.AddYears(incres);
+                    nextTickDate = tickDate.AddYears(incres);
                     if (MajorTimeLineTicksCollection != null)
-                        MajorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("yyyy")));
+                        MajorTimeLineTicksCollection.AddMarker(new Marker(tickDate, nextTickDate, tickDate.ToString("yyyy")));
                 }
                 catch(ArgumentOutOfRangeException aoroex)
                 {
                     LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warning);
                 }
 
-                minsitepblDate = new DateTime(MinDate.Year, 1, 1, 0, 0, 0);
-                incrsitepblDate = minsitepblDate;
+                minTickDate = new DateTime(MinDate.Year, 1, 1, 0, 0, 0);
+                tickDate = minTickDate;
                 try
                 {
-                    while (incrsitepblDate <= MaxDate)
+                    while (tickDate <= MaxDate)
                     {
-                        nextsitepblDate = incrsitepblDate.AddMonths(incYr);
+                        nextTickDate = tickDate.AddMonths(incYr);
                         if (MinorTimeLineTicksCollection != null)
-                            MinorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("MMM")));
-                        incrsitepblDate = nextsitepblDate;
+                            MinorTimeLineTicksCollection.AddMarker(new Marker(tickDate, nextTickDate, tickDate.ToString("MMM")));
+                        tickDate = nextTickDate;
                     }
-                    nextsitepblDate = incrsitepblDate.AddMonths(incYr);
+                    nextTickDate = tickDate.AddMonths(incYr);
                     if (MinorTimeLineTicksCollection != null)
-                        MinorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("MMM")));
+                        MinorTimeLineTicksCollection.AddMarker(new Marker(tickDate, nextTickDate, tickDate.ToString("MMM")));
                 }
                 catch(ArgumentOutOfRangeException aoroex)
                 {
@@ -125,40 +125,40 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 ScrollLeftFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageLeftToolTips, diffsSpec);
                 ScrollRightFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageRightToolTips, diffsSpec);
 
-                minsitepblDate = new DateTime(MinDate.Year, 1, 1, 0, 0, 0);
-                incrsitepblDate = minsitepblDate;
+                minTickDate = new DateTime(MinDate.Year, 1, 1, 0, 0, 0);
+                tickDate = minTickDate;
                 try
                 {
-                    while (incrsitepblDate <= MaxDate)
+                    while (tickDate <= MaxDate)
                     {
-                        nextsitepblDate = incrsitepblDate.AddYears(1);
+                        nextTickDate = tickDate.AddYears(1);
                         if (MajorTimeLineTicksCollection != null)
-                            MajorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("yyyy")));
-                        incrsitepblDate = nextsitepblDate;
+                            MajorTimeLineTicksCollection.AddMarker(new Marker(tickDate, nextTickDate, tickDate.ToString("yyyy")));
+                        tickDate = nextTickDate;
                     }
-                    nextsitepblDate = incrsitepblDate.AddYears(1);
+                    nextTickDate = tickDate.AddYears(1);
                     if (MajorTimeLineTicksCollection != null)
-                        MajorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("yyyy")));
+                        MajorTimeLineTicksCollection.AddMarker(new Marker(tickDate, nextTickDate, tickDate.ToString("yyyy")));
                 }
                 catch(ArgumentOutOfRangeException aoroex)
                 {
                     LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warning);
                 }
 
-                minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, 1, 0, 0, 0);
-                incrsitepblDate = minsitepblDate;
+                minTickDate = new DateTime(MinDate.Year, MinDate.Month, 1, 0, 0, 0);
+                tickDate = minTickDate;
                 try
                 {
-                    while (incrsitepblDate <= MaxDate)
+                    while (tickDate <= MaxDate)
                     {
-                        nextsitepblDate = incrsitepblDate.AddMonths(1);
+                        nextTickDate = tickDate.AddMonths(1);
                         if (MinorTimeLineTicksCollection != null)
-                            MinorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("MMM")));
-                        incrsitepblDate = nextsitepblDate;
+                            MinorTimeLineTicksCollection.AddMarker(new Marker(tickDate, nextTickDate, tickDate.ToString("MMM")));
+                        tickDate = nextTickDate;
                     }
-                    nextsitepblDate = incrsitepblDate.AddMonths(1);
+                    nextTickDate = tickDate.AddMonths(1);
                     if (MinorTimeLineTicksCollection != null)
-                        MinorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("MMM")));
+                        MinorTimeLineTicksCollection.AddMarker(new Marker(tickDate, nextTickDate, tickDate.ToString("MMM")));
                 }
                 catch(ArgumentOutOfRangeException aoroex)
                 {
@@ -180,40 +180,40 @@ namespace Pritarix.Standard.Atoms.ViewModels
 
                 SelectedTimeScale = TimeScale.Months;
 
-                minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, 1, 0, 0, 0);
-                incrsitepblDate = minsitepblDate;
+                minTickDate = new DateTime(MinDate.Year, MinDate.Month, 1, 0, 0, 0);
+                tickDate = minTickDate;
                 try
                 {
-                    while (incrsitepblDate <= MaxDate)
+                    while (tickDate <= MaxDate)
                     {
-                        nextsitepblDate = incrsitepblDate.AddMonths(1);
+                        nextTickDate = tickDate.AddMonths(1);
                         if (MajorTimeLineTicksCollection != null)
-                            MajorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("MMM")));
-                        incrsitepblDate = nextsitepblDate;
+                            MajorTimeLineTicksCollection.AddMarker(new Marker(tickDate, nextTickDate, tickDate.ToString("MMM")));
+                        tickDate = nextTickDate;
                     }
-                    nextsitepblDate = incrsitepblDate.AddMonths(1);
+                    nextTickDate = tickDate.AddMonths(1);
                     if (MajorTimeLineTicksCollection != null)
-                        MajorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("MMM")));
+                        MajorTimeLineTicksCollection.AddMarker(new Marker(tickDate, nextTickDate, tickDate.ToString("MMM")));
                 }
                 catch(ArgumentOutOfRangeException aoroex)
                 {
                     LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warning);
                 }
 
-                minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, 1, 0, 0, 0);
-                incrsitepblDate = minsitepblDate;
+                minTickDate = new DateTime(MinDate.Year, MinDate.Month, 1, 0, 0, 0);
+                tickDate = minTickDate;
                 try
                 {
-                    while (incrsitepblDate <= MaxDate)
+                    while (tickDate <= MaxDate)
                     {
-                        nextsitepblDate = incrsitepblDate.AddDays(7);
+                        nextTickDate = tickDate.AddDays(7);
                         if (MinorTimeLineTicksCollection != null)
-                            MinorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("dd")));
-                        incrsitepblDate = nextsitepblDate;
+                            MinorTimeLineTicksCollection.AddMarker(new Marker(tickDate, nextTickDate, tickDate.ToString("dd")));
+                        tickDate = nextTickDate;
                     }
-                    nextsitepblDate = incrsitepblDate.AddDays(7);
+                    nextTickDate = tickDate.AddDays(7);
                     if (MinorTimeLineTicksCollection != null)
-                        MinorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("dd")));
+                        MinorTimeLineTicksCollection.AddMarker(new Marker(tickDate, nextTickDate, tickDate.ToString("dd")));
                 }
                 catch(ArgumentOutOfRangeException aoroex)
                 {
@@ -234,40 +234,40 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 ScrollRightFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageRightToolTips, diffsSpec);
 
                 SelectedTimeScale = TimeScale.Months;
-                minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, 1, 0, 0, 0);
-                incrsitepblDate = minsitepblDate;
+                minTickDate = new DateTime(MinDate.Year, MinDate.Month, 1, 0, 0, 0);
+                tickDate = minTickDate;
                 try
                 {
-                    while (incrsitepblDate <= MaxDate)
+                    while (tickDate <= MaxDate)
                     {
-                        nextsitepblDate = incrsitepblDate.AddMonths(1);
+                        nextTickDate = tickDate.AddMonths(1);
                         if (MajorTimeLineTicksCollection != null)
-                            MajorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("MMM")));
-                        incrsitepblDate = nextsitepblDate;
+                            MajorTimeLineTicksCollection.AddMarker(new Marker(tickDate, nextTickDate, tickDate.ToString("MMM")));
+                        tickDate = nextTickDate;
                     }
-                    nextsitepblDate = incrsitepblDate.AddMonths(1);
+                    nextTickDate = tickDate.AddMonths(1);
                     if (MajorTimeLineTicksCollection != null)
-                        MajorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("MMM")));
+                        MajorTimeLineTicksCollection.AddMarker(new Marker(tickDate, nextTickDate, tickDate.ToString("MMM")));
                 }
                 catch(ArgumentOutOfRangeException aoroex)
                 {
                     LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warning);
                 }
 
-                minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, 0, 0, 0);
-                incrsitepblDate = minsitepblDate;
+                minTickDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, 0, 0, 0);
+                tickDate = minTickDate;
                 try
                 {
-                    while (incrsitepblDate <= MaxDate)
+                    while (tickDate <= MaxDate)
                     {
-                        nextsitepblDate = incrsitepblDate.AddDays(1);
+                        nextTickDate = tickDate.AddDays(1);
                         if (MinorTimeLineTicksCollection != null)
-                            MinorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("dd")));
-                        incrsitepblDate = nextsitepblDate;
+                            MinorTimeLineTicksCollection.AddMarker(new Marker(tickDate, nextTickDate, tickDate.ToString("dd")));
+                        tickDate = nextTickDate;
                     }
-                    nextsitepblDate = incrsitepblDate.AddDays(1);
+                    nextTickDate = tickDate.AddDays(1);
                     if (MinorTimeLineTicksCollection != null)
-                        MinorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("dd")));
+                        MinorTimeLineTicksCollection.AddMarker(new Marker(tickDate, nextTickDate, tickDate.ToString("dd")));
                 }
                 catch(ArgumentOutOfRangeException aoroex)
                 {
@@ -288,40 +288,40 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 ScrollRightFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageRightToolTips, diffsSpec);
 
                 SelectedTimeScale = TimeScale.DaysOfMonths;
-                minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, 0, 0, 0);
-                incrsitepblDate = minsitepblDate;
+                minTickDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, 0, 0, 0);
+                tickDate = minTickDate;
                 try
                 {
-                    while (incrsitepblDate <= MaxDate)
+                    while (tickDate <= MaxDate)
                     {
-                        nextsitepblDate = incrsitepblDate.AddDays(1);
+                        nextTickDate = tickDate.AddDays(1);
                         if (MajorTimeLineTicksCollection != null)
-                            MajorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("dd")));
-                        incrsitepblDate = nextsitepblDate;
+                            MajorTimeLineTicksCollection.AddMarker(new Marker(tickDate, nextTickDate, tickDate.ToString("dd")));
+                        tickDate = nextTickDate;
                     }
-                    nextsitepblDate = incrsitepblDate.AddDays(1);
+                    nextTickDate = tickDate.AddDays(1);
                     if (MajorTimeLineTicksCollection != null)
-                        MajorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("dd")));
+                        MajorTimeLineTicksCollection.AddMarker(new Marker(tickDate, nextTickDate, tickDate.ToString("dd")));
                 }
                 catch(ArgumentOutOfRangeException aoroex)
                 {
                     LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warning);
                 }
 
-                minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, 0, 0, 0);
-                incrsitepblDate = minsitepblDate;
+                minTickDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, 0, 0, 0);
+                tickDate = minTickDate;
                 try
                 {
-                    while (incrsitepblDate <= MaxDate)
+                    while (tickDate <= MaxDate)
                     {
-                        nextsitepblDate = incrsitepblDate.AddHours(4);
+                        nextTickDate = tickDate.AddHours(4);
                         if (MinorTimeLineTicksCollection != null)
-                            MinorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("HH")));
-                        incrsitepblDate = nextsitepblDate;
+                            MinorTimeLineTicksCollection.AddMarker(new Marker(tickDate, nextTickDate, tickDate.ToString("HH")));
+                        tickDate = nextTickDate;
                     }
-                    nextsitepblDate = incrsitepblDate.AddHours(4);
+                    nextTickDate = tickDate.AddHours(4);
                     if (MinorTimeLineTicksCollection != null)
-                        MinorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("HH")));
+                        MinorTimeLineTicksCollection.AddMarker(new Marker(tickDate, nextTickDate, tickDate.ToString("HH")));
                 }
                 catch(ArgumentOutOfRangeException aoroex)
                 {
@@ -342,40 +342,40 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 ScrollRightFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageRightToolTips, diffsSpec);
 
                 SelectedTimeScale = TimeScale.DaysOfMonths;
-                minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, 0, 0, 0);
-                incrsitepblDate = minsitepblDate;
+                minTickDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, 0, 0, 0);
+                tickDate = minTickDate;
                 try
                 {
-                    while (incrsitepblDate <= MaxDate)
+                    while (tickDate <= MaxDate)
                     {
-                        nextsitepblDate = incrsitepblDate.AddDays(1);
+                        nextTickDate = tickDate.AddDays(1);
                         if (MajorTimeLineTicksCollection != null)
-                            MajorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("dd")));
-                        incrsitepblDate = nextsitepblDate;
+                            MajorTimeLineTicksCollection.AddMarker(new Marker(tickDate, nextTickDate, tickDate.ToString("dd")));
+                        tickDate = nextTickDate;
                     }
-                    nextsitepblDate = incrsitepblDate.AddDays(1);
+                    nextTickDate = tickDate.AddDays(1);
                     if (MajorTimeLineTicksCollection != null)
-                        MajorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("dd")));
+                        MajorTimeLineTicksCollection.AddMarker(new Marker(tickDate, nextTickDate, tickDate.ToString("dd")));
                 }
                 catch(ArgumentOutOfRangeException aoroex)
                 {
                     LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warning);
                 }
 
-                minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, MinDate.Hour, 0, 0);
-                incrsitepblDate = minsitepblDate;
+                minTickDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, MinDate.Hour, 0, 0);
+                tickDate = minTickDate;
                 try
                 {
-                    while (incrsitepblDate <= MaxDate)
+                    while (tickDate <= MaxDate)
                     {
-                        nextsitepblDate = incrsitepblDate.AddHours(1);
+                        nextTickDate = tickDate.AddHours(1);
                         if (MinorTimeLineTicksCollection != null)
-                            MinorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("HH")));
-                        incrsitepblDate = nextsitepblDate;
+                            MinorTimeLineTicksCollection.AddMarker(new Marker(tickDate, nextTickDate, tickDate.ToString("HH")));
+                        tickDate = nextTickDate;
                     }
-                    nextsitepblDate = incrsitepblDate.AddHours(1);
+                    nextTickDate = tickDate.AddHours(1);
                     if (MinorTimeLineTicksCollection != null)
-                        MinorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("HH")));
+                        MinorTimeLineTicksCollection.AddMarker(new Marker(tickDate, nextTickDate, tickDate.ToString("HH")));
                 }
                 catch(ArgumentOutOfRangeException aoroex)
                 {
@@ -396,40 +396,40 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 ScrollRightFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageRightToolTips, diffsSpec);
 
                 SelectedTimeScale = TimeScale.Hours;
-                minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, MinDate.Hour, 0, 0);
-                incrsitepblDate = minsitepblDate;
+                minTickDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, MinDate.Hour, 0, 0);
+                tickDate = minTickDate;
                 try
                 {
-                    while (incrsitepblDate <= MaxDate)
+                    while (tickDate <= MaxDate)
                     {
-                        nextsitepblDate = incrsitepblDate.AddHours(1);
+                        nextTickDate = tickDate.AddHours(1);
                         if (MajorTimeLineTicksCollection != null)
-                            MajorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("HH")));
-                        incrsitepblDate = nextsitepblDate;
+                            MajorTimeLineTicksCollection.AddMarker(new Marker(tickDate, nextTickDate, tickDate.ToString("HH")));
+                        tickDate = nextTickDate;
                     }
-                    nextsitepblDate = incrsitepblDate.AddHours(1);
+                    nextTickDate = tickDate.AddHours(1);
                     if (MajorTimeLineTicksCollection != null)
-                        MajorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("HH")));
+                        MajorTimeLineTicksCollection.AddMarker(new Marker(tickDate, nextTickDate, tickDate.ToString("HH")));
                 }
                 catch(ArgumentOutOfRangeException aoroex)
                 {
                     LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warning);
                 }
 
-                minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, MinDate.Hour, 0, 0);
-                incrsitepblDate = minsitepblDate;
+                minTickDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, MinDate.Hour, 0, 0);
+                tickDate = minTickDate;
                 try
                 {
-                    while (incrsitepblDate <= MaxDate)
+                    while (tickDate <= MaxDate)
                     {
-                        nextsitepblDate = incrsitepblDate.AddMinutes(15);
+                        nextTickDate = tickDate.AddMinutes(15);
                         if (MinorTimeLineTicksCollection != null)
-                            MinorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("mm")));
-                        incrsitepblDate = nextsitepblDate;
+                            MinorTimeLineTicksCollection.AddMarker(new Marker(tickDate, nextTickDate, tickDate.ToString("mm")));
+                        tickDate = nextTickDate;
                     }
-                    nextsitepblDate = incrsitepblDate.AddMinutes(15);
+                    nextTickDate = tickDate.AddMinutes(15);
                     if (MinorTimeLineTicksCollection != null)
-                        MinorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("mm")));
+                        MinorTimeLineTicksCollection.AddMarker(new Marker(tickDate, nextTickDate, tickDate.ToString("mm")));
                 }
                 catch(ArgumentOutOfRangeException aoroex)
                 {
@@ -450,40 +450,40 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 ScrollRightFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageRightToolTips, diffsSpec);
 
                 SelectedTimeScale = TimeScale.Hours;
-                minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, MinDate.Hour, 0, 0);
-                incrsitepblDate = minsitepblDate;
+                minTickDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, MinDate.Hour, 0, 0);
+                tickDate = minTickDate;
                 try
                 {
-                    while (incrsitepblDate <= MaxDate)
+                    while (tickDate <= MaxDate)
                     {
-                        nextsitepblDate = incrsitepblDate.AddHours(1);
+                        nextTickDate = tickDate.AddHours(1);
                         if (MajorTimeLineTicksCollection != null)
-                            MajorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("HH")));
-                        incrsitepblDate = nextsitepblDate;
+                            MajorTimeLineTicksCollection.AddMarker(new Marker(tickDate, nextTickDate, tickDate.ToString("HH")));
+                        tickDate = nextTickDate;
                     }
-                    nextsitepblDate = incrsitepblDate.AddHours(1);
+                    nextTickDate = tickDate.AddHours(1);
                     if (MajorTimeLineTicksCollection != null)
-                        MajorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("HH")));
+                        MajorTimeLineTicksCollection.AddMarker(new Marker(tickDate, nextTickDate, tickDate.ToString("HH")));
                 }
                 catch(ArgumentOutOfRangeException aoroex)
                 {
                     LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warning);
                 }
 
-                minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, MinDate.Hour, MinDate.Minute, 0);
-                incrsitepblDate = minsitepblDate;
+                minTickDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, MinDate.Hour, MinDate.Minute, 0);
+                tickDate = minTickDate;
                 try
                 {
-                    while (incrsitepblDate <= MaxDate)
+                    while (tickDate <= MaxDate)
                     {
-                        nextsitepblDate = incrsitepblDate.AddMinutes(1);
+                        nextTickDate = tickDate.AddMinutes(1);
                         if (MinorTimeLineTicksCollection != null)
-                            MinorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("mm")));
-                        incrsitepblDate = nextsitepblDate;
+                            MinorTimeLineTicksCollection.AddMarker(new Marker(tickDate, nextTickDate, tickDate.ToString("mm")));
+                        tickDate = nextTickDate;
                     }
-                    nextsitepblDate = incrsitepblDate.AddMinutes(1);
+                    nextTickDate = tickDate.AddMinutes(1);
                     if (MinorTimeLineTicksCollection != null)
-                        MinorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("mm")));
+                        MinorTimeLineTicksCollection.AddMarker(new Marker(tickDate, nextTickDate, tickDate.ToString("mm")));
                 }
                 catch(ArgumentOutOfRangeException aoroex)
                 {
@@ -505,40 +505,40 @@ namespace Pritarix.Standard.Atoms.ViewModels
 
                 SelectedTimeScale = TimeScale.Minutes;
 
-                minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, MinDate.Hour, MinDate.Minute, 0);
-                incrsitepblDate = minsitepblDate;
+                minTickDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, MinDate.Hour, MinDate.Minute, 0);
+                tickDate = minTickDate;
                 try
                 {
-                    while (incrsitepblDate <= MaxDate)
+                    while (tickDate <= MaxDate)
                     {
-                        nextsitepblDate = incrsitepblDate.AddMinutes(1);
+                        nextTickDate = tickDate.AddMinutes(1);
                         if (MajorTimeLineTicksCollection != null)
-                            MajorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("mm")));
-                        incrsitepblDate = nextsitepblDate;
+                            MajorTimeLineTicksCollection.AddMarker(new Marker(tickDate, nextTickDate, tickDate.ToString("mm")));
+                        tickDate = nextTickDate;
                     }
-                    nextsitepblDate = incrsitepblDate.AddMinutes(1);
+                    nextTickDate = tickDate.AddMinutes(1);
                     if (MajorTimeLineTicksCollection != null)
-                        MajorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("mm")));
+                        MajorTimeLineTicksCollection.AddMarker(new Marker(tickDate, nextTickDate, tickDate.ToString("mm")));
                 }
                 catch(ArgumentOutOfRangeException aoroex)
                 {
                     LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warning);
                 }
 
-                minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, MinDate.Hour, MinDate.Minute, 0);
-                incrsitepblDate = minsitepblDate;
+                minTickDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, MinDate.Hour, MinDate.Minute, 0);
+                tickDate = minTickDate;
                 try
                 {
-                    while (incrsitepblDate <= MaxDate)
+                    while (tickDate <= MaxDate)
                     {
-                        nextsitepblDate = incrsitepblDate.AddSeconds(15);
+                        nextTickDate = tickDate.AddSeconds(15);
                         if (MinorTimeLineTicksCollection != null)
-                            MinorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("ss")));
-                        incrsitepblDate = nextsitepblDate;
+                            MinorTimeLineTicksCollection.AddMarker(new Marker(tickDate, nextTickDate, tickDate.ToString("ss")));
+                        tickDate = nextTickDate;
                     }
-                    nextsitepblDate = incrsitepblDate.AddSeconds(15);
+                    nextTickDate = tickDate.AddSeconds(15);
                     if (MinorTimeLineTicksCollection != null)
-                        MinorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("ss")));
+                        MinorTimeLineTicksCollection.AddMarker(new Marker(tickDate, nextTickDate, tickDate.ToString("ss")));
                 }
                 catch(ArgumentOutOfRangeException aoroex)
                 {
@@ -568,40 +568,40 @@ namespace Pritarix.Standard.Atoms.ViewModels
 
                 SelectedTimeScale = TimeScale.Minutes;
 
-                minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, MinDate.Hour, MinDate.Minute, 0);
-                incrsitepblDate = minsitepblDate;
+                minTickDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, MinDate.Hour, MinDate.Minute, 0);
+                tickDate = minTickDate;
                 try
                 {
-                    while (incrsitepblDate <= MaxDate)
+                    while (tickDate <= MaxDate)
                     {
-                        nextsitepblDate = incrsitepblDate.AddMinutes(1);
+                        nextTickDate = tickDate.AddMinutes(1);
                         if (MajorTimeLineTicksCollection != null)
-                            MajorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("mm")));
-                        incrsitepblDate = nextsitepblDate;
+                            MajorTimeLineTicksCollection.AddMarker(new Marker(tickDate, nextTickDate, tickDate.ToString("mm")));
+                        tickDate = nextTickDate;
                     }
-                    nextsitepblDate = incrsitepblDate.AddMinutes(1);
+                    nextTickDate = tickDate.AddMinutes(1);
                     if (MajorTimeLineTicksCollection != null)
-                        MajorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("mm")));
+                        MajorTimeLineTicksCollection.AddMarker(new Marker(tickDate, nextTickDate, tickDate.ToString("mm")));
                 }
                 catch(ArgumentOutOfRangeException aoroex)
                 {
                     LogManager.WriteAll(aoroex.Message, aoroex.StackTrace, LogMessageType.Warning);
                 }
 
-                minsitepblDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, MinDate.Hour, MinDate.Minute, 0);
-                incrsitepblDate = minsitepblDate;
+                minTickDate = new DateTime(MinDate.Year, MinDate.Month, MinDate.Day, MinDate.Hour, MinDate.Minute, 0);
+                tickDate = minTickDate;
                 try
                 {
-                    while (incrsitepblDate <= MaxDate)
+                    while (tickDate <= MaxDate)
                     {
-                        nextsitepblDate = incrsitepblDate.AddSeconds(1);
+                        nextTickDate = tickDate.AddSeconds(1);
                         if (MinorTimeLineTicksCollection != null)
-                            MinorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("ss")));
-                        incrsitepblDate = nextsitepblDate;
+                            MinorTimeLineTicksCollection.AddMarker(new Marker(tickDate, nextTickDate, tickDate.ToString("ss")));
+                        tickDate = nextTickDate;
                     }
-                    nextsitepblDate = incrsitepblDate.AddSeconds(1);
+                    nextTickDate = tickDate.AddSeconds(1);
                     if (MinorTimeLineTicksCollection != null)
-                        MinorTimeLineTicksCollection.AddMarker(new Marker(incrsitepblDate, nextsitepblDate, incrsitepblDate.ToString("ss")));
+                        MinorTimeLineTicksCollection.AddMarker(new Marker(tickDate, nextTickDate, tickDate.ToString("ss")));
                 }
                 catch(ArgumentOutOfRangeException aoroex)
                 {
