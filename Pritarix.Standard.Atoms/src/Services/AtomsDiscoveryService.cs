@@ -239,8 +239,8 @@ namespace Pritarix.Standard.Atoms.Services
     {
       if (!IPAddress.TryParse(NetworkInterface.AdapterIP, out IPAddress pcAddress))
       {
-        string ez = "Specified network interface IP address is not valid for initiating a WiFi Module Reset command. Please enter correct PC or Tablet IP address for network adapter with IP " + NetworkInterface.AdapterIP + ".";
-        LogManager.WriteAll(ez, "", LogMessageType.Error);
+        string error = "Specified network interface IP address is not valid for initiating a WiFi Module Reset command. Please enter correct PC or Tablet IP address for network adapter with IP " + NetworkInterface.AdapterIP + ".";
+        LogManager.WriteAll(error, "", LogMessageType.Error);
         return;
       }
 
@@ -270,8 +270,8 @@ namespace Pritarix.Standard.Atoms.Services
         byte[] commandPacket = StringExtensions.StringToBytes(commandString);
         if (commandPacket == null)
         {
-          string ez = "Could not prepare Reset WiFi command";
-          LogManager.WriteAll(ez, "", LogMessageType.Error);
+          string error = "Could not prepare Reset WiFi command";
+          LogManager.WriteAll(error, "", LogMessageType.Error);
           return;
         }
 
@@ -366,9 +366,9 @@ namespace Pritarix.Standard.Atoms.Services
       byte[] commandPacket = StringExtensions.StringToBytes(commandString);
       if (commandPacket == null)
       {
-        string ez = "Could not prepare Atom box discovery command";
-        LogManager.WriteAll(ez, "", LogMessageType.Error);
-        Trace.WriteLine("DiscoverySenderThread() exited on network adapter with IP " + NetworkInterface?.AdapterIP + " because " + ez);
+        string error = "Could not prepare Atom box discovery command";
+        LogManager.WriteAll(error, "", LogMessageType.Error);
+        Trace.WriteLine("DiscoverySenderThread() exited on network adapter with IP " + NetworkInterface?.AdapterIP + " because " + error);
         return false;
       }
 
