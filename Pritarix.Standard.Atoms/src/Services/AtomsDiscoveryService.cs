@@ -408,7 +408,7 @@ namespace Pritarix.Standard.Atoms.Services
                   continue;
                 }
 
-                int atomIpHash = 0;
+                int bytesSent = 0;
                 IPEndPoint atomEndPoint = new IPEndPoint(ip, AtomNetworkSettings.UdpRemotePort);
 
                 if (HostUdpClient != null)
@@ -417,7 +417,7 @@ namespace Pritarix.Standard.Atoms.Services
                   {
                     try
                     {
-                      atomIpHash = await ((UdpClient)HostUdpClient).SendAsync(commandPacket, commandPacket.Length, atomEndPoint);
+                      bytesSent = await ((UdpClient)HostUdpClient).SendAsync(commandPacket, commandPacket.Length, atomEndPoint);
                     }
                     catch (SocketException ex)
                     {
@@ -476,7 +476,7 @@ namespace Pritarix.Standard.Atoms.Services
 
                 atom.DiscoveryCommandCount++;
                 IPEndPoint atomEndPoint = new IPEndPoint(atomAddress, AtomNetworkSettings.UdpRemotePort);
-                int atomIpHash = 0;
+                int bytesSent = 0;
 
                 if (HostUdpClient != null)
                 {
@@ -484,7 +484,7 @@ namespace Pritarix.Standard.Atoms.Services
                   {
                     try
                     {
-                      atomIpHash = await ((UdpClient)HostUdpClient).SendAsync(commandPacket, commandPacket.Length, atomEndPoint);
+                      bytesSent = await ((UdpClient)HostUdpClient).SendAsync(commandPacket, commandPacket.Length, atomEndPoint);
                     }
                     catch (SocketException ex)
                     {
@@ -548,7 +548,7 @@ namespace Pritarix.Standard.Atoms.Services
                   continue;
                 }
 
-                int atomIpHash = 0;
+                int bytesSent = 0;
                 IPEndPoint unicastEndPoint = new IPEndPoint(unicastAddress, AtomNetworkSettings.UdpRemotePort);
                 if (HostUdpClient != null)
                 {
@@ -556,7 +556,7 @@ namespace Pritarix.Standard.Atoms.Services
                   {
                     try
                     {
-                      atomIpHash = await ((UdpClient)HostUdpClient).SendAsync(commandPacket, commandPacket.Length, unicastEndPoint);
+                      bytesSent = await ((UdpClient)HostUdpClient).SendAsync(commandPacket, commandPacket.Length, unicastEndPoint);
                     }
                     catch (SocketException ex)
                     {
