@@ -14,7 +14,7 @@ namespace Pritarix.AtomDownloader.Views
 
         void InitializeComponent()
         {
-            string Translate(string key) => (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            string Translate(string key) => (string)new TranslateExtension { Text = key }.ProvideValue(null);
 
             Thickness OnPlatformThickness(Thickness iOS, Thickness uwp, Thickness android)
             {

@@ -142,7 +142,7 @@ namespace Pritarix.AtomDownloader.Views
          wifiConnectButton = new Xamarin.Forms.Button();
          wifiConnectButton.Clicked += OnWifiConnect;
          wifiConnectButton.SetDynamicResource(VisualElement.StyleProperty, "buttonStyle");
-         string connectFormat = (string)((IMarkupExtension)new TranslateExtension { Text = "ConnectToSSID" }).ProvideValue(null);
+         string connectFormat = (string)new TranslateExtension { Text = "ConnectToSSID" }.ProvideValue(null);
          wifiConnectButton.SetBinding(Xamarin.Forms.Button.TextProperty, new Binding("AtomSSID", stringFormat: connectFormat, source: this));
          statusLayout.Children.Add(wifiConnectButton);
 

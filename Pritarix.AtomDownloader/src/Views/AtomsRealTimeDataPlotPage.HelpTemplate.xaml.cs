@@ -51,8 +51,7 @@ namespace Pritarix.AtomDownloader.Views {
             }
 
             private static string Translate(string key) {
-                var translate = new TranslateExtension { Text = key };
-                return ((IMarkupExtension)translate).ProvideValue(null) as string;
+                return new TranslateExtension { Text = key }.ProvideValue(null) as string;
             }
         }
     }

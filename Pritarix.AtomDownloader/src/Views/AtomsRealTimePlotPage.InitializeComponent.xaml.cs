@@ -136,7 +136,7 @@ namespace Pritarix.AtomDownloader.Views
             wifiConnectButton = new Button();
             wifiConnectButton.Clicked += OnWifiConnect;
             wifiConnectButton.Style = (Style)Application.Current.Resources["buttonStyle"];
-            string connectFormat = (string)((IMarkupExtension)new TranslateExtension { Text = "ConnectToSSID" }).ProvideValue(null);
+            string connectFormat = (string)new TranslateExtension { Text = "ConnectToSSID" }.ProvideValue(null);
             wifiConnectButton.SetBinding(Button.TextProperty, new Binding("AtomSSID", stringFormat: connectFormat, source: atomsPage));
             statusLayout.Children.Add(wifiConnectButton);
 

@@ -14,7 +14,7 @@ namespace Pritarix.AtomDownloader.Views
 
         private object LoadDataTemplate(DownloadSetupPage root)
         {
-            string Translate(string key) => (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            string Translate(string key) => (string)new TranslateExtension { Text = key }.ProvideValue(null);
 
             var expander = new StackLayout
             {

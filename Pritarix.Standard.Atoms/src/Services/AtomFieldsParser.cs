@@ -310,7 +310,7 @@ namespace Pritarix.Standard.Atoms.Services
 
             int month = atomPacket[monthIndex++];
             int day  = atomPacket[monthIndex++];
-            int year = (int)2000 + atomPacket[monthIndex++];
+            int year = 2000 + atomPacket[monthIndex++];
             int hour = atomPacket[monthIndex++];
             int min = atomPacket[monthIndex++];
 

@@ -220,7 +220,7 @@ namespace Pritarix.Standard.Atoms.Services
 
             if (this.HostUdpClient != null)
             {
-              ((UdpClient)this.HostUdpClient).MulticastLoopback = false;
+              this.HostUdpClient.MulticastLoopback = false;
             }
             tasks = new Task<bool>[2];
             tasks[tasksIndex++] = Task.Run(() => this.DiscoveryReceiverThread());
@@ -394,7 +394,7 @@ namespace Pritarix.Standard.Atoms.Services
           if (NetworkInterface.IsCommandInProgress && NetworkInterface.TotalAtoms > 0)
           {
             // send unicast to the known atoms. This is required because broadcasts are unreliable.
-            ((UdpClient)HostUdpClient).EnableBroadcast = false;
+            HostUdpClient.EnableBroadcast = false;
 
             if (!AtomsDiscoveryService.AllowNullAtomSerialNumber)
             {
@@ -417,7 +417,7 @@ namespace Pritarix.Standard.Atoms.Services
                   {
                     try
                     {
-                      bytesSent = await ((UdpClient)HostUdpClient).SendAsync(commandPacket, commandPacket.Length, atomEndPoint);
+                      bytesSent = await HostUdpClient.SendAsync(commandPacket, commandPacket.Length, atomEndPoint);
                     }
                     catch (SocketException ex)
                     {
@@ -484,7 +484,7 @@ namespace Pritarix.Standard.Atoms.Services
                   {
                     try
                     {
-                      bytesSent = await ((UdpClient)HostUdpClient).SendAsync(commandPacket, commandPacket.Length, atomEndPoint);
+                      bytesSent = await HostUdpClient.SendAsync(commandPacket, commandPacket.Length, atomEndPoint);
                     }
                     catch (SocketException ex)
                     {
@@ -556,7 +556,7 @@ namespace Pritarix.Standard.Atoms.Services
                   {
                     try
                     {
-                      bytesSent = await ((UdpClient)HostUdpClient).SendAsync(commandPacket, commandPacket.Length, unicastEndPoint);
+                      bytesSent = await HostUdpClient.SendAsync(commandPacket, commandPacket.Length, unicastEndPoint);
                     }
                     catch (SocketException ex)
                     {
@@ -597,8 +597,8 @@ namespace Pritarix.Standard.Atoms.Services
           }
           else
           {
-            ((UdpClient)HostUdpClient).EnableBroadcast = true;
-            int length = await ((UdpClient)HostUdpClient).SendAsync(commandPacket, commandPacket.Length, endPoint);
+            HostUdpClient.EnableBroadcast = true;
+            int length = await HostUdpClient.SendAsync(commandPacket, commandPacket.Length, endPoint);
             if (NetworkInterface?.IsActive != true)
             {
               break;
@@ -769,7 +769,7 @@ namespace Pritarix.Standard.Atoms.Services
       this._discoveryReceiverThreadExitEvent?.Reset();
 
       // getting listening port
-      IPEndPoint localEndPoint = ((UdpClient)HostUdpClient)?.Client?.LocalEndPoint as IPEndPoint;
+      IPEndPoint localEndPoint = HostUdpClient?.Client?.LocalEndPoint as IPEndPoint;
       HostIP = localEndPoint?.Address?.ToString();
       LogManager.WriteAll("Started discovery receiver thread on network adapter with IP " + HostIP);
       Trace.WriteLine("Started discovery receiver thread on network adapter with IP " + HostIP);
@@ -780,7 +780,7 @@ namespace Pritarix.Standard.Atoms.Services
         {
           try
           {
-            UdpReceiveResult receivedResults = await ((UdpClient)HostUdpClient)?.ReceiveAsync();
+            UdpReceiveResult receivedResults = await HostUdpClient?.ReceiveAsync();
             if (NetworkInterface?.IsActive != true)
             {
               break;
@@ -938,7 +938,7 @@ namespace Pritarix.Standard.Atoms.Services
           LogManager.WriteAll("-------------Shutdown All Sockets on " + NetworkInterface?.AdapterIP + "-------------", "");
           string log = "Closing UDP socket on " + NetworkInterface?.AdapterIP;
           LogManager.WriteAll(log, "");
-          ((UdpClient)this.HostUdpClient)?.Client?.Close();
+          this.HostUdpClient?.Client?.Close();
         }
         catch (Exception e)
         {

@@ -67,7 +67,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 ScrollLeftSlowDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollLeftToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneMonth);
                 ScrollRightSlowDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollRightToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneMonth);
 
-                string diffsSpec = ((double)dSpan.TotalDays / 365).ToString("N1") + " " + Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksYears;
+                string diffsSpec = (dSpan.TotalDays / 365).ToString("N1") + " " + Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksYears;
                 ScrollLeftFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageLeftToolTips, diffsSpec);
                 ScrollRightFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageRightToolTips, diffsSpec);
 
@@ -121,7 +121,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 ScrollLeftSlowDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollLeftToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneMonth);
                 ScrollRightSlowDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollRightToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneMonth);
 
-                string diffsSpec = ((double)dSpan.TotalDays / 365).ToString("N1") + " " + Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksYears;
+                string diffsSpec = (dSpan.TotalDays / 365).ToString("N1") + " " + Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksYears;
                 ScrollLeftFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageLeftToolTips, diffsSpec);
                 ScrollRightFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageRightToolTips, diffsSpec);
 
@@ -174,7 +174,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 ScrollLeftSlowDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollLeftToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneDay);
                 ScrollRightSlowDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollRightToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneDay);
 
-                string diffsSpec = ((double)dSpan.TotalDays).ToString("N1") + " " + Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksDays;
+                string diffsSpec = dSpan.TotalDays.ToString("N1") + " " + Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksDays;
                 ScrollLeftFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageLeftToolTips, diffsSpec);
                 ScrollRightFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageRightToolTips, diffsSpec);
 
@@ -229,7 +229,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 ScrollLeftSlowDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollLeftToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneDay);
                 ScrollRightSlowDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollRightToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneDay);
 
-                string diffsSpec = ((double)dSpan.TotalDays).ToString("N1") + " " + Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksDays;
+                string diffsSpec = dSpan.TotalDays.ToString("N1") + " " + Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksDays;
                 ScrollLeftFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageLeftToolTips, diffsSpec);
                 ScrollRightFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageRightToolTips, diffsSpec);
 
@@ -283,7 +283,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 ScrollLeftSlowDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollLeftToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneHour);
                 ScrollRightSlowDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollRightToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneHour);
 
-                string diffsSpec = ((double)dSpan.TotalDays).ToString("N1") + " " + Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksDays;
+                string diffsSpec = dSpan.TotalDays.ToString("N1") + " " + Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksDays;
                 ScrollLeftFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageLeftToolTips, diffsSpec);
                 ScrollRightFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageRightToolTips, diffsSpec);
 
@@ -337,7 +337,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 ScrollLeftSlowDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollLeftToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneHour);
                 ScrollRightSlowDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollRightToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneHour);
 
-                string diffsSpec = ((double)dSpan.TotalDays).ToString("N1") + " " + Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksDays;
+                string diffsSpec = dSpan.TotalDays.ToString("N1") + " " + Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksDays;
                 ScrollLeftFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageLeftToolTips, diffsSpec);
                 ScrollRightFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageRightToolTips, diffsSpec);
 
@@ -391,7 +391,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 ScrollLeftSlowDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollLeftToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneMinute);
                 ScrollRightSlowDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollRightToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneMinute);
 
-                string diffsSpec = ((double)dSpan.TotalHours).ToString("N1") + " " + Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksHours;
+                string diffsSpec = dSpan.TotalHours.ToString("N1") + " " + Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksHours;
                 ScrollLeftFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageLeftToolTips, diffsSpec);
                 ScrollRightFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageRightToolTips, diffsSpec);
 
@@ -445,7 +445,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 ScrollLeftSlowDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollLeftToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneMinute);
                 ScrollRightSlowDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollRightToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneMinute);
 
-                string diffsSpec = ((double)dSpan.TotalHours).ToString("N1") + " " + Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksHours;
+                string diffsSpec = dSpan.TotalHours.ToString("N1") + " " + Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksHours;
                 ScrollLeftFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageLeftToolTips, diffsSpec);
                 ScrollRightFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageRightToolTips, diffsSpec);
 
@@ -499,7 +499,7 @@ namespace Pritarix.Standard.Atoms.ViewModels
                 ScrollLeftSlowDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollLeftToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneSecond);
                 ScrollRightSlowDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtontScrollRightToolTips, Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksOneSecond);
 
-                string diffsSpec = ((double)dSpan.TotalMinutes).ToString("N1") + " " + Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksMinutes;
+                string diffsSpec = dSpan.TotalMinutes.ToString("N1") + " " + Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksMinutes;
                 ScrollLeftFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageLeftToolTips, diffsSpec);
                 ScrollRightFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageRightToolTips, diffsSpec);
 
@@ -559,9 +559,9 @@ namespace Pritarix.Standard.Atoms.ViewModels
                     diffsSpec = "1 " + Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksHour;
                 else
                 if (dSpan.TotalSeconds < 60)
-                    diffsSpec = ((double)dSpan.TotalSeconds).ToString("N1") + " " + Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksSeconds;
+                    diffsSpec = dSpan.TotalSeconds.ToString("N1") + " " + Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksSeconds;
                 else
-                    diffsSpec = ((double)dSpan.TotalMinutes).ToString("N1") + " " + Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksMinutes;
+                    diffsSpec = dSpan.TotalMinutes.ToString("N1") + " " + Pritarix.Standard.Atoms.Properties.Resources.TimeLineTicksMinutes;
 
                 ScrollLeftFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageLeftToolTips, diffsSpec);
                 ScrollRightFastDate = string.Format(Pritarix.Standard.Atoms.Properties.Resources.TimeLineButtonPageRightToolTips, diffsSpec);

@@ -53,7 +53,7 @@ namespace Pritarix.Tests.Atoms
         public void SendDiscoveryReply(string deviceIP, byte[] reply)
         {
             using var device = new UdpClient(new IPEndPoint(IPAddress.Parse(deviceIP), 0));
-            device.Send(reply, reply.Length, (IPEndPoint)((UdpClient)Adapter.AtomsDiscoveryService.HostUdpClient).Client.LocalEndPoint);
+            device.Send(reply, reply.Length, (IPEndPoint)Adapter.AtomsDiscoveryService.HostUdpClient.Client.LocalEndPoint);
         }
 
         /// <summary>Discovers an Atom at deviceIP and connects it by TCP; returns the Atom and the device's socket.</summary>
