@@ -4,6 +4,7 @@
  * as long as the object and are not written to device preferences. Copy pulls every numeric and
  * flag option from another network settings object through the same setters.
  */
+using Pritarix.Standard.Atoms.Services;
 using Pritarix.Standard.Atoms.Settings;
 using Pritarix.Standard.Settings;
 
@@ -20,26 +21,26 @@ namespace Pritarix.AtomDownloader.Settings
         private bool _autoDiscoverAtomsOnStart = true;
         private bool _resetAtomsWifiModuleOnStart = false;
         private bool _resetAtomsWifiModuleOnExit = false;
-        private int _udpLocalPort = 5500;
-        private int _udpRemotePort = 5501;
-        private int _udpResetLocalPort = 5502;
-        private int _udpResetRemotePort = 5503;
-        private int _tcpLocalPort = 5510;
-        private int _tcpRemotePort = 5511;
+        private int _udpLocalPort = AtomNetworkConstants.UDP_PC_PORT;
+        private int _udpRemotePort = AtomNetworkConstants.UDP_ATOM_PORT;
+        private int _udpResetLocalPort = AtomNetworkConstants.UDP_RESET_PC_PORT;
+        private int _udpResetRemotePort = AtomNetworkConstants.UDP_RESET_ATOM_PORT;
+        private int _tcpLocalPort = AtomNetworkConstants.TCP_PC_PORT;
+        private int _tcpRemotePort = AtomNetworkConstants.TCP_ATOM_PORT;
         /// <summary>
         /// Has no initializer, so the receive timeout starts at 0 ms while the other timeouts have
         /// non-zero defaults.
         /// </summary>
         private int _tcpPacketReceiveTimeoutInMs;
-        private int _tcpPacketSendTimeoutInMs = 15000;
-        private int _tcpCommandResponseTimeoutInMs = 30000;
-        private int _tcpCommandResponseAdditionnalTimeoutPerPacketInMs = 100;
-        private int _tcpConnectionQueueLength = 48;
-        private int _broadcastDelayAfterUdpDiscoveryCommandInMs = 2000;
-        private int _unicastDelayAfterUdpDiscoveryCommandInMs = 1000;
-        private int _unicastDelayBetweenUdpDiscoveryCommandForExistingAtomsInMs = 2;
-        private int _unicastDelayBetweenUdpDiscoveryCommandForUnknownAtomsInMs = 10;
-        private int _maxAtomsPerGroup = 255;
+        private int _tcpPacketSendTimeoutInMs = AtomNetworkConstants.TCP_PACKET_SEND_TIMEOUT_IN_MS;
+        private int _tcpCommandResponseTimeoutInMs = AtomNetworkConstants.TCP_COMMAND_RESPONSE_TIMEOUT_IN_MS;
+        private int _tcpCommandResponseAdditionnalTimeoutPerPacketInMs = AtomNetworkConstants.TCP_COMMAND_RESPONSE_ADDITIONAL_TIMEOUT_PER_PACKET_IN_MS;
+        private int _tcpConnectionQueueLength = AtomNetworkConstants.TCP_CONNECTION_QUEUE_LENGTH;
+        private int _broadcastDelayAfterUdpDiscoveryCommandInMs = AtomNetworkConstants.BROADCAST_DELAY_AFTER_UDP_DISCOVERY_COMMAND_IN_MS;
+        private int _unicastDelayAfterUdpDiscoveryCommandInMs = AtomNetworkConstants.UNICAST_DELAY_AFTER_UDP_DISCOVERY_COMMAND_IN_MS;
+        private int _unicastDelayBetweenUdpDiscoveryCommandForExistingAtomsInMs = AtomNetworkConstants.UNICAST_DELAY_BETWEEN_UDP_DISCOVERY_COMMAND_FOR_EXISTING_ATOMS_IN_MS;
+        private int _unicastDelayBetweenUdpDiscoveryCommandForUnknownAtomsInMs = AtomNetworkConstants.UNICAST_DELAY_BETWEEN_UDP_DISCOVERY_COMMAND_FOR_UNKNOWN_ATOMS_IN_MS;
+        private int _maxAtomsPerGroup = AtomNetworkConstants.MAX_ATOMS_PER_GROUP;
 
         public NetworkInterfacesGroupSettings(bool upgrateSettings)
         {

@@ -414,7 +414,7 @@ namespace Pritarix.Standard.Atoms.Models
     /// </summary>
     /// <param name="localUdpPort">The local UDP port.</param>
     /// <param name="remoteUdpPort">The remote UDP port.</param>
-    public void CreateSimulator(int localUdpPort = 5501, int remoteUdpPort = 5500) {
+    public void CreateSimulator(int localUdpPort = Services.AtomNetworkConstants.UDP_ATOM_PORT, int remoteUdpPort = Services.AtomNetworkConstants.UDP_PC_PORT) {
       AtomSocket.CreateSimulatorDiscoveryReceiverThread(localUdpPort, remoteUdpPort);
     }
 

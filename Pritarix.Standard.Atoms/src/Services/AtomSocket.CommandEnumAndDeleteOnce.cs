@@ -122,7 +122,7 @@ namespace Pritarix.Standard.Atoms.Services
 
             this.LastSingleTCPCommandSent = AtomCommand.DeleteFile;
 
-            this.CommandResponseBuffer = new byte[1460];
+            this.CommandResponseBuffer = new byte[BufferSizes.TcpBufferSize];
             this.CommandResponseExpectedSize = 47u;
             this.CommandResponseReceivedSize = 0;
 
@@ -341,7 +341,7 @@ namespace Pritarix.Standard.Atoms.Services
 
             this.LastSingleTCPCommandSent = AtomCommand.DeleteDirectory;
 
-            this.CommandResponseBuffer = new byte[1460];
+            this.CommandResponseBuffer = new byte[BufferSizes.TcpBufferSize];
             this.CommandResponseExpectedSize = 47u;
             this.CommandResponseReceivedSize = 0;
 

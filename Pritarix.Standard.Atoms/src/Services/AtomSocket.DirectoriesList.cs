@@ -54,7 +54,7 @@ namespace Pritarix.Standard.Atoms.Services
             }
 
             CommandCompletedTask = new TaskCompletionSource<CommandResult>();
-            CommandResponseBuffer = new byte[1460];
+            CommandResponseBuffer = new byte[BufferSizes.TcpBufferSize];
             CommandResponseExpectedSize = commandResponseExpectedSize;
             LastSingleTCPCommandSent = atomCommand;
             CommandResponseReceivedSize = 0;
@@ -274,8 +274,8 @@ namespace Pritarix.Standard.Atoms.Services
             LastSingleTCPCommandSent = AtomCommand.DirectoriesList;
             PacketCommandIndex = 0;
             TotalExpectedPackets = 1;
-            CommandResponseBuffer = new byte[1460];
-            CommandResponseExpectedSize = 1460;
+            CommandResponseBuffer = new byte[BufferSizes.TcpBufferSize];
+            CommandResponseExpectedSize = BufferSizes.TcpBufferSize;
             PacketResponseIndex = 0;
             CommandResponseReceivedSize = 0;
 

@@ -40,8 +40,8 @@ namespace Pritarix.Standard.Atoms.Services
             PacketCommandIndex = 0;
             PacketResponseIndex = 0;
             TotalExpectedPackets = 1;
-            CommandResponseBuffer = new byte[1460]; //MTU = 1460, change this if the network MTU either MTU size changes
-            CommandResponseExpectedSize = 1460;
+            CommandResponseBuffer = new byte[BufferSizes.TcpBufferSize]; //MTU = 1460, change this if the network MTU either MTU size changes
+            CommandResponseExpectedSize = BufferSizes.TcpBufferSize;
             CommandResponseReceivedSize = 0;
 
             //Send the file list command to the Atom
@@ -233,8 +233,8 @@ namespace Pritarix.Standard.Atoms.Services
 
             PacketCommandIndex = 0;
             PacketResponseIndex = 0;
-            TotalExpectedPackets = (int)(CommandResponseExpectedSize / 1460);
-            if (CommandResponseExpectedSize % 1460 != 0)
+            TotalExpectedPackets = (int)(CommandResponseExpectedSize / BufferSizes.TcpBufferSize);
+            if (CommandResponseExpectedSize % BufferSizes.TcpBufferSize != 0)
                 TotalExpectedPackets++;
 
             //Send the file data command to the Atom

@@ -213,7 +213,7 @@ namespace Pritarix.Standard.Atoms.Services
         }
 
 
-        public async void CreateSimulatorTCPThread(IPAddress remoteIP, int remotePort = 5510)
+        public async void CreateSimulatorTCPThread(IPAddress remoteIP, int remotePort = AtomNetworkConstants.TCP_PC_PORT)
         {
             using (TcpClient client = new TcpClient())
             {
@@ -294,7 +294,7 @@ namespace Pritarix.Standard.Atoms.Services
                 timeoutInMs = AtomNetworkSettings.TcpCommandResponseTimeoutInMs;
 
             if (timeoutInMs < 0)
-                timeoutInMs = 30000;
+                timeoutInMs = AtomNetworkConstants.TCP_COMMAND_RESPONSE_TIMEOUT_IN_MS;
 
             var returnValue = ClientTCPSocket?.Send(packetBuffer, out string msgError, out string detailedMsg);
             Atom.IsConnected = ClientTCPSocket?.Connected == true;
@@ -309,7 +309,7 @@ namespace Pritarix.Standard.Atoms.Services
                 timeoutInMs = AtomNetworkSettings.TcpCommandResponseTimeoutInMs;
 
             if (timeoutInMs < 0)
-                timeoutInMs = 30000;
+                timeoutInMs = AtomNetworkConstants.TCP_COMMAND_RESPONSE_TIMEOUT_IN_MS;
 
 
             var buffer = stringBuffer.StringToBytes();

@@ -59,7 +59,7 @@ namespace Pritarix.Standard.Atoms.Services
                             if (!tcpThreadCreated)
                             {
                                 tcpThreadCreated = true;
-                                CreateSimulatorTCPThread(remoteEndPoint.Address, 5510);
+                                CreateSimulatorTCPThread(remoteEndPoint.Address, AtomNetworkConstants.TCP_PC_PORT);
                             }
                         }
                         catch (ArgumentNullException ex)

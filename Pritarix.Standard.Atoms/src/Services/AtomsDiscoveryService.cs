@@ -957,7 +957,7 @@ namespace Pritarix.Standard.Atoms.Services
               foreach (var waitHandle in _discoveryThreadsExitHandle)
               {
                 var waitHandles = new ManualResetEvent[] { waitHandle };
-                if (WaitHandle.WaitAny(waitHandles, 30000) == 258)
+                if (WaitHandle.WaitAny(waitHandles, 30000) == WaitHandle.WaitTimeout)
                 {
                   LogManager.WriteAll("Exiting UDP task on " + NetworkInterface?.AdapterIP + " Timed out", "", LogMessageType.Warning);
                   break;
