@@ -2,7 +2,8 @@
  * One stand-in Atom field recorder (the real device is not on these machines). It answers the PC's
  * UDP discovery from its own loopback address, then connects to the PC's TCP port and carries out
  * the PC's commands on its own state and data folder, one at a time, replying only where the
- * protocol asks for a reply. Protocol: shared/notes.md section 8, checked against 004's code.
+ * protocol asks for a reply. Protocol: as Pritarix.Standard.Atoms (AtomsDiscoveryService, AtomSocket,
+ * AtomFieldsParser) sends and reads it.
  */
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,7 @@
 /*
- * Added: the named fields and the template loaders that AtomsCommandPage's InitializeComponent piece
+ * The named fields and the template loaders that AtomsCommandPage's InitializeComponent piece
  * uses. The help and acquisition-parameters loaders build their views with the builders of
- * the .HelpView and .CommandTemplate pieces; the per-atom template, which nothing in the first commit fills, shows one
+ * the .HelpView and .CommandTemplate pieces; the per-atom template shows one
  * AtomViewModel (serial number, sample rate, gain, firmware, battery, files, command status) with
  * the erase and beep commands as swipe items and, where there is no touch screen, as buttons.
  */

@@ -1,6 +1,6 @@
 /*
- * Added: the per-atom cell template that AtomsPage's InitializeComponent piece loads for its
- * list (nothing in the first commit fills it). Each cell shows one AtomViewModel: serial number,
+ * The per-atom cell template that AtomsPage's InitializeComponent piece loads for its
+ * list. Each cell shows one AtomViewModel: serial number,
  * the download status of its files, the download progress and time left, and the last command's
  * status.
  */

@@ -1,5 +1,5 @@
 /*
- * Added: the template loader that AtomsRealTimePlotPage's InitializeComponent piece uses for
+ * The template loader that AtomsRealTimePlotPage's InitializeComponent piece uses for
  * its list; each cell comes from the CreateAtomCell builder of the .AtomCell piece.
  */
 namespace Pritarix.AtomDownloader.Views

@@ -1,5 +1,5 @@
 /*
- * Added: the named fields and the template loaders that DownloadSetupPage's InitializeComponent
+ * The named fields and the template loaders that DownloadSetupPage's InitializeComponent
  * piece uses. Each expander's content comes from a builder of the pieces: the preset buttons
  * (.PredefinedDownloadTemplate), the custom range (.CustomDownloadTemplate) and the data path (.DownloadRangeAndPathTemplate). The data path label is registered under its
  * name, as XAML would, so UpdateAtomDataFullPathName finds it.
