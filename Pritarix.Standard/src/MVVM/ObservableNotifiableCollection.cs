@@ -36,14 +36,15 @@ namespace Pritarix.Standard.MVVM
 
         public ObservableNotifiableCollection(List<T> list): base(list)
         {
-            foreach (T item in Items)
-            {
-                if (item != null)
-                    item.PropertyChanged += OnItemPropertyChanged;
-            }
+            HookInitialItems();
         }
 
         public ObservableNotifiableCollection(IEnumerable<T> collection): base(collection)
+        {
+            HookInitialItems();
+        }
+
+        private void HookInitialItems()
         {
             foreach (T item in Items)
             {

@@ -23,15 +23,15 @@ namespace Pritarix.Standard.MVVM
 
         public ObservableNotifiableRangeCollection(List<T> list): base(list)
         {
-            foreach (T item in Items)
-            {
-                if (item != null)
-                    item.PropertyChanged += OnItemPropertyChanged;
-            }
-            hookedItems = new List<T>(Items);
+            HookInitialItems();
         }
 
         public ObservableNotifiableRangeCollection(IEnumerable<T> collection): base(collection)
+        {
+            HookInitialItems();
+        }
+
+        private void HookInitialItems()
         {
             foreach (T item in Items)
             {
