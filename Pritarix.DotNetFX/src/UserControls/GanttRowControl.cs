@@ -62,11 +62,11 @@ namespace Pritarix.DotNetFX.UserControls
 		/// </summary>
 		public static readonly DependencyProperty MinDateProperty = DependencyProperty.Register(
 			"MinDate", typeof(DateTime), typeof(GanttRowControl),
-			new FrameworkPropertyMetadata(DateTime.MinValue, FrameworkPropertyMetadataOptions.AffectsMeasure));
+			new FrameworkPropertyMetadata(DateTime.MinValue, FrameworkPropertyMetadataOptions.AffectsRender));
 
 		public static readonly DependencyProperty MaxDateProperty = DependencyProperty.Register(
 			"MaxDate", typeof(DateTime), typeof(GanttRowControl),
-			new FrameworkPropertyMetadata(DateTime.MaxValue, FrameworkPropertyMetadataOptions.AffectsMeasure));
+			new FrameworkPropertyMetadata(DateTime.MaxValue, FrameworkPropertyMetadataOptions.AffectsRender));
 
 		#endregion Dependency Properties
 
