@@ -156,6 +156,8 @@ namespace Pritarix.Standard.Atoms.Services
             {
                 LogManager.WriteAll("Exception for generic Atom command: " + err.Message, err.StackTrace ?? "", LogMessageType.Error);
                 atom.LastAtomCommandSent = AtomSocket.AtomCommand.None;
+                atom.ScheduleCommand(false);
+                atom.IsCommandInProgress = false;
                 return false;
             }
         }

@@ -5,7 +5,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
 using AtomDevice;
 using Itenso.TimePeriod;
 using Pritarix.Standard.Atoms.Models;
@@ -148,6 +150,19 @@ namespace Pritarix.Tests.Device
             using var rig = new DeviceRig();
             Atom atom = rig.WaitForAtoms()[0];
 
+            Assert.True(DeviceRig.Run(() => AtomsCommand.Beep(atom)));
+
+            Assert.True(DeviceRig.WaitUntil(() => rig.Devices.Devices[0].BeepCount == 1));
+        }
+
+        [Fact]
+        public void Beep_ReachesTheDevice_AfterACommandThatFailedWithASocketError()
+        {
+            using var rig = new DeviceRig();
+            Atom atom = rig.WaitForAtoms()[0];
+            Func<Atom, Task<bool>> failing = x => throw new SocketException((int)SocketError.ConnectionReset);
+
+            Assert.False(DeviceRig.Run(() => AtomsCommand.Command(atom, failing, true, BaseAtomObject.SelectionType.None)));
             Assert.True(DeviceRig.Run(() => AtomsCommand.Beep(atom)));
 
             Assert.True(DeviceRig.WaitUntil(() => rig.Devices.Devices[0].BeepCount == 1));
