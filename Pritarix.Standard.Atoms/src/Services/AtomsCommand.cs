@@ -198,7 +198,6 @@ namespace Pritarix.Standard.Atoms.Services
                 if (pc == null)
                     pc = atom.AtomsGroup.NetworkInterface.NetworkInterfacesGroup?.PC;
 
-                atom.IsCommandInProgress = true;
                 atom.AtomsGroup.IsCommandInProgress = true;
                 atom.AtomsGroup.NetworkInterface.IsCommandInProgress = true;
                 atom.AtomsGroup.NetworkInterface.NetworkInterfacesGroup.IsCommandInProgress = true;

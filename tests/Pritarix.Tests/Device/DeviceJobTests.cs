@@ -169,6 +169,18 @@ namespace Pritarix.Tests.Device
         }
 
         [Fact]
+        public void Beep_SentToAListOfAtoms_ReachesEachDevice()
+        {
+            using var rig = new DeviceRig(devices: 2);
+            Atom[] atoms = rig.WaitForAtoms();
+            Func<Atom, Task<bool>> beep = x => x.AtomSocket.Beep(BaseAtomObject.SelectionType.None);
+
+            Assert.True(DeviceRig.Run(() => AtomsCommand.AtomsListCommand(atoms.ToList(), beep, BaseAtomObject.SelectionType.None)));
+
+            Assert.True(DeviceRig.WaitUntil(() => rig.Devices.Devices.All(d => d.BeepCount == 1)));
+        }
+
+        [Fact]
         public void StartAndStopRecording_SwitchTheDevice()
         {
             using var rig = new DeviceRig();
