@@ -5,8 +5,8 @@
  * All controls, user diagnostics gives diagnostic ones, and otherwise user mode sets None and
  * shows user messages. Both constructors subscribe to DebugEnableChanged and
  * UserDiagnosticsEnableChanged, then call InitializePropertiesState to pick the starting mode from
- * the current switches. These properties only hold filter values; nothing here filters
- * LogMessages.
+ * the current switches; Dispose unsubscribes them. These properties only hold filter values;
+ * nothing here filters LogMessages.
  */
 using System.Collections.Generic;
 
@@ -268,6 +268,16 @@ namespace Pritarix.Standard.MVVM
                     SetUserModeForMessagesDisplayed();
                 }
             }
+        }
+        #endregion
+
+        #region Destructors
+        protected override void FreeManagedResources()
+        {
+            base.FreeManagedResources();
+
+            DebuggableObservableObject.DebugEnableChanged -= OnDebugEnableChanged;
+            DebuggableObservableObject.UserDiagnosticsEnableChanged -= OnUserDiagnosticsEnableChanged;
         }
         #endregion
 

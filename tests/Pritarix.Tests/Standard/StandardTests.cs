@@ -32,6 +32,23 @@ namespace Pritarix.Tests.Standard
             Assert.True(DeviceRig.WaitUntil(() => ReadShared(LogManager.TextLogFileFullPathName).Contains(text)));
         }
 
+        [Fact]
+        public void ClosedLogViewNoLongerFollowsTheDebugSwitch()
+        {
+            var logViewModel = new LogViewModel(new ObservableCollection<LogMessage>());
+            logViewModel.Dispose();
+            try
+            {
+                DebuggableObservableObject.DebugEnable = true;
+
+                Assert.Equal(LogMessageType.None, logViewModel.EnableLogMessageType);
+            }
+            finally
+            {
+                DebuggableObservableObject.DebugEnable = false;
+            }
+        }
+
         private static string ReadShared(string path)
         {
             if (path == null || !File.Exists(path)) return "";
