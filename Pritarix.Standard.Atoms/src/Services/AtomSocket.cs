@@ -232,6 +232,7 @@ namespace Pritarix.Standard.Atoms.Services
                 {
                     msgError = $"ConnectAsync Exception when creating simulator connection: {e.Message}";
                     LogManager.WriteAll(msgError, e.StackTrace, LogMessageType.Error);
+                    return;
                 }
 
                 using (NetworkStream stream = client.GetStream())
@@ -251,6 +252,7 @@ namespace Pritarix.Standard.Atoms.Services
                             {
                                 msgError = $"WriteLineAsync Exception for atom simulator: {e.Message}";
                                 LogManager.WriteAll(msgError, e.StackTrace, LogMessageType.Error);
+                                connected = false;
                             }
                         } while (connected);
                     }
